@@ -1,0 +1,67 @@
+using Autodesk.Revit.DB;
+
+using Tallenex.MELVOTOR.Pelvodor.Utilities.Extensions;
+
+using System;
+using System.Collections.Generic;
+
+namespace Tallenex.MELVOTOR.ElementUtils {
+
+    /// <summary>
+    /// Lookup helpers that never throw: any failure or missing input yields null.
+    /// </summary>
+    public class CollectorUtils {
+
+        public static Element GetElement(Document oDocument, ElementId elementId) {
+            try {
+                if (oDocument != null && elementId != null) {
+                    return oDocument.GetElement(elementId);
+                }
+            } catch {
+                return null;
+            }
+
+            return null;
+        }
+
+        public static Element GetElement(Document oDocument, long id) {
+            try {
+                ElementId elementId = ElementIdWrapper.Create(id);
+                return oDocument.GetElement(elementId);
+            } catch (Exception) {
+            }
+
+            return null;
+        }
+
+        public static Element GetElement(Document oDocument, string uid) {
+            try {
+                if (oDocument != null && uid != null) {
+                    return oDocument.GetElement(uid);
+                }
+            } catch (Exception) {
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Documents are searched in enumeration order and the first hit wins, so an id present in
+        /// several documents resolves to the earliest one.
+        /// </summary>
+        public static Element GetElement(IEnumerable<Document> documents, int id) {
+            Element element = null;
+            try {
+                foreach (Document document in documents) {
+                    // The int is widened to long so the long overload builds the id; an exception
+                    // in one document ends the whole search and returns what was found so far.
+                    element = GetElement(document, (long)id);
+                    if (element != null) {
+                        break;
+                    }
+                }
+            } catch {
+            }
+            return element;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using Autodesk.Revit.DB;
+
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Tallenex.MELVOTOR.ElementUtils {
+
+    /// <summary>
+    /// Lists the link instances placed in a document.
+    /// </summary>
+    public class DocumentUtils {
+
+        public static List<Element> GetLinkedDocumentsInstances(Document document) {
+            FilteredElementCollector c = new FilteredElementCollector(document);
+            // Restricting to Instance keeps the placed links and drops the link types that share
+            // the category.
+            c.OfCategory(BuiltInCategory.OST_RvtLinks).OfClass(typeof(Instance));
+
+            return c.ToElements().ToList();
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using Tallenex.MELVOTOR.AppInfo;
+using Tallenex.MELVOTOR.Pelvodor.Mui;
+using Tallenex.MELVOTOR.Pelvodor.Utilities;
+using Tallenex.MELVOTOR.Revit.Core.Services;
+using Tallenex.MELVOTOR.Revit.InfiniClassifier.Applications;
+using Tallenex.MELVOTOR.Revit.InfiniClassifier.Properties;
+using Autodesk.Revit.UI;
+
+namespace Tallenex.MELVOTOR.Revit.InfiniClassifier.Menu
+{
+    internal class CreateMenu
+    {
+        /// <summary>
+        /// Runs once at add-in startup. The language must be set before any button text is read, so
+        /// the labels come out localized.
+        /// </summary>
+        public static void Create(UIControlledApplication application)
+        {
+            new AcMuiHack();
+            // Set before the vendor name getters below, which may depend on the current language.
+            Localization.Language = ApplicationInfo.VendorInfoManager.GetLang();
+
+            // Stays null for every theme but "AGA", so other themes get a button without this
+            // icon.
+            System.Windows.Media.ImageSource? icon = null;
+
+            if (ApplicationInfo.VendorInfoManager.SelectedTheme == "AGA")
+                icon = ImageUtils.BitmapToImageSource(Resources.DorroTra_32x32);
+
+            var revitMenuBuilder = new RevitMenuBuilder(application);
+
+            string tabName = ApplicationInfo.VendorInfoManager.GetTabNamePelvodor();
+            string panelName = ApplicationInfo.VendorInfoManager.GetPanelNamePelvodor();
+
+            // The button runs the cShowIcs command type when pressed.
+            revitMenuBuilder
+                .AddButton(tabName, panelName,
+                    ApplicationInfo.VendorInfoManager.GetButtonNamePelvodorICS(), typeof(cShowIcs), icon);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Tallenex.Revit.LorroZo.Utilities;
+
+
+namespace Tallenex.Revit.LorroZo.Common.CategoryConfiguration
+{
+    /// <summary>
+    /// Empty subclass that exposes the element browser under this configuration name.
+    /// </summary>
+    public class CategoryConfiguration_EB2Inherited : Controls.ElementBrowserModify2{ }
+}

@@ -1,0 +1,31 @@
+using System.IO;
+using System.Xml.Serialization;
+using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+
+namespace LoadFamily.XMLDataSellClases
+{
+	/// <summary>
+	/// Holds the element text.
+	/// </summary>
+	public class File
+	{
+		string file = string.Empty;
+
+		[XmlText()]
+		public string oFile
+		{
+			set
+			{
+				// Null or empty text is ignored, so the previous value (initially empty) stays.
+				if (!string.IsNullOrEmpty(value))
+				{
+					file = value;
+				}
+			}
+			get
+			{
+				return file;
+			}
+		}
+	}
+}

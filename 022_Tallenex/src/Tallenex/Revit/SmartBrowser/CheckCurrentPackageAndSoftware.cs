@@ -1,0 +1,52 @@
+using System;
+using Autodesk.Revit.UI;
+using System.Security.Permissions;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Ac.Gui.Forms;
+using Ac.Licence;
+using Tallenex.Revit.Licence;
+using Tallenex.Products;
+using Tallenex.Revit.Menu;
+using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.SmartBrowser.Applications;
+using Tallenex.Revit.SmartBrowser.Forms;
+using Tallenex.Revit.SmartBrowser.Properties;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using PelreLia.Revit.BID.ExtentionsLC.Relations;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
+using Autodesk.Revit.UI.Selection;
+using Tallenex.Mui;
+using PelreLia.Revit.BID.ExtentionsLC.Forms;
+using System.Windows.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Forms.Moddles;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Dialogs;
+using Tallenex.Revit.SmartBrowser.Core;
+
+namespace Tallenex.Revit.SmartBrowser
+{
+    class CheckCurrentPackageAndSoftware
+    {
+        /// <summary>
+        /// Returns true when all four package and component ids can be read. Any exception while
+        /// reading them shows the reinstall message and the exception, and returns false.
+        /// </summary>
+        public static bool Check()
+        {
+            try
+            {
+                var ModuleData = CurrentPackage.Package.Definition.Id;
+                var PackageId = CurrentPackage.InstalledPackage.Id;
+                var ComponentId = CurrentComponent.Component.Definition.Id;
+                var InstalledComponent = CurrentComponent.InstalledComponent.Id;
+                return true;
+            }
+            catch (Exception ex)
+            {
+                System.Windows.Forms.MessageBox.Show("Unable to load product information." + Environment.NewLine + "Please try to reinstall this product.");
+                Ac.Gui.Forms.ExceptionHandler.Show(ex);
+                return false;
+            }
+        }
+    }
+}

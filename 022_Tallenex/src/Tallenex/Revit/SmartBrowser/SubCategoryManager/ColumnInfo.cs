@@ -1,0 +1,27 @@
+using System.Windows.Forms;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using Tallenex.Revit.SmartBrowser.DataBase;
+using PelreLia.Revit.BID.ExtentionsLC.Common.Utils;
+using Microsoft.VisualBasic;
+
+namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
+{
+    public class ColumnInfo
+    {
+        public bool ReadOnly;
+        public bool Hidden;
+
+        /// <summary>
+        /// Both flags default to false, giving an editable, visible column.
+        /// </summary>
+        public ColumnInfo()
+        {
+        }
+
+        public ColumnInfo(bool readOnly, bool hidden)
+        {
+            ReadOnly = readOnly;
+            Hidden = hidden;
+        }
+    }
+}

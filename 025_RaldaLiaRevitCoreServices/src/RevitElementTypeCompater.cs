@@ -1,0 +1,22 @@
+using RaldaLia.Pelvodor.Utilities.Extensions;
+using Autodesk.Revit.DB;
+
+namespace RaldaLia.Revit.Core.Services
+{
+	/// <summary>
+	/// Two elements are equal when they share a type id.
+	/// </summary>
+	public class RevitElementTypeCompater : IEqualityComparer<Element>
+	{
+		public bool Equals(Element? x, Element? y)
+		{
+			// Null arguments are not handled; both elements must be non-null.
+			return x!.GetTypeId().IntOrLong() == y!.GetTypeId().IntOrLong();
+		}
+
+		public int GetHashCode(Element obj)
+		{
+			return obj.GetTypeId().IntOrLong().GetHashCode();
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using Autodesk.Revit.DB;
+
+namespace Tallenex.FENNOTOR.ElementUtils.StorageClasses
+{
+    /// <summary>
+    /// Pairs a host element with a transform used with it.
+    /// </summary>
+    public class HostAndTransform
+    {
+        public HostObject Host { get; set; }
+
+        public Transform T { get; set; }
+
+        public HostAndTransform(HostObject host, Transform t)
+        {
+            this.Host = host;
+            this.T = t;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views.InfoTags
+{
+    /// <summary>
+    /// Interaction logic for SelectedParamList.xaml
+    /// </summary>
+    public partial class SelectedParameters
+    {
+        /// <summary>
+        /// Only builds the control from its markup.
+        /// </summary>
+        public SelectedParameters()
+        {
+            InitializeComponent();
+        }
+    }
+}

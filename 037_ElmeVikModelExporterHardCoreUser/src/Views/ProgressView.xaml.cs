@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views
+{
+    public partial class ProgressView : Window
+    {
+        /// <summary>
+        /// Holds a progress bar, a message label and a close button; the constructor only builds
+        /// them.
+        /// </summary>
+        public ProgressView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+
+namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views.SOI
+{
+    /// <summary>
+    /// Interaction logic for SelectedSOI.xaml
+    /// </summary>
+    public partial class SelectedSOI
+    {
+        /// <summary>
+        /// Only builds the control from its markup.
+        /// </summary>
+        public SelectedSOI()
+        {
+            InitializeComponent();
+        }
+    }
+}

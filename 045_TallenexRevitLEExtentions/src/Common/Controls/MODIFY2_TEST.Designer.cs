@@ -1,0 +1,146 @@
+using Tallenex.Revit.LE.Extentions.BID;
+using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
+
+namespace Tallenex.Revit.LE.Extentions.Common.Controls
+{
+    partial class MODIFY2_TEST
+    {
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            this.tableLayoutPanelSuper = new System.Windows.Forms.TableLayoutPanel();
+            this.buttonOK = new System.Windows.Forms.Button();
+            this.elementBrowser = new ElementBrowserModify2();
+            this.buttonCancel = new System.Windows.Forms.Button();
+            this.buttonAdjustView = new System.Windows.Forms.Button();
+            this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
+            this.tableLayoutPanelSuper.SuspendLayout();
+            this.tableLayoutPanel1.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // buttonOK
+            // 
+            this.buttonOK.AutoSize = true;
+            this.buttonOK.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this.buttonOK.Location = new System.Drawing.Point(3, 3);
+            this.buttonOK.MinimumSize = new System.Drawing.Size(75, 23);
+            this.buttonOK.Name = "buttonOK";
+            this.buttonOK.Size = new System.Drawing.Size(75, 23);
+            this.buttonOK.TabIndex = 1;
+            this.buttonOK.Text = "OK";
+            this.buttonOK.UseVisualStyleBackColor = true;
+            this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
+            // 
+            // elementBrowser
+            // 
+            this.elementBrowser.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.elementBrowser.Location = new System.Drawing.Point(9, 9);
+            this.elementBrowser.bidBrowser.tableLayoutPanelButtons.Controls.Add(this.tableLayoutPanel1, 4, 0);
+            this.elementBrowser.Margin = new System.Windows.Forms.Padding(0);
+            this.elementBrowser.Name = "elementBrowser";
+            this.elementBrowser.Size = new System.Drawing.Size(10, 10);
+            this.elementBrowser.TabIndex = 0;
+            // 
+            // buttonCancel
+            // 
+            this.buttonCancel.AutoSize = true;
+            this.buttonCancel.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this.buttonCancel.Location = new System.Drawing.Point(84, 3);
+            this.buttonCancel.MinimumSize = new System.Drawing.Size(75, 23);
+            this.buttonCancel.Name = "buttonCancel";
+            this.buttonCancel.Size = new System.Drawing.Size(75, 23);
+            this.buttonCancel.TabIndex = 0;
+            this.buttonCancel.Text = "Cancel";
+            this.buttonCancel.UseVisualStyleBackColor = true;
+            this.buttonCancel.Click += new System.EventHandler(this.buttonCancel_Click);
+            // 
+            // buttonAdjustView
+            // 
+            this.buttonAdjustView.AutoSize = true;
+            this.buttonAdjustView.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this.buttonAdjustView.Location = new System.Drawing.Point(84, 3);
+            this.buttonAdjustView.MinimumSize = new System.Drawing.Size(75, 23);
+            this.buttonAdjustView.Name = "buttonAdjustView";
+            this.buttonAdjustView.Size = new System.Drawing.Size(75, 23);
+            this.buttonAdjustView.TabIndex = 0;
+            this.buttonAdjustView.Text = "Adjust View";
+            this.buttonAdjustView.UseVisualStyleBackColor = true;
+            this.buttonAdjustView.Click += new System.EventHandler(this.buttonAdjustView_Click);
+            // 
+            // tableLayoutPanelSuper
+            // 
+            this.tableLayoutPanelSuper.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tableLayoutPanelSuper.Padding = new System.Windows.Forms.Padding(8, 8, 8, 4);
+            this.tableLayoutPanelSuper.AutoSize = true;
+            this.tableLayoutPanelSuper.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this.tableLayoutPanelSuper.ColumnCount = 1;
+            this.tableLayoutPanelSuper.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanelSuper.Controls.Add(this.elementBrowser, 0, 0);
+            this.tableLayoutPanelSuper.Location = new System.Drawing.Point(3, 3);
+            this.tableLayoutPanelSuper.Name = "tableLayoutPanelSuper";
+            this.tableLayoutPanelSuper.RowCount = 1;
+            this.tableLayoutPanelSuper.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
+            this.tableLayoutPanelSuper.Size = new System.Drawing.Size(10, 10);
+            this.tableLayoutPanelSuper.TabIndex = 10;
+            // 
+            // tableLayoutPanel1
+            // 
+            this.tableLayoutPanel1.Anchor = System.Windows.Forms.AnchorStyles.Right;
+            this.tableLayoutPanel1.AutoSize = true;
+            this.tableLayoutPanel1.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
+            this.tableLayoutPanel1.ColumnCount = 4;
+            this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle());
+            this.tableLayoutPanel1.Controls.Add(this.buttonCancel, 0, 0);
+            this.tableLayoutPanel1.Controls.Add(this.buttonOK, 1, 0);
+            this.tableLayoutPanel1.Controls.Add(this.buttonAdjustView, 2, 0);
+            this.tableLayoutPanel1.Location = new System.Drawing.Point(745, 326);
+            this.tableLayoutPanel1.Name = "tableLayoutPanel1";
+            this.tableLayoutPanel1.RightToLeft = System.Windows.Forms.RightToLeft.Yes;
+            this.tableLayoutPanel1.RowCount = 1;
+            this.tableLayoutPanel1.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 50F));
+            this.tableLayoutPanel1.Size = new System.Drawing.Size(162, 29);
+            this.tableLayoutPanel1.TabIndex = 2;
+            // 
+            // MODIFY2_TEST
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(914, 377);
+            this.Controls.Add(this.tableLayoutPanelSuper);
+            this.Name = "MODIFY2_TEST";
+            this.ShowIcon = false;
+            this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Show;
+            this.Text = "MODIFY2_TEST";
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MODIFY2_TEST_FormClosing);
+            this.Load += new System.EventHandler(this.MODIFY2_TEST_Load);
+            this.Shown += new System.EventHandler(this.MODIFY2_TEST_Shown);
+            this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.OpenHelp);
+            this.tableLayoutPanelSuper.ResumeLayout(false);
+            this.tableLayoutPanelSuper.PerformLayout();
+            this.tableLayoutPanel1.ResumeLayout(false);
+            this.tableLayoutPanel1.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        public System.Windows.Forms.Button buttonAdjustView;
+        public System.Windows.Forms.Button buttonCancel;
+        public System.Windows.Forms.Button buttonOK;
+        public System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
+        public System.Windows.Forms.TableLayoutPanel tableLayoutPanelSuper;
+        public ElementBrowserModify2 elementBrowser;
+    }
+}

@@ -1,0 +1,23 @@
+using System.Windows.Forms;
+using Tallenex.Products.Common;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Forams;
+using Tallenex.Revit.LE.Extentions.Forms;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
+using Tallenex.Revit.LE.Extentions.Common.Abstract;
+using Tallenex.Revit.LE.Extentions.ElementTypeCompare.ElementUtilitis;
+using Autodesk.Revit.ApplicationServices;
+using Tallenex.Revit.LE.UnitUtilities;
+
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
+{
+    /// <summary>
+    /// Declares no members, so creating an instance has no effect on the document.
+    /// </summary>
+    public class AttachKeynote
+    {
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace Tallenex.Revit.LE.Extentions.IFC
+{
+    class IfcStepLines
+    {
+    }
+}

@@ -1,0 +1,14 @@
+#region
+
+
+#endregion
+
+namespace Tallenex.Revit.LE.Extentions.Regression
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class ReggresionType
+    {
+    }
+}

@@ -1,0 +1,18 @@
+#region
+
+using Tallenex.Revit.LE.Extentions.Common.Geometrys;
+using Autodesk.Revit.DB;
+using Tallenex.Revit.LE.Extentions.Common;
+
+#endregion
+
+namespace Tallenex.Revit.LE.Extentions.Utilities
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    public class TransformUtilities
+    {
+
+    }
+}
