@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Globalization;
 using System.Linq;
 using System.Net.Http;
@@ -17,9 +18,10 @@ namespace Tallenex.MELVOTOR.DataAnalytics.GoogleAnalytics
 
         /// <summary>
         /// Read each time it is used, so DebugMode only affects a new client; the constructor fixes
-        /// the address before DebugMode can be set.
+        /// the address before DebugMode can be set. The host comes from the app setting
+        /// "Ga4CollectHost" when it is given.
         /// </summary>
-        Uri BaseAddress => new Uri($"https://www.google-analytics.com{debug}/mp/collect?api_secret={apiSecret}&measurement_id={measurementId}");
+        Uri BaseAddress => new Uri($"{ConfigurationManager.AppSettings["Ga4CollectHost"] ?? "https://www.google-analytics.com"}{debug}/mp/collect?api_secret={apiSecret}&measurement_id={measurementId}");
 
         public Ga4EventsSender(string measurementId, string apiSecret, string clientId)
         {

@@ -1,6 +1,6 @@
 using System;
 using Tallenex.Products;
-using Ac.Gui.Controls;
+using Tallenex.Gui.Controls;
 
 namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
 {

@@ -1,7 +1,5 @@
 namespace Tallenex.PELVOLOR.DorroTra.SyncApi.DTO.Imports
 {
-  using Classifier.API;
-
   using Newtonsoft.Json;
 
   /// <summary>
