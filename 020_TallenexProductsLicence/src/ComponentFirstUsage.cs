@@ -112,7 +112,7 @@ namespace Tallenex.Products.Licence
         binding.ReceiveTimeout = TimeSpan.Parse("00:10:00");
         binding.SendTimeout = TimeSpan.Parse("00:01:00");
 
-        System.ServiceModel.EndpointAddress endpointAddress = new System.ServiceModel.EndpointAddress("http://server.example/WebServices/Licensing.asmx");
+        System.ServiceModel.EndpointAddress endpointAddress = new System.ServiceModel.EndpointAddress(WebServices.LicensingSoapClient.Address);
 
         WebServices.LicensingSoapClient licensing = new WebServices.LicensingSoapClient(binding, endpointAddress);
 

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Tallenex.Mui;
+using Localization = Tallenex.Mui.Localization;
 using System.Diagnostics;
 using Tallenex.Products.Licence.Properties;
 

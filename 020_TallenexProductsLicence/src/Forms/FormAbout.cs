@@ -5,8 +5,8 @@ using System.ComponentModel;
 using System.IO;
 using System.Text;
 
-using Ac.Gui.Controls;
-using Ac.Gui.Forms.Utils;
+using Tallenex.Gui.Controls;
+using Tallenex.Gui.Forms.Utils;
 using Tallenex.Products;
 using Tallenex.Products.Licence.Forms;
 
@@ -43,7 +43,7 @@ namespace Tallenex.Products.Licence.Forms
 		{            
 			// This call is required by the Windows Form Designer.
             InitializeComponent();
-            Ac.Gui.Forms.Utils.TextRendering.Set(this);
+            Tallenex.Gui.Forms.Utils.TextRendering.Set(this);
 
             // Runs before the assignments below, so they take precedence over anything it sets on
             // the same controls.

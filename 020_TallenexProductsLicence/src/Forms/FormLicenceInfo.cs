@@ -5,7 +5,6 @@ using Tallenex.Gui.Forms.Utils;
 using Tallenex.Logging;
 using Tallenex.Mui;
 
-using Tallenex.Products.Activation;
 using Tallenex.Products.Licence.Properties;
 
 namespace Tallenex.Products.Licence.Forms
@@ -58,8 +57,8 @@ namespace Tallenex.Products.Licence.Forms
 			if (_package != null)
 			{
 				// Create a new package id (pcid) and add to it all the component ids (cids) it contains...
-				PCIDS pcids = new PCIDS();
-				pcids.Add(new PCID(_package.Definition.Id));
+				Activation.PCIDS pcids = new Activation.PCIDS();
+				pcids.Add(new Activation.PCID(_package.Definition.Id));
 				foreach (Component component in _package.Components)
 				{
 					// Only one PCID was added above, so index 0 is always this package's entry.
@@ -72,10 +71,10 @@ namespace Tallenex.Products.Licence.Forms
 				// case.
 				Boolean.TryParse(_package.Parameters.GetValue("GracePeriodEnabled"), out gracePeriodEnabled);
 
-				RAI rai;
+				Activation.RAI rai;
 				bool gracePeriod;
 				bool expired;
-				bool ok = Activation.Activation.PIA(pcids, gracePeriodEnabled, out rai, out gracePeriod, out expired, Activation.Activation.GET_GPVD(_package), Activation.Activation.GET_GPPT(_package));
+				bool ok = Activation.PIA(pcids, gracePeriodEnabled, out rai, out gracePeriod, out expired, Activation.GET_GPVD(_package), Activation.GET_GPPT(_package));
 
 				CommonMemLog.WriteLine(typeof(FormLicenceInfo).ToString() + ".RefreshLicenceInfo() called PIA('" + pcids + "', '" + rai?.ToString() + "', '" + expired.ToString() + "').");
 				CommonMemLog.WriteLine(typeof(FormLicenceInfo).ToString() + ".RefreshLicenceInfo() a = '" + ok.ToString() + "', ex = '" + expired.ToString() + "'.");
@@ -107,7 +106,7 @@ namespace Tallenex.Products.Licence.Forms
 				}
 				else if (rai != null && rai.SN != "")
 				{
-					if (Activation.Activation.ITSNF(rai.SN) == true)
+					if (Activation.ITSNF(rai.SN) == true)
 					{
 						TextBoxLicenceType.Text = Localization.GetString("globalCaptionTrial");
 					}
@@ -153,7 +152,7 @@ namespace Tallenex.Products.Licence.Forms
 						expiryDate = rai.TT;
 					}
 
-					string tt_t = Activation.Activation.GTT(expiryDate);
+					string tt_t = Activation.GTT(expiryDate);
 
 					CommonMemLog.WriteLine(typeof(FormLicenceInfo).ToString() + ".RefreshLicenceInfo() called GTT() tt_t=" + tt_t);
 

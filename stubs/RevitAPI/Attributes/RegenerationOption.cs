@@ -1,0 +1,5 @@
+// Stand-in for the CAD host's API type RegenerationOption.
+namespace Autodesk.Revit.Attributes
+{
+    public enum RegenerationOption { Manual = 1 }
+}

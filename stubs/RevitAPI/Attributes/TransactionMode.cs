@@ -1,0 +1,5 @@
+// Stand-in for the CAD host's API type TransactionMode.
+namespace Autodesk.Revit.Attributes
+{
+    public enum TransactionMode { Manual = 1, ReadOnly = 2 }
+}

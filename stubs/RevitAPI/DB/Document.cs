@@ -1,0 +1,47 @@
+// Stand-in for the CAD host's API type Document.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A document holding its elements in memory.</summary>
+    public class Document
+    {
+        private readonly List<Element> elements = new List<Element>();
+        private int nextId = 1;
+        internal readonly Dictionary<BuiltInCategory, Category> categories = new Dictionary<BuiltInCategory, Category>();
+        /// <summary>The undo steps of the open transaction; null when none is open.</summary>
+        internal List<Action> undo;
+
+        /// <summary>Stand-in only: an empty document of the application, saved at the path.</summary>
+        public Document(Application application, string pathName)
+        {
+            Application = application;
+            PathName = pathName;
+            Title = Path.GetFileNameWithoutExtension(pathName);
+        }
+
+        public Application Application { get; }
+        public string PathName { get; }
+        public string Title { get; }
+        public Creation.Document Create { get; } = new Creation.Document();
+
+        public Element GetElement(ElementId id) => elements.FirstOrDefault(e => e.Id == id);
+        public Element GetElement(string uniqueId) => elements.FirstOrDefault(e => e.UniqueId == uniqueId);
+
+        internal IEnumerable<Element> Elements => elements;
+
+        internal ElementId Add(Element element)
+        {
+            elements.Add(element);
+            Changed(() => elements.Remove(element));
+            return new ElementId(nextId++);
+        }
+
+        /// <summary>Records how to undo a change, for the open transaction to roll back.</summary>
+        internal void Changed(Action undoStep) => undo?.Add(undoStep);
+    }
+}

@@ -1,0 +1,42 @@
+// Stand-in for the CAD host's API type FilteredElementCollector.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>Filters the document's elements; each filter narrows this collector and returns it.</summary>
+    public class FilteredElementCollector : IEnumerable<Element>
+    {
+        private IEnumerable<Element> elements;
+
+        public FilteredElementCollector(Document document)
+        {
+            elements = document.Elements;
+        }
+
+        public FilteredElementCollector(Document document, ICollection<ElementId> elementIds)
+        {
+            elements = document.Elements.Where(e => elementIds.Contains(e.Id));
+        }
+
+        public FilteredElementCollector OfClass(Type type) => Narrow(type.IsInstanceOfType);
+        public FilteredElementCollector OfCategory(BuiltInCategory category) => Narrow(e => e.Category?.Id.IntegerValue == (int)category);
+        public FilteredElementCollector WhereElementIsNotElementType() => Narrow(e => !(e is ElementType));
+        public FilteredElementCollector WhereElementIsElementType() => Narrow(e => e is ElementType);
+
+        public IList<Element> ToElements() => elements.ToList();
+        public ICollection<ElementId> ToElementIds() => elements.Select(e => e.Id).ToList();
+        public Element FirstElement() => elements.FirstOrDefault();
+
+        public IEnumerator<Element> GetEnumerator() => elements.ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        private FilteredElementCollector Narrow(Func<Element, bool> passes)
+        {
+            elements = elements.Where(passes);
+            return this;
+        }
+    }
+}

@@ -1,0 +1,5 @@
+// Stand-in for the CAD host's API type StorageType.
+namespace Autodesk.Revit.DB
+{
+    public enum StorageType { None = 0, Integer = 1, Double = 2, String = 3, ElementId = 4 }
+}

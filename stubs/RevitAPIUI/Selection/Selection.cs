@@ -1,0 +1,15 @@
+// Stand-in for the CAD host's API type Selection.
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI.Selection
+{
+    /// <summary>The ids of the elements the user has selected.</summary>
+    public class Selection
+    {
+        private List<ElementId> ids = new List<ElementId>();
+
+        public ICollection<ElementId> GetElementIds() => new List<ElementId>(ids);
+        public void SetElementIds(ICollection<ElementId> elementIds) => ids = new List<ElementId>(elementIds);
+    }
+}

@@ -1,0 +1,29 @@
+// Stand-in for the CAD host's API type UIApplication.
+using System;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.UI.Events;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIApplication
+    {
+        private UIDocument activeUIDocument;
+
+        public UIApplication(Application application) { Application = application; }
+
+        public Application Application { get; }
+
+        /// <summary>The document on screen; the stand-in host sets it.</summary>
+        public UIDocument ActiveUIDocument
+        {
+            get { return activeUIDocument; }
+            set { activeUIDocument = value; value.Application = this; }
+        }
+
+        public event EventHandler<IdlingEventArgs> Idling;
+        public event EventHandler<DialogBoxShowingEventArgs> DialogBoxShowing;
+
+        /// <summary>Stand-in only: the host raises Idling when it waits between commands.</summary>
+        public void RaiseIdling() => Idling?.Invoke(this, new IdlingEventArgs());
+    }
+}

@@ -1,0 +1,14 @@
+// Stand-in for the CAD host's API type UIDocument.
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    public class UIDocument
+    {
+        public UIDocument(Document document) { Document = document; }
+
+        public Document Document { get; }
+        public UIApplication Application { get; internal set; }
+        public Selection.Selection Selection { get; } = new Selection.Selection();
+    }
+}
