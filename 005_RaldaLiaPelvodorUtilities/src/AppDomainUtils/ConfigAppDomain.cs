@@ -1,5 +1,5 @@
 using System;
-using Ac.Gui.Controls;
+using Tallenex.Gui.Controls;
 using RaldaLia.Pelvodor.Utilities.AppDomainUtils;
 using Tallenex.Products;
 

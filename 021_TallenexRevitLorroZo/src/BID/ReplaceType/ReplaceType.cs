@@ -71,8 +71,8 @@ namespace Tallenex.Revit.LorroZo.BID.ReplaceType
         /// </summary>
         private static Autodesk.Revit.UI.Result ReplaceElements(List<FamilyInstance> famInstances, ExternalCommandData commandData)
         {
-            Ac.Gui.Forms.Progress.Show(ConfigAppDomain.GetComponentDisplayName(), true);
-            Ac.Gui.Forms.Progress.SetComment(Mui.Localization.GetString("globalCaptionProceedingData"));
+            Tallenex.Gui.Forms.Progress.Show(ConfigAppDomain.GetComponentDisplayName(), true);
+            Tallenex.Gui.Forms.Progress.SetComment(Mui.Localization.GetString("globalCaptionProceedingData"));
 
             CategoryBrowserForm catBrowserForm = new CategoryBrowserForm(null);
             bool showTypesOnly = InitalizeReplaceElementForm(famInstances, commandData, catBrowserForm);
@@ -85,9 +85,9 @@ namespace Tallenex.Revit.LorroZo.BID.ReplaceType
 
             
             // Wyświetlenie najpierw na 1) Okno (jeżeli wszystkie wybrane elementy to okna) 2) Drzwi (jeżeli wszystkie wybrane elementy to drzwi) 3) Wszystkie elementy
-            if (Ac.Gui.Forms.Progress.IsShown)
+            if (Tallenex.Gui.Forms.Progress.IsShown)
             {
-                Ac.Gui.Forms.Progress.Hide();
+                Tallenex.Gui.Forms.Progress.Hide();
             }
 
             if (catBrowserForm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -98,7 +98,7 @@ namespace Tallenex.Revit.LorroZo.BID.ReplaceType
                     {
                         if (showTypesOnly == false)
                         {
-                            Ac.Gui.Forms.Progress.Show(Mui.Localization.GetString("globalCaptionProceedingData"), true);
+                            Tallenex.Gui.Forms.Progress.Show(Mui.Localization.GetString("globalCaptionProceedingData"), true);
                             foreach (Element el in famInstances)
                             {
                                 // Stops at the first instance that cannot take the chosen type, so
@@ -114,9 +114,9 @@ namespace Tallenex.Revit.LorroZo.BID.ReplaceType
                                     return Autodesk.Revit.UI.Result.Cancelled;
                                 }
                             }
-                            if (Ac.Gui.Forms.Progress.IsShown)
+                            if (Tallenex.Gui.Forms.Progress.IsShown)
                             {
-                                Ac.Gui.Forms.Progress.Hide();
+                                Tallenex.Gui.Forms.Progress.Hide();
                             }
                         }
                     }

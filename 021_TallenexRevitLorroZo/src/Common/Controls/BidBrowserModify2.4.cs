@@ -11,7 +11,7 @@ using Autodesk.Revit;
 using Tallenex.Revit.LorroZo.RevitAPI;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using Ac.Gui.Forms;
+using Tallenex.Gui.Forms;
 using Tallenex.Revit.LorroZo.Filters.FilterData;
 using Tallenex.Revit.LorroZo.Common.Serializations;
 using Tallenex.Mui;

@@ -3,7 +3,7 @@ using Autodesk.Revit.UI;
 using System.Security.Permissions;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using Ac.Gui.Forms;
+using Tallenex.Gui.Forms;
 using Ac.Licence;
 using Tallenex.Revit.Licence;
 using Tallenex.Products;
@@ -44,7 +44,7 @@ namespace Tallenex.Revit.SmartBrowser
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("Unable to load product information." + Environment.NewLine + "Please try to reinstall this product.");
-                Ac.Gui.Forms.ExceptionHandler.Show(ex);
+                Tallenex.Gui.Forms.ExceptionHandler.Show(ex);
                 return false;
             }
         }

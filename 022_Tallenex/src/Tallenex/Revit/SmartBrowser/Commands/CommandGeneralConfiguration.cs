@@ -14,7 +14,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI.Selection;
 
-using Ac.Gui.Forms;
+using Tallenex.Gui.Forms;
 
 using Tallenex.Revit.SmartBrowser.Core;
 using Tallenex.Mui;

@@ -11,7 +11,7 @@ using System.Reflection;
 
 
 using LoadFamily.XMLDataClases;
-using Ac.Gui.Forms;
+using Tallenex.Gui.Forms;
 
 namespace Tallenex.Revit.SmartBrowser.DwfxManager
 {
