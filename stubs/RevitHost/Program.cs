@@ -10,6 +10,7 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
+using Forms = System.Windows.Forms;
 
 namespace RevitHost
 {
@@ -147,7 +148,13 @@ namespace RevitHost
                     return;
                 }
                 string message = "";
-                Result result = ((IExternalCommand)command).Execute(new ExternalCommandData(application), ref message, new ElementSet());
+                Result result;
+                using (Forms.Timer closer = new Forms.Timer { Interval = 200 })
+                {
+                    closer.Tick += (sender, e) => CloseModalWindows();
+                    closer.Start();
+                    result = ((IExternalCommand)command).Execute(new ExternalCommandData(application), ref message, new ElementSet());
+                }
                 Console.WriteLine("command " + text + ": " + result + (string.IsNullOrEmpty(message) ? "" : ": " + message));
             }
             catch (Exception ex)
@@ -156,6 +163,32 @@ namespace RevitHost
             }
             Console.WriteLine("idling");
             application.RaiseIdling();
+        }
+
+        /// <summary>
+        /// The stand-in host "shows" a modal window (dialog or message box) by printing its caption
+        /// and texts on one line, then closes it with Cancel.
+        /// </summary>
+        static void CloseModalWindows()
+        {
+            foreach (Forms.Form form in Forms.Application.OpenForms.Cast<Forms.Form>().Where(f => f.Modal).ToList())
+            {
+                Console.WriteLine("  window \"" + form.Text + "\": " + string.Join(" | ", Texts(form).Where(t => !string.IsNullOrWhiteSpace(t)).Select(t => t.Replace("\r", "").Replace("\n", " "))));
+                form.DialogResult = Forms.DialogResult.Cancel;
+            }
+        }
+
+        /// <summary>The texts of a window's controls other than buttons; Mono's message box draws its text itself.</summary>
+        static IEnumerable<string> Texts(Forms.Control control)
+        {
+            yield return control.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(control) as string;
+            foreach (Forms.Control child in control.Controls)
+            {
+                if (!(child is Forms.ButtonBase))
+                    yield return child.Text;
+                foreach (string text in Texts(child))
+                    yield return text;
+            }
         }
 
         static object Create(string assemblyPath, string className)

@@ -8,6 +8,7 @@ using Tallenex.Revit.LE.NetworkLicense.Commands;
 
 using Tallenex.Products.Licence;
 using Tallenex.Gui;
+using Tallenex.Revit.LE.Extentions.Common;
 
 namespace Tallenex.Revit.LE.NetworkLicense.Commands
 {

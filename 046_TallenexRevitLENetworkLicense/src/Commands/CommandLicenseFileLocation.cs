@@ -4,7 +4,6 @@ using Autodesk.Revit.UI;
 
 using Tallenex.Revit.LE.NetworkLicense.ExtentionFunctions;
 using Tallenex.Revit.LE.NetworkLicense.Classes;
-using Tallenex.Revit.LE.NetworkLicense.Classes.XmlLicenceManager;
 using Tallenex.Revit.LE.NetworkLicense.Forms;
 
 

@@ -3,7 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Attributes;
-using Ac.Gui.Controls;
+using Tallenex.Gui.Controls;
 
 namespace Tallenex.Revit.LE.NetworkLicense.Commands
 {
@@ -18,7 +18,7 @@ namespace Tallenex.Revit.LE.NetworkLicense.Commands
         /// </summary>
         public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            Ac.Gui.Controls.HttpLinkLauncher.OpenLink(GetHelpURL());
+            Tallenex.Gui.Controls.HttpLinkLauncher.OpenLink(GetHelpURL());
 
             return Result.Succeeded;
         }

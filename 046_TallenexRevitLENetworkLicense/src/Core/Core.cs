@@ -13,8 +13,8 @@ using Tallenex.Revit.LE.NetworkLicense.Classes;
 using Tallenex.Products;
 using Tallenex.Products.Licence;
 using Tallenex.Revit.LE.NetworkLicense.Forms;
-using Tallenex.Revit.LE.NetworkLicense.Classes.XmlLicenceManager;
 using Tallenex.Revit.LE.NetworkLicense.Commands;
+using Tallenex.Revit.LE.Extentions.Common;
 
 namespace Tallenex.Revit.LE.NetworkLicense.Core
 {

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 using Tallenex.Revit.LE.NetworkLicense.Classes;
 using Tallenex.Revit.LE.NetworkLicense.Classes.Util;
+using Serializer = Tallenex.Revit.LE.Extentions.Utilities.Serializer;
 using System.Net.NetworkInformation;
 
 namespace Tallenex.Revit.LE.NetworkLicense.ExtentionFunctions
