@@ -3,7 +3,7 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
 
-using Tallenex.MELVOTOR.Pelvodor.Utilities.Extensions;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 
 using System;
 using System.Collections.Generic;

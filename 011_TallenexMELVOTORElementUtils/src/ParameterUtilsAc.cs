@@ -4,7 +4,7 @@ using System;
 
 namespace Tallenex.MELVOTOR.ElementUtils {
 
-    public class ParameterUtilsAc {
+    public static class ParameterUtilsAc {
 
         /// <summary>
         /// Returns null for a null element or on any error.
@@ -25,7 +25,7 @@ namespace Tallenex.MELVOTOR.ElementUtils {
             return element?.LookupParameter(parameterName);
         }
 
-        public static Parameter GetParameter_InstanceOrType(Element element, String parameterName) {
+        public static Parameter GetParameter_InstanceOrType(this Element element, String parameterName) {
             bool _ = false;
             return GetParameter_InstanceOrType(element, parameterName, ref _);
         }
@@ -56,7 +56,7 @@ namespace Tallenex.MELVOTOR.ElementUtils {
             return null;
         }
 
-        public static ForgeTypeId GetParameterTypeForgeId(Definition definition) {
+        public static ForgeTypeId GetParameterTypeForgeId(this Definition definition) {
             try {
 
                 // Returns an empty ForgeTypeId on failure, so callers need no exception handling.

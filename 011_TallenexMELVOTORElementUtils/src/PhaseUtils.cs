@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-using Tallenex.MELVOTOR.Pelvodor.Utilities.Extensions;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 
 
 namespace Tallenex.MELVOTOR.ElementUtils {

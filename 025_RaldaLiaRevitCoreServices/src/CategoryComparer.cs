@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using RaldaLia.ModelExporter.HardCore.CloudAPI.Data;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
     /// <summary>
     /// Treats two categories as equal when their ids match, ignoring name fields. Null arguments

@@ -6,21 +6,20 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
-using RaldaLia.Pelvodor.Mui;
-using RaldaLia.Pelvodor.Utilities.Extensions;
-using RaldaLia.ElementUtils;
-using RaldaLia.Geometry.Extensions;
+using Localization = Tallenex.Mui.Localization;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
+using Tallenex.MELVOTOR.ElementUtils;
 using RaldaLia.ModelExporter.HardCore.CloudAPI.Data;
 using RaldaLia.ModelExporter.HardCore.Constants;
 using RaldaLia.ModelExporter.HardCore.Interfaces;
 using RaldaLia.ModelExporter.HardCore.UserInterface;
 using RaldaLia.ModelExporter.HardCore.UserInterface.Views;
-using RaldaLia.Revit.Core.Extentions;
-using RaldaLia.Revit.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.Core.Extentions;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using StorageType = Autodesk.Revit.DB.StorageType;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
     /// <summary>
     /// Builds sync records for a Revit document: per element a record with its parameters and

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using RaldaLia.Pelvodor.Utilities.Extensions;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 using Autodesk.Revit.DB;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
     /// <summary>
     /// Equality compares the family parameter objects by reference, while the hash comes from the

@@ -7,7 +7,7 @@ using System.Linq;
 
 using RaldaLia.ModelExporter.HardCore.Interfaces;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
 	/// <summary>
 	/// Wraps show, hide and isolate calls on the active view; every public call runs its work

@@ -1,10 +1,10 @@
 using Autodesk.Revit.DB;
 using RaldaLia.ModelExporter.HardCore.Interfaces;
 using RaldaLia.ModelExporter.HardCore.Models;
-using RaldaLia.Revit.Core.Models;
-using RaldaLia.Pelvodor.Utilities.Extensions;
+using Tallenex.MELVOTOR.Revit.Core.Models;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
 	/// <summary>
 	/// Builds table row models from guids or numeric element ids.

@@ -2,9 +2,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using RaldaLia.ModelExporter.HardCore.Interfaces;
-using RaldaLia.Revit.Core.Extentions;
+using Tallenex.MELVOTOR.Revit.Core.Extentions;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
 	/// <summary>
 	/// selectedElements holds the ids added through SelectOneMore and SelectMany, which can differ

@@ -1,7 +1,7 @@
-using RaldaLia.Pelvodor.Utilities.Extensions;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 using Autodesk.Revit.DB;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
 	/// <summary>
 	/// Two elements are equal when they share a type id.

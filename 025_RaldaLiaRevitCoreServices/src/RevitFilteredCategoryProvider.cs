@@ -1,8 +1,8 @@
 using Autodesk.Revit.DB;
 using RaldaLia.ModelExporter.HardCore.Interfaces;
-using RaldaLia.Pelvodor.Utilities.Extensions;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
 	public class RevitFilteredCategoryProvider : IFilteredCategoryProvider
 	{

@@ -1,16 +1,16 @@
 using Autodesk.Revit.DB;
 using Tallenex.BimNavigator.Models;
-using RaldaLia.Pelvodor.Utilities.Extensions;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 using RaldaLia.ModelExporter.HardCore.Interfaces;
-using RaldaLia.Revit.Core.ParamHeaders;
-using RaldaLia.ElementUtils;
+using Tallenex.MELVOTOR.Revit.Core.ParamHeaders;
+using Tallenex.MELVOTOR.ElementUtils;
 using System.Collections;
-using RaldaLia.CollectionExtensions;
+using Tallenex.MELVOTOR.CollectionExtensions;
 using RaldaLia.ModelExporter.HardCore.Constants;
 using Autodesk.Revit.UI;
 using System.Windows.Media;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
 
     /// <summary>
@@ -122,7 +122,7 @@ namespace RaldaLia.Revit.Core.Services
         public void AddButton(string tabName,
             string PanelName,
             string buttonName,
-            Type externalcommand, ImageSource? image = null)
+            Type externalcommand, object? image = null)
         {
             // Creating a tab that already exists throws, so any exception is swallowed to let
             // later buttons reuse the tab.
@@ -142,7 +142,8 @@ namespace RaldaLia.Revit.Core.Services
                         externalcommand.Assembly.Location,
                         externalcommand.FullName);
 
-            // The same image is used for the small and large icon.
+            // The same image is used for the small and large icon. It is typed object, not the
+            // host's WPF ImageSource, so that the builder also runs on Mono, which has no WPF.
             button.Image = image;
             button.LargeImage = image;
             panel!.AddItem(button);

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-namespace RaldaLia.Revit.Core.Services
+namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
     /// <summary>
     /// Treats parameters as equal by definition name alone, so same-named parameters from different

@@ -1,7 +1,7 @@
 using System.Windows.Input;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI.DTO;
-using Tallenex.PELVOLOR.InfiniSync.Core.Utils;
+using RaldaLia.ModelExporter.HardCore.UserInterface;
 
 namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI
 {

@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Text;
-using Tallenex.PELVOLOR.Pelvodor.Mui;
+using Tallenex.Mui;
 using Tallenex.PELVOLOR.CommonInterfaces.BaseClasses;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI.DTO;
 using Tallenex.PELVOLOR.InfiniSync.Core.Utils;
-using Tallenex.PELVOLOR.ModelExporter.HardCore.Interfaces;
-using Tallenex.PELVOLOR.AppInfo;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
+using Tallenex.MELVOTOR.AppInfo;
+using Tallenex.MELVOTOR.Revit.InfiniClassifier.UI;
 
 namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI
 {
@@ -17,7 +18,6 @@ namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI
     {
         private string _valuePattern = "{0}";
         private IProperties _parent;
-        private ICSParameterTree _tree;
         private ICSParameterTreeModel _model;
         private string _propertyName;
         private IEnumerable<IParamHeader> _parameterList;
@@ -192,7 +192,22 @@ namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI
             _parent = parent;
             _valuePattern = valuePattern;
 
-            _tree = new ICSParameterTree();
+            // The tree window needs WPF: where WPF is missing (Mono), the row works without it.
+            try { CreateTree(); } catch (Exception e) when (e is System.IO.FileNotFoundException || e is TypeLoadException) { }
+
+            var sb = new StringBuilder();
+            // The first line uses Append, so the next entry follows on the same line; the others
+            // each end with a line break.
+            sb.Append(Localization.GetString("labelDescriptionValue", "{0} - Value"));
+            sb.AppendLine(Localization.GetString("labelDescriptionTitle", "{1} - Title"));
+            sb.AppendLine(Localization.GetString("labelDescriptionAutoNumber", "{2} - AutoIncrement"));
+            sb.AppendLine(Localization.GetString("labelDescriptionCurrentDateTime", "{3} - Current Date & Time"));
+            PatternToolTip = sb.ToString();
+        }
+
+        private void CreateTree()
+        {
+            var _tree = new ICSParameterTree();
 
             _tree.Title = ApplicationInfo.VendorInfoManager.GetAppNamePelvodor();
 
@@ -214,15 +229,6 @@ namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI
                 args.Cancel = true;
                 _tree.Hide();
             };
-
-            var sb = new StringBuilder();
-            // The first line uses Append, so the next entry follows on the same line; the others
-            // each end with a line break.
-            sb.Append(Localization.GetString("labelDescriptionValue", "{0} - Value"));
-            sb.AppendLine(Localization.GetString("labelDescriptionTitle", "{1} - Title"));
-            sb.AppendLine(Localization.GetString("labelDescriptionAutoNumber", "{2} - AutoIncrement"));
-            sb.AppendLine(Localization.GetString("labelDescriptionCurrentDateTime", "{3} - Current Date & Time"));
-            PatternToolTip = sb.ToString();
         }
     }
 }

@@ -41,7 +41,7 @@ namespace Tallenex.MELVOTOR.Geometry
         /// Checks LocationPoint before LocationCurve; elements with neither fall through to the
         /// Rebar branch.
         /// </summary>
-        public static XYZ GelLocationMiddlePoint(Element element)
+        public static XYZ GelLocationMiddlePoint(this Element element)
         {
             try
             {

@@ -1,7 +1,7 @@
 using System;
-using ElmeVik.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface
+namespace RaldaLia.ModelExporter.HardCore.UserInterface
 {
     /// <summary>
     /// Carries export progress for one element within a category.

@@ -2,10 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading;
 using System.Windows.Input;
-using ElmeVik.ModelExporter.HardCore.Interfaces;
-using ElmeVik.ModelExporter.HardCore.Models;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Models;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface
+namespace RaldaLia.ModelExporter.HardCore.UserInterface
 {
     /// <summary>
     /// Bound state for the export progress window: a percentage, a message, an error list and

@@ -1,9 +1,9 @@
 // Stand-in for the CAD host's API type RibbonItemData.
-using System.Drawing;
-
 namespace Autodesk.Revit.UI
 {
-    /// <summary>What a ribbon item is made from. Images are plain images here.</summary>
+    /// <summary>What a ribbon item is made from. The real API types the images as the WPF
+    /// ImageSource, which Mono cannot load (it has no PresentationCore), so any image is kept as
+    /// given.</summary>
     public abstract class RibbonItemData
     {
         protected RibbonItemData(string name, string text)
@@ -14,7 +14,7 @@ namespace Autodesk.Revit.UI
 
         public string Name { get; }
         public string Text { get; set; }
-        public Image Image { get; set; }
-        public Image LargeImage { get; set; }
+        public object Image { get; set; }
+        public object LargeImage { get; set; }
     }
 }

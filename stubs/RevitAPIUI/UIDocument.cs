@@ -10,5 +10,9 @@ namespace Autodesk.Revit.UI
         public Document Document { get; }
         public UIApplication Application { get; internal set; }
         public Selection.Selection Selection { get; } = new Selection.Selection();
+        public View ActiveView => Document.ActiveView;
+
+        /// <summary>Nothing is drawn here, so there is nothing to refresh.</summary>
+        public void RefreshActiveView() { }
     }
 }

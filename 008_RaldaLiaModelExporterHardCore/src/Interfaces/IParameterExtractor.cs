@@ -1,9 +1,6 @@
-using NCalc;
-
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using System.Text.Unicode;
 using System.Threading.Tasks;
 
 namespace RaldaLia.ModelExporter.HardCore.Interfaces

@@ -7,6 +7,8 @@ namespace RaldaLia.ModelExporter.HardCore.Interfaces
     {
         None = 0,
         Int = 1,
+        // The name the Revit core (014) uses; the values match the host's storage types.
+        Integer = 1,
         Double = 2,
         String = 3,
         ElementId = 4

@@ -14,6 +14,11 @@ namespace RaldaLia.ModelExporter.HardCore.Interfaces
         HostType = 4,
         Assembly = 5,
         InfiniCloud = 6,
-        Calculated = 7
+        Calculated = 7,
+        // The names the Revit core (014) gives the same locations.
+        ElementType = Type,
+        HostCategroyCommon = Host,
+        HostCategroyType = HostType,
+        AssemblyInstance = Assembly
     }
 }

@@ -1,5 +1,5 @@
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Constants;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Constants;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 
 using Autodesk.Revit.DB;
 

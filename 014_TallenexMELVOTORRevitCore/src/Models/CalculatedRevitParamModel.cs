@@ -1,5 +1,5 @@
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Constants;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Constants;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 
 using Autodesk.Revit.DB;
 
@@ -24,7 +24,7 @@ public class CalculatedRevitParamModel : IParameterModel
 
     public IEnumerable<object> Options => Array.Empty<object>();
 
-    public MyStorageType Type => _p.StorageType;
+    public MyStorageType Type => (MyStorageType)_p.StorageType;
 
     public object Value
     {

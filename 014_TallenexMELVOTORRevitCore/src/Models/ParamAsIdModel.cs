@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Constants;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Constants;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 
 namespace Tallenex.MELVOTOR.Revit.Core.Models;
 

@@ -1,10 +1,10 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using Tallenex.MELVOTOR.Pelvodor.Utilities.Extensions;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Constants;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Models;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
+using RaldaLia.ModelExporter.HardCore.Constants;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Models;
 
 namespace Tallenex.MELVOTOR.Revit.Core.Models;
 

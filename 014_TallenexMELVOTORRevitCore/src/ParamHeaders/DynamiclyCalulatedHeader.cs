@@ -1,4 +1,4 @@
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 using Autodesk.Revit.DB;
 using System.Xml.Serialization;
 using System;

@@ -1,7 +1,7 @@
 using Tallenex.MELVOTOR.ElementUtils;
 using Tallenex.MELVOTOR.Revit.Core.Models;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Models;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Models;
 using Autodesk.Revit.DB;
 using System.Xml.Serialization;
 

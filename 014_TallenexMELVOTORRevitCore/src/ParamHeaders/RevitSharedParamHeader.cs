@@ -2,9 +2,9 @@ using System.Xml.Serialization;
 
 using Autodesk.Revit.DB;
 
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Constants;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Models;
+using RaldaLia.ModelExporter.HardCore.Constants;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Models;
 using Tallenex.MELVOTOR.Revit.Core.Models;
 
 namespace Tallenex.MELVOTOR.Revit.Core.ParamHeaders;

@@ -1,4 +1,4 @@
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 using System.Collections.Generic;
 
 

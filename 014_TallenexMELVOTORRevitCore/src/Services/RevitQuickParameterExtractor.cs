@@ -1,9 +1,9 @@
-using Tallenex.MELVOTOR.Pelvodor.Utilities.Extensions;
+using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 using Tallenex.MELVOTOR.CollectionExtensions;
 using Tallenex.MELVOTOR.ElementUtils;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Constants;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Models;
+using RaldaLia.ModelExporter.HardCore.Constants;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Models;
 using Tallenex.MELVOTOR.Revit.Core.ParamHeaders;
 using Tallenex.MELVOTOR.Revit.Core.Models;
 using Autodesk.Revit.DB;
@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using MUI = Tallenex.MELVOTOR.Pelvodor.Mui;
+using MUI = Tallenex.Mui;
 
 
 namespace Tallenex.MELVOTOR.Revit.Core.Services

@@ -8,16 +8,16 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using Tallenex.MELVOTOR.AppInfo;
-using Tallenex.MELVOTOR.Pelvodor.Mui;
-using Tallenex.MELVOTOR.Pelvodor.UI;
-using Tallenex.MELVOTOR.Pelvodor.Utilities;
-using Tallenex.MELVOTOR.CommonInterfaces;
+using Tallenex.Mui;
+using Tallenex.PELVOLOR.Pelvodor.UI;
+using Tallenex.FENNOTOR.Pelvodor.Utilities;
+using Tallenex.PELVOLOR.CommonInterfaces;
 using Tallenex.MELVOTOR.DataAnalytics.GoogleAnalytics;
 using Tallenex.MELVOTOR.Revit.Core.Models;
 using Tallenex.MELVOTOR.Revit.InfiniClassifier.Properties;
 using Tallenex.MELVOTOR.Revit.InfiniClassifier.UI;
 
-using Tallenex.Navisworks.InfiniClassifier.UI;
+using Tallenex.PELVOLOR.Revit.InfiniClassifier.UI.Dialog;
 
 using Prism.Events;
 
@@ -53,14 +53,6 @@ public class cShowIcs : IExternalCommand
 
 		ApplicationInfo.PlatformInformation.App = ApplicationInfo.CurrentApplication.Generic;
 
-		CommonInterfacesHack commonInterfacesHack = new CommonInterfacesHack();
-
-		AcMuiHack acMuiHack = new AcMuiHack();
-
-		IcsUiHack icsUiHack = new IcsUiHack();
-
-		InfiniClassifierView infiniClassifierView = new InfiniClassifierView();
-
 		string webApiUrlAddress = ApplicationInfo.VendorInfoManager.GetInfinityClassifierWebUrl() + "/api/";
 
 		EventAggregator eventAggregator = new EventAggregator();
@@ -68,6 +60,15 @@ public class cShowIcs : IExternalCommand
 		DocumentContainer docH = new DocumentContainer(UiApp);
 
 		UpsertPropertiesViewModel upsertPropertiesVM = new UpsertPropertiesViewModel(eventAggregator, docH, webApiUrlAddress);
+
+		// The window is made apart, so that where WPF is missing (Mono) the command gets this far
+		// and ends with that failure.
+		ShowWindow(upsertPropertiesVM);
+	}
+
+	private void ShowWindow(UpsertPropertiesViewModel upsertPropertiesVM)
+	{
+		InfiniClassifierView infiniClassifierView = new InfiniClassifierView();
 
 		infiniClassifierView.DataContext = upsertPropertiesVM;
 
@@ -166,7 +167,7 @@ public class cShowIcs : IExternalCommand
 			string versionNumber = UiApp.Application.VersionNumber;
 			string appName = "Classification System";
 			string currentPlatformInt = "6";
-			Ga4Helper.InitializeGA4Tracking(userId, trackingGA, apiKeyGA, versionNumber, appName, currentPlatformInt, appVersion);
+			Ga4Helper.InitializeGA4Tracking(userId, trackingGA, apiKeyGA, versionNumber, appName, appVersion, currentPlatformInt);
 		}
 		catch
 		{

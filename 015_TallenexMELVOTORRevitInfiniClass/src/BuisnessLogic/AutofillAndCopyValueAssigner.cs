@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Tallenex.MELVOTOR.Pelvodor.Models.DTO;
-using Tallenex.MELVOTOR.Pelvodor.Models.Enums;
+using Tallenex.PELVOLOR.Pelvodor.Models.DTO;
+using Tallenex.PELVOLOR.Pelvodor.Models.Enums;
 using Tallenex.MELVOTOR.CollectionExtensions;
 using Tallenex.MELVOTOR.Geometry;
-using Tallenex.MELVOTOR.DorroTra.ClassifierAPI.DTO;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
+using Tallenex.PELVOLOR.DorroTra.ClassifierAPI.DTO;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 using Tallenex.MELVOTOR.Revit.Core.Models;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
 

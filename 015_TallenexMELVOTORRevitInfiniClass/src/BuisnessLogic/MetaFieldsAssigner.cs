@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Tallenex.MELVOTOR.Pelvodor.Models.Enums;
-using Tallenex.MELVOTOR.Pelvodor.UI.ViewModels.MetafieldsViewModels;
+using Tallenex.PELVOLOR.Pelvodor.Models.Enums;
+using Tallenex.PELVOLOR.Pelvodor.UI.ViewModels.MetafieldsViewModels;
 using Tallenex.MELVOTOR.CollectionExtensions;
-using Tallenex.MELVOTOR.DorroTra.ClassifierAPI.DTO;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
+using Tallenex.PELVOLOR.DorroTra.ClassifierAPI.DTO;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 using Tallenex.MELVOTOR.Revit.Core.Models;
 
 namespace Tallenex.MELVOTOR.Revit.InfiniClassifier.BuisnessLogic;

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
-using Tallenex.MELVOTOR.Pelvodor.Mui;
-using Tallenex.MELVOTOR.Pelvodor.Models.Enums;
-using Tallenex.MELVOTOR.Pelvodor.UI.ViewModels;
-using Tallenex.MELVOTOR.ModelExporter.HardCore.Interfaces;
+using Tallenex.Mui;
+using Tallenex.PELVOLOR.Pelvodor.Models.Enums;
+using Tallenex.PELVOLOR.Pelvodor.UI.ViewModels;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 
 namespace Tallenex.MELVOTOR.Revit.InfiniClassifier.BuisnessLogic;
 

@@ -1,6 +1,6 @@
 using Tallenex.MELVOTOR.AppInfo;
-using Tallenex.MELVOTOR.Pelvodor.Mui;
-using Tallenex.MELVOTOR.Pelvodor.Utilities;
+using Tallenex.Mui;
+using Tallenex.FENNOTOR.Pelvodor.Utilities;
 using Tallenex.MELVOTOR.Revit.Core.Services;
 using Tallenex.MELVOTOR.Revit.InfiniClassifier.Applications;
 using Tallenex.MELVOTOR.Revit.InfiniClassifier.Properties;
@@ -16,16 +16,16 @@ namespace Tallenex.MELVOTOR.Revit.InfiniClassifier.Menu
         /// </summary>
         public static void Create(UIControlledApplication application)
         {
-            new AcMuiHack();
             // Set before the vendor name getters below, which may depend on the current language.
             Localization.Language = ApplicationInfo.VendorInfoManager.GetLang();
 
             // Stays null for every theme but "AGA", so other themes get a button without this
-            // icon.
-            System.Windows.Media.ImageSource? icon = null;
+            // icon. The WPF image is made in ThemeIcon, so that the menu is also built where WPF
+            // is missing (Mono).
+            object icon = null;
 
             if (ApplicationInfo.VendorInfoManager.SelectedTheme == "AGA")
-                icon = ImageUtils.BitmapToImageSource(Resources.DorroTra_32x32);
+                icon = ThemeIcon();
 
             var revitMenuBuilder = new RevitMenuBuilder(application);
 
@@ -37,5 +37,7 @@ namespace Tallenex.MELVOTOR.Revit.InfiniClassifier.Menu
                 .AddButton(tabName, panelName,
                     ApplicationInfo.VendorInfoManager.GetButtonNamePelvodorICS(), typeof(cShowIcs), icon);
         }
+
+        private static object ThemeIcon() => ImageUtils.BitmapToImageSource(Resources.DorroTra_32x32);
     }
 }

@@ -1,4 +1,4 @@
-using Tallenex.MELVOTOR.DorroTra.ClassifierAPI.DTO;
+using Tallenex.PELVOLOR.DorroTra.ClassifierAPI.DTO;
 
 namespace Tallenex.MELVOTOR.Revit.InfiniClassifier.UI
 {

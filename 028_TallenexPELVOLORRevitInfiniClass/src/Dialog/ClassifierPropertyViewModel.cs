@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
-using Tallenex.PELVOLOR.AppInfo;
-using Tallenex.PELVOLOR.Pelvodor.Mui;
+using Tallenex.MELVOTOR.AppInfo;
+using Tallenex.MELVOTOR.Revit.InfiniClassifier.UI;
+using Tallenex.Mui;
 using Tallenex.PELVOLOR.CommonInterfaces.BaseClasses;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI.DTO;
@@ -17,11 +18,6 @@ namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI.Dialog
         ///     Parent
         /// </summary>
         private IProperties _parent;
-
-        /// <summary>
-        ///     UI tree
-        /// </summary>
-        private ICSParameterTree _tree;
 
         /// <summary>
         ///     Tree model
@@ -94,7 +90,7 @@ namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI.Dialog
                     if (_parent.SelectedClass == null) {
                         // With no class selected, a localized placeholder is placed in {0} and
                         // there is no title argument, so the later arguments shift down by one.
-                        return string.Format(ValuePattern, Pelvodor.Mui.Localization.GetString("labelSelectedClassEmpty", "<selected class>"), 0, DateTime.Now);
+                        return string.Format(ValuePattern, Localization.GetString("labelSelectedClassEmpty", "<selected class>"), 0, DateTime.Now);
                     }
                     return string.Format(ValuePattern,_parent.SelectedClass.FullCode, _parent.SelectedClass.Title, 0, DateTime.Now);
                 }
@@ -193,7 +189,21 @@ namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI.Dialog
             _parameterList = parameters;
             _valuePattern = valuePattern;
 
-            _tree = new ICSParameterTree();
+            // The tree window needs WPF: where WPF is missing (Mono), the row works without it.
+            try { CreateTree(); } catch (Exception e) when (e is System.IO.FileNotFoundException || e is TypeLoadException) { }
+            
+            // Tooltip text listing the format placeholders that ValuePattern can use.
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            sb.Append(Localization.GetString("labelDescriptionValue", "{0} - Value"));
+            sb.AppendLine(Localization.GetString("labelDescriptionTitle", "{1} - Title"));
+            sb.AppendLine(Localization.GetString("labelDescriptionAutoNumber", "{2} - AutoIncrement"));
+            sb.AppendLine(Localization.GetString("labelDescriptionCurrentDateTime", "{3} - Current Date & Time"));
+            PatternToolTip = sb.ToString();
+        }
+
+        private void CreateTree()
+        {
+            var _tree = new ICSParameterTree();
             _tree.Title = ApplicationInfo.VendorInfoManager.GetAppNamePelvodor();
             _model = new ICSParameterTreeModel();
             // A class picked in the tree shows here as "[FullCode] Title". The command argument
@@ -212,14 +222,6 @@ namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI.Dialog
                 args.Cancel = true;
                 _tree.Hide();
             };
-            
-            // Tooltip text listing the format placeholders that ValuePattern can use.
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
-            sb.Append(Pelvodor.Mui.Localization.GetString("labelDescriptionValue", "{0} - Value"));
-            sb.AppendLine(Pelvodor.Mui.Localization.GetString("labelDescriptionTitle", "{1} - Title"));
-            sb.AppendLine(Pelvodor.Mui.Localization.GetString("labelDescriptionAutoNumber", "{2} - AutoIncrement"));
-            sb.AppendLine(Pelvodor.Mui.Localization.GetString("labelDescriptionCurrentDateTime", "{3} - Current Date & Time"));
-            PatternToolTip = sb.ToString();
         }
 
         private void CollectErrors(string propertyName)
@@ -237,7 +239,7 @@ namespace Tallenex.PELVOLOR.Revit.InfiniClassifier.UI.Dialog
         {
             _removeErrors = false;
             _parent.AnyError = true;
-            AddUIValidationError("PropertyName", Pelvodor.Mui.Localization.GetString("messagePropertyAlreadySelected", "Property is already selected"));
+            AddUIValidationError("PropertyName", Localization.GetString("messagePropertyAlreadySelected", "Property is already selected"));
             OnPropertyChanged("PropertyName");
             _removeErrors = true;
         }

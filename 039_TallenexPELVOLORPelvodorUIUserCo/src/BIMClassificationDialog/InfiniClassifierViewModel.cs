@@ -1,13 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
 using System.Windows.Input;
 using Tallenex.PELVOLOR.Pelvodor.Models.DTO;
 using Tallenex.PELVOLOR.Pelvodor.UI.Events;
 using Tallenex.PELVOLOR.Pelvodor.UI.Factories;
-using Tallenex.PELVOLOR.Pelvodor.UI.UserControls.BIMClassificationDialog.Models;
+using Tallenex.PELVOLOR.Revit.InfiniClassifier.UI.Dialog;
 using Tallenex.PELVOLOR.Pelvodor.UI.UserControls.LoginViews.ViewModels;
 using Tallenex.PELVOLOR.Pelvodor.UI.UserControls.LoginViews.Views;
 using Tallenex.PELVOLOR.Pelvodor.UI.ViewModels;
@@ -16,7 +17,7 @@ using Tallenex.PELVOLOR.CommonInterfaces.BaseClasses;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI.DTO;
 using Tallenex.PELVOLOR.InfiniSync.Core.Utils;
-using Tallenex.PELVOLOR.Revit.InfiniClassifier.UI;
+using Tallenex.MELVOTOR.Revit.InfiniClassifier.UI;
 using Prism.Events;
 
 namespace Tallenex.PELVOLOR.Pelvodor.UI.UserControls.BIMClassificationDialog
@@ -36,7 +37,7 @@ namespace Tallenex.PELVOLOR.Pelvodor.UI.UserControls.BIMClassificationDialog
 		private ClassDto _selectedClass;
 		private ClassifierDto _selectedClassifier;
 		private TableDto _selectedTable;
-		private ListCollectionView _filteredClasses;
+		private ICollectionView _filteredClasses;
 		private bool _isConnected;
 		private bool _anyError;
 		private List<ClassifierDto> _classifiers;
@@ -249,7 +250,7 @@ namespace Tallenex.PELVOLOR.Pelvodor.UI.UserControls.BIMClassificationDialog
 			}
 		}
 
-		public ListCollectionView FilteredClasses
+		public ICollectionView FilteredClasses
 		{
 			get { return _filteredClasses; }
 			set
@@ -305,7 +306,7 @@ namespace Tallenex.PELVOLOR.Pelvodor.UI.UserControls.BIMClassificationDialog
 			}
 		}
 
-		public ClassifierDialogResult ClassifierResult { get; set; } = new ClassifierDialogResult();
+		public InfiniClassifierDialogResult ClassifierResult { get; set; } = new InfiniClassifierDialogResult();
 
 		/// <summary>
 		/// parameters is shared by both property view models; "{0}" and "{1}" are the placeholder

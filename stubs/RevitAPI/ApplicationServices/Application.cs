@@ -4,7 +4,11 @@ namespace Autodesk.Revit.ApplicationServices
     public class Application
     {
         public string VersionNumber { get; } = "2024";
+        public string VersionName { get; } = "2024";
+        /// <summary>The user signed in to the host's online services; nobody here.</summary>
+        public string LoginUserId { get; } = string.Empty;
         public LanguageType Language { get; } = LanguageType.English_USA;
         public Creation.Application Create { get; } = new Creation.Application();
+        public DB.DocumentSet Documents { get; } = new DB.DocumentSet();
     }
 }

@@ -22,12 +22,30 @@ namespace Autodesk.Revit.DB
             Application = application;
             PathName = pathName;
             Title = Path.GetFileNameWithoutExtension(pathName);
+            Settings = new Settings(this);
+            application?.Documents.Insert(this);
         }
 
         public Application Application { get; }
         public string PathName { get; }
         public string Title { get; }
         public Creation.Document Create { get; } = new Creation.Document();
+        public Settings Settings { get; }
+
+        private View activeView;
+
+        /// <summary>The view on screen, made on first request.</summary>
+        public View ActiveView => activeView ?? (activeView = new View(this, "3D View"));
+
+        private readonly Units units = new Units();
+        public Units GetUnits() => units;
+
+        /// <summary>The first room whose box holds the point.</summary>
+        public Architecture.Room GetRoomAtPoint(XYZ point) => Elements.OfType<Architecture.Room>().FirstOrDefault(r => r.get_BoundingBox(null)?.Contains(point) == true);
+
+        /// <summary>The first space whose box holds the point; spaces have no phases here.</summary>
+        public Mechanical.Space GetSpaceAtPoint(XYZ point) => Elements.OfType<Mechanical.Space>().FirstOrDefault(s => s.get_BoundingBox(null)?.Contains(point) == true);
+        public Mechanical.Space GetSpaceAtPoint(XYZ point, Phase phase) => GetSpaceAtPoint(point);
 
         public Element GetElement(ElementId id) => elements.FirstOrDefault(e => e.Id == id);
         public Element GetElement(string uniqueId) => elements.FirstOrDefault(e => e.UniqueId == uniqueId);

@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB
         public static readonly ElementId InvalidElementId = new ElementId(-1);
 
         public ElementId(int id) { IntegerValue = id; }
+        public ElementId(BuiltInParameter parameterId) : this((int)parameterId) { }
 
         public int IntegerValue { get; }
 

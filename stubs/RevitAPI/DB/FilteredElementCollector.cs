@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector OfCategory(BuiltInCategory category) => Narrow(e => e.Category?.Id.IntegerValue == (int)category);
         public FilteredElementCollector WhereElementIsNotElementType() => Narrow(e => !(e is ElementType));
         public FilteredElementCollector WhereElementIsElementType() => Narrow(e => e is ElementType);
+        public FilteredElementCollector WherePasses(ElementFilter filter) => Narrow(filter.Passes);
 
         public IList<Element> ToElements() => elements.ToList();
         public ICollection<ElementId> ToElementIds() => elements.Select(e => e.Id).ToList();

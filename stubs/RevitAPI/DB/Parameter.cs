@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
     /// <summary>A parameter stored on its element.</summary>
     public class Parameter
     {
+        private static int nextId = 1000000;
         private readonly Element element;
         private object value;
 
@@ -16,14 +17,36 @@ namespace Autodesk.Revit.DB
         {
             this.element = element;
             this.value = value;
-            Definition = new Definition(name);
+            Definition = new InternalDefinition(name, BuiltInParameter.INVALID, null);
+            Id = new ElementId(nextId++);
             StorageType = value is double ? StorageType.Double : value is int ? StorageType.Integer
                 : value is ElementId ? StorageType.ElementId : StorageType.String;
             element.parameters.Add(this);
         }
 
+        /// <summary>Stand-in only: a built-in parameter (guid empty) or a shared one (guid set), of
+        /// the data type; a read-only one can't be set.</summary>
+        public Parameter(Element element, string name, object value, ForgeTypeId dataType, BuiltInParameter builtInParameter, Guid guid, bool isReadOnly)
+            : this(element, name, value)
+        {
+            Definition = new InternalDefinition(name, builtInParameter, dataType);
+            if (builtInParameter != BuiltInParameter.INVALID)
+                Id = new ElementId((int)builtInParameter);
+            GUID = guid;
+            IsReadOnly = isReadOnly;
+        }
+
         public Definition Definition { get; }
         public StorageType StorageType { get; }
+        public ElementId Id { get; }
+        public Element Element => element;
+        public Guid GUID { get; }
+        public bool IsShared => GUID != Guid.Empty;
+        public bool IsReadOnly { get; }
+        public bool HasValue => value != null;
+
+        /// <summary>The unit the document shows this parameter's spec in.</summary>
+        public ForgeTypeId GetUnitTypeId() => element.Document.GetUnits().GetFormatOptions(Definition.GetDataType()).GetUnitTypeId();
 
         public string AsString() => StorageType == StorageType.String ? (string)value : null;
         public double AsDouble() => StorageType == StorageType.Double ? (double)value : 0;
@@ -40,9 +63,12 @@ namespace Autodesk.Revit.DB
         public bool Set(int value) => Store(StorageType.Integer, value);
         public bool Set(ElementId value) => Store(StorageType.ElementId, value);
 
+        /// <summary>Sets a number given as AsValueString shows it.</summary>
+        public bool SetValueString(string text) => double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out double number) && Set(number);
+
         private bool Store(StorageType type, object newValue)
         {
-            if (type != StorageType)
+            if (type != StorageType || IsReadOnly)
                 return false;
             object old = value;
             element.Document.Changed(() => value = old);

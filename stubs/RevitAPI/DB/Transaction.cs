@@ -40,6 +40,10 @@ namespace Autodesk.Revit.DB
 
         public TransactionStatus GetStatus() => status;
 
+        private FailureHandlingOptions failureHandlingOptions = new FailureHandlingOptions();
+        public FailureHandlingOptions GetFailureHandlingOptions() => failureHandlingOptions;
+        public void SetFailureHandlingOptions(FailureHandlingOptions options) => failureHandlingOptions = options;
+
         /// <summary>A transaction left open is rolled back.</summary>
         public void Dispose()
         {

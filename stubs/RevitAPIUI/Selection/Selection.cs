@@ -11,5 +11,9 @@ namespace Autodesk.Revit.UI.Selection
 
         public ICollection<ElementId> GetElementIds() => new List<ElementId>(ids);
         public void SetElementIds(ICollection<ElementId> elementIds) => ids = new List<ElementId>(elementIds);
+
+        /// <summary>No user picks here, so a pick is always cancelled.</summary>
+        public Reference PickObject(ObjectType objectType) => throw new Exceptions.OperationCanceledException("The pick was cancelled.");
+        public IList<Reference> PickObjects(ObjectType objectType) => throw new Exceptions.OperationCanceledException("The pick was cancelled.");
     }
 }

@@ -1,13 +1,12 @@
 using System.ComponentModel;
 using System.Security;
 using System.Windows;
-using Tallenex.PELVOLOR.AppInfo;
+using Tallenex.MELVOTOR.AppInfo;
 using Tallenex.PELVOLOR.Pelvodor.Models.DTO;
 using Tallenex.PELVOLOR.Pelvodor.UI.Properties;
 using Tallenex.PELVOLOR.Pelvodor.UI.UserControls.LoginViews.ViewModels;
-using Tallenex.PELVOLOR.Pelvodor.Utilities;
+using Tallenex.FENNOTOR.Pelvodor.Utilities;
 using Tallenex.PELVOLOR.CommonInterfaces.BaseClasses;
-using Tallenex.PELVOLOR.CommonInterfaces.UI;
 
 namespace Tallenex.PELVOLOR.Pelvodor.UI.UserControls.LoginViews.Views;
 

@@ -5,13 +5,14 @@ using System.Windows;
 using System.Windows.Interop;
 
 using Tallenex.MELVOTOR.AppInfo;
-using Tallenex.MELVOTOR.Pelvodor.Mui;
-using Tallenex.MELVOTOR.Pelvodor.UI;
-using Tallenex.MELVOTOR.Pelvodor.Utilities;
+using Tallenex.Mui;
+using Tallenex.PELVOLOR.Pelvodor.UI;
+using Tallenex.PELVOLOR.Pelvodor.UI.UserControls.BIMClassificationDialog;
+using Tallenex.FENNOTOR.Pelvodor.Utilities;
 using Tallenex.MELVOTOR.CollectionExtensions;
-using Tallenex.MELVOTOR.CommonInterfaces;
+using Tallenex.PELVOLOR.CommonInterfaces;
 using Tallenex.MELVOTOR.Revit.InfiniClassifier.Servises.InfiniClassifier;
-using Tallenex.MELVOTOR.Revit.InfiniClassifier.UI.Dialog;
+using Tallenex.PELVOLOR.Revit.InfiniClassifier.UI.Dialog;
 
 using Prism.Events;
 
@@ -37,9 +38,6 @@ public class ClassificationSystem : IInfiniClassifier
 	{
 		ApplicationInfo.PlatformInformation.Platform = ApplicationInfo.CurrentPlatform.Revit;
 		ApplicationInfo.PlatformInformation.App = ApplicationInfo.CurrentApplication.Generic;
-		CommonInterfacesHack commonInterfacesHack = new CommonInterfacesHack();
-		AcMuiHack acMuiHack = new AcMuiHack();
-		IcsUiHack icsUiHack = new IcsUiHack();
 		InfiniClassifierView infiniClassifierView = InfiniClassifierView.CreateInstance();
 
 		string webApiUrlAddress = ApplicationInfo.VendorInfoManager.GetInfinityClassifierWebUrl() + "/api/";

@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 
 using Tallenex.MELVOTOR.AppInfo;
-using Tallenex.MELVOTOR.Pelvodor.Mui;
+using Tallenex.Mui;
 using Tallenex.MELVOTOR.Revit.InfiniClassifier.Applications;
 using Tallenex.MELVOTOR.Revit.InfiniClassifier.Properties;
 
@@ -24,7 +24,6 @@ namespace Tallenex.MELVOTOR.Revit.InfiniClassifier.Ac.MELVOTOR.Revit.InfiniClass
 		/// </summary>
 		public DocableMenu CreateDocableAplicationMenus(Autodesk.Revit.UI.UIApplication uiApp)
 		{
-			AcMuiHack hack = new AcMuiHack();
 			Localization.Language = ApplicationInfo.VendorInfoManager.GetLang();
 			string executingAssemblyPath = Assembly.GetExecutingAssembly().Location;
 

@@ -2,15 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Tallenex.PELVOLOR.Pelvodor.Mui;
-using Tallenex.PELVOLOR.Pelvodor.Models.Constants;
+using Tallenex.Mui;
 using Tallenex.PELVOLOR.Pelvodor.Models.DTO.MetafieldsPersistanceClasses;
 using Tallenex.PELVOLOR.Pelvodor.UI.Factories;
-using Tallenex.PELVOLOR.Pelvodor.Utilities;
-using Tallenex.PELVOLOR.CollectionExtensions;
+using Tallenex.FENNOTOR.Pelvodor.Utilities;
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Tallenex.PELVOLOR.CommonInterfaces.BaseClasses;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI;
 using Tallenex.PELVOLOR.DorroTra.ClassifierAPI.DTO;
+using Tallenex.PELVOLOR.DorroTra.SyncApi;
 using Prism.Events;
 
 namespace Tallenex.PELVOLOR.Pelvodor.UI.ViewModels.MetafieldsViewModels

@@ -1,0 +1,5 @@
+// Stand-in for the CAD host's API type ChangePriority.
+namespace Autodesk.Revit.DB
+{
+    public enum ChangePriority { FloorsRoofsStructuralWalls = 1 }
+}

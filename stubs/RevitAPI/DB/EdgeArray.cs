@@ -1,0 +1,15 @@
+// Stand-in for the CAD host's API type EdgeArray.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class EdgeArray : IEnumerable<Edge>
+    {
+        internal readonly List<Edge> items = new List<Edge>();
+
+        public int Size => items.Count;
+        public IEnumerator<Edge> GetEnumerator() => items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the CAD host's API type EdgeArrayArray.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    public class EdgeArrayArray : IEnumerable<EdgeArray>
+    {
+        internal readonly List<EdgeArray> items = new List<EdgeArray>();
+
+        public int Size => items.Count;
+        public IEnumerator<EdgeArray> GetEnumerator() => items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+}

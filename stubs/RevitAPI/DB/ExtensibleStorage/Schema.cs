@@ -1,0 +1,28 @@
+// Stand-in for the CAD host's API type Schema.
+using System;
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB.ExtensibleStorage
+{
+    /// <summary>The layout of data an add-in stores on elements; schemas live in memory while the
+    /// host runs.</summary>
+    public class Schema
+    {
+        internal static readonly Dictionary<Guid, Schema> registered = new Dictionary<Guid, Schema>();
+        internal readonly Dictionary<string, Field> fields = new Dictionary<string, Field>();
+
+        internal Schema(Guid guid, string schemaName)
+        {
+            GUID = guid;
+            SchemaName = schemaName;
+        }
+
+        public Guid GUID { get; }
+        public string SchemaName { get; }
+
+        /// <summary>The schema of the guid, null when none was made.</summary>
+        public static Schema Lookup(Guid guid) => registered.TryGetValue(guid, out Schema schema) ? schema : null;
+
+        public Field GetField(string fieldName) => fields.TryGetValue(fieldName, out Field field) ? field : null;
+    }
+}

@@ -1,0 +1,9 @@
+// Stand-in for the CAD host's API type Floor.
+namespace Autodesk.Revit.DB
+{
+    public class Floor : HostObject
+    {
+        /// <summary>Stand-in only: makes the floor inside the document.</summary>
+        public Floor(Document document, string name) : base(document, name, BuiltInCategory.OST_Floors) { }
+    }
+}

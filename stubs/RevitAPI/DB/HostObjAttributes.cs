@@ -1,0 +1,10 @@
+// Stand-in for the CAD host's API type HostObjAttributes.
+namespace Autodesk.Revit.DB
+{
+    /// <summary>The type of a host object.</summary>
+    public class HostObjAttributes : ElementType
+    {
+        /// <summary>Stand-in only: makes the type inside the document, in the category.</summary>
+        public HostObjAttributes(Document document, string name, BuiltInCategory category) : base(document, name, category) { }
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the CAD host's API type Units.
+using System.Collections.Generic;
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>A document's display units: lengths in millimetres, areas and volumes in metres,
+    /// other specs as plain numbers, unless set otherwise.</summary>
+    public class Units
+    {
+        private readonly Dictionary<ForgeTypeId, FormatOptions> options = new Dictionary<ForgeTypeId, FormatOptions>
+        {
+            { SpecTypeId.Length, new FormatOptions(UnitTypeId.Millimeters, 1) },
+            { SpecTypeId.Area, new FormatOptions(UnitTypeId.SquareMeters) },
+            { SpecTypeId.Volume, new FormatOptions(UnitTypeId.CubicMeters) },
+        };
+
+        public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) =>
+            options.TryGetValue(specTypeId, out FormatOptions formatOptions) ? formatOptions : new FormatOptions(UnitTypeId.General);
+
+        /// <summary>Older API: by unit type (lengths, else plain numbers).</summary>
+        public FormatOptions GetFormatOptions(UnitType unitType) => GetFormatOptions(unitType == UnitType.UT_Length ? SpecTypeId.Length : SpecTypeId.Number);
+
+        public void SetFormatOptions(ForgeTypeId specTypeId, FormatOptions formatOptions) => options[specTypeId] = formatOptions;
+    }
+}

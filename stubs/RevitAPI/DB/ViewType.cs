@@ -1,0 +1,5 @@
+// Stand-in for the CAD host's API type ViewType.
+namespace Autodesk.Revit.DB
+{
+    public enum ViewType { Undefined = 0, FloorPlan = 1, ThreeD = 4, DrawingSheet = 6 }
+}
