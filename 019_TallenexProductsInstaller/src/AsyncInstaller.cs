@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Reflection;
-using Tallenex.Products.Operations;
 using System.IO;
 using Tallenex.Mui;
 using System.Threading;
 using System.Security;
-using Ac.RevitProducts;
+using Tallenex.RevitProducts;
 using Microsoft.Win32;
 using Tallenex.Logging;
 
@@ -429,7 +428,7 @@ namespace Tallenex.Products.Installer
                 // before the index is incremented. For example, with 50 files, the eleventh
                 // reports 2000 + 5000 * 10 / 50 = 3000. An empty list never enters the loop, so
                 // there is no division by zero.
-                InstallProgress(Localization.GetString("Progress_Copying", fileInfo.FileName), (int)(startPercent + (endPercent - startPercent) * processIndex / totalCount));
+                InstallProgress(Localization.GetString("Progress_Copying", new object[] { fileInfo.FileName }), (int)(startPercent + (endPercent - startPercent) * processIndex / totalCount));
                 processIndex++;
                 if (CheckCancelation()) return InstallResult.Canceled;
                 try
@@ -442,7 +441,7 @@ namespace Tallenex.Products.Installer
                 }
                 catch (Exception e)
                 {
-                    ErrorMessage = Localization.GetString("Error_CreatingFolder", fileInfo.TargetFolder, e.Message);
+                    ErrorMessage = Localization.GetString("Error_CreatingFolder", new object[] { fileInfo.TargetFolder, e.Message });
                     CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".CopyFilesAndCreateFolders() failed to create folder '" + fileInfo.TargetFolder + "'.");
                     CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".CopyFilesAndCreateFolders() exception " + e.ToString() + ".");
                     return InstallResult.Failed;
@@ -455,7 +454,7 @@ namespace Tallenex.Products.Installer
                 // The parent of the target root is also recorded when its name is the product's
                 // solution name. Uninstall can then remove that shared parent once nothing else is
                 // left in it.
-                if (targetParentLocation.EndsWith("\\" + _controller.Product.Definition.Solution))
+                if (targetParentLocation.EndsWith(Path.DirectorySeparatorChar + _controller.Product.Definition.Solution))
                 {
                     if (Info.UsedRootFolders.Contains(targetParentLocation) == false) Info.UsedRootFolders.Add(targetParentLocation);
                 }
@@ -484,7 +483,7 @@ namespace Tallenex.Products.Installer
                     }
                     catch (Exception e)
                     {
-                        ErrorMessage = Localization.GetString("Error_CopyingFile", targetFilePath, e.Message);
+                        ErrorMessage = Localization.GetString("Error_CopyingFile", new object[] { targetFilePath, e.Message });
                         CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".CopyFilesAndCreateFolders() failed to copy file from '" + sourceFilePath + "' to '" + targetFilePath + "'.");
                         CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".CopyFilesAndCreateFolders() exception " + e.ToString() + ".");
                         return InstallResult.Failed;
@@ -518,7 +517,7 @@ namespace Tallenex.Products.Installer
             {
                 // This uses the same 2000 to 7000 interpolation as copying. Paths that no longer
                 // exist are skipped without error.
-                InstallProgress(Localization.GetString("Progress_Deleting", filePath), (int)(startPercent + (endPercent - startPercent) * processIndex / totalCount));
+                InstallProgress(Localization.GetString("Progress_Deleting", new object[] { filePath }), (int)(startPercent + (endPercent - startPercent) * processIndex / totalCount));
                 processIndex++;
                 if (CheckCancelation()) return InstallResult.Canceled;
                 try
@@ -572,7 +571,7 @@ namespace Tallenex.Products.Installer
                         CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".DeleteCopiedFiles() exception " + e.ToString() + ".");
                         if (ignoreErrors == false)
                         {
-                            ErrorMessage = Localization.GetString("Error_DeletingFile", filePath, e.Message);
+                            ErrorMessage = Localization.GetString("Error_DeletingFile", new object[] { filePath, e.Message });
                             return InstallResult.Failed;
                         }
                     }
@@ -628,7 +627,7 @@ namespace Tallenex.Products.Installer
                 // the folder itself below.
                 if (ignoreErrors == false)
                 {
-                    ErrorMessage = Localization.GetString("Error_DeletingFolder", path, e.Message);
+                    ErrorMessage = Localization.GetString("Error_DeletingFolder", new object[] { path, e.Message });
                     return InstallResult.Failed;
                 }
             }
@@ -654,7 +653,7 @@ namespace Tallenex.Products.Installer
                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".DeleteEmptyFolders() exception " + e.ToString() + ".");
                 if (ignoreErrors == false)
                 {
-                    ErrorMessage = Localization.GetString("Error_DeletingFolder", path, e.Message);
+                    ErrorMessage = Localization.GetString("Error_DeletingFolder", new object[] { path, e.Message });
                     return InstallResult.Failed;
                 }
             }
@@ -700,7 +699,7 @@ namespace Tallenex.Products.Installer
                         {
                             CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".UpdateAddInManifestFiles() failed to update file '" + fileName + "'.");
                             CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".UpdateAddInManifestFiles() exception " + e.ToString() + ".");
-                            ErrorMessage = Localization.GetString("Error_UpdatingAddInFile", fileName, e.Message);
+                            ErrorMessage = Localization.GetString("Error_UpdatingAddInFile", new object[] { fileName, e.Message });
                             return InstallResult.Failed;
                         }
                     }
@@ -748,7 +747,7 @@ namespace Tallenex.Products.Installer
                             {
                                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".WriteLibraryLocationsToRevitIni() failed to add library '" + libraryName + "' = '" + libraryLocation + "' to '" + product.RevitIniLocation + "'.");
                                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".WriteLibraryLocationsToRevitIni() exception " + e.ToString() + ".");
-                                ErrorMessage = Localization.GetString("Error_AddingLibraryToRevit", libraryName, product.RevitIniLocation, e.Message);
+                                ErrorMessage = Localization.GetString("Error_AddingLibraryToRevit", new object[] { libraryName, product.RevitIniLocation, e.Message });
                                 return InstallResult.Failed;
                             }
                         }
@@ -763,7 +762,7 @@ namespace Tallenex.Products.Installer
             )
         {
             CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".DeleteLibraryLocationsFromRevitIni('" + ignoreErrors.ToString() + "').");
-            Ac.RevitProducts.RevitProducts installedToRevit = new Ac.RevitProducts.RevitProducts();
+            Tallenex.RevitProducts.RevitProducts installedToRevit = new Tallenex.RevitProducts.RevitProducts();
             // Products are matched by identifier against those recorded at install time. The
             // settings file locations are those of the products known to the controller now.
             foreach (RevitProduct p in _controller.RevitProducts)
@@ -795,7 +794,7 @@ namespace Tallenex.Products.Installer
                         CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".DeleteLibraryLocationsFromRevitIni() exception " + e.ToString() + ".");
                         if (ignoreErrors == false)
                         {
-                            ErrorMessage = Localization.GetString("Error_RemovingLibraryFromRevit", libraryName, product.RevitIniLocation, e.Message);
+                            ErrorMessage = Localization.GetString("Error_RemovingLibraryFromRevit", new object[] { libraryName, product.RevitIniLocation, e.Message });
                             return InstallResult.Failed;
                         }
                     }
@@ -823,7 +822,7 @@ namespace Tallenex.Products.Installer
             {
                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".CreateArgumentsTxtFile() to write to file '" + argumentsFilePath + "'.");
                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".CreateArgumentsTxtFile() exception " + e.ToString() + ".");
-                ErrorMessage = Localization.GetString("Error_CreatingArgumentsTxtFile", argumentsFilePath, e.Message);
+                ErrorMessage = Localization.GetString("Error_CreatingArgumentsTxtFile", new object[] { argumentsFilePath, e.Message });
                 return InstallResult.Failed;
             }
 
@@ -873,7 +872,7 @@ namespace Tallenex.Products.Installer
             {
                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".WriteProductRegistryInformation() failed to save product to registry.");
                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".WriteProductRegistryInformation() exception " + e.ToString() + ".");
-                ErrorMessage = Localization.GetString("Error_WritingRegistryInformation", e.Message);
+                ErrorMessage = Localization.GetString("Error_WritingRegistryInformation", new object[] { e.Message });
                 return InstallResult.Failed;
             }
             return InstallResult.Completed;
@@ -913,7 +912,7 @@ namespace Tallenex.Products.Installer
             {
                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".WriteUninstallRegistryInformation() failed to save uninstall information to registry.");
                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".WriteUninstallRegistryInformation() exception " + e.ToString() + ".");
-                ErrorMessage = Localization.GetString("Error_WritingRegistryInformation", e.Message);
+                ErrorMessage = Localization.GetString("Error_WritingRegistryInformation", new object[] { e.Message });
                 return InstallResult.Failed;
             }
             return InstallResult.Completed;
@@ -945,7 +944,7 @@ namespace Tallenex.Products.Installer
                     {
                         CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".DeleteRegistryInformation() failed to delete registry key '" + keyPath + "'.");
                         CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".DeleteRegistryInformation() exception " + e.ToString() + ".");
-                        ErrorMessage = Localization.GetString("Error_DeletingRegistryKey", keyPath, e.Message);
+                        ErrorMessage = Localization.GetString("Error_DeletingRegistryKey", new object[] { keyPath, e.Message });
                         return InstallResult.Failed;
                     }
                 }
@@ -972,7 +971,7 @@ namespace Tallenex.Products.Installer
                             {
                                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".DeleteRegistryInformation() failed to delete registry key '" + keyPath + "'.");
                                 CommonMemLog.WriteLine(typeof(AsyncInstaller).ToString() + ".DeleteRegistryInformation() exception " + e.ToString() + ".");
-                                ErrorMessage = Localization.GetString("Error_DeletingRegistryKey", keyPath, e.Message);
+                                ErrorMessage = Localization.GetString("Error_DeletingRegistryKey", new object[] { keyPath, e.Message });
                                 return InstallResult.Failed;
                             }
                         }

@@ -50,17 +50,17 @@ namespace Tallenex.Products.Installer
     /// Source directory of addins. The setup.exe location contains the bin folder. It case of the addins components this directory will be added.
     /// </summary>
     [XmlIgnore]
-    public string FolderSourceAddins = @"Files\Addins";
+    public string FolderSourceAddins = Path.Combine("Files", "Addins");
     /// <summary>
     /// Source directory of the program. The setup.exe location contains the bin folder. It case of the program components this directory will be added.
     /// </summary>
     [XmlIgnore]
-    public string FolderSourceProgram = @"Files\Program";
+    public string FolderSourceProgram = Path.Combine("Files", "Program");
     /// <summary>
     /// Source directory of the library. The setup.exe location contains the bin folder. It case of the library components this directory will be added.
     /// </summary>
     [XmlIgnore]
-    public string FolderSourceLibrary = @"Files\Library";
+    public string FolderSourceLibrary = Path.Combine("Files", "Library");
     /// <summary>
     /// Setup folder name. It will be added to the TargetFolderRoots[] for copy setup files purpose.
     /// </summary>

@@ -10,7 +10,6 @@ using Tallenex.Gui.Wizard;
 using Tallenex.Logging;
 using Tallenex.Mui;
 using Tallenex.Products;
-using Tallenex.Products.Components;
 using Tallenex.RevitProducts;
 using System.Windows.Forms;
 using System.Text;
@@ -93,7 +92,7 @@ namespace Tallenex.Products.Installer
             // When a folder is passed in, the subfolder is always Solution\DisplayName. The
             // SolutionFolder/ToolFolder parameters used by the default locations are not consulted
             // here.
-            string productSubFolder = Product.Definition.Solution + @"\" + Product.DisplayName;
+            string productSubFolder = Path.Combine(Product.Definition.Solution, Product.DisplayName);
             if (programLocation != null)
                 this.ProgramLocation = 
                     Path.Combine(
@@ -176,7 +175,7 @@ namespace Tallenex.Products.Installer
                         string anotherVersionInstalledQuestion = "Question_AnotherVersionInstalled";
                         DialogResult res;
                         res = MessageBox.Show(
-                            Localization.GetString(anotherVersionInstalledQuestion, Product.DisplayName, Product.DisplayVersion, anotherVersion),
+                            Localization.GetString(anotherVersionInstalledQuestion, new object[] { Product.DisplayName, Product.DisplayVersion, anotherVersion }),
                             Localization.GetString(anotherVersionInstalledQuestion + "_Caption"),
                             MessageBoxButtons.YesNo,
                             MessageBoxIcon.Question);
@@ -246,7 +245,7 @@ namespace Tallenex.Products.Installer
                 // "C:\P\Tool".
                 string oldProgramLocation = regInfo.UninstallString.Substring(
                     0,
-                    regInfo.UninstallString.IndexOf(Configuration.FolderTargetSetup+@"\"+exeFileName) - 1);
+                    regInfo.UninstallString.IndexOf(Path.Combine(Configuration.FolderTargetSetup, exeFileName)) - 1);
 
                 ProgramLocation = oldProgramLocation;
             }
@@ -294,8 +293,8 @@ namespace Tallenex.Products.Installer
         {
             string question = "Question_Remove";
             DialogResult res = MessageBox.Show(
-                Localization.GetString(question, Product.DisplayName, Product.DisplayVersion),
-                Localization.GetString(question + "_Caption", Product.DisplayName, Product.DisplayVersion),
+                Localization.GetString(question, new object[] { Product.DisplayName, Product.DisplayVersion }),
+                Localization.GetString(question + "_Caption", new object[] { Product.DisplayName, Product.DisplayVersion }),
                 MessageBoxButtons.YesNo,
                 MessageBoxIcon.Question);
             return (res == DialogResult.Yes);
@@ -594,7 +593,7 @@ namespace Tallenex.Products.Installer
                 }
 
                 errorMessage = Localization.GetString(
-                    "Error_ConflictingProducts", Product.DisplayName, Product.DisplayVersion, errorMessage);
+                    "Error_ConflictingProducts", new object[] { Product.DisplayName, Product.DisplayVersion, errorMessage });
 
                 return false;
             }
@@ -648,7 +647,7 @@ namespace Tallenex.Products.Installer
                         errorMessage += package.DisplayName + @"   " + package.DisplayVersion + Environment.NewLine;
                     }
                     errorMessage = Localization.GetString(
-                        "Error_ConflictingOutOfDateProducts", Product.DisplayName, Product.DisplayVersion, errorMessage);
+                        "Error_ConflictingOutOfDateProducts", new object[] { Product.DisplayName, Product.DisplayVersion, errorMessage });
 
                     return false;
                 }
@@ -684,7 +683,7 @@ namespace Tallenex.Products.Installer
                         package.DisplayName + @"   " + package.DisplayVersion + Environment.NewLine;
                     }
                     errorMessage = Localization.GetString(
-                        "Error_ConflictingNewerProducts", Product.DisplayName, Product.DisplayVersion, errorMessage);
+                        "Error_ConflictingNewerProducts", new object[] { Product.DisplayName, Product.DisplayVersion, errorMessage });
 
                     return false;
                 }
@@ -723,7 +722,7 @@ namespace Tallenex.Products.Installer
                         errorMessage += package.DisplayName + @"   " + package.DisplayVersion + Environment.NewLine;
                     }
                     errorMessage = Localization.GetString(
-                        "Error_ConflictingOutOfDateProducts", Product.DisplayName, Product.DisplayVersion, errorMessage);
+                        "Error_ConflictingOutOfDateProducts", new object[] { Product.DisplayName, Product.DisplayVersion, errorMessage });
 
                     return false;
                 }
@@ -766,10 +765,10 @@ namespace Tallenex.Products.Installer
                 }
                 
                 errorMessage = Localization.GetString(
-                    "Error_NoRevitsFound", 
+                    "Error_NoRevitsFound", new object[] { 
                     Product.DisplayName, 
                     Product.DisplayVersion, 
-                    revitProductNames);
+                    revitProductNames });
 
                 return false;
             }
@@ -968,7 +967,7 @@ namespace Tallenex.Products.Installer
             // if that parent is the Solution folder. For example, "C:\PF\Sol\Tool" gives "C:\PF",
             // so the folders being removed hold no open file.
             string productGrandFolder = Path.GetDirectoryName(this.ProgramLocation);
-            if (productGrandFolder.EndsWith(@"\" + this.Product.Definition.Solution))
+            if (productGrandFolder.EndsWith(Path.DirectorySeparatorChar + this.Product.Definition.Solution))
             {
                 productGrandFolder = Path.GetDirectoryName(productGrandFolder);
             }
