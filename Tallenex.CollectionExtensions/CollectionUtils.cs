@@ -10,6 +10,19 @@ namespace Tallenex.MELVOTOR.CollectionExtensions
             return list == null || list.Count == 0;
         }
 
+        /// <summary>
+        /// True only for a list that is there and holds nothing.
+        /// </summary>
+        public static bool IsEmptyIList<T>(this IList<T> list)
+        {
+            return list != null && list.Count == 0;
+        }
+
+        public static bool IsNullOrEmpty<T>(this ICollection<T> collection)
+        {
+            return collection == null || collection.Count == 0;
+        }
+
         public static void ForEachExt<T>(this IEnumerable<T> items, Action<T> action)
         {
             foreach (T item in items)

@@ -50,5 +50,21 @@ namespace Tallenex.MELVOTOR.Revit.UnitUtilities
         {
             return UnitUtils.ConvertFromInternalUnits(value, parameter.GetUnitTypeId());
         }
+
+        /// <summary>
+        /// A force given in kilonewtons, in the host's internal units.
+        /// </summary>
+        public static double ConvertToInternalUnitsKilonewtons(double value)
+        {
+            return UnitUtils.ConvertToInternalUnits(value, UnitTypeId.Kilonewtons);
+        }
+
+        /// <summary>
+        /// The symbol written after lengths in the unit ("mm", "m", "'"); empty for other units.
+        /// </summary>
+        public static string GetLenghtUnitsSymbol(ForgeTypeId unit)
+        {
+            return unit == UnitTypeId.Millimeters ? "mm" : unit == UnitTypeId.Meters ? "m" : unit == UnitTypeId.Feet ? "'" : "";
+        }
     }
 }

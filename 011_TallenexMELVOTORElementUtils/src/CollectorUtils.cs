@@ -4,6 +4,7 @@ using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Tallenex.MELVOTOR.ElementUtils {
 
@@ -42,6 +43,32 @@ namespace Tallenex.MELVOTOR.ElementUtils {
             } catch (Exception) {
             }
             return null;
+        }
+
+        /// <summary>
+        /// The element in the first of the documents that has one of the id; null when none has.
+        /// </summary>
+        public static Element GetElement(IEnumerable<Document> documents, ElementId elementId) {
+            return documents?.Select(d => GetElement(d, elementId)).FirstOrDefault(e => e != null);
+        }
+
+        /// <summary>
+        /// The referenced element, searched as by id.
+        /// </summary>
+        public static Element GetElement(IEnumerable<Document> documents, Reference reference) {
+            return reference == null ? null : GetElement(documents, reference.ElementId);
+        }
+
+        public static ElementType GetObjectType(Element element) {
+            return element == null ? null : GetElement(element.Document, element.GetTypeId()) as ElementType;
+        }
+
+        public static Category GetCategory(Document document, long categoryId) {
+            return Category.GetCategory(document, (BuiltInCategory)categoryId);
+        }
+
+        public static List<T> GetElements<T>(Document document) where T : Element {
+            return new FilteredElementCollector(document).OfClass(typeof(T)).Cast<T>().ToList();
         }
 
         /// <summary>

@@ -18,5 +18,18 @@ namespace Tallenex.MELVOTOR.ElementUtils {
 
             return c.ToElements().ToList();
         }
+
+        /// <summary>
+        /// The document, then the documents of the links placed in it.
+        /// </summary>
+        public static List<Document> GetAllDocuments(Document document) {
+            List<Document> documents = new List<Document> { document };
+            documents.AddRange(GetLinkedDocumentsInstances(document).Select(l => (l as RevitLinkInstance)?.GetLinkDocument()).Where(d => d != null));
+            return documents;
+        }
+
+        public static void DeleteElements<T>(List<T> elements, Document document) where T : Element {
+            document.Delete(elements.Select(e => e.Id).ToList());
+        }
     }
 }

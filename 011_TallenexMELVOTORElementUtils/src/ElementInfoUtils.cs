@@ -1,5 +1,8 @@
 using Autodesk.Revit.DB;
 
+using System.Collections.Generic;
+using System.Linq;
+
 
 namespace Tallenex.MELVOTOR.ElementUtils {
     public class ElementInfoUtils {
@@ -17,6 +20,10 @@ namespace Tallenex.MELVOTOR.ElementUtils {
             }
 
             return null;
+        }
+
+        public static List<FamilySymbol> Symbols(Family family) {
+            return family.GetFamilySymbolIds().Select(id => family.Document.GetElement(id) as FamilySymbol).Where(s => s != null).ToList();
         }
     }
 }

@@ -14,6 +14,13 @@ namespace Tallenex.MELVOTOR.ElementUtils {
     public class LevelUtils {
 
         /// <summary>
+        /// The document's levels, lowest first.
+        /// </summary>
+        public static List<Level> GetDocumentLevels(Document document) {
+            return new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.ProjectElevation).ToList();
+        }
+
+        /// <summary>
         /// Uses only the element's own LevelId; null when unset or not a Level.
         /// </summary>
         public static Level Level(Element element) {

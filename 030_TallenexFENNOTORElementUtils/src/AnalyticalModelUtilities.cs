@@ -6,7 +6,7 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Tallenex.FENNOTOR.ElementUtils.StorageClasses;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 
 namespace Tallenex.FENNOTOR.ElementUtils
 {

@@ -6,15 +6,14 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.ApplicationServices;
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
-using Tallenex.FENNOTOR.Pelvodor.Mui;
+using Tallenex.Mui;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
-using Tallenex.FENNOTOR.Pelvodor.Mui.Interactivity;
-using Tallenex.FENNOTOR.Revit.UnitUtilities;
-using Tallenex.FENNOTOR.CollectionExtensions;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
+using Tallenex.MELVOTOR.CollectionExtensions;
 
 namespace Tallenex.FENNOTOR.ElementUtils
 {

@@ -1,6 +1,7 @@
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Autodesk.Revit.DB;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
-using Tallenex.FENNOTOR.Revit.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 namespace Tallenex.FENNOTOR.ElementUtils
 {

@@ -1,5 +1,6 @@
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Autodesk.Revit.DB;
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
 using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 

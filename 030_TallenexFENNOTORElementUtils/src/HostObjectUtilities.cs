@@ -1,8 +1,9 @@
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
 using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 using Tallenex.FENNOTOR.ElementUtils.PartUtilities;
 using Tallenex.FENNOTOR.ElementUtils.SystemOpeningUtils;
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections;

@@ -1,12 +1,13 @@
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using Tallenex.FENNOTOR.Pelvodor.Mui;
+using Tallenex.Mui;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
 using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 using Tallenex.FENNOTOR.ElementUtils.StorageClasses;
-using Tallenex.FENNOTOR.Geometry;
-using Tallenex.FENNOTOR.Revit.UnitUtilities;
+using Tallenex.MELVOTOR.Geometry;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;

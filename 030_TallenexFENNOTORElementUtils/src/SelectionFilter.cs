@@ -6,7 +6,8 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using Pelvodor.Utilities.Extensions;
-using Geometry;
+using Tallenex.MELVOTOR.Geometry;
+using Geometry = Tallenex.MELVOTOR.Geometry;
 
 /// <summary>
 /// Utility functions for working with Revit elements.

@@ -5,7 +5,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 
 namespace Tallenex.FENNOTOR.ElementUtils
 {

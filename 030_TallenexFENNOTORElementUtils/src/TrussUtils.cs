@@ -1,3 +1,4 @@
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
@@ -5,11 +6,10 @@ using Autodesk.Revit.UI.Selection;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tallenex.FENNOTOR.Pelvodor.Mui;
+using Tallenex.Mui;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
 using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
-using Tallenex.FENNOTOR.ParameterUtils;
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 using Tallenex.FENNOTOR.ElementUtils.StorageClasses;
 namespace Tallenex.FENNOTOR.ElementUtils
 {

@@ -3,8 +3,8 @@ using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Tallenex.FENNOTOR.ElementUtils.WallUtils;
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.FENNOTOR.ElementUtils.WallUtils;
+using Tallenex.MELVOTOR.Geometry;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
 
 namespace Tallenex.FENNOTOR.ElementUtils {

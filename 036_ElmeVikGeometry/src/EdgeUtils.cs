@@ -3,10 +3,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Structure;
-using ElmeVik.Geometry.Comparers;
 using ElmeVik.Geometry.DataClasses;
+using Tallenex.FENNOTOR.ElementUtils.Comparers;
+using Tallenex.FENNOTOR.ElementUtils.StorageClasses;
+using Tallenex.MELVOTOR.CollectionExtensions;
+using Tallenex.MELVOTOR.Geometry;
 using System.Collections;
-using ElmeVik.Pelvodor.Utilities;
+using Tallenex.FENNOTOR.Pelvodor.Utilities;
 
 namespace ElmeVik.Geometry
 {

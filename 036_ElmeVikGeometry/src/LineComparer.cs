@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
+using Tallenex.MELVOTOR.Geometry;
 
 namespace ElmeVik.Geometry
 {

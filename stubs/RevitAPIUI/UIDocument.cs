@@ -5,7 +5,11 @@ namespace Autodesk.Revit.UI
 {
     public class UIDocument
     {
-        public UIDocument(Document document) { Document = document; }
+        public UIDocument(Document document)
+        {
+            Document = document;
+            Selection.document = document;
+        }
 
         public Document Document { get; }
         public UIApplication Application { get; internal set; }

@@ -1,4 +1,4 @@
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 
 namespace Tallenex.FENNOTOR.ElementUtils.ExtensionMethods
 {

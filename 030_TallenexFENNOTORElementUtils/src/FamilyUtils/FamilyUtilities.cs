@@ -1,4 +1,4 @@
-using Tallenex.FENNOTOR.CollectionExtensions;
+using Tallenex.MELVOTOR.CollectionExtensions;
 using System.Linq;
 
 namespace Tallenex.FENNOTOR.ElementUtils.FamilyUtils

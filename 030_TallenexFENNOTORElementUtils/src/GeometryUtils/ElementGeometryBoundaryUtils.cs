@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
-using Tallenex.FENNOTOR.CollectionExtensions;
-using Tallenex.FENNOTOR.Geometry;
-using Tallenex.FENNOTOR.Geometry.Comparers;
-using Tallenex.FENNOTOR.Revit.UnitUtilities;
+using Tallenex.MELVOTOR.CollectionExtensions;
+using Tallenex.MELVOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry.Comparers;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 namespace Tallenex.FENNOTOR.ElementUtils.GeometryUtils
 {

@@ -1,5 +1,5 @@
 using Tallenex.FENNOTOR.ElementUtils.ExtensionMethods;
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 
 namespace Tallenex.FENNOTOR.ElementUtils.GeometryUtils
@@ -41,8 +41,8 @@ namespace Tallenex.FENNOTOR.ElementUtils.GeometryUtils
                 // Each endpoint is recalculated on its own, and the two results are joined by a
                 // new bound line. The original curve's shape is therefore replaced by a straight
                 // line.
-                XYZ point = element.RecalculateBeamPoint(CurveUtils.GetEndPoint(curve, 0));
-                XYZ point3 = element.RecalculateBeamPoint(CurveUtils.GetEndPoint(curve, 1));
+                XYZ point = BeamUtils.RecalculateBeamPoint(element, CurveUtils.GetEndPoint(curve, 0));
+                XYZ point3 = BeamUtils.RecalculateBeamPoint(element, CurveUtils.GetEndPoint(curve, 1));
                 return LineUtils.NewLineBound(point, point3);
             }
             catch (System.Exception)
@@ -81,8 +81,8 @@ namespace Tallenex.FENNOTOR.ElementUtils.GeometryUtils
 				if (element.Category.Id.IntOrLong() != GlobalConstantsCategories.StructuralFraming)
                     return curve;
 
-                XYZ point0 = element.RecalculateBeamPointToBottomFace(CurveUtils.GetEndPoint(curve, 0));
-                XYZ point10 = element.RecalculateBeamPointToBottomFace(CurveUtils.GetEndPoint(curve, 1));
+                XYZ point0 = BeamUtils.RecalculateBeamPointToBottomFace(element, CurveUtils.GetEndPoint(curve, 0));
+                XYZ point10 = BeamUtils.RecalculateBeamPointToBottomFace(element, CurveUtils.GetEndPoint(curve, 1));
                 return LineUtils.NewLineBound(point0, point10);
             }
             catch (System.Exception)

@@ -6,7 +6,7 @@ namespace Tallenex.FENNOTOR.ElementUtils.GeometryUtils
 		/// With recursive set, meshes from the sub-components of family instances are appended as
 		/// well, at any depth.
 		/// </summary>
-		public static List<Tuple<Transform, Mesh>> GetMeshAndTransforms(Element element, bool recursive, Options opt = null)
+		public static List<Tuple<Transform, Mesh>> GetMeshAndTransforms(this Element element, bool recursive, Options opt = null)
 		{
 			var output =  GetMeshAndTransforms(element, opt);
 			if (recursive)

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
-using Tallenex.FENNOTOR.Geometry.Extensions;
+using Geometry = Tallenex.MELVOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry.Extensions;
 using System.Collections.Generic;
 
 namespace Tallenex.FENNOTOR.ElementUtils.GridUtils

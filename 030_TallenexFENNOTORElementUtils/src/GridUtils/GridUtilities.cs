@@ -1,5 +1,6 @@
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 using Autodesk.Revit.DB;
+using Geometry = Tallenex.MELVOTOR.Geometry;
 using System.Collections.Generic;
 using System.Linq;
 

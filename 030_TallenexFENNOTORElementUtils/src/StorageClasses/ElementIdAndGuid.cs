@@ -1,3 +1,4 @@
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
 using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
 using Autodesk.Revit.DB;

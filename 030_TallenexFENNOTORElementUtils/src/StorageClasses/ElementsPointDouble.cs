@@ -1,4 +1,4 @@
-using Tallenex.FENNOTOR.Revit.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 

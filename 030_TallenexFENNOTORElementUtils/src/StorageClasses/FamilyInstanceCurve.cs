@@ -1,4 +1,4 @@
-using Tallenex.FENNOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry;
 using Autodesk.Revit.DB;
 
 namespace Tallenex.FENNOTOR.ElementUtils.StorageClasses

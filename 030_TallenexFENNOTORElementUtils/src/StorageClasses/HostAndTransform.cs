@@ -11,7 +11,7 @@ namespace Tallenex.FENNOTOR.ElementUtils.StorageClasses
 
         public Transform T { get; set; }
 
-        public HostAndTransform(HostObject host, Transform t)
+        public HostAndTransform(HostObject host, Transform t = null)
         {
             this.Host = host;
             this.T = t;

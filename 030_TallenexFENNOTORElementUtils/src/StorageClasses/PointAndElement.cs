@@ -1,4 +1,6 @@
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Autodesk.Revit.DB;
+using Geometry = Tallenex.MELVOTOR.Geometry;
 using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
@@ -308,7 +310,7 @@ namespace Tallenex.FENNOTOR.ElementUtils.StorageClasses
         {
             try
             {
-                if (!Pelvodor.Utilities.CollectionUtils.IsNullOrEmptyIList(points))
+                if (!CollectionUtils.IsNullOrEmptyIList(points))
                 {
                     List<PointAndElement> pointsAndElement = new List<PointAndElement>();
                     points.ForEach(p => { pointsAndElement.Add(new PointAndElement(p, null)); });

@@ -1,3 +1,4 @@
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 
@@ -32,7 +33,7 @@ namespace Tallenex.FENNOTOR.ElementUtils.StorageClasses
         {
             try
             {
-                if (!Pelvodor.Utilities.CollectionUtils.IsNullOrEmptyIList(points))
+                if (!CollectionUtils.IsNullOrEmptyIList(points))
                 {
                     List<PointElementAndCurve> pointsAndElement = new List<PointElementAndCurve>();
                     points.ForEach(p => { pointsAndElement.Add(new PointElementAndCurve(p, null, null)); });

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using Geometry = Tallenex.MELVOTOR.Geometry;
 using System.Xml.Serialization;
 
 namespace Tallenex.FENNOTOR.ElementUtils.StorageClasses

@@ -1,8 +1,8 @@
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
 using Tallenex.FENNOTOR.Pelvodor.Utilities.Comparers;
 using Tallenex.FENNOTOR.Pelvodor.Utilities.Extensions;
-using Tallenex.FENNOTOR.Geometry;
-using Tallenex.FENNOTOR.Geometry.Comparers;
+using Tallenex.MELVOTOR.Geometry;
+using Tallenex.MELVOTOR.Geometry.Comparers;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;

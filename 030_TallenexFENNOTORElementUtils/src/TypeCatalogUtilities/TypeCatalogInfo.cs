@@ -1,5 +1,6 @@
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Tallenex.FENNOTOR.Pelvodor.Utilities;
-using Tallenex.FENNOTOR.Revit.UnitUtilities.HelperUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities.HelperUtilities;
 using Autodesk.Revit.DB;
 
 using System.IO;

@@ -1,5 +1,5 @@
-using Tallenex.FENNOTOR.Revit.UnitUtilities;
-using Tallenex.FENNOTOR.Revit.UnitUtilities.HelperUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities.HelperUtilities;
 using Autodesk.Revit.DB;
 
 namespace Tallenex.FENNOTOR.ElementUtils.TypeCatalogUtilities

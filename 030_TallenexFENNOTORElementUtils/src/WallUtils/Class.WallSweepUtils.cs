@@ -1,4 +1,4 @@
-using Tallenex.FENNOTOR.CollectionExtensions;
+using Tallenex.MELVOTOR.CollectionExtensions;
 using Autodesk.Revit.DB;
 
 namespace Tallenex.FENNOTOR.ElementUtils.WallUtils

@@ -10,5 +10,10 @@ namespace Autodesk.Revit.ApplicationServices
         public LanguageType Language { get; } = LanguageType.English_USA;
         public Creation.Application Create { get; } = new Creation.Application();
         public DB.DocumentSet Documents { get; } = new DB.DocumentSet();
+        public ProductType Product => ProductType.Unknown;
+
+        /// <summary>The shared-parameter file in use; opening it reads it (null when it does not exist).</summary>
+        public string SharedParametersFilename { get; set; }
+        public DB.DefinitionFile OpenSharedParameterFile() => System.IO.File.Exists(SharedParametersFilename) ? new DB.DefinitionFile(SharedParametersFilename) : null;
     }
 }

@@ -1,7 +1,85 @@
 // Stand-in for the CAD host's API type Creation.Document (the document's factory of elements).
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
 namespace Autodesk.Revit.Creation
 {
     public class Document
     {
+        /// <summary>A structural or plain instance of the type at the point, on the level.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Level level, DB.Structure.StructuralType structuralType)
+        {
+            FamilyInstance instance = NewFamilyInstance(location, symbol, (View)null);
+            instance.LevelId = level?.Id ?? ElementId.InvalidElementId;
+            instance.StructuralType = structuralType;
+            return instance;
+        }
+
+        /// <summary>A structural or plain instance of the type along the curve, on the level.</summary>
+        public FamilyInstance NewFamilyInstance(Curve curve, FamilySymbol symbol, Level level, DB.Structure.StructuralType structuralType)
+        {
+            FamilyInstance instance = NewFamilyInstance(curve.GetEndPoint(0), symbol, level, structuralType);
+            instance.Location = new LocationCurve(curve);
+            return instance;
+        }
+
+        private readonly DB.Document document;
+
+        internal Document(DB.Document document) { this.document = document; }
+
+        /// <summary>An instance of the type at the point (an annotation for an annotation type).</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, View specView)
+        {
+            FamilyInstance instance = symbol is AnnotationSymbolType ? new AnnotationSymbol(document, symbol.Name)
+                : new FamilyInstance(document, symbol.Name, (BuiltInCategory)symbol.Category.Id.IntegerValue);
+            instance.ChangeTypeId(symbol.Id);
+            instance.Location = new LocationPoint(location);
+            return instance;
+        }
+
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, DB.Structure.StructuralType structuralType)
+        {
+            FamilyInstance instance = NewFamilyInstance(location, symbol, (View)null);
+            instance.StructuralType = structuralType;
+            return instance;
+        }
+
+        /// <summary>A reference plane through the two ends, cut along the vector.</summary>
+        public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView)
+            => new ReferencePlane(document, "Reference Plane", Plane.CreateByOriginAndBasis(bubbleEnd, freeEnd - bubbleEnd, cutVec));
+
+        /// <summary>Fittings join connectors, which elements here do not have: none is made.</summary>
+        public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => null;
+        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3) => null;
+        public FamilyInstance NewCrossFitting(Connector connector1, Connector connector2, Connector connector3, Connector connector4) => null;
+        public FamilyInstance NewTransitionFitting(Connector connector1, Connector connector2) => null;
+        public FamilyInstance NewUnionFitting(Connector connector1, Connector connector2) => null;
+        public FamilyInstance NewTakeoffFitting(Connector connector, MEPCurve curve) => null;
+
+        public Group NewGroup(ICollection<ElementId> elementIds)
+        {
+            List<Element> members = new List<Element>();
+            foreach (ElementId id in elementIds)
+                members.Add(document.GetElement(id));
+            return new Group(document, "Group", members);
+        }
+
+        public SketchPlane NewSketchPlane(Plane plane) => new SketchPlane(document, plane);
+
+        /// <summary>A roof of the type on the level over the footprint; each footprint curve
+        /// becomes one of its model lines.</summary>
+        public FootPrintRoof NewFootPrintRoof(CurveArray footPrint, Level level, RoofType roofType, out ModelCurveArray footPrintToModelCurveMapping)
+        {
+            footPrintToModelCurveMapping = new ModelCurveArray();
+            foreach (Curve curve in footPrint)
+                footPrintToModelCurveMapping.Append(NewModelCurve(curve, null));
+            FootPrintRoof roof = new FootPrintRoof(document, "Roof", footPrintToModelCurveMapping) { LevelId = level.Id };
+            roof.ChangeTypeId(roofType.Id);
+            foreach (ModelCurve line in footPrintToModelCurveMapping)
+                roof.dependents.Add(line.Id);
+            return roof;
+        }
+        public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane) => curve is Line line ? new ModelLine(document, line) : new ModelCurve(document, curve);
+        public ModelCurve NewAreaBoundaryLine(SketchPlane sketchPlane, Curve geometryCurve, ViewPlan areaView) => new ModelCurve(document, geometryCurve);
     }
 }

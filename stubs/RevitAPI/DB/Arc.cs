@@ -1,5 +1,7 @@
 // Stand-in for the CAD host's API type Arc.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -54,6 +56,30 @@ namespace Autodesk.Revit.DB
         }
 
         private XYZ PointAt(double angle) => Center + (XDirection * Math.Cos(angle) + YDirection * Math.Sin(angle)) * Radius;
+
+        public override bool IsCyclic => true;
+        public override double Length => Radius * System.Math.Abs(endAngle - startAngle);
+
+        /// <summary>The arc on a wider (or narrower) circle, by the distance towards its direction x
+        /// the reference vector.</summary>
+        public override Curve CreateOffset(double offsetDist, XYZ referenceVector)
+        {
+            XYZ radial = (GetEndPoint(0) - Center).Normalize();
+            double side = System.Math.Sign(Normal.CrossProduct(radial).CrossProduct(referenceVector).DotProduct(radial));
+            return new Arc(Center, Radius + side * offsetDist, startAngle, endAngle, XDirection, YDirection);
+        }
+        public override IList<XYZ> Tessellate() => Enumerable.Range(0, 33).Select(i => PointAt(startAngle + (endAngle - startAngle) * i / 32)).ToList();
+        public override Curve CreateTransformed(Transform transform) => new Arc(transform.OfPoint(Center), Radius, startAngle, endAngle, transform.OfVector(XDirection), transform.OfVector(YDirection));
+
+        /// <summary>The nearest point of the arc; the parameter is the angle.</summary>
+        public override IntersectionResult Project(XYZ point)
+        {
+            double angle = AngleOf(point);
+            if (angle < startAngle || angle > endAngle)
+                angle = PointAt(startAngle).DistanceTo(point) <= PointAt(endAngle).DistanceTo(point) ? startAngle : endAngle;
+            XYZ q = PointAt(angle);
+            return new IntersectionResult { XYZPoint = q, Parameter = angle, Distance = q.DistanceTo(point) };
+        }
 
         public override XYZ GetEndPoint(int index) => PointAt(index == 0 ? startAngle : endAngle);
 

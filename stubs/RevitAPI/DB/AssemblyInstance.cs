@@ -22,5 +22,26 @@ namespace Autodesk.Revit.DB
             => new AssemblyInstance(document, assemblyMemberIds, namingCategoryId);
 
         public ICollection<ElementId> GetMemberIds() => new List<ElementId>(memberIds);
+
+        public string AssemblyTypeName => Name;
+        public bool AllowsAssemblyViewCreation() => memberIds.Count > 0;
+
+        public void AddMemberIds(ICollection<ElementId> memberIds)
+        {
+            foreach (ElementId id in memberIds)
+            {
+                this.memberIds.Add(id);
+                Document.GetElement(id).AssemblyInstanceId = Id;
+            }
+        }
+
+        public void RemoveMemberIds(ICollection<ElementId> memberIds)
+        {
+            foreach (ElementId id in memberIds)
+            {
+                this.memberIds.Remove(id);
+                Document.GetElement(id).AssemblyInstanceId = ElementId.InvalidElementId;
+            }
+        }
     }
 }

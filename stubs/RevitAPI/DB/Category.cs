@@ -3,6 +3,15 @@ namespace Autodesk.Revit.DB
 {
     public class Category
     {
+        /// <summary>Stand-in only: settable, whether parameters can be bound to the category and
+        /// subcategories added (model categories), and its kind.</summary>
+        public bool AllowsBoundParameters { get; set; } = true;
+        public bool CanAddSubcategory { get; set; } = true;
+        public CategoryType CategoryType { get; set; } = CategoryType.Model;
+
+        /// <summary>Categories here have no subcategories.</summary>
+        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
+
         internal Category(BuiltInCategory category)
         {
             Id = new ElementId((int)category);

@@ -6,6 +6,14 @@ namespace Autodesk.Revit.DB
     /// <summary>The layers of a wall, floor or roof type, from exterior to interior.</summary>
     public class CompoundStructure
     {
+        private readonly System.Collections.Generic.List<WallSweepInfo> wallSweeps = new System.Collections.Generic.List<WallSweepInfo>();
+
+        /// <summary>Stand-in only: settable, whether the layers vary up the wall.</summary>
+        public bool IsVerticallyCompound { get; set; }
+        public IList<WallSweepInfo> GetWallSweepsInfo(WallSweepType wallSweepType) => wallSweeps.FindAll(w => w.WallSweepType == wallSweepType);
+        public void AddWallSweep(WallSweepInfo wallSweepInfo) => wallSweeps.Add(wallSweepInfo);
+        public void ClearWallSweeps(WallSweepType wallSweepType) => wallSweeps.RemoveAll(w => w.WallSweepType == wallSweepType);
+
         private readonly List<CompoundStructureLayer> layers;
 
         /// <summary>Stand-in only: the structure of the layers.</summary>

@@ -3,6 +3,7 @@ namespace Autodesk.Revit.DB
 {
     public class CompoundStructureLayer
     {
+        public MaterialFunctionAssignment Function { get; set; }
         public double Width { get; set; }
         public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
     }

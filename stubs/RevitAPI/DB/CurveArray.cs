@@ -6,6 +6,8 @@ namespace Autodesk.Revit.DB
 {
     public class CurveArray : IEnumerable<Curve>
     {
+        [System.Runtime.CompilerServices.IndexerName("Items")]
+        public Curve this[int index] => items[index];
         private readonly List<Curve> items = new List<Curve>();
 
         public int Size => items.Count;

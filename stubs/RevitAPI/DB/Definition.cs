@@ -12,6 +12,12 @@ namespace Autodesk.Revit.DB
 
         public ForgeTypeId GetDataType() => dataType ?? new ForgeTypeId();
 
+        /// <summary>Older API: the group the parameter is shown in, and its type (from its spec when
+        /// it has one, else from how its value is stored).</summary>
+        public BuiltInParameterGroup ParameterGroup { get; internal set; } = BuiltInParameterGroup.INVALID;
+        internal ParameterType parameterType;
+        public ParameterType ParameterType => dataType == SpecTypeId.Length ? ParameterType.Length : dataType == SpecTypeId.Number ? ParameterType.Number : parameterType;
+
         /// <summary>Parameters here belong to no group.</summary>
         public ForgeTypeId GetGroupTypeId() => new ForgeTypeId();
     }

@@ -29,8 +29,15 @@ namespace Autodesk.Revit.DB
         public Application Application { get; }
         public string PathName { get; }
         public string Title { get; }
-        public Creation.Document Create { get; } = new Creation.Document();
+        public Creation.Document Create => create ?? (create = new Creation.Document(this));
+        private Creation.Document create;
+        public Creation.FamilyItemFactory FamilyCreate => new Creation.FamilyItemFactory(this);
         public Settings Settings { get; }
+
+        /// <summary>Stand-in only: a document saved as .rfa is a family document.</summary>
+        public bool IsFamilyDocument => PathName != null && PathName.EndsWith(".rfa", StringComparison.OrdinalIgnoreCase);
+        private FamilyManager familyManager;
+        public FamilyManager FamilyManager => IsFamilyDocument ? familyManager ?? (familyManager = new FamilyManager(this)) : null;
 
         private View activeView;
 
@@ -46,6 +53,41 @@ namespace Autodesk.Revit.DB
         /// <summary>The first space whose box holds the point; spaces have no phases here.</summary>
         public Mechanical.Space GetSpaceAtPoint(XYZ point) => Elements.OfType<Mechanical.Space>().FirstOrDefault(s => s.get_BoundingBox(null)?.Contains(point) == true);
         public Mechanical.Space GetSpaceAtPoint(XYZ point, Phase phase) => GetSpaceAtPoint(point);
+
+        /// <summary>Older API: the first room whose box holds the point (rooms have no phases here).</summary>
+        public Architecture.Room GetRoomAtPoint(XYZ point, Phase phase) => GetRoomAtPoint(point);
+
+        public Element GetElement(Reference reference) => GetElement(reference.ElementId);
+
+        public DisplayUnit DisplayUnitSystem => DisplayUnit.METRIC;
+
+        private BindingMap parameterBindings;
+        public BindingMap ParameterBindings => parameterBindings ?? (parameterBindings = new BindingMap(this));
+
+        private ProjectInfo projectInformation;
+
+        /// <summary>The project's information element, made on first request.</summary>
+        public ProjectInfo ProjectInformation => projectInformation ?? (projectInformation = new ProjectInfo(this));
+
+        /// <summary>Nothing here is computed from other elements, so there is nothing to bring up to date.</summary>
+        public void Regenerate() { }
+
+        /// <summary>Removes the elements; returns the ids of those there were.</summary>
+        public ICollection<ElementId> Delete(ICollection<ElementId> elementIds)
+        {
+            List<Element> deleted = elements.Where(e => elementIds.Contains(e.Id)).ToList();
+            foreach (Element element in deleted)
+            {
+                elements.Remove(element);
+                Changed(() => elements.Add(element));
+            }
+            return deleted.Select(e => e.Id).ToList();
+        }
+
+        public ICollection<ElementId> Delete(ElementId elementId) => Delete(new List<ElementId> { elementId });
+
+        /// <summary>Older API: removes the element.</summary>
+        public ICollection<ElementId> Delete(Element element) => Delete(element.Id);
 
         public Element GetElement(ElementId id) => elements.FirstOrDefault(e => e.Id == id);
         public Element GetElement(string uniqueId) => elements.FirstOrDefault(e => e.UniqueId == uniqueId);

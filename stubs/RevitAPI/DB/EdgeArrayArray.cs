@@ -9,6 +9,8 @@ namespace Autodesk.Revit.DB
         internal readonly List<EdgeArray> items = new List<EdgeArray>();
 
         public int Size => items.Count;
+        public bool IsEmpty => items.Count == 0;
+        public EdgeArray this[int index] => items[index];
         public IEnumerator<EdgeArray> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

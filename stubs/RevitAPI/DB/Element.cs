@@ -7,6 +7,13 @@ namespace Autodesk.Revit.DB
 {
     public class Element
     {
+        /// <summary>Elements here are never transient, and carry no materials.</summary>
+        public bool IsTransient => false;
+        public ICollection<ElementId> GetMaterialIds(bool returnPaintMaterials) => new List<ElementId>();
+
+        /// <summary>Stand-in only: settable without a transaction.</summary>
+        public bool Pinned { get; set; }
+
         internal readonly List<Parameter> parameters = new List<Parameter>();
         private string name;
 
@@ -69,5 +76,48 @@ namespace Autodesk.Revit.DB
         public void SetBoundingBox(BoundingBoxXYZ box) => boundingBox = box;
 
         public bool IsHidden(View view) => view.hidden.Contains(Id);
+
+        /// <summary>Stand-in only: the elements made with this one that go with it (such as a
+        /// footprint roof's lines).</summary>
+        internal readonly List<ElementId> dependents = new List<ElementId>();
+        public IList<ElementId> GetDependentElements(ElementFilter filter) => dependents.Select(Document.GetElement).Where(e => e != null && (filter == null || filter.Passes(e))).Select(e => e.Id).ToList();
+        public bool CanBeHidden(View view) => true;
+
+        /// <summary>Older API: the parameter of the name, the phase it was made in, its group.</summary>
+        public Parameter get_Parameter(string name) => LookupParameter(name);
+        public Parameter get_Parameter(Definition definition) => parameters.FirstOrDefault(p => p.Definition == definition || p.Definition.Name == definition.Name);
+
+        /// <summary>Stand-in only: settable, the view a view-specific element is drawn in.</summary>
+        public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
+        public Phase PhaseCreated => Document.GetElement(CreatedPhaseId) as Phase;
+        public Group Group => Document.GetElement(GroupId) as Group;
+
+        /// <summary>The solids given to the element; empty for elements given none.</summary>
+        public GeometryElement get_Geometry(Options options) => geometry ?? new GeometryElement();
+
+        private GeometryElement geometry;
+
+        /// <summary>Stand-in only: gives the element its solids (made in the model's coordinates);
+        /// their faces and edges then refer to it.</summary>
+        public void SetGeometry(params Solid[] solids)
+        {
+            geometry = new GeometryElement();
+            foreach (Solid solid in solids)
+            {
+                geometry.objects.Add(solid);
+                foreach (Face face in solid.Faces)
+                    face.Reference.ElementId = Id;
+                foreach (Edge edge in solid.Edges)
+                    edge.Reference.ElementId = Id;
+            }
+        }
+        /// <summary>The face or edge a reference to this element's geometry points at.</summary>
+        public GeometryObject GetGeometryObjectFromReference(Reference reference) => reference.ElementId == Id ? reference.Target : null;
+
+        private readonly Dictionary<Guid, ExtensibleStorage.Entity> entities = new Dictionary<Guid, ExtensibleStorage.Entity>();
+
+        /// <summary>The element's data of the schema; an empty entity when it has none.</summary>
+        public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) => entities.TryGetValue(schema.GUID, out ExtensibleStorage.Entity entity) ? entity : new ExtensibleStorage.Entity();
+        public void SetEntity(ExtensibleStorage.Entity entity) => entities[entity.Schema.GUID] = entity;
     }
 }

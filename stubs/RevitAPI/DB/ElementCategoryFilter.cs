@@ -6,6 +6,7 @@ namespace Autodesk.Revit.DB
         private readonly BuiltInCategory category;
 
         public ElementCategoryFilter(BuiltInCategory category) { this.category = category; }
+        public ElementCategoryFilter(ElementId categoryId) : this((BuiltInCategory)categoryId.IntegerValue) { }
 
         internal override bool Passes(Element element) => element.Category?.Id.IntegerValue == (int)category;
     }

@@ -6,5 +6,17 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>Stand-in only: makes the type inside the document, in the category.</summary>
         public ElementType(Document document, string name, BuiltInCategory category) : base(document, name, category) { }
+
+        /// <summary>The family's name for a family's type, else the category's.</summary>
+        public string FamilyName => (this as FamilySymbol)?.Family.Name ?? Category?.Name;
+
+        /// <summary>A new type of the name in the same family (or category), with this one's parameters and values.</summary>
+        public ElementType Duplicate(string name)
+        {
+            ElementType copy = this is FamilySymbol symbol ? new FamilySymbol(symbol.Family, name) : new ElementType(Document, name, (BuiltInCategory)Category.Id.IntegerValue);
+            foreach (Parameter p in parameters)
+                p.CopyTo(copy);
+            return copy;
+        }
     }
 }

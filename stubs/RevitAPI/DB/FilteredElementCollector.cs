@@ -7,8 +7,11 @@ using System.Linq;
 namespace Autodesk.Revit.DB
 {
     /// <summary>Filters the document's elements; each filter narrows this collector and returns it.</summary>
-    public class FilteredElementCollector : IEnumerable<Element>
+    public class FilteredElementCollector : IEnumerable<Element>, IDisposable
     {
+        public FilteredElementCollector Excluding(ICollection<ElementId> idsToExclude) => Narrow(e => !idsToExclude.Contains(e.Id));
+        public void Dispose() { }
+
         private IEnumerable<Element> elements;
 
         public FilteredElementCollector(Document document)

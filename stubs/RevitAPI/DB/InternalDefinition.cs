@@ -4,6 +4,9 @@ namespace Autodesk.Revit.DB
     /// <summary>The definition of a parameter of the document; INVALID for any not built in.</summary>
     public class InternalDefinition : Definition
     {
+        /// <summary>Parameters here are all shown to the user.</summary>
+        public bool Visible => true;
+
         internal InternalDefinition(string name, BuiltInParameter builtInParameter, ForgeTypeId dataType) : base(name)
         {
             BuiltInParameter = builtInParameter;

@@ -10,6 +10,9 @@ namespace Autodesk.Revit.DB
 
         public static string GetLabelFor(BuiltInParameter parameterId) => labels.TryGetValue(parameterId, out string label) ? label : parameterId.ToString();
 
+        /// <summary>Older API: a parameter group is shown by its name here.</summary>
+        public static string GetLabelFor(BuiltInParameterGroup parameterGroup) => parameterGroup.ToString();
+
         /// <summary>Parameters here have no group, which the host shows as "Other".</summary>
         public static string GetLabelForGroup(ForgeTypeId groupTypeId) => string.IsNullOrEmpty(groupTypeId.TypeId) ? "Other" : groupTypeId.TypeId;
     }

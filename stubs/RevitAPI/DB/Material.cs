@@ -5,5 +5,11 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>Stand-in only: makes the material inside the document.</summary>
         public Material(Document document, string name) : base(document, name, BuiltInCategory.INVALID) { }
+
+        public static ElementId Create(Document document, string name) => new Material(document, name).Id;
+
+        public Color Color { get; set; }
+        public Color CutForegroundPatternColor { get; set; }
+        public Color SurfaceForegroundPatternColor { get; set; }
     }
 }

@@ -21,6 +21,7 @@ namespace Autodesk.Revit.DB
             Id = new ElementId(nextId++);
             StorageType = value is double ? StorageType.Double : value is int ? StorageType.Integer
                 : value is ElementId ? StorageType.ElementId : StorageType.String;
+            Definition.parameterType = StorageType == StorageType.String ? ParameterType.Text : StorageType == StorageType.Integer ? ParameterType.Integer : StorageType == StorageType.Double ? ParameterType.Number : ParameterType.Invalid;
             element.parameters.Add(this);
         }
 
@@ -29,7 +30,7 @@ namespace Autodesk.Revit.DB
         public Parameter(Element element, string name, object value, ForgeTypeId dataType, BuiltInParameter builtInParameter, Guid guid, bool isReadOnly)
             : this(element, name, value)
         {
-            Definition = new InternalDefinition(name, builtInParameter, dataType);
+            Definition = new InternalDefinition(name, builtInParameter, dataType) { parameterType = Definition.parameterType };
             if (builtInParameter != BuiltInParameter.INVALID)
                 Id = new ElementId((int)builtInParameter);
             GUID = guid;
@@ -47,6 +48,15 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The unit the document shows this parameter's spec in.</summary>
         public ForgeTypeId GetUnitTypeId() => element.Document.GetUnits().GetFormatOptions(Definition.GetDataType()).GetUnitTypeId();
+
+        /// <summary>Older API: the display unit of the parameter's spec.</summary>
+        public DisplayUnitType DisplayUnitType => element.Document.GetUnits().GetFormatOptions(Definition.ParameterType == ParameterType.Length ? UnitType.UT_Length : UnitType.UT_Number).DisplayUnits;
+
+        /// <summary>Stand-in only: the same parameter, with its value, on another element.</summary>
+        internal void CopyTo(Element other)
+        {
+            Parameter copy = new Parameter(other, Definition.Name, value, Definition.GetDataType(), (Definition as InternalDefinition)?.BuiltInParameter ?? BuiltInParameter.INVALID, GUID, IsReadOnly);
+        }
 
         public string AsString() => StorageType == StorageType.String ? (string)value : null;
         public double AsDouble() => StorageType == StorageType.Double ? (double)value : 0;

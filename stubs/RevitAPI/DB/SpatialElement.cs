@@ -1,4 +1,6 @@
 // Stand-in for the CAD host's API type SpatialElement.
+using System.Collections.Generic;
+
 namespace Autodesk.Revit.DB
 {
     /// <summary>A room, space or area.</summary>
@@ -6,5 +8,16 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>Stand-in only: makes the spatial element inside the document, in the category.</summary>
         public SpatialElement(Document document, string name, BuiltInCategory category) : base(document, name, category) { }
+
+        public Level Level => Document.GetElement(LevelId) as Level;
+
+        /// <summary>Its boundary; boundaries are not computed here, so there are none.</summary>
+        public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options) => new List<IList<BoundarySegment>>();
+
+        /// <summary>The solid it encloses; not computed here, so empty.</summary>
+        public GeometryElement ClosedShell => new GeometryElement();
+
+        /// <summary>Whether the point is in its box.</summary>
+        internal bool Holds(XYZ point) => get_BoundingBox(null)?.Contains(point) == true;
     }
 }

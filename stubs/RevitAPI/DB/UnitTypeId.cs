@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
         public static ForgeTypeId SquareMillimeters { get; } = Unit("squareMillimeters");
         public static ForgeTypeId CubicMeters { get; } = Unit("cubicMeters");
         public static ForgeTypeId CubicMillimeters { get; } = Unit("cubicMillimeters");
+        public static ForgeTypeId Kilonewtons { get; } = Unit("kilonewtons");
 
         private static ForgeTypeId Unit(string name) => new ForgeTypeId("autodesk.unit.unit:" + name + "-1.0.1");
     }

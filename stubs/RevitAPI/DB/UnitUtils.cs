@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    /// <summary>Converts between the internal units (feet, square and cubic feet) and others.</summary>
+    /// <summary>Converts between the internal units (feet, square and cubic feet, kg ft/s² for forces) and others.</summary>
     public static class UnitUtils
     {
         /// <summary>How many of the unit make one internal unit; a unit not listed counts as 1.</summary>
@@ -15,7 +15,11 @@ namespace Autodesk.Revit.DB
             { UnitTypeId.SquareMillimeters, 304.8 * 304.8 },
             { UnitTypeId.CubicMeters, 0.3048 * 0.3048 * 0.3048 },
             { UnitTypeId.CubicMillimeters, 304.8 * 304.8 * 304.8 },
+            { UnitTypeId.Kilonewtons, 0.3048 / 1000 },
         };
+
+        /// <summary>Whether values of the spec are measured in units: lengths, areas and volumes here.</summary>
+        public static bool IsMeasurableSpec(ForgeTypeId specTypeId) => specTypeId == SpecTypeId.Length || specTypeId == SpecTypeId.Area || specTypeId == SpecTypeId.Volume;
 
         public static double ConvertFromInternalUnits(double value, ForgeTypeId unitTypeId) => value * Factor(unitTypeId);
         public static double ConvertToInternalUnits(double value, ForgeTypeId unitTypeId) => value / Factor(unitTypeId);

@@ -13,6 +13,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: makes the view inside the document.</summary>
         public View(Document document, string name) : base(document, name, BuiltInCategory.INVALID) { }
 
+        /// <summary>Views here belong to no assembly.</summary>
+        public ElementId AssociatedAssemblyInstanceId => ElementId.InvalidElementId;
+
         public void HideElements(ICollection<ElementId> elementIds) => Change(elementIds, true);
         public void UnhideElements(ICollection<ElementId> elementIds) => Change(elementIds, false);
 

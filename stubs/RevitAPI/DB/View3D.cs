@@ -3,7 +3,12 @@ namespace Autodesk.Revit.DB
 {
     public class View3D : View
     {
+        private BoundingBoxXYZ sectionBox;
+
         /// <summary>Stand-in only: makes the 3D view inside the document.</summary>
         public View3D(Document document, string name) : base(document, name) { }
+
+        public BoundingBoxXYZ GetSectionBox() => sectionBox;
+        public void SetSectionBox(BoundingBoxXYZ box) => sectionBox = box;
     }
 }

@@ -3,7 +3,46 @@ namespace Autodesk.Revit.DB
 {
     public class Wall : HostObject
     {
+        public double Width => WallType?.Width ?? 0;
+
         /// <summary>Stand-in only: makes the wall inside the document.</summary>
         public Wall(Document document, string name) : base(document, name, BuiltInCategory.OST_Walls) { }
+
+        public WallType WallType => Document.GetElement(GetTypeId()) as WallType;
+
+        /// <summary>Stand-in only: settable, whether the wall is turned round.</summary>
+        public bool Flipped { get; set; }
+
+        /// <summary>The exterior side: to the left of the location line (Z x direction), the other
+        /// way when flipped.</summary>
+        public XYZ Orientation
+        {
+            get
+            {
+                Curve curve = ((LocationCurve)Location).Curve;
+                XYZ normal = XYZ.BasisZ.CrossProduct((curve.GetEndPoint(1) - curve.GetEndPoint(0)).Normalize());
+                return Flipped ? normal.Negate() : normal;
+            }
+        }
+
+        /// <summary>Walls here are no curtain walls.</summary>
+        public CurtainGrid CurtainGrid => null;
+
+        /// <summary>A wall of the type on the level along the curve (its height, offset and
+        /// structural use are not kept here).</summary>
+        public static Wall Create(Document document, Curve curve, ElementId wallTypeId, ElementId levelId, double height, double offset, bool flip, bool structural)
+        {
+            Wall wall = Create(document, new System.Collections.Generic.List<Curve> { curve }, wallTypeId, levelId, structural, null);
+            wall.Flipped = flip;
+            return wall;
+        }
+
+        /// <summary>A wall of the type on the level along the first curve of the profile.</summary>
+        public static Wall Create(Document document, System.Collections.Generic.IList<Curve> profile, ElementId wallTypeId, ElementId levelId, bool structural, XYZ normal)
+        {
+            Wall wall = new Wall(document, "Wall") { Location = new LocationCurve(profile[0]), LevelId = levelId };
+            wall.ChangeTypeId(wallTypeId);
+            return wall;
+        }
     }
 }

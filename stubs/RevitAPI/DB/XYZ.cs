@@ -12,6 +12,8 @@ namespace Autodesk.Revit.DB
         public static XYZ BasisY { get; } = new XYZ(0, 1, 0);
         public static XYZ BasisZ { get; } = new XYZ(0, 0, 1);
 
+        public XYZ() : this(0, 0, 0) { }
+
         public XYZ(double x, double y, double z)
         {
             X = x;
@@ -43,6 +45,15 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The angle to the vector, from 0 to pi.</summary>
         public double AngleTo(XYZ v) => Math.Atan2(CrossProduct(v).GetLength(), DotProduct(v));
+
+        /// <summary>The angle from this vector to the other one, counter-clockwise about the normal,
+        /// from 0 to 2 pi (both taken in the plane normal to it).</summary>
+        public double AngleOnPlaneTo(XYZ right, XYZ normal)
+        {
+            XYZ n = normal.Normalize();
+            double angle = Math.Atan2(n.DotProduct(CrossProduct(right)), DotProduct(right) - DotProduct(n) * right.DotProduct(n));
+            return angle < 0 ? angle + 2 * Math.PI : angle;
+        }
 
         public bool IsAlmostEqualTo(XYZ p) => IsAlmostEqualTo(p, 1.0e-9);
         public bool IsAlmostEqualTo(XYZ p, double tolerance) => Math.Abs(X - p.X) <= tolerance && Math.Abs(Y - p.Y) <= tolerance && Math.Abs(Z - p.Z) <= tolerance;

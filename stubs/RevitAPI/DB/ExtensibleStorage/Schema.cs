@@ -8,6 +8,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     /// host runs.</summary>
     public class Schema
     {
+        public static IList<Schema> ListSchemas() => new List<Schema>(registered.Values);
+
         internal static readonly Dictionary<Guid, Schema> registered = new Dictionary<Guid, Schema>();
         internal readonly Dictionary<string, Field> fields = new Dictionary<string, Field>();
 

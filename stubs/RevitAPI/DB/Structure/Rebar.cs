@@ -15,6 +15,11 @@ namespace Autodesk.Revit.DB.Structure
             Location = new Location();
         }
 
+        /// <summary>Stand-in only: settable, the element the bar is in.</summary>
+        public ElementId HostId { get; set; } = ElementId.InvalidElementId;
+        public ElementId GetHostId() => HostId;
+        public ElementId RebarShapeId => ElementId.InvalidElementId;
+
         public IList<Curve> GetCenterlineCurves(bool adjustForSelfIntersection, bool suppressHooks, bool suppressBendRadius, MultiplanarOption multiplanarOption, int barPositionIndex)
             => new List<Curve>(centerline);
     }

@@ -1,0 +1,13 @@
+namespace Tallenex.FENNOTOR.ElementUtils
+{
+    public enum RoofBeamType
+    {
+        Rafter,
+        Hip,
+        Valley,
+        Ridge,
+        Trimer,
+        Girder,
+        Sleeper
+    }
+}
