@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json;
@@ -45,6 +46,11 @@ namespace Tallenex.PELVOLOR.DorroTra.ClassifierAPI
         public ClassifierDto[] GetClassifiers(SegmentDto segment) => segment == null ? new ClassifierDto[0] : Get<ClassifierDto[]>("segments/" + segment.UUID + "/classifiers");
 
         public TableDto[] GetTables(ClassifierDto classifier) => classifier == null ? new TableDto[0] : Get<TableDto[]>("classifiers/" + classifier.Id + "/tables");
+
+        /// <summary>The classifiers of all the user's segments.</summary>
+        public ClassifierDto[] GetClassifiers() => GetClientSegments().SelectMany(GetClassifiers).ToArray();
+
+        public TableDto[] GetTables(int classifierId) => Get<TableDto[]>("classifiers/" + classifierId + "/tables");
 
         /// <summary>The table's classes as a tree (ClassDto.Children).</summary>
         public ClassDto[] GetClasses(TableDto table) => table == null ? new ClassDto[0] : Get<ClassDto[]>("tables/" + table.Id + "/classes");

@@ -1,4 +1,4 @@
-using Tallenex.PELVOLOR.Pelvodor.Mui;
+using Localization = Tallenex.Mui.Localization;
 using Tallenex.PELVOLOR.DorroTra.SyncApi;
 using Tallenex.PELVOLOR.DorroTra.SyncApi.DTO.Imports;
 using Tallenex.PELVOLOR.InfiniSync.Core.Interfaces;

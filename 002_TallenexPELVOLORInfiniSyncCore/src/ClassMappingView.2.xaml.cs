@@ -6,7 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Tallenex.PELVOLOR.Pelvodor.Mui;
+using Localization = Tallenex.Mui.Localization;
 using Tallenex.PELVOLOR.InfiniSync.Core.Interfaces;
 using Tallenex.PELVOLOR.InfiniSync.Core.Models;
 using Tallenex.PELVOLOR.InfiniSync.Core.Utils;

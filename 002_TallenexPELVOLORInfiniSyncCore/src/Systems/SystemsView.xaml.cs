@@ -7,9 +7,6 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core.Systems
     {
         public SystemsView()
         {
-            // Creating a throwaway instance makes sure the tree control's assembly is loaded
-            // before the XAML is parsed.
-            new MultiSelectTreeView();
             InitializeComponent();
         }
     }

@@ -185,7 +185,7 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core.Utils
             return projectMap;
         }
 
-        public static ImportClassificationTableDto GetClassTableDTO(ClassifierDto system, TableDto table,
+        public static ImportClassificationTableDto GetClassTableDTO(this ClassifierDto system, TableDto table,
             ClassDto[] classes)
         {
             return new ImportClassificationTableDto()

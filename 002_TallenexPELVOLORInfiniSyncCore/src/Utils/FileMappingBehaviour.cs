@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Windows;
-using Tallenex.PELVOLOR.Pelvodor.Mui;
+using Localization = Tallenex.Mui.Localization;
 using Tallenex.PELVOLOR.DorroTra.SyncApi;
 using Tallenex.PELVOLOR.InfiniSync.Core.Interfaces;
 using Tallenex.PELVOLOR.InfiniSync.Core.Models;
@@ -109,6 +109,7 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core.Utils
                             Platform = _platform.ToString(),
                             SystemTableMapping = new List<SystemTableMappingDto>(50)
                         };
+                        keepLooping = true;
                     }
                     else if (res == MessageBoxResult.No)
                     {

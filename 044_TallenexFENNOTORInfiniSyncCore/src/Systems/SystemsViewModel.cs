@@ -7,15 +7,14 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 
-using Tallenex.FENNOTOR.Pelvodor.Mui;
-using Tallenex.FENNOTOR.DorroTra.SyncApi;
-using Tallenex.FENNOTOR.DorroTra.SyncApi.DTO;
-using Tallenex.FENNOTOR.DorroTra.SyncApi.DTO.Imports;
-using Tallenex.FENNOTOR.InfiniSync.Core.Interfaces;
-using Tallenex.FENNOTOR.InfiniSync.Core.Models;
-using Tallenex.FENNOTOR.InfiniSync.Core.Utils;
+using Localization = Tallenex.Mui.Localization;
+using Tallenex.PELVOLOR.DorroTra.SyncApi;
+using Tallenex.PELVOLOR.DorroTra.SyncApi.DTO.Imports;
+using Tallenex.PELVOLOR.InfiniSync.Core.Interfaces;
+using Tallenex.PELVOLOR.InfiniSync.Core.Models;
+using Tallenex.PELVOLOR.InfiniSync.Core.Utils;
 
-namespace Tallenex.FENNOTOR.InfiniSync.Core.Systems;
+namespace Tallenex.PELVOLOR.InfiniSync.Core.Systems;
 
 public class SystemsViewModel : ChangingModel
 {

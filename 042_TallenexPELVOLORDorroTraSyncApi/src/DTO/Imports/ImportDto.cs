@@ -28,5 +28,8 @@ namespace Tallenex.PELVOLOR.DorroTra.SyncApi.DTO.Imports
 
     [JsonProperty("definitions", NullValueHandling = NullValueHandling.Ignore)]
     public DefinitionDto[] Definitions { get; set; }
+
+    [JsonProperty("class_table", NullValueHandling = NullValueHandling.Ignore)]
+    public ImportClassificationTableDto ClassTable { get; set; }
   }
 }
