@@ -8,7 +8,7 @@ namespace Tallenex.MELVOTOR.Revit.UnitUtilities
     /// Converts the host's internal values (feet) into the document's display units or a given
     /// unit.
     /// </summary>
-    public static class MyUnit
+    public static partial class MyUnit
     {
         /// <summary>
         /// The value in the unit the document shows the spec in.

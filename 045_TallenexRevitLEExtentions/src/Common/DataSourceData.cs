@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 using System.Xml.Serialization;
 
-using Tallenex.Revit.LE.Extentions.Common.Connect;
 using Tallenex.Revit.LE.Extentions.Utilities;
 
 #endregion

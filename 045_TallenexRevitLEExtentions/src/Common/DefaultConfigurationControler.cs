@@ -29,7 +29,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
             string dirInfo = Path.Combine(_multiconfigurationController.GetLibraryLocation(), _folder);
             string destFileName = Path.Combine(dirInfo, "Default.xml");
             string sourceFileName = ApplicationData.GetFilePath(_multiconfigurationController.GetSerializationName() + ".xml");
-            InputOutputUtilities.CopyFile(destFileName, sourceFileName);
+            InputOutputUtilities.CopyFile(sourceFileName, destFileName);
             // The short pause lets the copied file settle before listeners are notified to reload
             // it.
             Thread.Sleep(400);

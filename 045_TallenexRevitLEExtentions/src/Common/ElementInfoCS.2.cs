@@ -10,7 +10,7 @@ using Autodesk.Revit.UI.Selection;
 
 using Tallenex.Revit.LE.Extentions.InsertBeam;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 namespace Tallenex.Revit.LE.Extentions.Common
 {

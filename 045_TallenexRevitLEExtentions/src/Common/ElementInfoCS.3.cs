@@ -529,11 +529,11 @@ namespace Tallenex.Revit.LE.Extentions.Common
 				}
 				else
 				{
-					string familyName;
-					string typeName;
-					string familyTypeName;
-					Space space;
-					ElementInfoCS.GetFamilyAndTypeInfo(element, out familyName, out typeName, out familyTypeName, out space);
+					string familyName = null;
+					string typeName = null;
+					string familyTypeName = null;
+					Space space = null;
+					ElementInfoCS.GetFamilyAndTypeInfo(element, ref familyName, ref typeName, ref familyTypeName, ref space);
 					elementsDataStructure.Rows.Add(new object[]
 					{
 						num.ToString(),

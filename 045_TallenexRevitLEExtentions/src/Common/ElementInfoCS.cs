@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using uom = Autodesk.Revit.DB.DisplayUnitType;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Utilities;
@@ -11,7 +10,6 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using Tallenex.Revit.LE.Extentions.BaseObjects;
 
 namespace Tallenex.Revit.LE.Extentions.Common
 {

@@ -5,7 +5,6 @@ using System.IO;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Tallenex.Revit.LE.Extentions.Elements;
 using Tallenex.Revit.LE.Extentions.Utilities;
 
 using Microsoft.VisualBasic;
@@ -15,7 +14,7 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Events;
 using Tallenex.Revit.LE.Extentions.Common.StorageClasses;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 
 namespace Tallenex.Revit.LE.Extentions.Common

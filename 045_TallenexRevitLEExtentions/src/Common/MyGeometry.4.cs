@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
-using Tallenex.Revit.LE.Extentions.Collections;
 using Tallenex.Revit.LE.Extentions.Utilities;
 
 namespace Tallenex.Revit.LE.Extentions.Common

@@ -168,7 +168,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         {
             try
             {
-                var transform = Transform.CreateRotation(origin, axis, angle);
+                var transform = Transform.CreateRotationAtPoint(axis, angle, origin);
                 return transform.OfPoint(point);
             }
             catch (Exception ex)

@@ -6,7 +6,7 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 namespace Tallenex.Revit.LE.Extentions.Dev
 {

@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 using System.Windows.Forms;
 using Tallenex.Mui;
 using Tallenex.Revit.LE.Extentions.Common;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 namespace Tallenex.Revit.LE.Extentions.ExplodeWall
 {

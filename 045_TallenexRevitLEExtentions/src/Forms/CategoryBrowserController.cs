@@ -10,7 +10,7 @@ using Autodesk.Revit.Attributes;
 using Tallenex.Gui;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 

@@ -13,7 +13,7 @@ using Tallenex.Mui;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 namespace Tallenex.Revit.LE.Extentions.GravityPoint
 {

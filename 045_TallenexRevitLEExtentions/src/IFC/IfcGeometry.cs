@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.StorageClasses;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Microsoft.VisualBasic;
 
 namespace Tallenex.Revit.LE.Extentions.IFC

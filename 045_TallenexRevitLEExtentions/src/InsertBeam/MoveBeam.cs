@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 using Tallenex.Revit.LE.Extentions.Common;

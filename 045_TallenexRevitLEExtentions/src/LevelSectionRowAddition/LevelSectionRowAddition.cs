@@ -36,7 +36,7 @@ namespace Tallenex.Revit.LE.Extentions.LevelSectionRowAddition
 
             // The band checks below treat levelList[j] as the bottom of a band and levelList[j +
             // 1] as its top.
-            levelList.Sort(new LevelListSorter());
+            levelList.Sort(new Tallenex.FENNOTOR.ElementUtils.LevelListSorter());
 
             // Получаем 3-д вид
             View3D view3D = null;

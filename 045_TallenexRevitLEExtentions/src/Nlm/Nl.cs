@@ -4,9 +4,9 @@ using Tallenex.Products;
 using Tallenex.Products.Licence;
 
 using Tallenex.Revit.LE.Extentions.Utilities;
+using DebugUtilities = Tallenex.Revit.LE.Extentions.Utilities.DebugUtilities;
 
 using Tallenex.Revit.LE.NetworkLicense.Classes;
-using Tallenex.Revit.LE.NetworkLicense.Classes.NetworkLicenseManager_Runner;
 
 namespace Tallenex.Revit.LE.Extentions.Nlm {
     public class Nl
@@ -31,7 +31,7 @@ namespace Tallenex.Revit.LE.Extentions.Nlm {
                 if (licenseType == LicenseTypeManager.LicenseType.Network)
                 {
                     // The network timer is reset before a license is requested.
-                    NetworkLicenseManager.ResetTimer();
+                    NetworkLicenseManager_Runner.NetworkLicenseManager.ResetTimer();
                 }
 
                 switch (licenseType)
@@ -43,7 +43,7 @@ namespace Tallenex.Revit.LE.Extentions.Nlm {
 
 
                     case LicenseTypeManager.LicenseType.Network:
-                        if (!NetworkLicenseManager.GetLicense(package, component))
+                        if (!NetworkLicenseManager_Runner.NetworkLicenseManager.GetLicense(package, component))
                             return false;
                         return true;
 
@@ -81,7 +81,7 @@ namespace Tallenex.Revit.LE.Extentions.Nlm {
 
                 if (licenseType == LicenseTypeManager.LicenseType.Network)
                 {
-                    NetworkLicenseManager.ResetTimer();
+                    NetworkLicenseManager_Runner.NetworkLicenseManager.ResetTimer();
                 }
             }
             catch (Exception ex)

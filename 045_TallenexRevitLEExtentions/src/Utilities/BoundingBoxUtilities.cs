@@ -1,11 +1,9 @@
 using System.Linq;
 using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Common;
-using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Structure.StructuralSections;
 
 namespace Tallenex.Revit.LE.Extentions.Utilities
 {

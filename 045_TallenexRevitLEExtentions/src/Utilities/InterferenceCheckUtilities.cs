@@ -14,7 +14,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
     using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRun;
     using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckUtilitiesSelectionMethods;
     using Tallenex.Revit.LE.Extentions.Utilities.TrigerUpdater;
-    using Tallenex.Revit.LE.UnitUtilities;
+    using Tallenex.MELVOTOR.Revit.UnitUtilities;
     using Autodesk.Revit.ApplicationServices;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Mechanical;

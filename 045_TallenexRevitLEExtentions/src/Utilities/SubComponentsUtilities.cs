@@ -395,7 +395,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 		/// </summary>
 		/// <param name="fi"></param>
 		/// <returns></returns>
-		public static ElementSet GetSubComponentsAsElementSet(FamilyInstance fi)
+		public static ElementSet GetSubComponentsAsElementSet(this FamilyInstance fi)
 		{
 			List<Element> subComponents = GetSubComponents(fi);
 			return Tallenex.Revit.LE.Extentions.Common.ElementInfoCS.ConvertToElementSet(subComponents);

@@ -1,6 +1,5 @@
 #region
 
-using Tallenex.Revit.LE.Extentions.Common.Geometrys;
 using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Common;
 

@@ -1,13 +1,47 @@
 using System;
 using System.Windows.Forms;
+using Autodesk.Revit.DB;
 
 namespace Tallenex.Revit.LE.Extentions.Utilities
 {
     /// <summary>
-    /// General helpers (the same class as 021's, so far with the member this part's files call).
+    /// General helpers (the same class as 021's, so far with the members this part's files in the
+    /// build call).
     /// </summary>
     public class Utilities
     {
+        /// <summary>
+        /// Volver a generar el documento
+        /// </summary>
+        /// <param name="document"></param>
+        public static void RegenerateDocument(Document document)
+        {
+            try
+            {
+                // Any exception from Regenerate is logged and swallowed, so callers cannot tell
+                // whether regeneration happened.
+                document.Regenerate();
+            }
+            catch(Exception ex)
+            {
+                DebugUtilities.WriteLine(" RegenerateDocument(Document document)  ", ex);
+            }
+        }
+
+        public static string GetMessageText(string code)
+        {
+            try
+            {
+                return Tallenex.Mui.Localization.GetString(code);
+            }
+            catch (Exception ex)
+            {
+                DebugUtilities.WriteLine(" GetMessageText(string code)  ", ex);
+            }
+
+            return string.Empty;
+        }
+
         /// <summary>
         /// Shows an error text in a message box captioned with the component's display name.
         /// </summary>

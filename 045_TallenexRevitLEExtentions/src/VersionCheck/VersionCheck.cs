@@ -48,7 +48,8 @@ namespace Tallenex.Revit.LE.Extentions.VersionCheck
                 b.ReceiveTimeout = TimeSpan.Parse("00:10:00");
                 b.SendTimeout = TimeSpan.Parse("00:01:00");
 
-                EndpointAddress ea = new EndpointAddress("http://server.updates.example/WebServices/SoftwareInformation.asmx");
+                // The service address: the app setting "VersionServiceUrl", else the vendor's address.
+                EndpointAddress ea = new EndpointAddress(System.Configuration.ConfigurationManager.AppSettings["VersionServiceUrl"] ?? "http://server.updates.example/WebServices/SoftwareInformation.asmx");
                 SoftwareInformationSoapClient client = new SoftwareInformationSoapClient(b, ea);
                 client.Open();
 

@@ -10,7 +10,7 @@ using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
 using Tallenex.Revit.LE.Extentions.Common.Controls.BidParameters.FormulaScripts;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
 using Autodesk.Revit.ApplicationServices;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.Common;
 
 namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities

@@ -6,7 +6,7 @@ using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Persistence;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
 
 namespace Tallenex.Revit.LE.Extentions.Calculate.Heating

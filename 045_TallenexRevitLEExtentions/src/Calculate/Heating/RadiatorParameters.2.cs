@@ -7,7 +7,7 @@ using Autodesk.Revit.DB.Plumbing;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.Interfaces;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB.Architecture;
 
 namespace Tallenex.Revit.LE.Extentions.Calculate.Heating

@@ -10,7 +10,7 @@ using Tallenex.Gui.Forms;
 using Tallenex.Mui;
 using Tallenex.Products;
 using Tallenex.Revit.LE.Extentions.Common;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
 

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB.Mechanical;
 using Tallenex.Revit.LE.Extentions.Common;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 {

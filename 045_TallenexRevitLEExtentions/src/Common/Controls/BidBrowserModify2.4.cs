@@ -26,7 +26,7 @@ using Tallenex.Revit.LE.Extentions.Exporters.Tree;
 using Tallenex.Revit.LE.Extentions.Managers;
 using Tallenex.Revit.LE.Extentions.UserInfo;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Analysis;
 

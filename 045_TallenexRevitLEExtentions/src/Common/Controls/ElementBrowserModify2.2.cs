@@ -19,7 +19,7 @@ using System.Text;
 using System.Globalization;
 using System.Windows.Media;
 using Autodesk.Revit.Attributes;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB.Mechanical;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;

@@ -11,7 +11,7 @@ using Tallenex.Revit.LE.Extentions.Common.Serializations;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.Utilities.Comparers;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls

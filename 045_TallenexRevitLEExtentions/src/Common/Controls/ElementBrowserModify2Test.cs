@@ -67,7 +67,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         case StorageType.Double:
                             // The cell shows the value in display units, and it is converted to
                             // the API's internal units before being set.
-                            double value = Tallenex.Revit.LE.UnitUtilities.MyUnit.CovertToAPI((double)row.Cells[e.ColumnIndex].Value, p.DisplayUnitType);
+                            double value = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.CovertToAPI((double)row.Cells[e.ColumnIndex].Value, p.DisplayUnitType);
                             p.Set(value);
                             break;
                         case StorageType.String:
@@ -84,7 +84,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                 p.Set(0);
                             break;
                         case StorageType.Double:
-                            double value = Tallenex.Revit.LE.UnitUtilities.MyUnit.CovertToAPI(0d, p.DisplayUnitType);
+                            double value = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.CovertToAPI(0d, p.DisplayUnitType);
                             p.Set(value);
                             break;
                         case StorageType.String:

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using Tallenex.Mui;
 using Autodesk.Revit.DB;
 using Tallenex.Gui.Forms;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using System.Data;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls

@@ -16,7 +16,7 @@ using Tallenex.Revit.LE.Extentions.Common.Enums;
 using Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable;
 using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRun;
 using Tallenex.Revit.LE.Extentions.Backup;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using ElementFilter = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter;
 

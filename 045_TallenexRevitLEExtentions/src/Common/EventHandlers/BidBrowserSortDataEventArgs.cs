@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 
-using Tallenex.Revit.LE.Extentions.InsertElements.Bid;
 
 namespace Tallenex.Revit.LE.Extentions.Common.EventHandlers
 {

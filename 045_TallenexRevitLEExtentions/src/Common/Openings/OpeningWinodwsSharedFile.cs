@@ -1,5 +1,5 @@
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;

@@ -11,7 +11,7 @@ using Autodesk.Revit.DB.Structure;
 using System.Data;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Common;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.MEP.Insulation.InsulationCommon;
 using Tallenex.Revit.LE.Extentions.MEP.Common;
 using Tallenex.Revit.LE.Extentions.MEP.Utilities;

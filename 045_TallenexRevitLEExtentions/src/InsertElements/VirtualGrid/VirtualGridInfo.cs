@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Xml.Serialization;
-using ERUnits = Tallenex.Revit.LE.UnitUtilities.MyUnit;
+using ERUnits = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit;
 using System.Windows.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
 using Tallenex.Revit.LE.Extentions.Common;
@@ -522,7 +522,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
 
             // The number of decimals comes from the document's length display rounding. See
             // GetFormat.
-            string format = GetFormat(Tallenex.Revit.LE.UnitUtilities.MyUnit.GetDispalyUnitRounding(Autodesk.Revit.DB.UnitType.UT_Length, doc));
+            string format = GetFormat(Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.GetDispalyUnitRounding(Autodesk.Revit.DB.UnitType.UT_Length, doc));
 
             RuleParameterSet rezultParameters = new RuleParameterSet();
             rezultParameters.CaptionWidth = 220;
@@ -607,7 +607,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
             if (gridType == VirtualGridType.Supply)
             {
                 rezultParameters.AddRuleParameter(doc, "Air_Speed_in_Space", nordOffset + Mui.Localization.GetString("globalCaptionMaximalAirSpeedInSpace"),
-                    UnitType.UT_HVAC_Velocity, Air_Speed_in_Space, GetFormat(Tallenex.Revit.LE.UnitUtilities.MyUnit.GetDispalyUnitRounding(Autodesk.Revit.DB.UnitType.UT_HVAC_Velocity, doc)), false, false);
+                    UnitType.UT_HVAC_Velocity, Air_Speed_in_Space, GetFormat(Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.GetDispalyUnitRounding(Autodesk.Revit.DB.UnitType.UT_HVAC_Velocity, doc)), false, false);
             }
             #endregion
 

@@ -1,6 +1,6 @@
 namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
 {
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.InsertElements.Grouping;
 using Tallenex.Revit.LE.Extentions.InsertElements.HiddenGroup;

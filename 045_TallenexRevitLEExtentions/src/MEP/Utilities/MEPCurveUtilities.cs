@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using Tallenex.Mui;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.SelectionFilter;
-using Tallenex.Revit.LE.Extentions.Exceptions;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
@@ -13,13 +12,8 @@ using Autodesk.Revit.DB.Plumbing;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using Autodesk.Revit.DB.Electrical;
 
 using Tallenex.Revit.LE.Extentions.Common.Controls;
-using Tallenex.Revit.LE.Extentions.Common.DBSchema;
-using Tallenex.Revit.LE.Extentions.Common.Grouping;
-using Tallenex.Revit.LE.Extentions.Schemas.Groupings;
-using Tallenex.Revit.LE.Extentions.Engineering;
 
 namespace Tallenex.Revit.LE.Extentions.MEP.Utilities
 {

@@ -4,7 +4,7 @@ using System.Data;
 using System.Linq;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 
 namespace Tallenex.Revit.LE.Extentions.Migrate2013.Schedules

@@ -9,7 +9,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck
     public class InterferenceRun : InterferenceCheckInterferenceRun.I_InterferenceRun
     {
 
-        public double DefaultRadius = Tallenex.Revit.LE.UnitUtilities.MyUnit.CovertToAPI(500, Autodesk.Revit.DB.DisplayUnitType.DUT_MILLIMETERS);
+        public double DefaultRadius = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.CovertToAPI(500, Autodesk.Revit.DB.DisplayUnitType.DUT_MILLIMETERS);
         public InterferenceRun()
         {
 

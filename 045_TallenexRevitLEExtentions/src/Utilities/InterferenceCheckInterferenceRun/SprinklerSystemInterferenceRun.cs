@@ -6,7 +6,7 @@ using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
 using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 #endregion
 
 namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRun

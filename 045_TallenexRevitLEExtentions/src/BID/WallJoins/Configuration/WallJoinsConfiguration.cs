@@ -3,7 +3,7 @@ using Tallenex.Revit.LE.Extentions;
 using Tallenex.Revit.LE.Extentions.BID.WallJoins.Enums;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;

@@ -9,7 +9,7 @@ using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
 using Tallenex.Revit.LE.Extentions.Common.Abstract;
 using Tallenex.Revit.LE.Extentions.ElementTypeCompare.ElementUtilitis;
 using Autodesk.Revit.ApplicationServices;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
 {

@@ -10,7 +10,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using Tallenex.Mui;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Selection;
 using Tallenex.Revit.LE.NetworkLicense;

@@ -26,7 +26,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
     using System.Linq;
     using System.Windows.Forms;
 
-    using Tallenex.Revit.LE.UnitUtilities;
+    using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
     public partial class ElementBrowser3 : UserControl
     {

@@ -22,7 +22,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Serializations.KeyboardShortcuts
             RevitShortcuts rs = null;
             try
             {
-                string prod = app.Product;
+                string prod = app.Product.ToString();
 
                 // Find roaming file
                 var roamingUser = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);

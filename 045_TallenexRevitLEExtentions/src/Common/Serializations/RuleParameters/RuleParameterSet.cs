@@ -10,7 +10,7 @@ using System.Windows;
 using Autodesk.Revit.DB;
 
 using Tallenex.Mui;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
 using System.Xml.Serialization;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tallenex.Revit.LE.Extentions.Common;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 

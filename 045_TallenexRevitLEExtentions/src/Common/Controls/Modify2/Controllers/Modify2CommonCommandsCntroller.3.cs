@@ -20,7 +20,7 @@ using DB = Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.Utilities.SharedParameteres;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.RevitMapping;
 using Tallenex.Revit.LE.Extentions.RevitMapping.RevitMapping;
 using Tallenex.Revit.LE.Extentions.Enums;

@@ -13,7 +13,7 @@ using Tallenex.Revit.LE.Extentions.Common.Helpers.Parameters;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
 using Tallenex.Revit.LE.Extentions.Common.Rooms;
 using Tallenex.Revit.LE.Extentions.View;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.ReflectionHelp;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;

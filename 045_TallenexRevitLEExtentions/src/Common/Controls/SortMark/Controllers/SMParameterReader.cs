@@ -1,7 +1,7 @@
 using System;
 
 using Autodesk.Revit.DB;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config;
 

@@ -1,7 +1,7 @@
 using Tallenex.Revit.LE.Extentions.Common.Serializations;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.UnitUtilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic; 

@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using Tallenex.Revit.LE.Extentions.Common;
+
+namespace Tallenex.Revit.LE.Extentions.Utilities
+{
+    /// <summary>
+    /// The part's settings files in the user's application data folder, under the product and
+    /// sub-product folders that ConfigAppDomain.InitAppDomain sets, and reading and writing them as
+    /// XML. (023's ApplicationData has the same members but reads its own product keys.)
+    /// </summary>
+    public class ApplicationData
+    {
+        /// <summary>
+        /// The file's path in the product's sub-product folder, which is created; an existing file
+        /// is deleted first when asked.
+        /// </summary>
+        public static string GetFileName(string FileName, bool DeleteIfExist)
+        {
+            string product = ConfigAppDomain.GetValue("ApplicationData_Product", Properties.Resources.ApplicationData_Product);
+            string subProduct = ConfigAppDomain.GetValue("ApplicationData_SubProduct", Properties.Resources.ApplicationData_SubProduct);
+            return GetFileName(Path.Combine(product, subProduct), Serializer.PrepareFileName(FileName), DeleteIfExist);
+        }
+
+        /// <summary>
+        /// The same in the product's folder, which all its tools share.
+        /// </summary>
+        public static string GetFileNameInToolsFolder(string FileName, bool DeleteIfExist)
+        {
+            return GetFileName(ConfigAppDomain.GetValue("ApplicationData_Product", Properties.Resources.ApplicationData_Product), FileName, DeleteIfExist);
+        }
+
+        public static string GetFilePath(string sFileName)
+        {
+            return GetFileName(sFileName, false);
+        }
+
+        public static void SerializeXmlWithPath(Object oSerializationObject, string fullPath)
+        {
+            Serializer.SerializeXml(oSerializationObject, fullPath);
+        }
+
+        /// <summary>
+        /// Null when there is no such file.
+        /// </summary>
+        public static object DeserializeXmlFromPath(Type oSerializationClass, string fullPath)
+        {
+            return File.Exists(fullPath) ? Serializer.DeserializeXml(oSerializationClass, fullPath) : null;
+        }
+
+        private static string GetFileName(string folder, string fileName, bool deleteIfExist)
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), folder, fileName);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            if (deleteIfExist && File.Exists(path))
+                InputOutputUtilities.DeleteFile(path);
+            return path;
+        }
+    }
+}
