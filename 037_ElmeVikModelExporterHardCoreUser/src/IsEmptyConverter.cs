@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface
+namespace RaldaLia.ModelExporter.HardCore.UserInterface
 {
     /// <summary>
     /// Hides an element when a bound integer, such as a count, is zero.

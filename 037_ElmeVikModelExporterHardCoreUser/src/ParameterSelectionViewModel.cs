@@ -6,11 +6,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
-using ElmeVik.ModelExporter.HardCore.Interfaces;
-using ElmeVik.ModelExporter.HardCore.Models;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Models;
 using Newtonsoft.Json;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface
+namespace RaldaLia.ModelExporter.HardCore.UserInterface
 {
     /// <summary>
     /// View model for choosing and ordering export columns and for keeping named column presets

@@ -1,8 +1,8 @@
-using ElmeVik.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 using System;
 using System.Collections.ObjectModel;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface
+namespace RaldaLia.ModelExporter.HardCore.UserInterface
 {
     /// <summary>
     /// Stores a named set of categories and parameters; Id identifies the set.

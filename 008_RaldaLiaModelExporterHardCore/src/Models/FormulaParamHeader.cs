@@ -24,7 +24,7 @@ namespace RaldaLia.ModelExporter.HardCore.Models
             // Syntax errors are rejected here. The exception's parameter name is the formula text.
             if (this._ex.HasErrors())
             {
-                throw new ArgumentException(this._ex.Error, Formula);
+                throw new ArgumentException(this._ex.Error.Message, Formula);
             }
             this._paramName = ParamName;
             // The random part keeps UniqueId distinct even for two formulas with the same name.
@@ -44,7 +44,8 @@ namespace RaldaLia.ModelExporter.HardCore.Models
             {
                 try
                 {
-                    _ex.Parameters = BuildParameters(_headers, elementGuid, _formula);
+                    _ex.Parameters.Clear();
+                    foreach (var p in BuildParameters(_headers, elementGuid, _formula)) _ex.Parameters[p.Key] = p.Value;
                     return new FormulaParamModel(_ex);
                 }
                 catch (Exception e)

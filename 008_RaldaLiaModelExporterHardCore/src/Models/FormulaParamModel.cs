@@ -38,7 +38,7 @@ namespace RaldaLia.ModelExporter.HardCore.Models
                         return tmp;
                     }
                 }
-                catch (EvaluationException e)
+                catch (NCalc.Exceptions.NCalcEvaluationException e)
                 {
                     return e.Message;
                 }

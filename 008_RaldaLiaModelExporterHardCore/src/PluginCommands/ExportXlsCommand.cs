@@ -6,7 +6,8 @@ using System.Windows.Input;
 using RaldaLia.ModelExporter.HardCore.Interfaces;
 using RaldaLia.ModelExporter.HardCore.UserInterface;
 using RaldaLia.ModelExporter.HardCore.UserInterface.Views;
-using Microsoft.Office.Interop.Excel;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 using Forms = System.Windows.Forms;
 
 namespace RaldaLia.ModelExporter.HardCore.PluginCommands
@@ -54,117 +55,116 @@ namespace RaldaLia.ModelExporter.HardCore.PluginCommands
             var progressmodel = new ProgressViewModel(cs);
             var view = new ProgressView();
             view.DataContext = progressmodel;
-            var uidispatcher = view.Dispatcher;
             view.Show();
-            uidispatcher.Invoke(()=> view.MessageLabel.Content = "Initializing Excel");
-            var excelApp = new Microsoft.Office.Interop.Excel.ApplicationClass();
+            Export(dialog.FileName, progressmodel, cs.Token);
+            // The file is opened with its shell handler only if it exists on disk.
+            if(System.IO.File.Exists(dialog.FileName))System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(dialog.FileName) { UseShellExecute = true });
+        }
+
+        /// <summary>
+        /// Writes the workbook to fileName (the legacy binary .xls format), reporting to progress;
+        /// a tag that fails is told of and skipped, a cancel leaves no file.
+        /// </summary>
+        public void Export(string fileName, ProgressViewModel progress, CancellationToken cs)
+        {
+            progress.Message = "Initializing Excel";
             try
             {
-                // Excel stays hidden and ignores user input while cells are written.
-                excelApp.Interactive = false;
-                excelApp.Visible = false;
-                if (excelApp == null)
-                {
-                    System.Windows.MessageBox.Show(Pelvodor.Mui.Localization.GetString(
-                        "messageExcelIsNotProperlyInstalled", 
-                        "Excel is not properly installed!!"));
-                    return;
-                }
-                var workbook = excelApp.Workbooks.Add();
-                uidispatcher.Invoke(()=> view.MessageLabel.Content = $"Export started...");
-                // Each new sheet is inserted before sheet 1. Visiting titles in reverse order
+                var workbook = new HSSFWorkbook();
+                progress.Message = $"Export started...";
+                // Each new sheet is moved before sheet 1. Visiting titles in reverse order
                 // therefore leaves the sheets in ascending title order, e.g. C, B, A inserted
                 // gives A, B, C.
                 foreach (var infotag in _infotags.Coll.OrderBy(x=>x.Title.Trim()).Reverse())
                 {
                     try
                     {
-                        var nextAvailablesheet = workbook.Worksheets;
-                        // The new sheet goes in front of the current first sheet.
-                        var worksheet = (Worksheet) nextAvailablesheet.Add(nextAvailablesheet[1], Type.Missing, Type.Missing, Type.Missing);
-
-                        if (!string.IsNullOrWhiteSpace(infotag.Title))
-                        {
-                            // Excel rejects these characters in sheet names, so each one becomes
-                            // '-'. Blank titles keep the default sheet name.
-                            worksheet.Name = infotag.Title
+                        // Excel rejects these characters in sheet names, so each one becomes
+                        // '-'. Blank titles keep the default sheet name.
+                        var worksheet = string.IsNullOrWhiteSpace(infotag.Title) ? workbook.CreateSheet() : workbook.CreateSheet(infotag.Title
                                                     .Replace('\\', '-')
                                                     .Replace('/', '-')
                                                     .Replace('?', '-')
                                                     .Replace('*', '-')
                                                     .Replace(':', '-')
                                                     .Replace('[', '-')
-                                                    .Replace(']', '-');
-                        }
-                        uidispatcher.Invoke(()=> view.MessageLabel.Content = $"Exporting Infotag: {infotag.Title}");
+                                                    .Replace(']', '-'));
+                        // The new sheet goes in front of the current first sheet.
+                        workbook.SetSheetOrder(worksheet.SheetName, 0);
+                        progress.Message = $"Exporting Infotag: {infotag.Title}";
 
+                        // Row 0 holds the headers, so data starts at row 1.
+                        var headerRow = worksheet.CreateRow(0);
                         for (var j = 0; j < infotag.Columns.Length; j++)
                         {
-                            // Excel cells are 1-based. Row 1 holds the headers, so data starts at
-                            // row 2.
-                            worksheet.Cells[1, j + 1] = infotag.Columns[j].Name;
+                            headerRow.CreateCell(j).SetCellValue(infotag.Columns[j].Name);
                         }
 
                         for (var row = 0; row < _table.Elements.Coll.Length; row++)
                         {
+                            var cells = worksheet.CreateRow(row + 1);
                             for (var col = 0; col < infotag.Columns.Length; col++)
                             {
                                 if (cs.IsCancellationRequested) throw new OperationCanceledException();
                                 var colId = infotag.Columns[col].UniqueId;
                                 var element = _table.Elements.Coll[row];
-                                // Element index 0 goes to row 2, under the header row.
-                                worksheet.Cells[row+2,col+1] = element[colId].Value;
+                                // Element index 0 goes under the header row.
+                                SetCell(cells.CreateCell(col), element[colId].Value);
                             }
 
-                            var row1 = row;// to fix some clouser variable colision in next statement
                             // This is the percent of rows done for the current tag. With 200
                             // elements, row 50 gives 50 * 0.5 = 25.
-                            uidispatcher.Invoke(()=> view.ProgressBar.Value = row1 * (100.00D/_table.Elements.Coll.Length));
+                            progress.Progress = (int)(row * (100.00D/_table.Elements.Coll.Length));
                         }
+                    }
+                    catch (OperationCanceledException)
+                    {
+                        throw;
                     }
                     catch (Exception e)
                     {
-                        System.Windows.MessageBox.Show(string.Format(Pelvodor.Mui.Localization.GetString("messageFailedToExportItem", "Failed to export {0}"), infotag.Title));
+                        Tell(string.Format(Tallenex.Mui.Localization.GetString("messageFailedToExportItem", "Failed to export {0}"), infotag.Title));
                         System.Diagnostics.Trace.WriteLine(e.Message);
                         System.Diagnostics.Trace.WriteLine(e.StackTrace);
                         System.Console.WriteLine(e.Message);
                         System.Console.WriteLine(e.StackTrace);
                     }
                 }
-                uidispatcher.Invoke(()=> view.MessageLabel.Content = $"Export compleated");
-                // xlWorkbookNormal is the legacy binary workbook format, which matches the .xls
-                // default extension set on the dialog.
-                workbook.SaveAs(dialog.FileName,
-                                XlFileFormat.xlWorkbookNormal,
-                                Type.Missing, 
-                                Type.Missing, 
-                                Type.Missing,
-                                Type.Missing,
-                                XlSaveAsAccessMode.xlExclusive,
-                                Type.Missing,
-                                Type.Missing,
-                                Type.Missing,
-                                Type.Missing,
-                                Type.Missing);
-                
-                workbook.Close(true,Type.Missing,Type.Missing);
+                progress.Message = $"Export compleated";
+                using (var file = System.IO.File.Create(fileName))
+                {
+                    workbook.Write(file);
+                }
             }
             catch (OperationCanceledException)
             {
-                System.Windows.MessageBox.Show(string.Format(Pelvodor.Mui.Localization.GetString("messageExportCanceledByUser", "Export canceled by User")));
+                Tell(string.Format(Tallenex.Mui.Localization.GetString("messageExportCanceledByUser", "Export canceled by User")));
             }
             catch (Exception e)
             {
-                System.Windows.MessageBox.Show(e.Message);
-                System.Windows.MessageBox.Show(e.StackTrace);
+                Tell(e.Message);
+                Tell(e.StackTrace);
             }
-            finally
+        }
+
+        /// <summary>
+        /// Numbers become number cells and the rest text, as the values the table gives.
+        /// </summary>
+        private static void SetCell(ICell cell, object value)
+        {
+            switch (value)
             {
-                // This runs on success, cancel and error alike. Excel always quits, and the file
-                // is opened with its shell handler only if it exists on disk.
-                excelApp.Quit();
-                if(System.IO.File.Exists(dialog.FileName))System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(dialog.FileName) { UseShellExecute = true });
+                case null: break;
+                case bool b: cell.SetCellValue(b); break;
+                case double _: case float _: case int _: case long _: case decimal _: cell.SetCellValue(Convert.ToDouble(value)); break;
+                default: cell.SetCellValue(value.ToString()); break;
             }
+        }
+
+        // Kept apart so that the export itself uses no window type.
+        private static void Tell(string text)
+        {
+            System.Windows.MessageBox.Show(text);
         }
     }
 }

@@ -1,10 +1,10 @@
-using ElmeVik.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Tools
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Tools
 {
     /// <summary>
     /// Highlights rows or cells of one DataGrid and reads back the highlighted values. The Mark and

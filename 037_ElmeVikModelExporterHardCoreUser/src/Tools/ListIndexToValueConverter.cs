@@ -3,7 +3,7 @@ using System.Collections;
 using System.Globalization;
 using System.Windows.Data;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Tools
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Tools
 {
     /// <summary>
     /// Binds to list[index]: values[0] must be an IList and values[1] an int index. Any other

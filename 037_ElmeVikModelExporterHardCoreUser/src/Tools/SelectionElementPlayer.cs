@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using ElmeVik.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Tools
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Tools
 {
     /// <summary>
     /// Steps through element GUIDs on a timer, default one second per step, selecting each one and

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views
 {
     /// <summary>
     /// Interaction logic for ElementAttachements.xaml

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views
 {
     /// <summary>
     /// Interaction logic for ElementView.xaml

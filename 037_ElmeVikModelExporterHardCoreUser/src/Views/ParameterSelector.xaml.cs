@@ -1,9 +1,9 @@
-using ElmeVik.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 using System;
 using System.Linq;
 using System.Windows.Input;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views
 {
     public partial class ParameterSelector
     {

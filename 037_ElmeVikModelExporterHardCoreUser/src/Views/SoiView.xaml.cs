@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views
 {
     /// <summary>
     /// Interaction logic for SoiView.xaml

@@ -2,9 +2,9 @@ using System;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ElmeVik.ModelExporter.HardCore.Interfaces;
+using RaldaLia.ModelExporter.HardCore.Interfaces;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views.InfoTags
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views.InfoTags
 {
     public partial class AvalibleParams : UserControl
     {

@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views.InfoTags
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views.InfoTags
 {
     /// <summary>
     /// Interaction logic for ParameterWindow.xaml

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views.InfoTags
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views.InfoTags
 {
     /// <summary>
     /// Interaction logic for SelectedParamList.xaml

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace ElmeVik.ModelExporter.HardCore.UserInterface.Views.SOI
+namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views.SOI
 {
     /// <summary>
     /// Interaction logic for CurrentSet.xaml

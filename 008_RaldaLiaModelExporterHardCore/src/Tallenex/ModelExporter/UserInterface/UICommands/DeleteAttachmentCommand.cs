@@ -22,9 +22,9 @@ namespace Tallenex.ModelExporter.UserInterface.UICommands
 
 		public bool CanExecute(object parameter)
 		{
-			// Queries the service on every call, using the parameter's text as the element ID; the
-			// command is enabled only while that element has at least one attachment.
-			if (_con.GetElementAttachments(parameter.ToString()).Any())
+			// Queries the service on every call; the command is enabled only while the element has
+			// at least one attachment.
+			if (_con.GetElementAttachments(_guid).Any())
 				return true;
 			return false;
 		}

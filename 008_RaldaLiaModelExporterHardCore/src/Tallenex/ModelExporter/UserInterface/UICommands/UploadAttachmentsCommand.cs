@@ -47,11 +47,11 @@ namespace Tallenex.ModelExporter.UserInterface.UICommands
                 _api.GetElementAttachments(parameter as string).ToList().ForEach(x =>
                 _attachmentDtos.Add(x));
             }
-            catch (ServiceStack.Host.HttpException)
+            catch (System.Net.WebException)
 			{
-				// Only ServiceStack HTTP errors are reported here; other exceptions propagate.
-				MessageBox.Show(RaldaLia.Pelvodor.Mui.Localization.GetString("messageUplaodFailedPleaseTryAgain", "Upload faied, please try again"), 
-					RaldaLia.Pelvodor.Mui.Localization.GetString("labelCloudError", "Cloud error"),
+				// Only HTTP errors of the cloud are reported here; other exceptions propagate.
+				MessageBox.Show(Tallenex.Mui.Localization.GetString("messageUplaodFailedPleaseTryAgain", "Upload faied, please try again"), 
+					Tallenex.Mui.Localization.GetString("labelCloudError", "Cloud error"),
 					MessageBoxButtons.OK,
 					MessageBoxIcon.Error);
 			}
