@@ -1,3 +1,4 @@
+using Autodesk.Revit.DB;
 namespace Tallenex.Revit.LE.Extentions.Common
 {
     public class EnergyParametersConstants
@@ -16,6 +17,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
 
         private static string internalTemperatureWinter = "Teta_i_w";
         public static string Teta_it_ParameterName = "θit";
+        public static BuiltInParameter Teta_itBuiltInParameter = BuiltInParameter.ZONE_HEATING_SET_POINT;
         private string _buildingType = string.Empty;
 
         /// <summary>

@@ -1,5 +1,4 @@
 using Tallenex.Revit.LE.Extentions.Common.Controls;
-using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using System;
 using System.ComponentModel;
 using System.Data;

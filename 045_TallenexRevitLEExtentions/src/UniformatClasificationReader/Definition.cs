@@ -1,4 +1,3 @@
-using Tallenex.Revit.LE.Extentions.Entities.Blackbox;
 
 namespace Tallenex.Revit.LE.Extentions.UniformatClasificationReader {
     /// <summary>

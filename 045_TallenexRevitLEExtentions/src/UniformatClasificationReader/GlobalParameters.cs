@@ -1,18 +1,8 @@
 using System.Text;
 using Tallenex.Mui;
-using Tallenex.Revit.LE.Extentions.UniformatClasification.Models;
-using Tallenex.Revit.LE.Extentions.Services;
 using Autodesk.Revit.DB;
 using System.Windows.Forms;
-using System.Windows;
 using Tallenex.Revit.LE.Extentions;
-using Tallenex.Revit.LE.Extentions.UniformatClasificationReader.Helpers;
-using Tallenex.Revit.LE.Extentions.Models;
-using Tallenex.Revit.LE.Extentions.Utilities.ProjectNavigator;
-using Tallenex.Revit.LE.Extentions.UniformatClasification.Model;
-using Tallenex.Revit.LE.Extentions.UniformatClasificationReader.Model;
-using Tallenex.Revit.LE.Extentions.Common.Models;
-using Tallenex.Revit.LE.Extentions.ObjectExtensions;
 
 namespace Tallenex.Revit.LE.Extentions.UniformatClasificationReader
 {

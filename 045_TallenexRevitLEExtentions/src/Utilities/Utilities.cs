@@ -14,6 +14,14 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         /// Volver a generar el documento
         /// </summary>
         /// <param name="document"></param>
+        /// <summary>
+        /// The name the document shows for the category.
+        /// </summary>
+        public static string GetLabelFor(Document document, BuiltInCategory category)
+        {
+            return Category.GetCategory(document, category)?.Name ?? category.ToString();
+        }
+
         public static void RegenerateDocument(Document document)
         {
             try

@@ -37,6 +37,22 @@ namespace Autodesk.Revit.Creation
             return instance;
         }
 
+        /// <summary>An instance of the type at the point, hosted by the element, on the level.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, DB.Structure.StructuralType structuralType)
+        {
+            FamilyInstance instance = NewFamilyInstance(location, symbol, level, structuralType);
+            instance.Host = host;
+            return instance;
+        }
+
+        /// <summary>An instance of the type at the point, hosted by the element.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, DB.Structure.StructuralType structuralType)
+        {
+            FamilyInstance instance = NewFamilyInstance(location, symbol, structuralType);
+            instance.Host = host;
+            return instance;
+        }
+
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, DB.Structure.StructuralType structuralType)
         {
             FamilyInstance instance = NewFamilyInstance(location, symbol, (View)null);
@@ -47,6 +63,12 @@ namespace Autodesk.Revit.Creation
         /// <summary>A reference plane through the two ends, cut along the vector.</summary>
         public ReferencePlane NewReferencePlane(XYZ bubbleEnd, XYZ freeEnd, XYZ cutVec, View pView)
             => new ReferencePlane(document, "Reference Plane", Plane.CreateByOriginAndBasis(bubbleEnd, freeEnd - bubbleEnd, cutVec));
+
+        /// <summary>Older API: a pipe or duct of the type between the points, on no level.</summary>
+        public DB.Plumbing.Pipe NewPipe(XYZ startPoint, XYZ endPoint, DB.Plumbing.PipeType pipeType)
+            => DB.Plumbing.Pipe.Create(document, ElementId.InvalidElementId, pipeType.Id, ElementId.InvalidElementId, startPoint, endPoint);
+        public DB.Mechanical.Duct NewDuct(XYZ startPoint, XYZ endPoint, DB.Mechanical.DuctType ductType)
+            => DB.Mechanical.Duct.Create(document, ElementId.InvalidElementId, ductType.Id, ElementId.InvalidElementId, startPoint, endPoint);
 
         /// <summary>Fittings join connectors, which elements here do not have: none is made.</summary>
         public FamilyInstance NewElbowFitting(Connector connector1, Connector connector2) => null;

@@ -47,6 +47,12 @@ namespace Autodesk.Revit.DB
         private readonly Units units = new Units();
         public Units GetUnits() => units;
 
+        /// <summary>Whether a transaction is open on it.</summary>
+        public bool IsModifiable => undo != null;
+
+        /// <summary>Older API: the document's units.</summary>
+        public Units ProjectUnit => units;
+
         /// <summary>The first room whose box holds the point.</summary>
         public Architecture.Room GetRoomAtPoint(XYZ point) => Elements.OfType<Architecture.Room>().FirstOrDefault(r => r.get_BoundingBox(null)?.Contains(point) == true);
 

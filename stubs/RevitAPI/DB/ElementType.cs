@@ -7,6 +7,9 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: makes the type inside the document, in the category.</summary>
         public ElementType(Document document, string name, BuiltInCategory category) : base(document, name, category) { }
 
+        /// <summary>Its preview picture; pictures are the host's to draw, so it is blank here.</summary>
+        public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) => new System.Drawing.Bitmap(size.Width, size.Height);
+
         /// <summary>The family's name for a family's type, else the category's.</summary>
         public string FamilyName => (this as FamilySymbol)?.Family.Name ?? Category?.Name;
 

@@ -27,8 +27,8 @@ namespace Autodesk.Revit.DB
         public Structure.StructuralType StructuralType { get; set; }
         public Structure.StructuralInstanceUsage StructuralUsage { get; set; }
 
-        /// <summary>Families here have no building-services side.</summary>
-        public MEPModel MEPModel => null;
+        /// <summary>Stand-in only: settable, the building-services side (none unless given).</summary>
+        public MEPModel MEPModel { get; set; }
 
         /// <summary>The placement's Y and X axes.</summary>
         public XYZ FacingOrientation => FacingFlipped ? GetTransform().BasisY.Negate() : GetTransform().BasisY;

@@ -22,5 +22,8 @@ namespace Autodesk.Revit.DB
         public DisplayUnitType DisplayUnits =>
             unitTypeId == UnitTypeId.Millimeters ? DisplayUnitType.DUT_MILLIMETERS : unitTypeId == UnitTypeId.Meters ? DisplayUnitType.DUT_METERS
             : unitTypeId == UnitTypeId.Feet ? DisplayUnitType.DUT_DECIMAL_FEET : DisplayUnitType.DUT_GENERAL;
+
+        /// <summary>Older API: the display unit.</summary>
+        public DisplayUnitType Units => DisplayUnits;
     }
 }

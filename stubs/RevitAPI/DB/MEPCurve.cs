@@ -11,5 +11,12 @@ namespace Autodesk.Revit.DB
         public ConnectorManager ConnectorManager { get; } = new ConnectorManager();
         public MEPSystem MEPSystem => null;
         public double Diameter => LookupParameter("Diameter")?.AsDouble() ?? 0;
+
+        /// <summary>The level it is placed on.</summary>
+        public Level ReferenceLevel
+        {
+            get { return Document.GetElement(LevelId) as Level; }
+            set { LevelId = value.Id; }
+        }
     }
 }

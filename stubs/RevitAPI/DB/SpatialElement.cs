@@ -11,6 +11,10 @@ namespace Autodesk.Revit.DB
 
         public Level Level => Document.GetElement(LevelId) as Level;
 
+        /// <summary>Its number and area, as its parameters hold them (empty and 0 when it has none).</summary>
+        public string Number => get_Parameter(BuiltInParameter.ROOM_NUMBER)?.AsString() ?? "";
+        public double Area => get_Parameter(BuiltInParameter.ROOM_AREA)?.AsDouble() ?? 0;
+
         /// <summary>Its boundary; boundaries are not computed here, so there are none.</summary>
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options) => new List<IList<BoundarySegment>>();
 

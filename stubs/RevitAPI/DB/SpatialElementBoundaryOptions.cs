@@ -3,5 +3,6 @@ namespace Autodesk.Revit.DB
 {
     public class SpatialElementBoundaryOptions
     {
+        public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; }
     }
 }

@@ -23,6 +23,8 @@ namespace Autodesk.Revit.DB
             return status = TransactionStatus.Started;
         }
 
+        public TransactionStatus Start(string name) => Start();
+
         public TransactionStatus Commit()
         {
             document.undo = null;

@@ -21,23 +21,9 @@ using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
-using Tallenex.Revit.LE.Extentions.Common.PropertiesDialogBoxes;
-using Tallenex.Revit.LE.Extentions.Definitions;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
-using Tallenex.Revit.LE.Extentions.Common.HelperClass;
-using Tallenex.Revit.LE.Extentions.Resources.CommonML;
-using Tallenex.Revit.LE.Extentions.Common.CommonMLResources;
 using Tallenex.Revit.LE.Extentions.Common.StorageClasses;
-using Tallenex.Revit.LE.Extentions.Common.Serializations.LocationModelProperties;
-using Tallenex.Revit.LE.Extentions.Common.Controls.RoomData;
-using Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.HellperClasses;
-using Tallenex.Revit.LE.Extentions.Common.Serializations.DimOverrides;
 using Tallenex.Revit.LE.Extentions.Resources.ML;
-using Tallenex.Revit.LE.Extentions.Common.PropertiesDialogBoxes.EditView;
-using Tallenex.Revit.LE.Extentions.Common.Serializations.DSTableRows;
-using Tallenex.Revit.LE.Extentions.Common.Controls.DesionConventioner;
-using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
-using Tallenex.Revit.LE.Extentions.Common.Serializations.FormConfigurator;
 
 namespace Tallenex.Revit.LE.Extentions.Calculate.Areas
 {

@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Interfaces;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB.Architecture;
 

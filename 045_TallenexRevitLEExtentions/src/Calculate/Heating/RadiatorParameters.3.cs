@@ -5,7 +5,6 @@ using System.Windows.Media.Media3D;
 using Tallenex.Gui.Forms;
 using Tallenex.Revit.LE.Extentions.Calculate;
 using Tallenex.Revit.LE.Extentions.Common;
-using Tallenex.Revit.LE.Extentions.Extentions;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
@@ -13,7 +12,6 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using Plane = Autodesk.Revit.DB.Plane;
-using Point = Autodesk.Revit.DB.Point;
 using Transaction = Autodesk.Revit.DB.Transaction;
  
 namespace Tallenex.Revit.LE.Extentions.Calculate.Heating

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
-using Tallenex.Revit.LE.Extentions.UI;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Tallenex.Gui.Forms;

@@ -145,9 +145,10 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
                                 // Load and temperature are taken from the first opening of the
                                 // room for every counted heater, so all of them are recalculated
                                 // at the same room temperature.
-                                GetData_LoadAndTemperature(roomsByNumber, roomsByNumber2[0].elementInfo, out roomLoad, out temperaturaBalans);
+                                GetData_LoadAndTemperature(roomsByNumber, roomsByNumber2[0].elementInfo, ref roomLoad, ref temperaturaBalans);
 
-                                FindRecalculatedPower(familyInstance.Symbol, out familySymbol_inside_type, temperaturaBalans, powerOfElement, out double? result, out power);
+                                double? result = null;
+                                FindRecalculatedPower(familyInstance.Symbol, ref familySymbol_inside_type, temperaturaBalans, powerOfElement, ref result, ref power);
 
                                 if (result.HasValue)
                                 {
@@ -201,7 +202,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 
                             FamilyInstance fi = tuple.element as FamilyInstance;
 
-                            InsertBeam.Util.GetWidthAndHeight(fi, out width, out height);
+                            InsertBeam.Util.GetWidthAndHeight(fi, ref width, ref height);
 
                             total_width = total_width + width;
 
@@ -235,7 +236,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 
                             // Each opening reads load and temperature through its own element
                             // info, which can differ from the room-level values read above.
-                            GetData_LoadAndTemperature(roomsByNumber, tuple.elementInfo, out room_Load, out tempOfRoom);
+                            GetData_LoadAndTemperature(roomsByNumber, tuple.elementInfo, ref room_Load, ref tempOfRoom);
 
                             if (room_Load.HasValue)
                             {
@@ -309,7 +310,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 
                                 FamilyInstance fi = tuple.elementInfo.Element as FamilyInstance;
 
-                                InsertBeam.Util.GetWidthAndHeight(fi, out widtOfParent, out height);
+                                InsertBeam.Util.GetWidthAndHeight(fi, ref widtOfParent, ref height);
 
                                 double minValue = widtOfParent * (MinimalRadiatorWidthPercent);
 
@@ -331,7 +332,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
                                 // value.
                                 foreach (var item in resultradiatorSymbolInfos)
                                 {
-                                    if (FindRecalculatedPower(item.symbol, out newFamilySymbol, tempOfRoom, power_finish, out result, out resultWidth))
+                                    if (FindRecalculatedPower(item.symbol, ref newFamilySymbol, tempOfRoom, power_finish, ref result, ref resultWidth))
                                     {
                                         break;
                                     }
@@ -341,7 +342,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
                             {
                                 foreach (var item in radiatorSymbolInfos)
                                 {
-                                    if (FindRecalculatedPower(item.symbol, out newFamilySymbol, tempOfRoom, power_finish, out result, out resultWidth))
+                                    if (FindRecalculatedPower(item.symbol, ref newFamilySymbol, tempOfRoom, power_finish, ref result, ref resultWidth))
                                     {
                                         break;
                                     }

@@ -313,7 +313,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
             if (IsValueTheSame("Temperature-Values") &&
                 IsValueTheSame("n"))
             {
-                double zoneTempValue = UnitUtilities.MyUnit.CovertFromAPI(DisplayUnitType.DUT_CELSIUS, zoneTemp);
+                double zoneTempValue = MyUnit.CovertFromAPI(DisplayUnitType.DUT_CELSIUS, zoneTemp);
 
                 double factorTC = Math.Pow((GetTs() - GetTr()) / Math.Log((GetTs() - zoneTempValue) / (GetTr() - zoneTempValue)) / (double)GetValue("Factor FSL"), (double)GetValue("n"));
 
@@ -334,10 +334,10 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
             {
                 double flow = 0;
 
-                double powerFinalValue = UnitUtilities.MyUnit.CovertFromAPI(DisplayUnitType.DUT_WATTS, powerFinal);
+                double powerFinalValue = MyUnit.CovertFromAPI(DisplayUnitType.DUT_WATTS, powerFinal);
                 double m3h = powerFinalValue / (1.163 * (GetTs() - GetTr())) / 3600;
 
-                flow = UnitUtilities.MyUnit.CovertToAPI(m3h, DisplayUnitType.DUT_LITERS_PER_SECOND);
+                flow = MyUnit.CovertToAPI(m3h, DisplayUnitType.DUT_LITERS_PER_SECOND);
 
                 return flow;
             }

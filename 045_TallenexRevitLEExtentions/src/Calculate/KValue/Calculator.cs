@@ -111,7 +111,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.KValue
                 if (parDensity != null && parDensity.StorageType == StorageType.Double && parDensity.HasValue)
                 {
                     dim_l = parDensity.AsDouble();
-                    dim_l = UnitUtilities.MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, dim_l);
+                    dim_l = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, dim_l);
                     // Density in kg/m³ divided by 0.01 is multiplied by 100. Example: 1800 becomes
                     // 180000.
                     dim_l = dim_l / 0.01;
@@ -177,7 +177,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.KValue
                 if (parDensity != null && parDensity.StorageType == StorageType.Double && parDensity.HasValue)
                 {
                     dim_l = parDensity.AsDouble();
-                    dim_l = UnitUtilities.MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, dim_l);
+                    dim_l = MyUnit.CovertFromAPI(DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER, dim_l);
                     dim_l = dim_l / 0.01;
                 }
                 if (parCsph != null && parCsph.StorageType == StorageType.Double && parCsph.HasValue)

@@ -55,7 +55,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                 // resolved in, the documents of linked models.
                 var links=linkElementCollector.OfCategory(BuiltInCategory.OST_RvtLinks).OfClass(typeof(Instance)).ToElements();
 
-                projectInfoPersistence.LinkedDocumentInformationData = DocumentManager.GetLinkedDocumentsInformation(document, DocumentManager.GetLinkedDocumentsFromLinkElements(links, document));
+                projectInfoPersistence.LinkedDocumentInformationData = DocumentManager.GetLinkedDocumentsInformation(document, DocumentManager.GetLinkedDocumentsFromLinkElements(links.ToList(), document));
 
 
                 return projectInfoPersistence;
@@ -86,7 +86,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                 // A full load happens only when the field on project information holds non-blank
                 // text, so projects with no stored openings return null without any link
                 // collection.
-                if (schema != null && !string.IsNullOrWhiteSpace(Common.Persistence.MySchema.GetEntityValueString(schema, document.ProjectInformation, GroupProjectInfoPersistence_FieldName)))
+                if (schema != null && !string.IsNullOrWhiteSpace(Common.MySchema.GetEntityValueString(schema, document.ProjectInformation, GroupProjectInfoPersistence_FieldName)))
                 {
                     return Init(document, false);
                 }

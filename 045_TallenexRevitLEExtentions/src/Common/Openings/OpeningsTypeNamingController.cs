@@ -1,4 +1,3 @@
-using Tallenex.Revit.LE.Extentions.Forms;
 using Autodesk.Revit.DB;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Openings

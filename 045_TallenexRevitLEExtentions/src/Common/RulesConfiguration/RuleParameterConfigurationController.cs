@@ -4,9 +4,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using System.IO;
 using System.Data;
-using System.Web.Security;
-using System.Web.SessionState;
-using System.Web;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
 using Tallenex.Revit.LE.Extentions.Utilities;
 

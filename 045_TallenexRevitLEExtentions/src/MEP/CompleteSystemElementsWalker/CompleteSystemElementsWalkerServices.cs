@@ -5,6 +5,7 @@ using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 using System.ServiceModel;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker;
 using Parameter = Autodesk.Revit.DB.Parameter;
 
 namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Structural;
 
 namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
 {

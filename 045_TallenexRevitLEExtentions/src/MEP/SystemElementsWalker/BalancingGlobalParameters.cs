@@ -2,7 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.DB.Electrical;
 using Tallenex.Mui;
 using Tallenex.Gui;
 
@@ -16,6 +15,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
     {
         public static string PressureDropB_ParameterName = "Pressure Drop B";
         public static string Balanced_ParameterName = "Balanced";
+        public static int Balanced_ParameterTrue = 1;
         public static string CenterRadius_ParameterName = "Center Radius";
         public static string NominalDiameter_ParameterName = "Nominal Diameter";
         public static string PressureDrop_ParameterName = "Pressure Drop";

@@ -13,7 +13,6 @@ using Tallenex.Mui;
 using Tallenex.Gui;
 using Tallenex.Revit.LE.Extentions.MEP;
 using Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker;
-using Tallenex.Revit.LE.Extentions.ProductsTerminal.HeaterElementWalker;
 using Tallenex.Revit.LE.Extentions.Common.SelectionFilter;
 using Tallenex.Gui.Forms;
 using ElementCategoryFilter = Tallenex.Revit.LE.Extentions.Common.SelectionFilter.ElementCategoryFilter;

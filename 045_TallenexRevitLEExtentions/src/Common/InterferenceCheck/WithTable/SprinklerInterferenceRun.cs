@@ -1,4 +1,5 @@
 using System;
+using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRun;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.ApplicationServices;

@@ -1,4 +1,5 @@
 using System;
+using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckUtilitiesSelectionMethods;
 using System.Collections.Generic;
 using System.Linq;
 using Tallenex.Revit.LE.Extentions.Common;

@@ -6,7 +6,6 @@ using System.Windows;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.Common.Openings.Serialization;
-using Tallenex.Revit.LE.Extentions.QuantityTakeOff;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Openings.Serialization
 {
