@@ -13,6 +13,11 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.Calculate.Heating;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Forms;
+using Tallenex.Revit.LE.Extentions.Common.Openings;
+using Tallenex.Revit.LE.Extentions.IFC;
+using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRun;
 using Tallenex.Revit.LE.Extentions.Calculate.KValue;
 using Tallenex.Revit.LE.Extentions.Export;
 using Tallenex.Revit.LE.Extentions.KeyNotes;
@@ -109,6 +114,22 @@ namespace Tallenex.Extentions.Step4.Tests
             Assert.Equal(0.88 * 1800 / 0.01 * 0.1, external, 6);
             Assert.Equal(0.88 * 2400 / 0.01 * 0.1, internalSide, 6);
             Assert.Contains("ke = (", wallType.LookupParameter("Type Comments").AsString());
+        }
+
+        [Fact]
+        public void ThinWallsAreSearchedToHalfTheirWidthAndJobsMeasureInTheirUnits()
+        {
+            Material concrete = new Material(Doc, "Concrete");
+            new Parameter(concrete, "Csph", 0.88);
+            new Parameter(concrete, "Density", Api(2400, DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER), null, BuiltInParameter.PHY_MATERIAL_PARAM_MATERIAL_DENSITY, Guid.Empty, false);
+            WallType thin = new WallType(Doc, "Concrete 160");
+            thin.SetCompoundStructure(new CompoundStructure(new[] { new CompoundStructureLayer { Width = Api(0.16, DisplayUnitType.DUT_METERS), Function = MaterialFunctionAssignment.Structure, MaterialId = concrete.Id } }));
+            Assert.True(Calculator.CalculateType(thin, out double external, out double internalSide, Doc));
+            Assert.Equal((0.88 * 2400 / 0.01 * 0.08, 0.88 * 2400 / 0.01 * 0.08), (Math.Round(external, 6), Math.Round(internalSide, 6)));
+            Assert.False(Calculator.CalculateType(new FamilySymbol(new Family(Doc, "Chair", BuiltInCategory.OST_Furniture), "A"), out external, out internalSide, Doc));
+
+            Job job = new Job { Unit = "100 m2" };
+            Assert.Equal((2.5, 0.0), (job.GetAmount(5, 250, 40, 1, 1), new Job { Unit = "kg" }.GetAmount(5, 250, 40, 1, 1)));
         }
 
         private static Connector Connect(Element owner, XYZ origin, FlowDirectionType direction, Connector joinTo = null)
@@ -229,6 +250,123 @@ namespace Tallenex.Extentions.Step4.Tests
                 .OrderByDescending(f => f.LastWriteTime).First(f => File.ReadAllText(f.FullName).Contains("Plan")).FullName);
             Assert.Equal(new[] { "1 Level 1 PT5H0M0S", "2 Walls PT5H0M0S", "3 Basic Wall PT5H0M0S", "4 W1 Brick PT5H0M0S", "1 Level 2 PT15H0M0S" },
                 written.Descendants(ns + "Task").Take(5).Select(t => t.Element(ns + "OutlineLevel").Value + " " + t.Element(ns + "Name").Value + " " + t.Element(ns + "Duration").Value));
+        }
+
+        /// <summary>A box of the size (feet) from the corner, as the element's only solid.</summary>
+        private static Solid Box(Element element, XYZ min, XYZ size)
+        {
+            XYZ[] corners = { min, min + new XYZ(size.X, 0, 0), min + new XYZ(size.X, size.Y, 0), min + new XYZ(0, size.Y, 0) };
+            Solid solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(Enumerable.Range(0, 4).Select(i => (Curve)Line.CreateBound(corners[i], corners[(i + 1) % 4])).ToList()) }, XYZ.BasisZ, size.Z);
+            element.SetGeometry(solid);
+            element.SetBoundingBox(new BoundingBoxXYZ { Min = min, Max = min + size });
+            return solid;
+        }
+
+        [Fact]
+        public void ClashesOfEachCheckedElementAreFoundAmongTheCandidatesOfItsSpaceLeavingOutItsHost()
+        {
+            Wall host = new Wall(Doc, "Wall");
+            Box(host, new XYZ(0, 0, 0), new XYZ(10, 1, 10));
+            FamilyInstance damper = new FamilyInstance(Doc, "Damper", BuiltInCategory.OST_DuctTerminal) { Host = host }, valve = new FamilyInstance(Doc, "Valve", BuiltInCategory.OST_PipeAccessory);
+            Box(damper, new XYZ(1, 0.5, 1), new XYZ(1, 1, 1));
+            Box(valve, new XYZ(6, 5, 1), new XYZ(1, 1, 1));
+            Element crossing = new Wall(Doc, "Wall"), touching = new Wall(Doc, "Wall"), apart = new Wall(Doc, "Wall");
+            Box(crossing, new XYZ(1.5, 1.2, 0), new XYZ(0.2, 0.2, 5));
+            Box(touching, new XYZ(7, 5, 1), new XYZ(1, 1, 1));
+            Box(apart, new XYZ(6.2, 5.2, 1.2), new XYZ(0.5, 0.5, 0.5));
+            Dictionary<int, int> spaceOf = new Dictionary<int, int> { { damper.Id.IntegerValue, 1 }, { valve.Id.IntegerValue, 2 } };
+            Dictionary<int, List<ElementId>> inSpace = new Dictionary<int, List<ElementId>>
+            {
+                { 1, new List<ElementId> { host.Id, damper.Id, crossing.Id, apart.Id } },
+                { 2, new List<ElementId> { valve.Id, touching.Id, apart.Id } },
+            };
+
+            FamilyInstnaceInterferenceRun run = new FamilyInstnaceInterferenceRun();
+            List<Element> damperClashes = null, valveClashes = null;
+            run.RunInterferenceCheckForElement(damper, ref damperClashes, spaceOf, inSpace);
+            run.RunInterferenceCheckForElement(valve, ref valveClashes, spaceOf, inSpace);
+
+            Assert.Equal(new[] { crossing.Id }, damperClashes.Select(e => e.Id));
+            Assert.Equal(new[] { apart.Id }, valveClashes.Select(e => e.Id));
+        }
+
+        [Fact]
+        public void ImportedDuctOfTheStepFileIsReplacedByANativeDuctAlongItsAxis()
+        {
+            string step = Path.Combine(Root, "Ducts.ifc");
+            File.WriteAllLines(step, new[] { "ISO-10303-21;", "HEADER;", "ENDSEC;", "DATA;", "#12=IFCDUCTSEGMENT('2hQ',#5,'Duct 400x200',$,$,#30,#40,$);", "#13= IFCCARTESIANPOINT((0.,0.,3000.));", "ENDSEC;" });
+            IfcStepData data = IfcStepData.Init(step);
+            Assert.Equal(new[] { "12 IFCDUCTSEGMENT", "13  IFCCARTESIANPOINT" }, data.Lines.Select(l => l.Number + " " + l.CommandName));
+
+            new Level(Doc, "Level 1", 0);
+            Autodesk.Revit.DB.Mechanical.DuctType round = new Autodesk.Revit.DB.Mechanical.DuctType(Doc, "Round"), rectangular = new Autodesk.Revit.DB.Mechanical.DuctType(Doc, "Rectangular");
+            new Parameter(round, "Model", IfcShapeNames.RoundDuct, null, BuiltInParameter.ALL_MODEL_MODEL, Guid.Empty, false);
+            new Parameter(rectangular, "Model", IfcShapeNames.RectangularDuct, null, BuiltInParameter.ALL_MODEL_MODEL, Guid.Empty, false);
+            FamilyInstance imported = new FamilyInstance(Doc, "Duct 400x200", BuiltInCategory.OST_DuctCurves);
+            Box(imported, new XYZ(0, 0, 9), new XYZ(12, 1.25, 0.75));
+            CommandData.Application.ActiveUIDocument.Selection.SetElementIds(new List<ElementId> { imported.Id });
+
+            List<string> asked = new List<string>();
+            using (Timer closer = new Timer { Interval = 100 })
+            {
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                    {
+                        asked.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(box));
+                        box.DialogResult = DialogResult.Yes;
+                    }
+                };
+                closer.Start();
+                Assert.Equal(Result.Succeeded, new IfcInsertElements(CommandData).InsertMepCurves(BuiltInCategory.OST_DuctCurves, "IFC"));
+            }
+
+            Autodesk.Revit.DB.Mechanical.Duct duct = new FilteredElementCollector(Doc).OfClass(typeof(Autodesk.Revit.DB.Mechanical.Duct)).Cast<Autodesk.Revit.DB.Mechanical.Duct>().Single();
+            Assert.Equal(rectangular.Id, duct.GetTypeId());
+            Curve axis = ((LocationCurve)duct.Location).Curve;
+            Assert.True(new[] { axis.GetEndPoint(0), axis.GetEndPoint(1) }.OrderBy(p => p.X).Zip(new[] { new XYZ(0, 0.625, 9.375), new XYZ(12, 0.625, 9.375) }, (a, b) => a.IsAlmostEqualTo(b)).All(x => x));
+            Assert.Equal("Delete element", asked[0]);
+            Assert.False(imported.IsValidObject);
+        }
+
+        [Fact]
+        public void OpeningIsInsertedInTheHostWallOfALinkedWindowAndNotAgainOnceItIsThere()
+        {
+            Document linked = new Document(Doc.Application, Path.Combine(Root, "Architecture.rvt"));
+            FamilyInstance window = new FamilyInstance(linked, "Window", BuiltInCategory.OST_Windows) { Location = new LocationPoint(new XYZ(5, 0, 3)) };
+            window.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(4, -0.2, 2), Max = new XYZ(6, 0.2, 4) });
+            new Parameter(window, "Width", 2.0, null, BuiltInParameter.FAMILY_WIDTH_PARAM, Guid.Empty, false);
+            new Parameter(window, "Height", 1.5, null, BuiltInParameter.FAMILY_HEIGHT_PARAM, Guid.Empty, false);
+            RevitLinkInstance link = new RevitLinkInstance(Doc, linked);
+            link.SetTransform(Transform.CreateTranslation(new XYZ(100, 50, 0)));
+
+            Level level = new Level(Doc, "Level 1", 0);
+            WallType wallType = new WallType(Doc, "Generic 300");
+            wallType.SetCompoundStructure(new CompoundStructure(new[] { new CompoundStructureLayer { Width = 1, Function = MaterialFunctionAssignment.Structure } }));
+            Wall wall = new Wall(Doc, "Wall") { LevelId = level.Id, Location = new LocationCurve(Line.CreateBound(new XYZ(100, 50, 0), new XYZ(120, 50, 0))) };
+            wall.ChangeTypeId(wallType.Id);
+            wall.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(100, 49.5, 0), Max = new XYZ(120, 50.5, 10) });
+            FamilySymbol openingType = new FamilySymbol(new Family(Doc, "Wall Opening", BuiltInCategory.OST_Windows), "Opening");
+            new Parameter(openingType, "Width", 1.0, null, BuiltInParameter.FAMILY_WIDTH_PARAM, Guid.Empty, false);
+            new Parameter(openingType, "Height", 1.0, null, BuiltInParameter.FAMILY_HEIGHT_PARAM, Guid.Empty, false);
+
+            OpeningsProjectInfoPersistence persistence = OpeningsProjectInfoPersistence.Init(Doc, true);
+            List<LinkedDocumentInformation> documents = DocumentManager.GetAllDocumentsInformation(Doc);
+            string lastSymbol = null;
+            OpeningInfo info = new OpeningInfo();
+            FamilyInstance opening = OpeningWinodwsSharedFile.InsertOpening(Doc, documents, openingType, new NewTypeNaming("Opening", "-", "1"), ref lastSymbol, persistence, window, ref info);
+
+            // A type of the window's size is made for the opening, named by the naming.
+            Assert.Equal(("Opening-1", 2.0, 1.5), (opening.Symbol.Name, opening.Symbol.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM).AsDouble(), opening.Symbol.get_Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM).AsDouble()));
+            Assert.Same(wall, opening.Host);
+            Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(105, 50, 3)));
+            Assert.Equal((window.UniqueId, link.UniqueId, wall.UniqueId), (info.formOpeningFromUID, info.linkedInstancesUID, info.openingCutsUID));
+            Assert.Equal(opening.UniqueId, OpeningsProjectInfoPersistence.Init(Doc, true).GetAllOpeningInfo().Single().openingUID);
+
+            // The host gives the opening its box; the window's place is then found taken.
+            opening.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(104, 49.5, 2.25), Max = new XYZ(106, 50.5, 3.75) });
+            Assert.Null(OpeningWinodwsSharedFile.InsertOpening(Doc, documents, openingType, new NewTypeNaming("Opening", "-", "1"), ref lastSymbol, persistence, window, ref info));
+            Assert.Single(new FilteredElementCollector(Doc).OfCategory(BuiltInCategory.OST_Windows).WhereElementIsNotElementType());
         }
     }
 }

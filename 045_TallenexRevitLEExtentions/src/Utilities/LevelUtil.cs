@@ -19,5 +19,13 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             Level level = below ? levels.LastOrDefault(l => l.Elevation <= elevation + 1e-9) : levels.FirstOrDefault(l => l.Elevation >= elevation - 1e-9);
             return level ?? (nearestIfNone ? levels.OrderBy(l => System.Math.Abs(l.Elevation - elevation)).FirstOrDefault() : null);
         }
+
+        /// <summary>
+        /// The name of the element's level, or null.
+        /// </summary>
+        public static string GetLevelName(Element element)
+        {
+            return Common.ElementInfoCS.GetLevel(element)?.Name;
+        }
     }
 }

@@ -15,11 +15,17 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
     public static class CommonOpening
     {
         /// <summary>
-        /// The window's width and height in internal units.
+        /// The window's width and height in internal units: its built-in width and height (of the
+        /// instance or its type), else the section sizes or named parameters beams give them in.
         /// </summary>
         public static void GetDimensionsApiUnits(Element window, ref double width, ref double height, Document document)
         {
-            if (window is FamilyInstance familyInstance)
+            if (HasValidBuiltinWidthAndHeigthParameters(window))
+            {
+                width = GetBuiltin(window, BuiltInParameter.FAMILY_WIDTH_PARAM);
+                height = GetBuiltin(window, BuiltInParameter.FAMILY_HEIGHT_PARAM);
+            }
+            else if (window is FamilyInstance familyInstance)
                 InsertBeam.Util.GetWidthAndHeight(familyInstance, ref width, ref height);
         }
 
