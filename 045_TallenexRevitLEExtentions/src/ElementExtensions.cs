@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
 using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 namespace Tallenex.Revit.LE.Extentions
 {
@@ -72,6 +73,90 @@ namespace Tallenex.Revit.LE.Extentions
                 }
             }
             return faces;
+        }
+
+        public static int GetParameterValueAsInteger(this Element element, BuiltInParameter parameter, int defaultValue)
+        {
+            return ElementInfoCS.GetParameterValueAsInteger(element, parameter, defaultValue);
+        }
+
+        public static Parameter GetParameter(this Element element, BuiltInParameter parameter)
+        {
+            return ElementInfoCS.GetParameter(element, parameter);
+        }
+
+        public static Element GetObjectTypeAsElement(this Element element, Document document)
+        {
+            return ElementInfoCS.GetObjectTypeAsElement(element, document);
+        }
+
+        public static ICollection<ElementId> DeleteElement(this Element element)
+        {
+            return ElementInfoCS.DeleteElement(element);
+        }
+
+        public static XYZ GetLocationPointPoint(this Element element)
+        {
+            return MyGeometry.GetLocationPointPoint(element);
+        }
+
+        /// <summary>
+        /// Moves the element (by nothing, to have the host redraw it); an assembly's view moves as
+        /// any element.
+        /// </summary>
+        public static void MoveElement(this Element element, XYZ translation, bool assemblyViews)
+        {
+            ElementTransformUtilities.MoveElement(element, translation, false);
+        }
+
+        public static bool HasSubComponents(this FamilyInstance familyInstance)
+        {
+            return SubComponentsUtilities.HasSubComponents(familyInstance);
+        }
+
+        public static List<Element> GetSubComponents(this FamilyInstance familyInstance)
+        {
+            return SubComponentsUtilities.GetSubComponents(familyInstance);
+        }
+
+        public static FamilyInstance GetSuperComponentFromElement(this FamilyInstance familyInstance)
+        {
+            return SubComponentsUtilities.GetSuperComponentFromElement(familyInstance);
+        }
+
+        public static void GetAllLowestLevelSubcomonents(this FamilyInstance superComponent, ref List<Element> result)
+        {
+            SubComponentsUtilities.GetAllLowestLevelSubcomonents(superComponent, ref result);
+        }
+
+        public static int CIntId(this BuiltInCategory category)
+        {
+            return (int)category;
+        }
+
+        public static XYZ GetBoundingBoxMidPoint(this BoundingBoxXYZ box)
+        {
+            return (box.Min + box.Max) / 2;
+        }
+
+        public static List<View> GetAllAssemblyViews(this AssemblyInstance assembly)
+        {
+            return ViewUtilities.GetAllAssemblyViews(assembly);
+        }
+
+        public static void SetViewScale(this View view, int scale)
+        {
+            ViewUtilities.SetViewScale(view, scale);
+        }
+
+        public static List<Element> GetElementsOfClass(this Document document, System.Type type)
+        {
+            return FilteredElementCollectorUtilities.GetElementsOfClass(document, type);
+        }
+
+        public static List<Element> GetElementTypesOfClass(this Document document, System.Type type)
+        {
+            return FilteredElementCollectorUtilities.GetElementTypesOfClass(document, type);
         }
     }
 }

@@ -787,7 +787,7 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
                 if (!wi.OneLayerWall)
                     Tallenex.Revit.LE.Extentions.Common.ElementInfoCS.DeleteElement(document, wi.Wall);
                 FormProgressThread.ProgressNext();
-                FormProgressThread.ProgressComment(Localization.GetString("globalCaptionDeletingWallsOf", ++j2, list.Count));
+                FormProgressThread.ProgressComment(Localization.GetString("globalCaptionDeletingWallsOf", new object[] { ++j2, list.Count }));
             }
 
             FormProgressThread.ProgressStatus(Localization.GetString("globalCaptionCreatingWalls"));
@@ -947,7 +947,7 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
                     }
 
                 FormProgressThread.ProgressNext();
-                FormProgressThread.ProgressComment(Localization.GetString("globalCaptionCreatingWallsOf", ++j3, dictNewWallInformation.Values.Count));
+                FormProgressThread.ProgressComment(Localization.GetString("globalCaptionCreatingWallsOf", new object[] { ++j3, dictNewWallInformation.Values.Count }));
             }
 
             {

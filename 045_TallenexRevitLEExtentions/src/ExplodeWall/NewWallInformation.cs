@@ -92,7 +92,7 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
         /// The matching layer is found by rebuilding each layer's type name and comparing the
         /// resulting wall type with newWallType; WallCSL stays null when nothing matches.
         /// </summary>
-        public NewWallInformation(Autodesk.Revit.DB.WallType newWallType, WallInformation originalWall, Autodesk.Revit.DB.Curve curve, Tallenex.Revit.LE.Extentions.CommandRunner commandRunner)
+        public NewWallInformation(Autodesk.Revit.DB.WallType newWallType, WallInformation originalWall, Autodesk.Revit.DB.Curve curve, CommandRunner commandRunner)
         {
 
             this.newWallType = newWallType;
@@ -120,7 +120,7 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
                             Autodesk.Revit.DB.FormatOptions mct = dp.GetFormatOptions(Autodesk.Revit.DB.UnitType.UT_Length);
                             // The name is the material name plus the width in millimetres. It must
                             // match how the type names were generated, or no layer is ever found.
-                            string csn = mt.Name + " " + UnitUtilities.MyUnit.CovertFromAPI(commandRunner.Document, Autodesk.Revit.DB.UnitType.UT_Length, csl.Width) + " mm";
+                            string csn = mt.Name + " " + Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.CovertFromAPI(commandRunner.Document, Autodesk.Revit.DB.UnitType.UT_Length, csl.Width) + " mm";
                             Autodesk.Revit.DB.WallType wt = commandRunner.GetNewWallType(csl, csn);
                             // A null type stops the search entirely, so any layers after it are
                             // never checked.
@@ -141,7 +141,7 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
             CalculateProfile(originalWall, commandRunner);
             SaveParameters( originalWall.Wall);
         }
-        public void  CalculateProfile(WallInformation originalWall, Tallenex.Revit.LE.Extentions.CommandRunner commandRunner)
+        public void  CalculateProfile(WallInformation originalWall, CommandRunner commandRunner)
         {
             // Remove all inserts from the wall temporarily
             IList<Autodesk.Revit.DB.ElementId> deleteIds = originalWall.Wall.FindInserts(true, true, true, true);
@@ -279,7 +279,7 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
         /// Returns true only when the continuous line groups collapse into exactly four segments.
         /// Arcs are dropped, and fewer than four lines always gives false.
         /// </summary>
-        private bool IsCurveArrayRectangleAndJoinSegments(ref Autodesk.Revit.DB.CurveArray posssibleCurveArray, Tallenex.Revit.LE.Extentions.CommandRunner commandRunner, out Autodesk.Revit.DB.CurveArray rectangularCurveArr)
+        private bool IsCurveArrayRectangleAndJoinSegments(ref Autodesk.Revit.DB.CurveArray posssibleCurveArray, CommandRunner commandRunner, out Autodesk.Revit.DB.CurveArray rectangularCurveArr)
         {
             rectangularCurveArr = new Autodesk.Revit.DB.CurveArray();
             if (posssibleCurveArray != null && posssibleCurveArray.Size > 2)

@@ -7,7 +7,7 @@ namespace Tallenex.Revit.LE.Extentions.Properties
     /// by ';') of the parameters a beam's width and height may be given in, tried after the
     /// built-in ones; the repo does not have the names, so the lists are empty.
     /// </summary>
-    internal static class Resources
+    internal static partial class Resources
     {
         internal static string ApplicationData_Product => "Tallenex";
 

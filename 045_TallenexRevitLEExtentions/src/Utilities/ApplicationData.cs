@@ -48,6 +48,37 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             return File.Exists(fullPath) ? Serializer.DeserializeXml(oSerializationClass, fullPath) : null;
         }
 
+        /// <summary>
+        /// Writes the object as XML to the file of the name, replacing an older one.
+        /// </summary>
+        public static void SerializeXml(Object oSerializationObject, string sFileName)
+        {
+            Serializer.SerializeXml(oSerializationObject, GetFileName(sFileName, true));
+        }
+
+        /// <summary>
+        /// The object read from the file of the name; null when there is no such file.
+        /// </summary>
+        public static object DeserializeXml(Type oSerializationClass, string sFileName)
+        {
+            return DeserializeXmlFromPath(oSerializationClass, GetFileName(sFileName, false));
+        }
+
+        /// <summary>
+        /// The same, with any error read as null.
+        /// </summary>
+        public static object DeserializeXml(Type oSerializationClass, string sFileName, bool catchExceptions)
+        {
+            try
+            {
+                return DeserializeXml(oSerializationClass, sFileName);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
         private static string GetFileName(string folder, string fileName, bool deleteIfExist)
         {
             string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), folder, fileName);

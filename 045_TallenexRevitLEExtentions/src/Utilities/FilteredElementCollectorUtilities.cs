@@ -6,7 +6,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
     /// <summary>
     /// Collectors of the elements around an element or a point, by their boxes.
     /// </summary>
-    public class FilteredElementCollectorUtilities
+    public partial class FilteredElementCollectorUtilities
     {
         /// <summary>
         /// The elements whose boxes meet the element's box (itself included); only instances when

@@ -42,6 +42,24 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             return string.Empty;
         }
 
+        public static void ShowText(string text)
+        {
+            try
+            {
+                // The progress window is hidden before the box is shown; ShowTextError does not do
+                // this.
+                Gui.Forms.Progress.Hide();
+                MessageBox.Show(text,
+                              Common.ConfigAppDomain.GetComponentDisplayName(),
+                              MessageBoxButtons.OK,
+                              MessageBoxIcon.Exclamation);
+            }
+            catch (Exception ex)
+            {
+                DebugUtilities.WriteLine(" ShowText(string text)  ", ex);
+            }
+        }
+
         /// <summary>
         /// Shows an error text in a message box captioned with the component's display name.
         /// </summary>

@@ -37,6 +37,14 @@ namespace Autodesk.Revit.Creation
             return instance;
         }
 
+        /// <summary>An instance of the type at the point, hosted by the element, on the level.</summary>
+        public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, DB.Structure.StructuralType structuralType)
+        {
+            FamilyInstance instance = NewFamilyInstance(location, symbol, level, structuralType);
+            instance.Host = host;
+            return instance;
+        }
+
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, DB.Structure.StructuralType structuralType)
         {
             FamilyInstance instance = NewFamilyInstance(location, symbol, (View)null);
@@ -55,6 +63,43 @@ namespace Autodesk.Revit.Creation
         public FamilyInstance NewTransitionFitting(Connector connector1, Connector connector2) => null;
         public FamilyInstance NewUnionFitting(Connector connector1, Connector connector2) => null;
         public FamilyInstance NewTakeoffFitting(Connector connector, MEPCurve curve) => null;
+
+        /// <summary>A dimension in the view along the line between the references (of the type given).</summary>
+        public Dimension NewDimension(View view, Line line, ReferenceArray references)
+        {
+            if (references.Size < 2)
+                throw new Exceptions.ArgumentException("A dimension needs two references.");
+            return new Dimension(document, "Dimension", references) { Curve = line, OwnerViewId = view.Id };
+        }
+
+        public Dimension NewDimension(View view, Line line, ReferenceArray references, DimensionType dimensionType)
+        {
+            Dimension dimension = NewDimension(view, line, references);
+            dimension.DimensionType = dimensionType;
+            return dimension;
+        }
+
+        /// <summary>A floor of the type over the outline on the level: its top at the level, as thick
+        /// as the type's layers; its height above the level and structural flag are parameters.</summary>
+        public Floor NewFloor(CurveArray profile, FloorType floorType, Level level, bool structural)
+        {
+            Floor floor = new Floor(document, floorType.Name) { LevelId = level?.Id ?? ElementId.InvalidElementId };
+            floor.ChangeTypeId(floorType.Id);
+            double thickness = floorType.GetCompoundStructure() == null ? 0 : System.Linq.Enumerable.Sum(floorType.GetCompoundStructure().GetLayers(), l => l.Width);
+            double top = level?.Elevation ?? 0;
+            List<XYZ> points = new List<XYZ>();
+            foreach (Curve curve in profile)
+                points.AddRange(curve.Tessellate());
+            floor.SetBoundingBox(new BoundingBoxXYZ
+            {
+                Min = new XYZ(System.Linq.Enumerable.Min(points, p => p.X), System.Linq.Enumerable.Min(points, p => p.Y), top - thickness),
+                Max = new XYZ(System.Linq.Enumerable.Max(points, p => p.X), System.Linq.Enumerable.Max(points, p => p.Y), top),
+            });
+            new Parameter(floor, "Thickness", thickness, SpecTypeId.Length, BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM, System.Guid.Empty, true);
+            new Parameter(floor, "Height Offset From Level", 0.0, SpecTypeId.Length, BuiltInParameter.FLOOR_HEIGHTABOVELEVEL_PARAM, System.Guid.Empty, false);
+            new Parameter(floor, "Structural", structural ? 1 : 0, null, BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL, System.Guid.Empty, false);
+            return floor;
+        }
 
         public Group NewGroup(ICollection<ElementId> elementIds)
         {

@@ -23,7 +23,16 @@ namespace Autodesk.Revit.DB
 
         public ICollection<ElementId> GetMemberIds() => new List<ElementId>(memberIds);
 
-        public string AssemblyTypeName => Name;
+        public string AssemblyTypeName { get { return Name; } set { Name = value; } }
+
+        /// <summary>The assembly's own coordinates; views of it look along these axes.</summary>
+        private Transform transform = Transform.Identity;
+        public Transform GetTransform() => transform;
+        public void SetTransform(Transform transform) => this.transform = transform;
+
+        /// <summary>Any category names an assembly here, if there are members to name.</summary>
+        public static bool IsValidNamingCategory(Document document, ElementId namingCategoryId, ICollection<ElementId> assemblyMemberIds)
+            => namingCategoryId != ElementId.InvalidElementId && assemblyMemberIds.Count > 0;
         public bool AllowsAssemblyViewCreation() => memberIds.Count > 0;
 
         public void AddMemberIds(ICollection<ElementId> memberIds)

@@ -3,9 +3,11 @@ namespace Autodesk.Revit.DB
 {
     public class BoundarySegment
     {
-        private BoundarySegment() { }
+        private readonly Curve curve;
 
-        public Curve GetCurve() => null;
+        internal BoundarySegment(Curve curve) { this.curve = curve; }
+
+        public Curve GetCurve() => curve;
 
         /// <summary>Older API: the segment's curve.</summary>
         public Curve Curve => GetCurve();

@@ -8,12 +8,16 @@ namespace Autodesk.Revit.DB
 
         public BoundingBoxIntersectsFilter(Outline outline) { this.outline = outline; }
 
+        /// <summary>How far apart the boxes may be and still count as meeting.</summary>
+        public double Tolerance { get; set; }
+
         internal override bool Passes(Element element)
         {
             BoundingBoxXYZ box = element.get_BoundingBox(null);
-            return box != null && box.Min.X <= outline.MaximumPoint.X && box.Max.X >= outline.MinimumPoint.X
-                && box.Min.Y <= outline.MaximumPoint.Y && box.Max.Y >= outline.MinimumPoint.Y
-                && box.Min.Z <= outline.MaximumPoint.Z && box.Max.Z >= outline.MinimumPoint.Z;
+            double t = Tolerance;
+            return box != null && box.Min.X <= outline.MaximumPoint.X + t && box.Max.X >= outline.MinimumPoint.X - t
+                && box.Min.Y <= outline.MaximumPoint.Y + t && box.Max.Y >= outline.MinimumPoint.Y - t
+                && box.Min.Z <= outline.MaximumPoint.Z + t && box.Max.Z >= outline.MinimumPoint.Z - t;
         }
     }
 }

@@ -44,5 +44,10 @@ namespace Autodesk.Revit.DB
         OST_Locations = -2000800,
         OST_CLines = -2000173,
         OST_Cornices = -2000045,
+        OST_Viewports = -2000510,
+        OST_TitleBlocks = -2000280,
+        OST_MultiCategoryTags = -2008037,
+        OST_DuctTerminal = -2008013,
+        OST_SpecialityEquipment = -2001350,
     }
 }

@@ -22,6 +22,10 @@ namespace Autodesk.Revit.DB
         public string Name { get; }
 
         /// <summary>The document's category, made on first request.</summary>
+        /// <summary>Older API: whether the category shows in the view.</summary>
+        public bool get_Visible(View view) => view.getVisibility(this);
+        public void set_Visible(View view, bool visible) => view.setVisibility(this, visible);
+
         public static Category GetCategory(Document document, BuiltInCategory categoryId)
         {
             if (!document.categories.TryGetValue(categoryId, out Category category))

@@ -17,8 +17,24 @@ namespace Autodesk.Revit.DB
         private readonly List<CompoundStructureLayer> layers;
 
         /// <summary>Stand-in only: the structure of the layers.</summary>
-        public CompoundStructure(IEnumerable<CompoundStructureLayer> layers) { this.layers = new List<CompoundStructureLayer>(layers); }
+        public CompoundStructure(IEnumerable<CompoundStructureLayer> layers)
+        {
+            this.layers = new List<CompoundStructureLayer>(layers);
+            for (int i = 0; i < this.layers.Count; i++)
+                this.layers[i].LayerId = i;
+        }
 
         public IList<CompoundStructureLayer> GetLayers() => new List<CompoundStructureLayer>(layers);
+
+        public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers) => new CompoundStructure(layers);
+
+        /// <summary>Stand-in only: a copy with copies of the layers.</summary>
+        internal CompoundStructure Copy() => new CompoundStructure(layers.ConvertAll(l => new CompoundStructureLayer(l.Width, l.Function, l.MaterialId)));
+
+        /// <summary>Stand-in only: the structure's core is its structural layers.</summary>
+        public bool IsCoreLayer(int layerIdx) => layers[layerIdx].Function == MaterialFunctionAssignment.Structure;
+        public void SetLayerWidth(int layerIdx, double width) => layers[layerIdx].Width = width;
+        public void SetMaterialId(int layerIdx, ElementId materialId) => layers[layerIdx].MaterialId = materialId;
+        public void SetLayerFunction(int layerIdx, MaterialFunctionAssignment function) => layers[layerIdx].Function = function;
     }
 }

@@ -10,6 +10,10 @@ namespace Autodesk.Revit.DB
     {
         public double ApproximateLength => Length;
 
+        /// <summary>A reference to the curve when it is an element's geometry; null for curves made
+        /// here.</summary>
+        public Reference Reference { get; internal set; }
+
         /// <summary>The curve moved sideways by the distance, towards its direction x the reference
         /// vector (lines and arcs only).</summary>
         public virtual Curve CreateOffset(double offsetDist, XYZ referenceVector) => throw new Exceptions.InvalidOperationException("Only lines and arcs can be offset here.");
@@ -47,6 +51,9 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The curve moved by the transform (other curves than lines and arcs as the
         /// polyline through their points).</summary>
+        /// <summary>Older API name of CreateTransformed.</summary>
+        public Curve get_Transformed(Transform transform) => CreateTransformed(transform);
+
         public virtual Curve CreateTransformed(Transform transform) => new HermiteSpline(Tessellate().Select(transform.OfPoint).ToList(), false);
 
         /// <summary>The point of the curve nearest the point (measured on the polyline through the

@@ -12,5 +12,9 @@ namespace Autodesk.Revit.DB
         }
 
         public IList<Reference> References { get; }
+
+        /// <summary>The line the dimension is drawn along, and its type.</summary>
+        public Curve Curve { get; internal set; }
+        public DimensionType DimensionType { get; set; }
     }
 }

@@ -94,6 +94,34 @@ namespace Autodesk.Revit.DB
 
         internal IEnumerable<Element> Elements => elements;
 
+        /// <summary>The family's own document (of its file name), with nothing in it here: its
+        /// content is the host's.</summary>
+        public Document EditFamily(Family family) => new Document(null, family.Name + ".rfa");
+
+        public bool Close(bool saveModified) => true;
+
+        /// <summary>Reading a family file is the host's work: nothing is loaded here.</summary>
+        public bool LoadFamily(string filename, out Family family)
+        {
+            family = null;
+            return false;
+        }
+
+        /// <summary>Older API: the title block types of the document.</summary>
+        public FamilySymbolSet TitleBlocks => new FamilySymbolSet(elements.OfType<FamilySymbol>().Where(s => s.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_TitleBlocks));
+
+        /// <summary>How a built-in parameter keeps its value: the way the first element having it
+        /// keeps it (None when no element has it).</summary>
+        public StorageType get_TypeOfStorage(BuiltInParameter parameterId)
+            => elements.Select(e => e.get_Parameter(parameterId)).FirstOrDefault(p => p != null)?.StorageType ?? StorageType.None;
+
+        /// <summary>Older API: the wall types of the document.</summary>
+        public IEnumerable<WallType> WallTypes => elements.OfType<WallType>().ToList();
+
+        /// <summary>Joins here are worked out when asked for (see LocationCurve), so there is
+        /// nothing to do.</summary>
+        public void AutoJoinElements() { }
+
         internal ElementId Add(Element element)
         {
             elements.Add(element);

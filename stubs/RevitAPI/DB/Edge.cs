@@ -18,5 +18,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The point at the normalized parameter (0 at the start, 1 at the end).</summary>
         public abstract XYZ Evaluate(double param);
         public abstract Reference GetEndPointReference(int index);
+
+        /// <summary>Older API names of GetFace and GetEndPointReference.</summary>
+        public Face get_Face(int index) => GetFace(index);
+        public Reference get_EndPointReference(int index) => GetEndPointReference(index);
     }
 }

@@ -9,6 +9,7 @@ namespace Autodesk.Revit.DB
         internal readonly List<Edge> items = new List<Edge>();
 
         public int Size => items.Count;
+        public Edge this[int index] => items[index];
         public EdgeArrayIterator ForwardIterator() => new EdgeArrayIterator(items);
         public IEnumerator<Edge> GetEnumerator() => items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

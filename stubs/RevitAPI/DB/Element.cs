@@ -64,8 +64,17 @@ namespace Autodesk.Revit.DB
         public ElementId AssemblyInstanceId { get; internal set; } = ElementId.InvalidElementId;
         public ElementId GroupId { get; internal set; } = ElementId.InvalidElementId;
 
+        private Location location;
+
         /// <summary>Stand-in only: where the element is placed (read-only in the real API).</summary>
-        public Location Location { get; set; }
+        public Location Location
+        {
+            get { return location; }
+            set { location = value; if (value != null) value.owner = this; }
+        }
+
+        /// <summary>Older API: the level the element is on.</summary>
+        public Level Level => Document.GetElement(LevelId) as Level;
 
         private BoundingBoxXYZ boundingBox;
 
@@ -118,6 +127,22 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The element's data of the schema; an empty entity when it has none.</summary>
         public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) => entities.TryGetValue(schema.GUID, out ExtensibleStorage.Entity entity) ? entity : new ExtensibleStorage.Entity();
-        public void SetEntity(ExtensibleStorage.Entity entity) => entities[entity.Schema.GUID] = entity;
+        public void SetEntity(ExtensibleStorage.Entity entity)
+        {
+            entities.TryGetValue(entity.Schema.GUID, out ExtensibleStorage.Entity old);
+            Document.Changed(() => { if (old == null) entities.Remove(entity.Schema.GUID); else entities[entity.Schema.GUID] = old; });
+            entities[entity.Schema.GUID] = entity.Copy();
+        }
+
+        public IList<Guid> GetEntitySchemaGuids() => entities.Keys.ToList();
+
+        public bool DeleteEntity(ExtensibleStorage.Schema schema)
+        {
+            if (!entities.TryGetValue(schema.GUID, out ExtensibleStorage.Entity old))
+                return false;
+            entities.Remove(schema.GUID);
+            Document.Changed(() => entities[schema.GUID] = old);
+            return true;
+        }
     }
 }

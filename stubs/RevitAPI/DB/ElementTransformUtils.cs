@@ -20,6 +20,9 @@ namespace Autodesk.Revit.DB
 
         public static ICollection<ElementId> CopyElement(Document document, ElementId elementId, XYZ translation) => new List<ElementId>();
 
+        /// <summary>Mirroring makes a mirrored copy, and copies are not made here (as CopyElement).</summary>
+        public static void MirrorElement(Document document, ElementId elementToMirror, Plane plane) { }
+
         private static void Apply(Element element, Transform transform)
         {
             if (element.Location is LocationPoint point)

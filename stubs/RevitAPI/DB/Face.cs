@@ -13,5 +13,10 @@ namespace Autodesk.Revit.DB
         public abstract IntersectionResult Project(XYZ point);
         public abstract Mesh Triangulate();
         public abstract Reference Reference { get; }
+
+        /// <summary>Only flat faces are evaluated here (see PlanarFace).</summary>
+        public virtual XYZ Evaluate(UV parameters) => throw new Exceptions.InvalidOperationException("Only flat faces are evaluated here.");
+        public virtual XYZ ComputeNormal(UV point) => throw new Exceptions.InvalidOperationException("Only flat faces are evaluated here.");
+        public virtual BoundingBoxUV GetBoundingBox() => throw new Exceptions.InvalidOperationException("Only flat faces are evaluated here.");
     }
 }

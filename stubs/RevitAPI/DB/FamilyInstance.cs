@@ -46,6 +46,17 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>Stand-in only: settable, the material of a structural instance.</summary>
+        /// <summary>Stand-in only: settable, whether the instance's work plane is turned over.</summary>
+        public bool CanFlipWorkPlane => true;
+        public bool IsWorkPlaneFlipped { get; set; }
+
+        public bool flipHand()
+        {
+            HandFlipped = !HandFlipped;
+            Document.Changed(() => HandFlipped = !HandFlipped);
+            return true;
+        }
+
         public ElementId StructuralMaterialId { get; set; } = ElementId.InvalidElementId;
 
         /// <summary>Instances here have no end extensions to set.</summary>

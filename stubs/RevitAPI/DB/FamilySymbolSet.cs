@@ -12,6 +12,7 @@ namespace Autodesk.Revit.DB
 
         public int Size => symbols.Count;
         public bool IsEmpty => symbols.Count == 0;
+        public FamilySymbolSetIterator ForwardIterator() => new FamilySymbolSetIterator(symbols);
         public IEnumerator<FamilySymbol> GetEnumerator() => symbols.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }

@@ -5,5 +5,8 @@ namespace Autodesk.Revit.DB
     {
         /// <summary>Stand-in only: makes the floor type inside the document.</summary>
         public FloorType(Document document, string name) : base(document, name, BuiltInCategory.OST_Floors) { }
+
+        /// <summary>Stand-in only: settable, whether the type is a foundation slab's.</summary>
+        public bool IsFoundationSlab { get; set; }
     }
 }

@@ -12,6 +12,10 @@ namespace Autodesk.Revit.DB
             this.filter2 = filter2;
         }
 
-        internal override bool Passes(Element element) => filter1.Passes(element) && filter2.Passes(element);
+        private readonly System.Collections.Generic.List<ElementFilter> filters;
+
+        public LogicalAndFilter(System.Collections.Generic.IList<ElementFilter> filters) { this.filters = new System.Collections.Generic.List<ElementFilter>(filters); }
+
+        internal override bool Passes(Element element) => filters != null ? filters.TrueForAll(f => f.Passes(element)) : filter1.Passes(element) && filter2.Passes(element);
     }
 }

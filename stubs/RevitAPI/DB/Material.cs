@@ -9,6 +9,10 @@ namespace Autodesk.Revit.DB
         public static ElementId Create(Document document, string name) => new Material(document, name).Id;
 
         public Color Color { get; set; }
+
+        /// <summary>Stand-in only: settable, the element holding the material's structural
+        /// properties (its density).</summary>
+        public ElementId StructuralAssetId { get; set; } = ElementId.InvalidElementId;
         public Color CutForegroundPatternColor { get; set; }
         public Color SurfaceForegroundPatternColor { get; set; }
     }

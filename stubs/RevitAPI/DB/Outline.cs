@@ -22,6 +22,10 @@ namespace Autodesk.Revit.DB
         public XYZ MaximumPoint { get; set; }
 
         /// <summary>Whether the box is empty (its minimum beyond its maximum on some axis).</summary>
+        public bool Contains(XYZ point, double tolerance)
+            => point.X >= MinimumPoint.X - tolerance && point.X <= MaximumPoint.X + tolerance && point.Y >= MinimumPoint.Y - tolerance
+            && point.Y <= MaximumPoint.Y + tolerance && point.Z >= MinimumPoint.Z - tolerance && point.Z <= MaximumPoint.Z + tolerance;
+
         public bool IsEmpty => MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
 
         /// <summary>Grows the box to take in the point.</summary>

@@ -12,6 +12,16 @@ namespace Autodesk.Revit.DB
             Normal = XVec.CrossProduct(YVec).Normalize();
         }
 
+        /// <summary>Older API: the plane through the origin with the normal.</summary>
+        public Plane(XYZ normal, XYZ origin)
+        {
+            Plane plane = CreateByNormalAndOrigin(normal, origin);
+            Origin = plane.Origin;
+            XVec = plane.XVec;
+            YVec = plane.YVec;
+            Normal = plane.Normal;
+        }
+
         public XYZ Origin { get; }
         public XYZ XVec { get; }
         public XYZ YVec { get; }

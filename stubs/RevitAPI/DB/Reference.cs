@@ -6,6 +6,9 @@ namespace Autodesk.Revit.DB
     {
         public Reference(Element element) { ElementId = element.Id; }
 
+        /// <summary>Stand-in only: the element picked at the point.</summary>
+        public Reference(Element element, XYZ globalPoint) : this(element) { GlobalPoint = globalPoint; }
+
         /// <summary>Stand-in only: a reference to a face or edge; it names its element once the
         /// element is given the geometry.</summary>
         internal Reference(GeometryObject target)
@@ -33,6 +36,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>The picked point; nothing is picked here.</summary>
-        public XYZ GlobalPoint => null;
+        /// <summary>Where the user clicked; null for references not made by a pick.</summary>
+        public XYZ GlobalPoint { get; }
     }
 }

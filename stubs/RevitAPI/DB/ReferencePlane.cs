@@ -12,5 +12,9 @@ namespace Autodesk.Revit.DB
         }
 
         public Plane GetPlane() => plane;
+
+        /// <summary>Stand-in only: settable, the plane's two ends as drawn.</summary>
+        public XYZ BubbleEnd { get; set; }
+        public XYZ FreeEnd { get; set; }
     }
 }

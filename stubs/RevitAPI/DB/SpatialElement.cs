@@ -11,8 +11,24 @@ namespace Autodesk.Revit.DB
 
         public Level Level => Document.GetElement(LevelId) as Level;
 
+        /// <summary>Stand-in only: settable, the room's or space's number.</summary>
+        public string Number { get; set; }
+
         /// <summary>Its boundary; boundaries are not computed here, so there are none.</summary>
-        public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options) => new List<IList<BoundarySegment>>();
+        /// <summary>The sides of the element's box at its bottom, anticlockwise (none without a box).</summary>
+        public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
+        {
+            List<IList<BoundarySegment>> loops = new List<IList<BoundarySegment>>();
+            BoundingBoxXYZ box = get_BoundingBox(null);
+            if (box == null)
+                return loops;
+            XYZ[] corners = { new XYZ(box.Min.X, box.Min.Y, box.Min.Z), new XYZ(box.Max.X, box.Min.Y, box.Min.Z), new XYZ(box.Max.X, box.Max.Y, box.Min.Z), new XYZ(box.Min.X, box.Max.Y, box.Min.Z) };
+            List<BoundarySegment> loop = new List<BoundarySegment>();
+            for (int i = 0; i < 4; i++)
+                loop.Add(new BoundarySegment(Line.CreateBound(corners[i], corners[(i + 1) % 4])));
+            loops.Add(loop);
+            return loops;
+        }
 
         /// <summary>The solid it encloses; not computed here, so empty.</summary>
         public GeometryElement ClosedShell => new GeometryElement();

@@ -19,6 +19,9 @@ namespace Autodesk.Revit.DB
 
         public static Transform CreateTranslation(XYZ vector) => new Transform { Origin = vector };
 
+        /// <summary>Older API: the rotation about the axis through the origin.</summary>
+        public static Transform get_Rotation(XYZ origin, XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, origin);
+
         /// <summary>A rotation by the angle (radians, counter-clockwise) about the axis through the point.</summary>
         public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
         {

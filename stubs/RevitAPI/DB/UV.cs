@@ -12,5 +12,8 @@ namespace Autodesk.Revit.DB
 
         public double U { get; }
         public double V { get; }
+
+        public static UV operator +(UV a, UV b) => new UV(a.U + b.U, a.V + b.V);
+        public static UV operator -(UV a, UV b) => new UV(a.U - b.U, a.V - b.V);
     }
 }

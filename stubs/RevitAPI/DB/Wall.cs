@@ -13,6 +13,12 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: settable, whether the wall is turned round.</summary>
         public bool Flipped { get; set; }
 
+        public void Flip()
+        {
+            Flipped = !Flipped;
+            Document.Changed(() => Flipped = !Flipped);
+        }
+
         /// <summary>The exterior side: to the left of the location line (Z x direction), the other
         /// way when flipped.</summary>
         public XYZ Orientation

@@ -36,9 +36,9 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
 		/// <summary>
 		/// A null point leaves the stored origin at (0,0,0).
 		/// </summary>
-		public WallEndInformation(XYZ point, WallEndType endType, bool shortened, bool lengthened, double gapDistance = 0)
+		public WallEndInformation(XYZ point, WallEndType endType, bool shorten, bool makeLonger, double gabDistanceInFeet = 0)
 		{
-			GapDistance = gapDistance;
+			GapDistance = gabDistanceInFeet;
 			if (point != null)
 			{
 				OrgPointX = point.X;
@@ -46,8 +46,8 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
 				OrgPointZ = point.Z;
 			}
 			EndType = endType;
-			Shortened = shortened;
-			Lengthened = lengthened;
+			Shortened = shorten;
+			Lengthened = makeLonger;
 		}
 
 		public void AddJoiningWall(IdWallEndType joiningWall)

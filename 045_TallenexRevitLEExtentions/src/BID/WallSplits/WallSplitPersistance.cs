@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace Tallenex.Revit.LE.Extentions.BID.WallSplits
 {
-	using Tallenex.Common;
 	using Tallenex.Mui;
 	using Common;
 	using Extentions;

@@ -7,7 +7,6 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallSplits
 	using Tallenex.Mui;
 	using Common;
 	using Common.Controls.Modify2MenuCommands;
-	using Mehroz;
 	using Utilities;
 	using WallJoins.Enums;
 

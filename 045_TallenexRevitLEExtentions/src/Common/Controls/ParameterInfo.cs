@@ -16,6 +16,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         public BuiltInParameter BuiltinParam = BuiltInParameter.INVALID;
         public int ParameterId;
         public string Group;
+        public string Value;
+        public bool IsShared;
+        public System.Guid SharedGUID;
+        public DisplayUnitType DisplayUnitType = DisplayUnitType.DUT_UNDEFINED;
 
         public ParameterInfo()
         {

@@ -199,7 +199,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
         #region F1Help Members
         public void OpenHelp(object sender, HelpEventArgs hlpevent)
         {
-            Utilities.ConfigAppDomain.ShowHelp();
+            ConfigAppDomain.ShowHelp();
         }
 
 

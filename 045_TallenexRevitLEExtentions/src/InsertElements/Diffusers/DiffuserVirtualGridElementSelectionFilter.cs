@@ -4,7 +4,6 @@ using Autodesk.Revit.UI.Selection;
 using Tallenex.Revit.LE.Extentions.Common;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Common.Utilities;
 using Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid;
 
 namespace Tallenex.Revit.LE.Extentions.InsertElements.Diffusers

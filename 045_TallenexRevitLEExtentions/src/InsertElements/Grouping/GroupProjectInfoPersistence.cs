@@ -7,7 +7,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Common.Persistence;
 using Tallenex.Revit.LE.Extentions.Common;
-using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using Tallenex.Revit.LE.Extentions.InsertElements.ByCategory;
 using Tallenex.Revit.LE.Extentions.Utilities;
 

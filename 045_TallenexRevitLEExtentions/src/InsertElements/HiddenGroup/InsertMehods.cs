@@ -298,7 +298,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.HiddenGroup
                 // already.
                 if (tempFloor != null && !tempFloor.IsHidden(tempFloor.Document.ActiveView) && tempFloor.CanBeHidden(tempFloor.Document.ActiveView))
                 {
-                    View _view = tempFloor.Document.ActiveView;
+                    Autodesk.Revit.DB.View _view = tempFloor.Document.ActiveView;
                     List<ElementId> _elList = new List<ElementId>();
                     _elList.Add(tempFloor.Id);
                     _view.HideElements(_elList);
@@ -606,7 +606,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.HiddenGroup
 
             Document doc = commandData.Application.ActiveUIDocument.Document;
 
-            ISelectionFilter _hgElSelFilter = new FamilyInstanceFilter();
+            ISelectionFilter _hgElSelFilter = new Tallenex.FENNOTOR.ElementUtils.SelectionFilter.FamilyInstanceFilter();
             List<FamilyInstance> _selElements = HiddenGroupUtilities.GetHiddenGroupElementFromSelectionOrPromptMulti(doc, _hgElSelFilter);
 
 

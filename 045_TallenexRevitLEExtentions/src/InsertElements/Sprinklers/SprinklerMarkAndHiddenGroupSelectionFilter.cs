@@ -14,7 +14,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.Sprinklers
     public class SprinklerMarkAndHiddenGroupSelectionFilter : ISelectionFilter
     {
 
-        private LogicalAndSelectionFilter filter;
+        private Tallenex.FENNOTOR.ElementUtils.SelectionFilter.LogicalAndSelectionFilter filter;
         public bool AllowElement(Element elem)
         {
             return filter.AllowElement(elem);
@@ -31,7 +31,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.Sprinklers
             List<ISelectionFilter> filters = new List<ISelectionFilter>();
             filters.Add(new SprinklerVirtualGridElementSelectionFilter());
             filters.Add(new HiddenGroupElementSelectionFilter());
-            filter = new LogicalAndSelectionFilter(filters);
+            filter = new Tallenex.FENNOTOR.ElementUtils.SelectionFilter.LogicalAndSelectionFilter(filters);
         }
     }
 }

@@ -25,7 +25,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
         {
             // The grid picked must pass both filters, since the logical AND is applied to every
             // candidate element.
-            var filter = new LogicalAndSelectionFilter(new List<ISelectionFilter>
+            var filter = new Tallenex.FENNOTOR.ElementUtils.SelectionFilter.LogicalAndSelectionFilter(new List<ISelectionFilter>
                 {
                     new Diffusers.DiffuserVirtualGridElementSelectionFilter(),
                     new HiddenGroupElementSelectionFilter()

@@ -2,7 +2,6 @@ using Tallenex.Mui;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.InsertElements.Grouping;
 using Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Binding;
-using Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Data;
 using Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Schemas;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;

@@ -6,16 +6,8 @@ using Autodesk.Revit.Attributes;
 
 #region Namespaces
 using Tallenex.Gui;
-using Tallenex.Gui.Toolbar.Buttons.ButtonGrade;
-using Tallenex.Revit.Errors.Messages;
-using Tallenex.Revit.LE.Extentions.UnitUtilities.Convert;
-using Tallenex.Revit.Utilities;
-using Tallenex.Revit.Utils;
-using Tallenex.Tools;
 using Autodesk.Revit.Exceptions;
 using System.Windows.Forms;
-using Tallenex.Revit.CommandBuilder.BuildManagers;
-using Tallenex.Revit.Tools.ParameterFilters;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Mechanical;
 using Tallenex.Products;

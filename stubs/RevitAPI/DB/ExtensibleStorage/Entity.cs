@@ -13,6 +13,15 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Schema Schema { get; }
 
+        /// <summary>Stand-in only: an entity of the same schema holding the same values.</summary>
+        internal Entity Copy()
+        {
+            Entity copy = new Entity(Schema);
+            foreach (KeyValuePair<string, object> value in values)
+                copy.values[value.Key] = value.Value;
+            return copy;
+        }
+
         /// <summary>An empty entity (of no schema) is what elements give for a schema they lack.</summary>
         public bool IsValid() => Schema != null;
 
@@ -20,5 +29,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public T Get<T>(string fieldName) => Get<T>(Schema.GetField(fieldName));
         public void Set<T>(Field field, T value) => values[field.FieldName] = value;
         public void Set<T>(string fieldName, T value) => Set(Schema.GetField(fieldName), value);
+
+        /// <summary>Values are kept as given, so the unit of a number changes nothing here.</summary>
+        public T Get<T>(string fieldName, DisplayUnitType unit) => Get<T>(fieldName);
+        public void Set<T>(string fieldName, T value, DisplayUnitType unit) => Set(fieldName, value);
     }
 }

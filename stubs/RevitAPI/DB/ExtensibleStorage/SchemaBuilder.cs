@@ -19,11 +19,19 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return this;
         }
 
+        /// <summary>Access levels, vendor and documentation restrict nothing here.</summary>
+        public SchemaBuilder SetReadAccessLevel(AccessLevel accessLevel) => this;
+        public SchemaBuilder SetWriteAccessLevel(AccessLevel accessLevel) => this;
+        public SchemaBuilder SetVendorId(string vendorId) => this;
+        public SchemaBuilder SetDocumentation(string documentation) => this;
+
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
         {
             fieldNames.Add(fieldName);
             return new FieldBuilder();
         }
+
+        public FieldBuilder AddMapField(string fieldName, Type keyType, Type valueType) => AddSimpleField(fieldName, typeof(System.Collections.Generic.IDictionary<,>).MakeGenericType(keyType, valueType));
 
         public Schema Finish()
         {

@@ -193,7 +193,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins.AutoClick
         {
             return
                 SelectionUtils.PromptUserToSelectInModelReference(_commandData, ObjectType.Element,
-                                                                  new ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_Walls }, false),
+                                                                  new Common.SelectionFilter.ElementCategoryFilter(new BuiltInCategory[] { BuiltInCategory.OST_Walls }, false),
                                                                   Localization.GetString("messageSelectWallEnd"));
         }
     }

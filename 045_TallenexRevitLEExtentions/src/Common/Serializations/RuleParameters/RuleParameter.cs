@@ -1,6 +1,7 @@
 #region Namespaces
 using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -102,7 +103,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters
                     // Converts the internal API value to the document's display units with
                     // rounding; if conversion throws, the raw API value is kept as the display
                     // string.
-                    fromAPI = UnitUtilities.MyUnit.ConvertFromApiWithRounding(valueDouble, _document.GetUnits().GetFormatOptions(unitType).DisplayUnits, unitType, _document);
+                    fromAPI = MyUnit.ConvertFromApiWithRounding(valueDouble, _document.GetUnits().GetFormatOptions(unitType).DisplayUnits, unitType, _document);
                 }
                 catch
                 {
@@ -113,7 +114,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters
             {
                 try
                 {
-                    fromAPI = UnitUtilities.MyUnit.CovertFromAPI(_document, unitType, valueDouble);
+                    fromAPI = MyUnit.CovertFromAPI(_document, unitType, valueDouble);
                 }
                 catch
                 {
@@ -162,7 +163,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters
                 try
                 {
                     // On conversion failure the stored API value is shown unchanged.
-                    valueDouble = UnitUtilities.MyUnit.CovertFromAPI(document, unit, ValueDouble);
+                    valueDouble = MyUnit.CovertFromAPI(document, unit, ValueDouble);
                 }
                 catch
                 {

@@ -5,7 +5,6 @@ using System.Data;
 using System.Windows.Forms;
 using System.Linq;
 using System.Text;
-using System.Windows;
 
 using Autodesk.Revit.DB;
 
@@ -547,7 +546,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters
                     {
                         string elementCategory = element.Category.Name;
 
-                        ElementInfoCS.GetFamilyAndTypeInfo(element, out typeName, out familyName, out familyAndTypeName, out space);
+                        ElementInfoCS.GetFamilyAndTypeInfo(element, ref typeName, ref familyName, ref familyAndTypeName, ref space);
                         switch (returnData)
                         {
                             case "FamilyType":

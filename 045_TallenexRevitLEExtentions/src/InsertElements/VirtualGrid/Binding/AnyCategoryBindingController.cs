@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Autodesk.Revit.UI.Selection;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Common.FloatParameterUnits;
 
 namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Binding
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.InsertElements.Grouping;
 using Tallenex.Revit.LE.Extentions.InsertElements.HiddenGroup;
-using Tallenex.Revit.LE.Extentions.Messages ;
 using Tallenex.Revit.LE.Extentions.Utilities ;
 
 namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Binding
@@ -62,10 +61,10 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Binding
                                                                                vgManger.Doc,
                                                                                vgManger.VGridID,
                                                                                level , 
-                                                                               isInit  : false,
-                                                                               isCheckMode  : false,
-                                                                               isNewGroup : false,                                                                               
-                                                                               manager: vgManger);
+                                                                               ungroupElements  : false,
+                                                                               createHiddenGroup  : false,
+                                                                               diffusers : false,                                                                               
+                                                                               vgManager: vgManger);
 
                     // Moves elements only after UpdateGroupElementsXYAuto has returned the final
                     // list, so placement uses the updated elements.

@@ -4,7 +4,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Schemas
     using Autodesk.Revit.DB.ExtensibleStorage;
 
     using System;
-    using InEnt = Grouping;
+    using InEnt = Tallenex.Revit.LE.Extentions.InsertElements.Grouping;
     using InBind = Binding;
     using InUt = Utilities;    
 

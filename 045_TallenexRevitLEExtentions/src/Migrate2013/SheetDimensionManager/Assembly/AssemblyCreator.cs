@@ -2,23 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tallenex.Revit.LE.Extentions.Common;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Models.DataTableController;
 using Tallenex.Revit.LE.Extentions.Common.StorageClasses;
 using Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensions;
-using Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Geometry;
 using Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Sheet;
 using Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.WorkShop;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Utilities.id;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
-using Tallenex.Revit.LE.Extentions.BIM;
-using Tallenex.Revit.LE.Extentions.Common.Assemblies;
 using Autodesk.Revit.UI;
-using Tallenex.Revit.LE.Extentions.BIM.Common;
-using Tallenex.Revit.LE.Extentions.Common.Assemblies3;
 using Tallenex.Revit.LE.Extentions.Common.Openings;
-using Tallenex.Revit.LE.Extentions.Common.Openings.Joint;
 
 namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Assembly
 {

@@ -198,7 +198,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.WorkSho
 				}
 				if (dtSimple != null)
 				{
-					return DimensionsUtilities.GetDimensionSnapDistance(dtSimple) * view.Scale * this.DistanceFromFrame;
+					return ShiftDimensions.GetDimensionSnapDistance(dtSimple) * view.Scale * this.DistanceFromFrame;
 				}
 			}catch {}
 			return DistanceFromFrame;

@@ -1,0 +1,5 @@
+// Stand-in for the CAD host's API type AssemblyDetailViewOrientation.
+namespace Autodesk.Revit.DB
+{
+    public enum AssemblyDetailViewOrientation { ElevationTop = 0, ElevationBottom = 1, ElevationLeft = 2, ElevationRight = 3, ElevationFront = 4, ElevationBack = 5, DetailSectionA = 6, DetailSectionB = 7, HorizontalDetail = 8 }
+}
