@@ -55,5 +55,13 @@ namespace Tallenex.Revit.LE.Extentions.Common
             entity.Set<string>(fieldName, value);
             element.SetEntity(entity);
         }
+
+        /// <summary>
+        /// The schema of the guid with one string field, made when there is none yet.
+        /// </summary>
+        public static Schema GetOrCreateSchema(string schemaName, Guid guid, string fieldName, string documentation)
+        {
+            return Persistence.ProjectInfoSchema.GetOrCreateSchema(schemaName, guid, fieldName, documentation);
+        }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Autodesk.Revit.DB;
 
@@ -7,21 +6,18 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
     /// <summary>
     /// Finds levels by height.
     /// </summary>
-    public static class LevelUtil
+    public class LevelUtil
     {
         /// <summary>
-        /// The level at the elevation; else one made there (when asked to create), else the
-        /// highest level below it (when asked for the nearest below); else null.
+        /// The level an element at the elevation belongs to: the highest level at or below it
+        /// (when below is set; else the lowest at or above it), or, when there is none, the
+        /// nearest level if asked (null otherwise).
         /// </summary>
-        public static Level GetLevelByElevation(double elevation, bool nearestBelow, Document document, bool createIfMissing = false)
+        public static Level GetLevelByElevation(double elevation, bool below, Document document, bool nearestIfNone = false)
         {
-            Level[] levels = new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToArray();
-            Level level = levels.FirstOrDefault(l => Math.Abs(l.Elevation - elevation) < 1e-6);
-            if (level == null && createIfMissing)
-                level = Level.Create(document, elevation);
-            if (level == null && nearestBelow)
-                level = levels.LastOrDefault(l => l.Elevation < elevation);
-            return level;
+            var levels = new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToList();
+            Level level = below ? levels.LastOrDefault(l => l.Elevation <= elevation + 1e-9) : levels.FirstOrDefault(l => l.Elevation >= elevation - 1e-9);
+            return level ?? (nearestIfNone ? levels.OrderBy(l => System.Math.Abs(l.Elevation - elevation)).FirstOrDefault() : null);
         }
     }
 }

@@ -18,6 +18,14 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         }
 
         /// <summary>
+        /// Asks the question (Yes, No or Cancel).
+        /// </summary>
+        public static DialogResult ShowTextYesNoCancel(string text)
+        {
+            return MessageBox.Show(text, ConfigAppDomain.GetComponentDisplayName(), MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+        }
+
+        /// <summary>
         /// Shows the text as it is.
         /// </summary>
         public static DialogResult ShowMessage1(string text, MessageBoxIcon icon = MessageBoxIcon.None)

@@ -10,8 +10,6 @@ namespace Autodesk.Revit.DB
         }
 
         public double Elevation { get; }
-
-        public static Level Create(Document document, double elevation) => new Level(document, "Level " + elevation.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture), elevation);
         public double ProjectElevation => Elevation;
     }
 }

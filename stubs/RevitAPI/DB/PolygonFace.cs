@@ -35,7 +35,8 @@ namespace Autodesk.Revit.DB
         public override XYZ YVector { get; }
         public override double Area { get; }
         public override EdgeArrayArray EdgeLoops => edgeLoops;
-        public override ElementId MaterialElementId => ElementId.InvalidElementId;
+        internal ElementId materialId = ElementId.InvalidElementId;
+        public override ElementId MaterialElementId => materialId;
         public override Reference Reference => reference;
 
         /// <summary>Whether a point of the face's plane lies inside its loop (or on it).</summary>

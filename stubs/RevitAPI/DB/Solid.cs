@@ -19,6 +19,14 @@ namespace Autodesk.Revit.DB
         public EdgeArray Edges { get; } = new EdgeArray();
         public XYZ ComputeCentroid() => centroid;
 
+        /// <summary>Stand-in only: the material all the solid's faces are of.</summary>
+        public void SetMaterial(ElementId materialId)
+        {
+            foreach (Face face in Faces)
+                if (face is PolygonFace polygon)
+                    polygon.materialId = materialId;
+        }
+
         /// <summary>Stand-in only: gives the solid its flat faces (each loop counter-clockwise seen
         /// from outside); faces meeting along a segment share its edge.</summary>
         internal void AddFaces(System.Collections.Generic.IEnumerable<System.Collections.Generic.List<XYZ>> loops)

@@ -30,7 +30,10 @@ namespace Autodesk.Revit.DB
 
         private static double Factor(DisplayUnitType displayUnit) =>
             displayUnit == DisplayUnitType.DUT_METERS ? 0.3048 : displayUnit == DisplayUnitType.DUT_CENTIMETERS ? 30.48
-            : displayUnit == DisplayUnitType.DUT_MILLIMETERS ? 304.8 : displayUnit == DisplayUnitType.DUT_DECIMAL_INCHES ? 12 : 1;
+            : displayUnit == DisplayUnitType.DUT_MILLIMETERS ? 304.8 : displayUnit == DisplayUnitType.DUT_DECIMAL_INCHES || displayUnit == DisplayUnitType.DUT_FRACTIONAL_INCHES ? 12
+            : displayUnit == DisplayUnitType.DUT_SQUARE_METERS || displayUnit == DisplayUnitType.DUT_WATTS ? 0.09290304 : displayUnit == DisplayUnitType.DUT_METERS_PER_SECOND ? 0.3048
+            : displayUnit == DisplayUnitType.DUT_PASCALS ? 1 / 0.3048 : displayUnit == DisplayUnitType.DUT_LITERS_PER_SECOND ? 28.316846592
+            : displayUnit == DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER ? 35.31466672 : 1;
 
         private static double Factor(ForgeTypeId unitTypeId) => perInternalUnit.TryGetValue(unitTypeId, out double factor) ? factor : 1;
     }

@@ -15,6 +15,9 @@ namespace Autodesk.Revit.UI.Selection
 
         public int Size => elements.Count;
 
+        public static SelElementSet Create() => new SelElementSet();
+        public void Add(Element element) => Insert(element);
+
         public void Insert(Element element)
         {
             elements.Add(element);

@@ -24,6 +24,7 @@ namespace Autodesk.Revit.UI.Selection
                 set.owner = this;
                 return set;
             }
+            set { SetElementIds(new List<Element>(value).ConvertAll(e => e.Id)); }
         }
         public void SetElementIds(ICollection<ElementId> elementIds) => ids = new List<ElementId>(elementIds);
 

@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace Tallenex.Extentions.Step3.Tests
+{
+    /// <summary>
+    /// A document on the host stand-in, open in front, with its own temp folder standing for the
+    /// user's application data; picks still waiting are dropped afterwards.
+    /// </summary>
+    public abstract class Host : IDisposable
+    {
+        protected readonly string Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ext3-" + Guid.NewGuid().ToString("N"))).FullName;
+        protected readonly Document Doc;
+        protected readonly ExternalCommandData CommandData;
+        protected readonly UIDocument UiDoc;
+
+        protected Host()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "appdata"));
+            Doc = new Document(new Autodesk.Revit.ApplicationServices.Application(), Path.Combine(Root, "Model.rvt"));
+            UiDoc = new UIDocument(Doc);
+            CommandData = new ExternalCommandData(new UIApplication(Doc.Application) { ActiveUIDocument = UiDoc });
+        }
+
+        public void Dispose()
+        {
+            Autodesk.Revit.UI.Selection.Selection.Picks.Clear();
+            Directory.Delete(Root, true);
+        }
+
+        protected static void Pick(params object[] picks)
+        {
+            foreach (object pick in picks)
+                Autodesk.Revit.UI.Selection.Selection.Picks.Enqueue(pick);
+        }
+
+        protected static BoundingBoxXYZ Box(double x0, double y0, double z0, double x1, double y1, double z1)
+            => new BoundingBoxXYZ { Min = new XYZ(x0, y0, z0), Max = new XYZ(x1, y1, z1) };
+
+        /// <summary>A straight wall of the type on the level.</summary>
+        protected Wall NewWall(WallType type, Level level, XYZ start, XYZ end)
+        {
+            Wall wall = new Wall(Doc, "Wall") { LevelId = level.Id, Location = new LocationCurve(Line.CreateBound(start, end)) };
+            wall.ChangeTypeId(type.Id);
+            return wall;
+        }
+
+        protected WallType NewWallType(string name, params (double width, MaterialFunctionAssignment function)[] layers)
+        {
+            WallType type = new WallType(Doc, name);
+            type.SetCompoundStructure(new CompoundStructure(layers.Select(l => new CompoundStructureLayer { Width = l.width, Function = l.function })));
+            return type;
+        }
+
+        protected FamilySymbol NewSymbol(string family, string name, BuiltInCategory category)
+        {
+            return new FamilySymbol(new Family(Doc, family, category), name);
+        }
+    }
+
+    /// <summary>
+    /// Records every modal window the code opens ("caption: text") and closes it; message boxes
+    /// are answered with the first of the answers given that they offer (else closed), other
+    /// windows are left to handle when it says it dealt with them.
+    /// </summary>
+    public sealed class Windows : IDisposable
+    {
+        private readonly Timer _timer = new Timer { Interval = 100 };
+        public readonly List<string> Seen = new List<string>();
+
+        public Windows(Func<Form, bool> handle = null, params string[] answers)
+        {
+            _timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                {
+                    string text = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form) as string;
+                    Seen.Add(form.Text + ": " + (text ?? string.Join(" | ", form.Controls.Cast<Control>().Select(c => c.Text))));
+                    Button answer = text == null ? null : AllControls(form).OfType<Button>().FirstOrDefault(b => answers.Contains(b.Text));
+                    if (answer != null)
+                        answer.PerformClick();
+                    else if (handle == null || !handle(form))
+                        form.Close();
+                }
+            };
+            _timer.Start();
+        }
+
+        public static IEnumerable<Control> AllControls(Control control)
+            => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+
+        public void Dispose()
+        {
+            _timer.Dispose();
+        }
+    }
+}
