@@ -13,7 +13,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         /// (when below is set; else the lowest at or above it), or, when there is none, the
         /// nearest level if asked (null otherwise).
         /// </summary>
-        public static Level GetLevelByElevation(double elevation, bool below, Document document, bool nearestIfNone)
+        public static Level GetLevelByElevation(double elevation, bool below, Document document, bool nearestIfNone = false)
         {
             var levels = new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToList();
             Level level = below ? levels.LastOrDefault(l => l.Elevation <= elevation + 1e-9) : levels.FirstOrDefault(l => l.Elevation >= elevation - 1e-9);

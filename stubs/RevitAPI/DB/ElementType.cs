@@ -16,7 +16,11 @@ namespace Autodesk.Revit.DB
         /// <summary>A new type of the name in the same family (or category), with this one's parameters and values.</summary>
         public ElementType Duplicate(string name)
         {
-            ElementType copy = this is FamilySymbol symbol ? new FamilySymbol(symbol.Family, name) : new ElementType(Document, name, (BuiltInCategory)Category.Id.IntegerValue);
+            ElementType copy = this is FamilySymbol symbol ? new FamilySymbol(symbol.Family, name)
+                : this is WallType wallType ? new WallType(Document, name) { Function = wallType.Function, Kind = wallType.Kind }
+                : new ElementType(Document, name, (BuiltInCategory)Category.Id.IntegerValue);
+            if (this is HostObjAttributes attributes && copy is HostObjAttributes copyAttributes)
+                copyAttributes.SetCompoundStructure(attributes.GetCompoundStructure()?.Copy());
             foreach (Parameter p in parameters)
                 p.CopyTo(copy);
             return copy;
