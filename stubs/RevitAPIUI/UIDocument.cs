@@ -8,12 +8,13 @@ namespace Autodesk.Revit.UI
         public UIDocument(Document document)
         {
             Document = document;
-            Selection.document = document;
         }
 
         public Document Document { get; }
         public UIApplication Application { get; internal set; }
-        public Selection.Selection Selection { get; } = new Selection.Selection();
+        /// <summary>The document's selection: every UIDocument of the document shares it.</summary>
+        public Selection.Selection Selection => selections.GetValue(Document, d => new Selection.Selection { document = d });
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection> selections = new System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection>();
         public View ActiveView => Document.ActiveView;
 
         /// <summary>Nothing is drawn here, so there is nothing to refresh.</summary>

@@ -102,7 +102,32 @@ namespace Tallenex.Extentions.Step3.Tests
             Assert.Equal(new[] { point.Id }, UiDoc.Selection.GetElementIds());
         }
 
-        private static Solid Block(XYZ min, XYZ max)
+        [Fact]
+        public void ACompoundWallIsExplodedIntoAWallOfEachLayerNamedByMaterialAndWidth()
+        {
+            Level level = new Level(Doc, "Level 0", 0);
+            NewWallType("Block", (1.0, MaterialFunctionAssignment.Structure));
+            WallType brick = new WallType(Doc, "Brick");
+            ElementId plaster = new Material(Doc, "Plaster").Id, stone = new Material(Doc, "Stone").Id;
+            brick.SetCompoundStructure(new CompoundStructure(new[] { new CompoundStructureLayer(0.1, MaterialFunctionAssignment.Finish1, plaster), new CompoundStructureLayer(0.6, MaterialFunctionAssignment.Structure, stone), new CompoundStructureLayer(0.1, MaterialFunctionAssignment.Finish2, plaster) }));
+            new Parameter(brick, "Type Name", "Brick", null, BuiltInParameter.SYMBOL_NAME_PARAM, System.Guid.Empty, false);
+            Wall wall = NewWall(brick, level, XYZ.Zero, new XYZ(10, 0, 0));
+            new Parameter(wall, "Unconnected Height", 9.0, null, BuiltInParameter.WALL_USER_HEIGHT_PARAM, System.Guid.Empty, false);
+            new Parameter(wall, "Top Constraint", ElementId.InvalidElementId, null, BuiltInParameter.WALL_HEIGHT_TYPE, System.Guid.Empty, false);
+
+            using (Transaction t = new Transaction(Doc, "Explode"))
+            {
+                t.Start();
+                new Revit.LE.Extentions.ExplodeWall.CommandRunner(CommandData).Explode(new List<Element> { wall });
+                t.Commit();
+            }
+
+            // Layers from the exterior side (+Y) inwards, each on its own centre line.
+            Assert.Equal(new[] { ("Plaster 30.48 mm", 0.1, 0.35), ("Stone 182.88 mm", 0.6, 0.0), ("Plaster 30.48 mm", 0.1, -0.35) },
+                new FilteredElementCollector(Doc).OfClass(typeof(Wall)).Cast<Wall>().Select(w => (w.WallType.Name, w.Width, System.Math.Round(((LocationCurve)w.Location).Curve.GetEndPoint(0).Y, 6))));
+        }
+
+        internal static Solid Block(XYZ min, XYZ max)
         {
             CurveLoop loop = new CurveLoop();
             XYZ[] corners = { min, new XYZ(max.X, min.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(min.X, max.Y, min.Z) };

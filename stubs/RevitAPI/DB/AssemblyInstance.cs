@@ -10,7 +10,7 @@ namespace Autodesk.Revit.DB
         private AssemblyInstance(Document document, ICollection<ElementId> memberIds, ElementId namingCategoryId)
             : base(document, "Assembly", BuiltInCategory.OST_Assemblies)
         {
-            this.memberIds = new List<ElementId>(memberIds);
+            this.memberIds = new List<ElementId>(System.Linq.Enumerable.Distinct(memberIds));
             NamingCategoryId = namingCategoryId;
             foreach (ElementId id in memberIds)
                 document.GetElement(id).AssemblyInstanceId = Id;

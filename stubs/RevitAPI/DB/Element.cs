@@ -78,11 +78,25 @@ namespace Autodesk.Revit.DB
 
         private BoundingBoxXYZ boundingBox;
 
-        /// <summary>The element's box; the same in every view here, null when it has none.</summary>
-        public BoundingBoxXYZ get_BoundingBox(View view) => boundingBox;
+        /// <summary>The element's box; the same in every view here; else the box round its solids'
+        /// edges, for a family instance with none its point; null when it has none.</summary>
+        public BoundingBoxXYZ get_BoundingBox(View view) => boundingBox ?? SolidsBox();
+
+        private BoundingBoxXYZ SolidsBox()
+        {
+            List<XYZ> points = get_Geometry(null).OfType<Solid>().SelectMany(s => s.Edges.Cast<Edge>()).SelectMany(e => e.Tessellate()).ToList();
+            if (points.Count == 0 && this is FamilyInstance && Location is LocationPoint at)
+                points.Add(at.Point);
+            return points.Count == 0 ? null : new BoundingBoxXYZ
+            {
+                Min = new XYZ(points.Min(p => p.X), points.Min(p => p.Y), points.Min(p => p.Z)),
+                Max = new XYZ(points.Max(p => p.X), points.Max(p => p.Y), points.Max(p => p.Z))
+            };
+        }
 
         /// <summary>Stand-in only: gives the element its box.</summary>
         public void SetBoundingBox(BoundingBoxXYZ box) => boundingBox = box;
+        internal bool BoxGiven => boundingBox != null;
 
         public bool IsHidden(View view) => view.hidden.Contains(Id);
 
@@ -101,24 +115,31 @@ namespace Autodesk.Revit.DB
         public Phase PhaseCreated => Document.GetElement(CreatedPhaseId) as Phase;
         public Group Group => Document.GetElement(GroupId) as Group;
 
-        /// <summary>The solids given to the element; empty for elements given none.</summary>
-        public GeometryElement get_Geometry(Options options) => geometry ?? new GeometryElement();
+        /// <summary>The solids given to the element; else the solid its kind has of itself, or
+        /// empty.</summary>
+        public GeometryElement get_Geometry(Options options) => geometry ?? (OwnSolid() is Solid own ? Made(own) : new GeometryElement());
 
         private GeometryElement geometry;
 
+        /// <summary>Stand-in only: the solid an element of its kind has of itself when given none.</summary>
+        internal virtual Solid OwnSolid() => null;
+
         /// <summary>Stand-in only: gives the element its solids (made in the model's coordinates);
         /// their faces and edges then refer to it.</summary>
-        public void SetGeometry(params Solid[] solids)
+        public void SetGeometry(params Solid[] solids) => geometry = Made(solids);
+
+        private GeometryElement Made(params Solid[] solids)
         {
-            geometry = new GeometryElement();
+            GeometryElement made = new GeometryElement();
             foreach (Solid solid in solids)
             {
-                geometry.objects.Add(solid);
+                made.objects.Add(solid);
                 foreach (Face face in solid.Faces)
                     face.Reference.ElementId = Id;
                 foreach (Edge edge in solid.Edges)
                     edge.Reference.ElementId = Id;
             }
+            return made;
         }
         /// <summary>The face or edge a reference to this element's geometry points at.</summary>
         public GeometryObject GetGeometryObjectFromReference(Reference reference) => reference.ElementId == Id ? reference.Target : null;

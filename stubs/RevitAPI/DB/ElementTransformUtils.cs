@@ -29,7 +29,7 @@ namespace Autodesk.Revit.DB
                 point.Point = transform.OfPoint(point.Point);
             else if (element.Location is LocationCurve curve)
                 curve.Curve = curve.Curve.CreateTransformed(transform);
-            BoundingBoxXYZ box = element.get_BoundingBox(null);
+            BoundingBoxXYZ box = element.BoxGiven ? element.get_BoundingBox(null) : null;
             if (box != null)
             {
                 XYZ a = transform.OfPoint(box.Min), b = transform.OfPoint(box.Max);

@@ -14,7 +14,6 @@ namespace Autodesk.Revit.DB
         /// <summary>Stand-in only: settable, the room's or space's number.</summary>
         public string Number { get; set; }
 
-        /// <summary>Its boundary; boundaries are not computed here, so there are none.</summary>
         /// <summary>The sides of the element's box at its bottom, anticlockwise (none without a box).</summary>
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
         {

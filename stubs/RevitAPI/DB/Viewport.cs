@@ -12,14 +12,14 @@ namespace Autodesk.Revit.DB
             SheetId = sheet.Id;
             ViewId = view.Id;
             OwnerViewId = sheet.Id;
-            center = point;
+            Location = new LocationPoint(point);
             new Parameter(this, "Sheet Number", sheet.SheetNumber, null, BuiltInParameter.VIEWPORT_SHEET_NUMBER, System.Guid.Empty, true);
             new Parameter(this, "View Name", view.Name, null, BuiltInParameter.VIEWPORT_VIEW_NAME, System.Guid.Empty, true);
             if (view.get_Parameter(BuiltInParameter.VIEWPORT_SHEET_NUMBER) == null)
                 new Parameter(view, "Sheet Number", sheet.SheetNumber, null, BuiltInParameter.VIEWPORT_SHEET_NUMBER, System.Guid.Empty, true);
         }
 
-        private XYZ center;
+        private XYZ center => ((LocationPoint)Location).Point;
 
         public ElementId SheetId { get; }
         public ElementId ViewId { get; }
@@ -40,8 +40,8 @@ namespace Autodesk.Revit.DB
         public void SetBoxCenter(XYZ point)
         {
             XYZ old = center;
-            Document.Changed(() => center = old);
-            center = point;
+            Document.Changed(() => ((LocationPoint)Location).Point = old);
+            ((LocationPoint)Location).Point = point;
         }
 
         /// <summary>The view's box (1 foot square when it has none) divided by its scale, about the centre.</summary>

@@ -31,6 +31,21 @@ namespace Autodesk.Revit.DB
             }
         }
 
+        /// <summary>A straight wall given no solids is a block on its location line, its type's
+        /// width thick, its unconnected height (else 10 feet) high.</summary>
+        internal override Solid OwnSolid()
+        {
+            if (!(Location is LocationCurve location) || !(location.Curve is Line line) || Width <= 0)
+                return null;
+            XYZ side = Orientation * (Width / 2), p0 = line.GetEndPoint(0), p1 = line.GetEndPoint(1);
+            XYZ[] corners = { p0 - side, p1 - side, p1 + side, p0 + side };
+            CurveLoop loop = new CurveLoop();
+            for (int i = 0; i < 4; i++)
+                loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
+            double height = get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 10;
+            return GeometryCreationUtilities.CreateExtrusionGeometry(new System.Collections.Generic.List<CurveLoop> { loop }, XYZ.BasisZ, height);
+        }
+
         /// <summary>Walls here are no curtain walls.</summary>
         public CurtainGrid CurtainGrid => null;
 

@@ -11,6 +11,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins.Enums
         AtBothEnds,
         ShorthenOneEnd,
         LenthenOneEnd,
-        ShorthenTheOtherEnd
+        // Lengthening the clicked wall's end is shortening the other wall's end at that join.
+        ShorthenTheOtherEnd = LenthenOneEnd
     }
 }
