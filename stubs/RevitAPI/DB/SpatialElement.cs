@@ -16,7 +16,6 @@ namespace Autodesk.Revit.DB
         public string Number { get => number ?? get_Parameter(BuiltInParameter.ROOM_NUMBER)?.AsString() ?? ""; set => number = value; }
         public double Area => get_Parameter(BuiltInParameter.ROOM_AREA)?.AsDouble() ?? 0;
 
-        /// <summary>Its boundary; boundaries are not computed here, so there are none.</summary>
         /// <summary>The sides of the element's box at its bottom, anticlockwise (none without a box).</summary>
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
         {
