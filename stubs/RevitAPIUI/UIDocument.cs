@@ -18,5 +18,9 @@ namespace Autodesk.Revit.UI
 
         /// <summary>Nothing is drawn here, so there is nothing to refresh.</summary>
         public void RefreshActiveView() { }
+
+        /// <summary>Zooming to elements is a matter of the screen: nothing happens here.</summary>
+        public void ShowElements(System.Collections.Generic.ICollection<ElementId> elementIds) { }
+        public void ShowElements(ElementId elementId) { }
     }
 }

@@ -10,7 +10,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
     /// The documents the tools work on: the document itself and the models linked into it, each
     /// with the link instance that places it.
     /// </summary>
-    public class DocumentManager
+    public partial class DocumentManager
     {
         /// <summary>
         /// The document (with no link instance) followed by each loaded linked document.

@@ -3,7 +3,6 @@
 using Tallenex.Revit.LE.Extentions.Common;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.ApplicationServices;
 using Tallenex.Revit.LE.Extentions.Utilities;

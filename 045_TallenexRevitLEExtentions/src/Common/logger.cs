@@ -4,7 +4,6 @@ using Tallenex.Mui;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
-using Tallenex.Revit.LE.Extentions.Messages;
 
 namespace Tallenex.Revit.LE.Extentions.Common
 {

@@ -9,6 +9,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.Attributes;
 using Tallenex.Gui;
 using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using System.Collections.Generic;

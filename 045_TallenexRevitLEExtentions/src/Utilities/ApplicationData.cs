@@ -48,6 +48,75 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             return File.Exists(fullPath) ? Serializer.DeserializeXml(oSerializationClass, fullPath) : null;
         }
 
+        /// <summary>
+        /// Writes the object as XML to the file of the name, replacing an older one.
+        /// </summary>
+        public static void SerializeXml(Object oSerializationObject, string sFileName)
+        {
+            Serializer.SerializeXml(oSerializationObject, GetFileName(sFileName, true));
+        }
+
+        /// <summary>
+        /// The object read from the file of the name; null when there is no such file.
+        /// </summary>
+        public static object DeserializeXml(Type oSerializationClass, string sFileName)
+        {
+            return DeserializeXmlFromPath(oSerializationClass, GetFileName(sFileName, false));
+        }
+
+        /// <summary>
+        /// The same, with any error read as null.
+        /// </summary>
+        public static object DeserializeXml(Type oSerializationClass, string sFileName, bool catchExceptions)
+        {
+            try
+            {
+                return DeserializeXml(oSerializationClass, sFileName);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// What to do with a file already there.
+        /// </summary>
+        public enum FileExistsAction
+        {
+            None,
+            Delete
+        }
+
+        /// <summary>
+        /// The path of the file of the name (which may hold sub-folders) in the tool's folder;
+        /// with Delete an older file is removed.
+        /// </summary>
+        public static string GetFileName(string FileName, FileExistsAction fileExistsAction)
+        {
+            return GetFileName(FileName, fileExistsAction == FileExistsAction.Delete);
+        }
+
+        /// <summary>
+        /// The tool's folder in the user's application data.
+        /// </summary>
+        public static string GetApplicationDataAndToolFolder()
+        {
+            return Path.GetDirectoryName(GetFileName("x", false));
+        }
+
+        /// <summary>
+        /// Renames the file of the tool's folder (a relative name) or of the path; nothing happens
+        /// when there is no such file.
+        /// </summary>
+        public static void RenameFile(string oldFileName, string newFileName)
+        {
+            string from = Path.IsPathRooted(oldFileName) ? oldFileName : GetFileName(oldFileName, false);
+            string to = Path.IsPathRooted(newFileName) ? newFileName : GetFileName(newFileName, false);
+            if (File.Exists(from) && !File.Exists(to))
+                File.Move(from, to);
+        }
+
         private static string GetFileName(string folder, string fileName, bool deleteIfExist)
         {
             string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), folder, fileName);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 
@@ -57,6 +58,30 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             catch (Exception ex)
             {
                 DebugUtilities.WriteLine(" ShowTextError(string text)  ", ex);
+            }
+        }
+
+        /// <summary>
+        /// A copy of the list (empty when there is none).
+        /// </summary>
+        public static List<string> Clone(List<string> oldValue)
+        {
+            return oldValue == null ? new List<string>() : new List<string>(oldValue);
+        }
+
+        /// <summary>
+        /// Shows the text in a message box (the progress window is hidden first).
+        /// </summary>
+        public static void ShowText(string text)
+        {
+            try
+            {
+                Gui.Forms.Progress.Hide();
+                MessageBox.Show(text, Common.ConfigAppDomain.GetComponentDisplayName(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            }
+            catch (Exception ex)
+            {
+                DebugUtilities.WriteLine(" ShowText(string text)  ", ex);
             }
         }
     }

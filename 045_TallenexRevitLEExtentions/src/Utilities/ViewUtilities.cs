@@ -11,7 +11,6 @@ using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Mui;
 using forms = System.Windows.Forms;
 using Parameter = Autodesk.Revit.DB.Parameter;
-using Assembly = Autodesk.Revit.DB.Assembly;
 namespace Tallenex.Revit.LE.Extentions.Utilities
 {
     /// <summary>

@@ -1,4 +1,6 @@
 // Stand-in for the CAD host's API type Application.
+using System;
+
 namespace Autodesk.Revit.ApplicationServices
 {
     public class Application
@@ -15,5 +17,8 @@ namespace Autodesk.Revit.ApplicationServices
         /// <summary>The shared-parameter file in use; opening it reads it (null when it does not exist).</summary>
         public string SharedParametersFilename { get; set; }
         public DB.DefinitionFile OpenSharedParameterFile() => System.IO.File.Exists(SharedParametersFilename) ? new DB.DefinitionFile(SharedParametersFilename) : null;
+
+        /// <summary>The add-in whose command runs now; the host's own id here.</summary>
+        public DB.AddInId ActiveAddInId { get; } = new DB.AddInId(Guid.Empty);
     }
 }

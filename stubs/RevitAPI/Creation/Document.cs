@@ -1,4 +1,5 @@
 // Stand-in for the CAD host's API type Creation.Document (the document's factory of elements).
+using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
@@ -81,5 +82,20 @@ namespace Autodesk.Revit.Creation
         }
         public ModelCurve NewModelCurve(Curve curve, SketchPlane sketchPlane) => curve is Line line ? new ModelLine(document, line) : new ModelCurve(document, curve);
         public ModelCurve NewAreaBoundaryLine(SketchPlane sketchPlane, Curve geometryCurve, ViewPlan areaView) => new ModelCurve(document, geometryCurve);
+
+        /// <summary>A line drawn in the view (only there).</summary>
+        public DetailCurve NewDetailCurve(View view, Curve geometryCurve) => new DetailCurve(document, geometryCurve) { OwnerViewId = view.Id };
+
+        /// <summary>A text in the view at the origin, wrapping at the width; its horizontal
+        /// alignment is the parameter TEXT_ALIGN_HORZ.</summary>
+        public TextNote NewTextNote(View view, XYZ origin, XYZ baseVec, XYZ upVec, double lineWidth, TextAlignFlags textAlign, string text)
+        {
+            TextNote note = new TextNote(document, text, lineWidth) { OwnerViewId = view.Id, Location = new LocationPoint(origin) };
+            new Parameter(note, "Horizontal Align", (int)textAlign, null, BuiltInParameter.TEXT_ALIGN_HORZ, Guid.Empty, false);
+            return note;
+        }
+
+        /// <summary>A zone on the level, in the phase (empty, not the default zone).</summary>
+        public DB.Mechanical.Zone NewZone(Level level, Phase phase) => new DB.Mechanical.Zone(document, "Zone") { LevelId = level.Id, Phase = phase };
     }
 }

@@ -23,7 +23,7 @@ namespace Autodesk.Revit.DB
 
         public ICollection<ElementId> GetMemberIds() => new List<ElementId>(memberIds);
 
-        public string AssemblyTypeName => Name;
+        public string AssemblyTypeName { get { return Name; } set { Name = value; } }
         public bool AllowsAssemblyViewCreation() => memberIds.Count > 0;
 
         public void AddMemberIds(ICollection<ElementId> memberIds)

@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
+        OST_Materials = -2000700,
+        OST_StructuralColumns = -2001330,
         OST_Walls = -2000011,
         OST_Windows = -2000014,
         OST_Doors = -2000023,
@@ -44,5 +46,8 @@ namespace Autodesk.Revit.DB
         OST_Locations = -2000800,
         OST_CLines = -2000173,
         OST_Cornices = -2000045,
+        OST_Viewports = -2000510,
+        OST_TitleBlocks = -2000280,
+        OST_MultiCategoryTags = -2008037,
     }
 }

@@ -69,6 +69,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The project's information element, made on first request.</summary>
         public ProjectInfo ProjectInformation => projectInformation ?? (projectInformation = new ProjectInfo(this));
 
+        /// <summary>Where the shared coordinates lie.</summary>
+        public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
+
         /// <summary>Nothing here is computed from other elements, so there is nothing to bring up to date.</summary>
         public void Regenerate() { }
 
@@ -103,5 +106,8 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Records how to undo a change, for the open transaction to roll back.</summary>
         internal void Changed(Action undoStep) => undo?.Add(undoStep);
+
+        /// <summary>Whether a transaction is open, so the document can be changed.</summary>
+        public bool IsModifiable => undo != null;
     }
 }

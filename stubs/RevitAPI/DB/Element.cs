@@ -57,6 +57,7 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The element types of this element's category.</summary>
         public ICollection<ElementId> GetValidTypes() => Document.Elements.Where(e => e is ElementType && e.Category == Category).Select(e => e.Id).ToList();
+        public bool IsValidType(ElementId typeId) => GetValidTypes().Contains(typeId);
 
         /// <summary>Stand-in only: the level the element is on.</summary>
         public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
@@ -85,6 +86,11 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Older API: the parameter of the name, the phase it was made in, its group.</summary>
         public Parameter get_Parameter(string name) => LookupParameter(name);
+
+        /// <summary>The kinds of change updaters are triggered by.</summary>
+        public static ChangeType GetChangeTypeElementAddition() => new ChangeType("Addition");
+        public static ChangeType GetChangeTypeElementDeletion() => new ChangeType("Deletion");
+        public static ChangeType GetChangeTypeAny() => new ChangeType("Any");
         public Parameter get_Parameter(Definition definition) => parameters.FirstOrDefault(p => p.Definition == definition || p.Definition.Name == definition.Name);
 
         /// <summary>Stand-in only: settable, the view a view-specific element is drawn in.</summary>

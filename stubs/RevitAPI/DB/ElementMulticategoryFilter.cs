@@ -13,6 +13,20 @@ namespace Autodesk.Revit.DB
                 this.categories.Add((int)category);
         }
 
-        internal override bool Passes(Element element) => element.Category != null && categories.Contains(element.Category.Id.IntegerValue);
+        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted) : this(categories)
+        {
+            this.inverted = inverted;
+        }
+
+        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds, bool inverted)
+        {
+            foreach (ElementId id in categoryIds)
+                categories.Add(id.IntegerValue);
+            this.inverted = inverted;
+        }
+
+        private readonly bool inverted;
+
+        internal override bool Passes(Element element) => (element.Category != null && categories.Contains(element.Category.Id.IntegerValue)) != inverted;
     }
 }

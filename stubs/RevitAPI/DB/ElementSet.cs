@@ -21,5 +21,8 @@ namespace Autodesk.Revit.DB
 
         public IEnumerator<Element> GetEnumerator() => elements.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public bool Contains(Element element) => elements.Contains(element);
+        public void Clear() => elements.Clear();
     }
 }

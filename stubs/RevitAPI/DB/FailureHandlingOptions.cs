@@ -5,5 +5,14 @@ namespace Autodesk.Revit.DB
     public class FailureHandlingOptions
     {
         internal FailureHandlingOptions() { }
+
+        /// <summary>Nothing fails here, so the preprocessor is kept but never called.</summary>
+        public IFailuresPreprocessor FailuresPreprocessor { get; private set; }
+        public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor preprocessor)
+        {
+            FailuresPreprocessor = preprocessor;
+            return this;
+        }
+        public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) => this;
     }
 }

@@ -46,6 +46,13 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>Stand-in only: settable, the material of a structural instance.</summary>
+        public bool flipHand()
+        {
+            HandFlipped = !HandFlipped;
+            Document.Changed(() => HandFlipped = !HandFlipped);
+            return true;
+        }
+
         public ElementId StructuralMaterialId { get; set; } = ElementId.InvalidElementId;
 
         /// <summary>Instances here have no end extensions to set.</summary>
@@ -61,5 +68,9 @@ namespace Autodesk.Revit.DB
         public Architecture.Room get_Room(Phase phase) => Room;
         public Architecture.Room get_FromRoom(Phase phase) => FromRoom;
         public Architecture.Room get_ToRoom(Phase phase) => ToRoom;
+
+        /// <summary>Any type of the family can be given here, and the hand can always be flipped.</summary>
+        public bool CanHaveTypeAssigned() => true;
+        public bool CanFlipHand => true;
     }
 }

@@ -19,6 +19,13 @@ namespace Autodesk.Revit.DB
             elements = document.Elements;
         }
 
+        /// <summary>The elements seen in the view: its own and those of no view, when not hidden there.</summary>
+        public FilteredElementCollector(Document document, ElementId viewId)
+        {
+            View view = (View)document.GetElement(viewId);
+            elements = document.Elements.Where(e => e.OwnerViewId == viewId || (e.OwnerViewId == ElementId.InvalidElementId && !(e is View) && !e.IsHidden(view)));
+        }
+
         public FilteredElementCollector(Document document, ICollection<ElementId> elementIds)
         {
             elements = document.Elements.Where(e => elementIds.Contains(e.Id));
@@ -26,6 +33,8 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) => Narrow(type.IsInstanceOfType);
         public FilteredElementCollector OfCategory(BuiltInCategory category) => Narrow(e => e.Category?.Id.IntegerValue == (int)category);
+        public FilteredElementCollector OfCategoryId(ElementId categoryId) => Narrow(e => e.Category != null && e.Category.Id == categoryId);
+        public FilteredElementCollector OwnedByView(ElementId viewId) => Narrow(e => e.OwnerViewId == viewId);
         public FilteredElementCollector WhereElementIsNotElementType() => Narrow(e => !(e is ElementType));
         public FilteredElementCollector WhereElementIsElementType() => Narrow(e => e is ElementType);
         public FilteredElementCollector WherePasses(ElementFilter filter) => Narrow(filter.Passes);

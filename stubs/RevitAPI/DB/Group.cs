@@ -17,5 +17,16 @@ namespace Autodesk.Revit.DB
         }
 
         public IList<ElementId> GetMemberIds() => new List<ElementId>(memberIds);
+
+        /// <summary>The group's type, made with the group.</summary>
+        public GroupType GroupType
+        {
+            get
+            {
+                if (GetTypeId() == ElementId.InvalidElementId)
+                    ChangeTypeId(new GroupType(Document, Name).Id);
+                return Document.GetElement(GetTypeId()) as GroupType;
+            }
+        }
     }
 }

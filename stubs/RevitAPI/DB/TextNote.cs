@@ -17,5 +17,11 @@ namespace Autodesk.Revit.DB
         public string Text { get; set; }
         public double Width { get; set; }
         public double Height => Math.Max(1, Math.Ceiling(Text.Length * 0.01 / Width)) * 0.02;
+
+        public TextNoteType TextNoteType
+        {
+            get { return Document.GetElement(GetTypeId()) as TextNoteType; }
+            set { ChangeTypeId(value == null ? ElementId.InvalidElementId : value.Id); }
+        }
     }
 }

@@ -12,9 +12,12 @@ namespace Autodesk.Revit.DB
 
         public Transaction(Document document) : this(document, null) { }
 
+        private string name;
+
         public Transaction(Document document, string name)
         {
             this.document = document;
+            this.name = name;
         }
 
         public TransactionStatus Start()
@@ -50,5 +53,8 @@ namespace Autodesk.Revit.DB
             if (status == TransactionStatus.Started)
                 RollBack();
         }
+
+        public string GetName() => name;
+        public void SetName(string name) => this.name = name;
     }
 }

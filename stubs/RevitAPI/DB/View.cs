@@ -33,5 +33,12 @@ namespace Autodesk.Revit.DB
                     Document.Changed(() => { if (hide) hidden.Remove(id); else hidden.Add(id); });
             }
         }
+
+        /// <summary>Stand-in only: settable, the view's kind.</summary>
+        public ViewType ViewType { get; set; }
+        public int Scale { get; set; } = 100;
+
+        /// <summary>Older API: the view's name.</summary>
+        public string ViewName { get { return Name; } set { Name = value; } }
     }
 }

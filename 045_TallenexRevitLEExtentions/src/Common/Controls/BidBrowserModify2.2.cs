@@ -18,6 +18,7 @@ using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+using ElementFilter = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
@@ -37,9 +38,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             this._resetRowFilterGrid = true;
             this.treeView_AfterSelect(sender, arg);
 
-            if (this.bmo != null)
+            if (this.RowCountChanged != null)
             {
-                this.bmo(this.dataGridView.Rows.Count, null);
+                this.RowCountChanged(this.dataGridView.Rows.Count, null);
             }
         }
 
@@ -543,14 +544,14 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     this.ViewGridRows(tmp, e.Node);
                     this.ShowTmpTable(tmp);
 
-                    if (this.bmj != null)
+                    if (this.TreeAfterSelect != null)
                     {
-                        this.bmj(
+                        this.TreeAfterSelect(
                         sender, e);
                     }
-                    if (this.bmo != null)
+                    if (this.RowCountChanged != null)
                     {
-                        this.bmo(
+                        this.RowCountChanged(
                             this.dataGridView.Rows.Count, null);
                     }
 
@@ -755,9 +756,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             this.RowFilterGrid = this.GetDictionary(this.selected);
             this.FilterByCells(this.RowFilterGrid);
 
-            if (this.bmo != null)
+            if (this.RowCountChanged != null)
             {
-                this.bmo(
+                this.RowCountChanged(
                     this.dataGridView.Rows.Count, null);
             }
 

@@ -36,7 +36,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     new DataGridViewColumnEventHandler(
                     this.dataGridView_ColumnWidthChanged);
                 _displayDTController.ShowTmpTable(t, RefreshDataNeeded, dataGridView, _groupFields, _dataTable, 
-                    ParameterData, bmi, _columnsWidths);
+                    ParameterData, DataSourceChanged, _columnsWidths);
                 dataGridView.ColumnWidthChanged +=
                     new DataGridViewColumnEventHandler(
                     this.dataGridView_ColumnWidthChanged);
@@ -83,7 +83,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 new DataGridViewColumnEventHandler(
                 dataGridView_ColumnWidthChanged);
             // Invoked last, after binding, tooltips, colours and widths are all in place.
-            if (bmi != null) bmi(dataGridView, new EventArgs());
+            if (DataSourceChanged != null) DataSourceChanged(dataGridView, new EventArgs());
         }
         /// <summary>
         /// Returns an empty schema with no rows. Group fields come first and are read-only. Then
@@ -138,11 +138,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             {
                 try
                 {
-                    if (bmm != null) bmm.Invoke(sender, e);
+                    if (BeforeSelectColumns != null) BeforeSelectColumns.Invoke(sender, e);
                     SelectingAllRows = true;
                     dataGridView.SelectAll();
                     SelectingAllRows = false;
-                    if (bmn != null) bmn.Invoke(sender, e);
+                    if (AfterSelectColumns != null) AfterSelectColumns.Invoke(sender, e);
                 }
                 catch
                 {
@@ -297,7 +297,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 FilterByCells(newSetted);
             }
             // Invoked with the row count whether the dialog was confirmed or cancelled.
-            if (bmo != null) bmo.Invoke(dataGridView.Rows.Count, null);
+            if (RowCountChanged != null) RowCountChanged.Invoke(dataGridView.Rows.Count, null);
         }
         private void dataGridView_DataError(object sender, DataGridViewDataErrorEventArgs e)
         {
@@ -512,7 +512,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 {
                     DataTable t = GetTmpTable();
 
-                    if (bmt == null)
+                    if (SortDataEvent == null)
                     {
                         // The sort is set on the bound table's DefaultView and remains on that
                         // table. Only columns present in t are copied.
@@ -540,7 +540,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     {
                         BidBrowserSortDataEventArgs e =
                                 new BidBrowserSortDataEventArgs(dt, t, fields, _newOldRows);
-                        bmt(this, e);
+                        SortDataEvent(this, e);
                     }
                     ShowTmpTable(t);
                 }
@@ -623,7 +623,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             Form frm = this.FindForm();
             IBidBrowserForm ibbf = frm as IBidBrowserForm;
             // Precedence: the form's own handler, then the form's sort-filter controller, then
-            // bms. Otherwise the filter is only cleared.
+            // SetRowFilterEvent. Otherwise the filter is only cleared.
             if (ibbf != null)
             {
                 ibbf.SetRowFilter(node);
@@ -637,13 +637,13 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 return;
             }
 
-            if (bms != null)
+            if (SetRowFilterEvent != null)
             {
                 List<Object> objs = new List<Object>();
                 objs.Add(node);
                 ListOfObjectsEventArgs e =
                     new ListOfObjectsEventArgs(objs);
-                bms(this, e);
+                SetRowFilterEvent(this, e);
                 return;
             }
 
@@ -693,7 +693,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 try
                 {
                     Sort.Add(dataGridView.Columns[e.ColumnIndex].Name);
-                    if (bmt != null)
+                    if (SortDataEvent != null)
                     {
                         DataTable dt = dataGridView.DataSource as DataTable;
                         _newOldRows.Clear();
@@ -702,7 +702,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                             DataTable t = GetTmpTable();
                             BidBrowserSortDataEventArgs eS =
                                 new BidBrowserSortDataEventArgs(dt, t, Sort, _newOldRows);
-                            bmt(this, eS);
+                            SortDataEvent(this, eS);
                             ShowTmpTable(eS.Temporary);
                         }
                     }

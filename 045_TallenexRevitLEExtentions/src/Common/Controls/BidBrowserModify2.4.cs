@@ -5,30 +5,12 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using Tallenex.Mui;
-using Tallenex.Revit.BidBrowser;
-using Tallenex.Revit.LE.Ac.Common.Debug;
-using Tallenex.Revit.LE.AddInManager.Ext.CalculateValue;
-using Tallenex.Revit.LE.Common.Data;
-using Tallenex.Revit.LE.Common.Ext;
-using Tallenex.Revit.LE.Common.Ext.Common.Settings;
-using Tallenex.Revit.LE.Common.Ext.SelelctByPicture;
-using Tallenex.Revit.LE.Common.Settings;
-using Tallenex.Revit.LE.Extentions.Addin.Utils;
 using Tallenex.Revit.LE.Extentions.CalculateValue;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Common;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
-using Tallenex.Revit.LE.Extentions.Common.CreatedElements.Views;
-using Tallenex.Revit.LE.Extentions.Common.Ext.Controls.Modify2.Common;
-using Tallenex.Revit.LE.Extentions.Common.Ext.Controls.Modify2.Controllers;
-using Tallenex.Revit.LE.Extentions.Common.ExternalEvents;
 using Tallenex.Revit.LE.Extentions.Common.Serializations;
-using Tallenex.Revit.LE.Extentions.Exporters.Tree;
-using Tallenex.Revit.LE.Extentions.Managers;
-using Tallenex.Revit.LE.Extentions.UserInfo;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Analysis;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {

@@ -8,7 +8,6 @@ using System.Xml.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Tallenex.Mui;
-using Tallenex.Products.Lib;
 using Autodesk.Revit.UI;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls

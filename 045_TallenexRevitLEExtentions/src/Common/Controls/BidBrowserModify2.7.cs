@@ -10,15 +10,11 @@ using Tallenex.Revit.LE.Extentions.Utilities;
 
 using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Models;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Interfaces;
 using Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3;
-using Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.SectionSprinkler;
 using Autodesk.Revit.DB.Mechanical;
-using Tallenex.Revit.LE.Extentions.Common.RoundDuct;
-using Tallenex.Revit.LE.Extentions.NewRector.RectorLib;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
@@ -397,9 +393,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         transaction = TransactionUtilities.Start(_document, frm.Text);
                     }
 
-                    if (this.bmq != null)
+                    if (this.BeforeDelete != null)
                     {
-                        this.bmq(sender, e);
+                        this.BeforeDelete(sender, e);
                     }
 
                     // Get the list of selected elements
@@ -411,7 +407,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         // Model elements are collected only when the grid has an AGAElementHid
                         // column. The cell may hold either a raw Element or an ElementInfoCS
                         // wrapper, so both are checked below.
-                        if (this.bml != null && selRow.DataGridView.Columns.Contains("AGAElementHid")) //usefull for grid with same model
+                        if (this.RowDeleted != null && selRow.DataGridView.Columns.Contains("AGAElementHid")) //usefull for grid with same model
                         {
 
 
@@ -475,20 +471,20 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         _oldRow.Delete();
                         list[i].Delete();
                         // This holds when i is the last index, because c is the list count. The
-                        // bmr handler therefore runs once after the final row, not once per row.
-                        if ((c - 1) == i && bmr != null)
+                        // AfterDelete handler therefore runs once after the final row, not once per row.
+                        if ((c - 1) == i && AfterDelete != null)
                         {
-                            this.bmr(sender, e);
+                            this.AfterDelete(sender, e);
 
                         }
 
 
                     }
 
-                    // The model elements are deleted only when bml is set. This matches the
+                    // The model elements are deleted only when RowDeleted is set. This matches the
                     // collection loop above, which gathers elements only under the same condition,
-                    // so with bml null only grid rows are removed.
-                    if (this.bml != null)
+                    // so with RowDeleted null only grid rows are removed.
+                    if (this.RowDeleted != null)
                     {
                         if (this.FilterElementsForDelete != null)
                         {
@@ -501,9 +497,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         DeleteElements(resultElements);
                     }
 
-                    if (this.bmp != null)
+                    if (this.AfterDeletedAllOfSelected != null)
                     {
-                        this.bmp(sender, e);
+                        this.AfterDeletedAllOfSelected(sender, e);
 
                     }
                     Tallenex.Gui.Forms.Progress.Hide();
@@ -524,9 +520,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     // Undo the changes on any error
                     TransactionUtilities.RollBack(transaction);
                     Tallenex.Gui.Forms.Progress.Hide();
-                    if (bmr != null)
+                    if (AfterDelete != null)
                     {
-                        this.bmr(sender, e);
+                        this.AfterDelete(sender, e);
                     };
                 }
 

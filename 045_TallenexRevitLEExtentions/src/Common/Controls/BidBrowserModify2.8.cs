@@ -1,15 +1,12 @@
 using System.Windows.Forms;
 using System.Data;
 
-using Tallenex.Data;
 using Tallenex.Revit.LE.Extentions.Common.EventHandlers;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.UI.Properties;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using View = Autodesk.Revit.DB.View;
 using Autodesk.Revit.DB.Architecture;
-using DataFieldExt = Tallenex.Revit.LE.Extentions.Common.DataRowExtensions;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {

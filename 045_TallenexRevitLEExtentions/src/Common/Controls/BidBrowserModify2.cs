@@ -8,26 +8,15 @@ using System.Text;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.BaseComponents;
 
-using RevitUtilitiesLib.CommonManagers;
-using UIHelperUtilities.Media;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
-using UniformatHierarchyTree;
-using Tallenex.Revit.LE.Extentions.Common.Controls.GUI_Helpers;
 using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.BaseComponents.Events;
+using ElementFilter = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter;
 using Tallenex.Revit.LE.Extentions.Common.Serializations;
 using Tallenex.Revit.LE.Extentions.UniformatClasificationReader;
 using Tallenex.Revit.LE.Extentions;
-using Tallenex.Revit.LE.Extentions.UniformatClasificationReader.Controls;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.GUI_Helpers;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.BaseComponents.TreeViewBase;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Interfaces;
-using Tallenex.Revit.LE.Extentions.Common.Elements;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.GUI_Helpers.Strategies;
 using System.Reflection;
-using Tallenex.Revit.LE.Extentions.API;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
@@ -41,8 +30,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
         private List<Document> _allDocuments;
         public List<ElementInfoCS> _elements;
-        public List<Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ParameterInfo> _allParameters;
-        public List<Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ParameterInfo> _selectedParameter;
+        public List<Tallenex.Revit.LE.Extentions.Common.Controls.ParameterInfo> _allParameters;
+        public List<Tallenex.Revit.LE.Extentions.Common.Controls.ParameterInfo> _selectedParameter;
         /// <summary>
         /// Each element is mapped to its related elements. The keys are also indexed by id in
         /// mainInterferenceCheckElements during Init.
@@ -93,14 +82,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         public Func<ElementSet, ElementSet> FilterElementsForDelete;
         public bool SelectAllRowsAfterTreeViewSelectionChanged = false;
 
-        public delegate void ListOfObjectsEventHandler(DataGridView grid);
         public event ListOfObjectsEventHandler SetRowFilterEvent;
         public bool initTransaction4Modless = false;
 
         List<string> _sortTmp = new List<string>();
         public List<KeyValue> _rowFilterTmp = new List<KeyValue>();
 
-        public delegate void SortDataEventHandler(DataTable data, DataTable alreadySortData);
         public event SortDataEventHandler SortDataEvent;
 
         public bool UniformatReader = false;
@@ -153,8 +140,6 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         private List<DataGridViewCell> selected;
         public bool SelectingAllRows;
         public Func<DataGridView, bool> changeValueCustom;
-        private CheckBox _checkBoxInverseTreeDependence;
-        private static Dictionary<string, bool> _selectedClashDepenedence;
 
         public Tallenex.Revit.LE.Extentions.Common.Openings.OpeningsProjectInfoPersistence _openingsPersistance;
         public List<LinkedDocumentInformation> SelectedLinkedDocumentInformationData;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
-using Tallenex.Revit.LE.Extentions.Migrate2013.Schedules;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
@@ -49,7 +48,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             {
                 // The row must be a DataRow whose hidden column holds an ElementInfoCS. Any other
                 // object or value makes the cast throw instead of returning false.
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 
@@ -59,7 +58,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             internal bool IsSelected(object a)
             {
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 
@@ -69,7 +68,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             internal bool IsSelected(object a)
             {
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 
@@ -178,7 +177,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             internal bool IsSelected(object a)
             {
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 
@@ -188,7 +187,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             internal bool IsSelected(object a)
             {
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 

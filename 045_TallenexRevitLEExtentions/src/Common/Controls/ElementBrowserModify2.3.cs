@@ -17,33 +17,10 @@ using Autodesk.Revit.UI.Selection;
 using Tallenex;
 using Tallenex.Gui.Forms;
 using Tallenex.Revit;
-using Tallenex.Revit.UI;
-using Tallenex.Revit.UI.Tasks;
-using Tallenex.ExternalCommand;
-using Tallenex.Revit.LE.Model;
 using Tallenex.Revit.LE.Extentions;
-using Tallenex.Serialization;
-using Tallenex.Wincom;
-using Tallenex.Revit.XmlSettings;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
-using Tallenex.Revit.MUI;
-using Tallenex.Revit.LE.Extentions.Common.Classes;
 using System.Xml.Serialization;
-using Tallenex.Revit.DB.ParametersElement;
-using Tallenex.Revit.DB.Delegates;
-using Tallenex.Revit.DB.User;
-using Tallenex.Revit.DB.Family;
-using Tallenex.Revit.DB.Filters;
-using Tallenex.Revit.DB.DesignOption;
-using Tallenex.Revit.DB.Phases;
-using Tallenex.Revit.DB.View;
-using Tallenex.Revit.DB.Text;
-using Tallenex.Revit.DB.Connector;
-using Tallenex.Revit.DB.Area;
-using Tallenex.Revit.DB.Transactions;
-using Tallenex.Revit.MUI.Tools;
-using Tallenex.Revit.DB.Reference;
 #endregion // NameSpaces Using Statements;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
@@ -65,19 +42,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
         #region Dictionary
 
-        private Dictionary<string, Category> selectedCategories;
-
-        private Dictionary<string, ParameterInfo> allParameters;
-
-        private Dictionary<string, ParameterInfo> commonParameters;
-
-        private Dictionary<string, ParameterInfo> groupingParameters;
-
         #endregion // Dictionary
 
         #region Object
-
-        private ExternalCommandData commandData;
 
         #endregion // Object
 
@@ -88,7 +55,6 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         /// <summary>
         /// Last selected categories
         /// </summary>
-        private List<Category> _selectedCategories;
         public List<Category> SelectedCategories
         {
             get
@@ -97,7 +63,6 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             }
         }
 
-        private List<ParameterInfo> _selectedParametersInfoList;
         public List<ParameterInfo> SelectedParametersInfoList
         {
             get
@@ -189,7 +154,6 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             return Init(commandData, allDocuments, elements, selectedElements, (SelectCategoryModify2)null);
         }
 
-        private HashSet<string> CategoryNames;
 
         public bool Init(
             ExternalCommandData commandData,
@@ -228,7 +192,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 commandData,
                 _dataTable,
                 selectedParameters,
-                (Tallenex.Revit.LE.Extentions.Common.BidBrowserControler)controler);
+                (Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserControler)controler);
 
             return true;
         }
@@ -289,7 +253,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 commandData,
                 _dataTable,
                 selectedParameters,
-                (Tallenex.Revit.LE.Extentions.Common.BidBrowserControler)controler);
+                (Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserControler)controler);
 
             return true;
         }
@@ -373,7 +337,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 commandData,
                 _dataTable,
                 selectedParameters,
-                (Tallenex.Revit.LE.Extentions.Common.BidBrowserControler)controler);
+                (Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserControler)controler);
 
             return true;
         }
@@ -536,7 +500,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     else
                     {
                         _selectedCategories = selectedCats;
-                        selectedCategory = Tallenex.Revit.LE.Extentions.Common.Constants.GlobalConstantsBid.Default_Global;
+                        selectedCategory = Tallenex.Revit.LE.Extentions.GlobalConstantsBid.Default_Global;
                     }
 
 
@@ -657,7 +621,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 }
                 else
                 {
-                    _bem = new Tallenex.Revit.LE.Extentions.Utilities.InterFerenceCheck_BidBrowserElementManager(bidBrowser, "AGAElementHid", commandData, pnDynamicSection, Tallenex.Revit.LE.NetworkLicense.ConfigAppDomain.GetComponentDisplayName(), Tallenex.Revit.LE.NetworkLicense.ConfigAppDomain.GetModellesTaskExecutor());
+                    _bem = new Tallenex.Revit.LE.Extentions.Utilities.InterFerenceCheck_BidBrowserElementManager(bidBrowser, "AGAElementHid", commandData, pnDynamicSection, Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetModellesTaskExecutor());
                 }
                 _bem.GenerateElementSelectionFunction();
                 try
@@ -840,7 +804,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             bidBrowser.Init(
                 commandData, _dataTable, selectedParameters,
-                (Tallenex.Revit.LE.Extentions.Common.BidBrowserControler)controler,
+                (Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserControler)controler,
                 elements, elementsDictionary, allDocuments, elementSpaceDictionary, InterferenceRunManager);
 
 
@@ -850,7 +814,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             {
                 // The interference element manager is always used here, whatever mode the control
                 // was first created in.
-                _bem = new Tallenex.Revit.LE.Extentions.Utilities.InterFerenceCheck_BidBrowserElementManager(bidBrowser, "AGAElementHid", commandData, pnDynamicSection, Tallenex.Revit.LE.NetworkLicense.ConfigAppDomain.GetComponentDisplayName(), Tallenex.Revit.LE.NetworkLicense.ConfigAppDomain.GetModellesTaskExecutor());
+                _bem = new Tallenex.Revit.LE.Extentions.Utilities.InterFerenceCheck_BidBrowserElementManager(bidBrowser, "AGAElementHid", commandData, pnDynamicSection, Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetModellesTaskExecutor());
                 _bem.GenerateElementSelectionFunction();
             }
             return true;
@@ -963,7 +927,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             if (this._bem == null)
             {
-                _bem = new Tallenex.Revit.LE.Extentions.Utilities.InterFerenceCheck_BidBrowserElementManager(bidBrowser, "AGAElementHid", commandData, pnDynamicSection, Tallenex.Revit.LE.NetworkLicense.ConfigAppDomain.GetComponentDisplayName(), Tallenex.Revit.LE.NetworkLicense.ConfigAppDomain.GetModellesTaskExecutor());
+                _bem = new Tallenex.Revit.LE.Extentions.Utilities.InterFerenceCheck_BidBrowserElementManager(bidBrowser, "AGAElementHid", commandData, pnDynamicSection, Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetModellesTaskExecutor());
                 _bem.GenerateElementSelectionFunction();
             }
             return true;

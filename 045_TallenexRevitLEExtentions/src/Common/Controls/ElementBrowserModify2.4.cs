@@ -16,14 +16,10 @@ using Tallenex.Revit.LE.Extentions.Common.Controls.DataReader;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
 using Tallenex.Revit.LE.Extentions.Common.Openings;
-using Tallenex.Revit.LE.Extentions.PV;
-using Tallenex.Revit.LE.Extentions.ProjectUtilities.ExternalObjectsISDbT;
 
-using Tallenex.Revit.LE.Extentions.ProjectUtilities;
 
 using Tallenex.Revit.LE.Extentions.BID;
 
-using Tallenex.Revit.LE.Extentions.DUWS;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {

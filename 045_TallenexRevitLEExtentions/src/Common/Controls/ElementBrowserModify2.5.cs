@@ -5,7 +5,6 @@ using System.Data;
 using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.BID.Controllers;
 using Tallenex.Revit.LE.Extentions.BID;
-using Tallenex.Revit.LE.Extentions.BID.Classes;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
 using Autodesk.Revit.UI;
@@ -184,7 +183,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         this.bidBrowser._controler = controler;
                         this._specifiedParametersFileName = fileName;
                         this.RefreshSelectedParameters(fileName);
-                        adi.Invoke(_selectedCategories[0].Name, null);
+                        SelectedCategoriesChanged.Invoke(_selectedCategories[0].Name, null);
                     }
                     else
                     {
@@ -194,7 +193,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         this.bidBrowser._controler = controler;
                         this._specifiedParametersFileName = fileName;
                         this.RefreshSelectedParameters(fileName);
-                        adi.Invoke("", null);
+                        SelectedCategoriesChanged.Invoke("", null);
                     }
                     // Groups are read once and used for every category. Elements from all
                     // categories accumulate in the same list.
@@ -433,8 +432,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 this.AddSpecialColumns();
 
                 bool shouldRefresh = true;
-                // When adg is set, it handles the refresh and none of the local rebuilding runs.
-                if (this.adg == null)
+                // When AfterSelectParameters is set, it handles the refresh and none of the local rebuilding runs.
+                if (this.AfterSelectParameters == null)
                 {
                     if (this.bidBrowser.treeViewController != null && this.bidBrowser.ElementsDictionary != null &&
                         this.bidBrowser.ElementsDictionary.Count > 0)
@@ -468,7 +467,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 }
                 else
                 {
-                    this.adg.Invoke(null, null);
+                    this.AfterSelectParameters.Invoke(null, null);
                 }
             }
         }
@@ -495,7 +494,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 this.AddSpecialColumns();
 
                 bool shouldRefresh = true;
-                if (this.adg == null)
+                if (this.AfterSelectParameters == null)
                 {
                     if (this.bidBrowser.treeViewController != null &&
                         this.bidBrowser.ElementsDictionary != null && this.bidBrowser.ElementsDictionary.Count > 0)
@@ -527,7 +526,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 }
                 else
                 {
-                    this.adg.Invoke(null, null);
+                    this.AfterSelectParameters.Invoke(null, null);
                 }
             }
         }

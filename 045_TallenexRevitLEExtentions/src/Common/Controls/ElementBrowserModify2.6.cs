@@ -1,6 +1,7 @@
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
     using Tallenex.Mui;
+    using Tallenex.MELVOTOR.Revit.UnitUtilities;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.UI;
     using System;
@@ -13,6 +14,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
     using System.Globalization;
     using System.Linq;
     using System.Windows.Forms;
+    using Color = System.Drawing.Color;
 
     public partial class ElementBrowserModify2 : UserControl
     {
@@ -220,9 +222,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
         public virtual void DataGridView_CellFormatting(object sender, DataGridViewCellFormattingEventArgs e)
         {
-            // When adh is set it replaces this default formatting entirely. Its exceptions are
+            // When CellFormatting is set it replaces this default formatting entirely. Its exceptions are
             // swallowed.
-            if (this.adh == null)
+            if (this.CellFormatting == null)
             {
                 try
                 {
@@ -249,7 +251,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             }
             try
             {
-                this.adh(sender, e);
+                this.CellFormatting(sender, e);
             }
             catch
             {
@@ -320,7 +322,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                         case StorageType.Double:
                                             // The grid shows values in display units; CovertToAPI
                                             // converts them back before they are stored.
-                                            parameter.Set(UnitUtilities.MyUnit.CovertToAPI((double) row.Cells[e.ColumnIndex].Value, parameter.DisplayUnitType));
+                                            parameter.Set(MyUnit.CovertToAPI((double) row.Cells[e.ColumnIndex].Value, parameter.DisplayUnitType));
                                             break;
 
                                         case StorageType.String:
@@ -343,7 +345,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                             break;
 
                                         case StorageType.Double:
-                                            parameter.Set(UnitUtilities.MyUnit.CovertToAPI(0.0, parameter.DisplayUnitType));
+                                            parameter.Set(MyUnit.CovertToAPI(0.0, parameter.DisplayUnitType));
                                             break;
 
                                         case StorageType.String:

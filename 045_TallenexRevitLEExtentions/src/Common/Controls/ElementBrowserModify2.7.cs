@@ -12,23 +12,11 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.Exceptions;
 using Autodesk.Revit.UI.Events;
 using Tallenex.Mui;
-using Tallenex.Revit.UnitUtilities;
-using Tallenex.Revit.Gui;
 using Tallenex.Revit.LE.Extentions.CalculateValue;
-using Tallenex.Revit.LE.Extentions.Revit2015mark;
-using Tallenex.Revit.LE.Extentions.ScheduleUtils;
-using Tallenex.Revit.LE.Extentions.DisplayName;
-using Tallenex.Revit.LE.Extentions.CopyHostMarkFunctions;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
-using Tallenex.Revit.LE.Extentions.ElementPlacement;
-using Tallenex.Revit.LE.Extentions.ElementFiltering;
-using Tallenex.Revit.LE.Extentions.ElementNodesFunctionsDraw;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Widgets;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands;
-using Tallenex.Revit.LE.Extentions.ElementNodesFunctionsDraw.FunctionsCS;
 using Tallenex.Products;
-using NetworkLicense;
-using Tallenex.Products.Licence;
+using Parameter = Autodesk.Revit.DB.Parameter;
 
 #region Namespace
 
@@ -71,7 +59,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
                 // Keeps only rows that are selected as a whole or whose hidden element cell is
                 // selected. A row touched only through another cell is dropped.
-                List<DataGridViewRow> rows = allRows.Where(x => x.Selected || x.Cells["ZALTEZAElementHid"].Selected).ToList();
+                List<DataGridViewRow> rows = allRows.Where(x => x.Selected || x.Cells["AGAElementHid"].Selected).ToList();
 
                 // The first entry follows SelectedCells order, so it is not necessarily the
                 // topmost selected row. Null means no cell is selected, and nothing happens.
@@ -85,7 +73,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     // Rows are taken here in grid order rather than in the SelectedCells order
                     // that GetSelectedRows returns.
                     var allR = GetAllRows();
-                    rows = allR.Where(x => x.Selected || x.Cells["ZALTEZAElementHid"].Selected).ToList();
+                    rows = allR.Where(x => x.Selected || x.Cells["AGAElementHid"].Selected).ToList();
                 }
 
                 if (onlyOneSelectedRow != null)
@@ -116,7 +104,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                             }
                         }
 
-                        Element element = (GetBoundRow(onlyOneSelectedRow)["ZALTEZAElementHid"] as ElementInfoCS).Element;
+                        Element element = (GetBoundRow(onlyOneSelectedRow)["AGAElementHid"] as ElementInfoCS).Element;
                         Parameter selectedParameter = ElementInfoCS.GetParameter(element, selectedParameterNameForModiActions);
 
                         // This second lookup is kept because selectedParameter is reused as the
@@ -150,7 +138,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
                                 foreach (DataGridViewRow row in rows)
                                 {
-                                    Element anotherElement = (GetBoundRow(row)["ZALTEZAElementHid"] as ElementInfoCS).Element;
+                                    Element anotherElement = (GetBoundRow(row)["AGAElementHid"] as ElementInfoCS).Element;
                                     selectedParameter = ElementInfoCS.GetParameter(anotherElement, anotherSelectedParameters[j].Key);
                                     if (selectedParameter == null)
                                     {
@@ -185,7 +173,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                 List<Element> firstRowElements = new List<Element>();
                                 // rows[0] throws if no row passed the filter above; the exception
                                 // ends up in the message box below.
-                                firstRowElements.Add((GetBoundRow(rows[0])["ZALTEZAElementHid"] as ElementInfoCS).Element);
+                                firstRowElements.Add((GetBoundRow(rows[0])["AGAElementHid"] as ElementInfoCS).Element);
                                 AddToAllParametersIfNeeded(selectedParameterNameForModiActions, firstRowElements);
                                 AddToSelectedParameters(selectedParameterNameForModiActions);
 

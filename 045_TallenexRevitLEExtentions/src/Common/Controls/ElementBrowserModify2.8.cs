@@ -97,7 +97,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
             }
         }
 
-        public void SaveSelectedParameters(System.Collections.Generic.List<Extentions.Common.ParameterInfo> selectedParameters) {
+        public void SaveSelectedParameters(System.Collections.Generic.List<Extentions.Common.Controls.ParameterInfo> selectedParameters) {
             // Loading uses the same default name, so saving and loading stay paired when no file
             // name was given.
             if( string.IsNullOrEmpty(this._specifiedParametersFileName) ) {
@@ -107,11 +107,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
                 Extentions.Utilities.ApplicationData.SerializeXml(selectedParameters, this._specifiedParametersFileName);
         }
 
-        public System.Collections.Generic.List<Extentions.Common.ParameterInfo> LoadSelectedParameters() {
+        public System.Collections.Generic.List<Extentions.Common.Controls.ParameterInfo> LoadSelectedParameters() {
             if( string.IsNullOrEmpty(this._specifiedParametersFileName) ) {
                 return (System.Collections.Generic.List<ParameterInfo>)Extentions.Utilities.ApplicationData.DeserializeXml(typeof(System.Collections.Generic.List<ParameterInfo>) , "SelectedParameters.xml");
             }
-            return (System.Collections.Generic.List<Extentions.Common.ParameterInfo>)Extentions.Utilities.ApplicationData.DeserializeXml(typeof(System.Collections.Generic.List<ParameterInfo>) , this._specifiedParametersFileName);
+            return (System.Collections.Generic.List<Extentions.Common.Controls.ParameterInfo>)Extentions.Utilities.ApplicationData.DeserializeXml(typeof(System.Collections.Generic.List<ParameterInfo>) , this._specifiedParametersFileName);
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using Tallenex.Products;
 using Tallenex.Revit.LE.Extentions.Common.Serializations;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Utilities.Comparers;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
 
 
@@ -202,12 +201,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             {
             }
 
-            // This block is outside the main try, so adg still runs when the refresh itself fails.
+            // This block is outside the main try, so AfterSelectParameters still runs when the refresh itself fails.
             try
             {
-                if (adg != null)
+                if (AfterSelectParameters != null)
                 {
-                    adg(null, null);
+                    AfterSelectParameters(null, null);
                 }
             }
             catch
@@ -287,9 +286,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             try
             {
-                if (adg != null)
+                if (AfterSelectParameters != null)
                 {
-                    adg(null, null);
+                    AfterSelectParameters(null, null);
                 }
             }
             catch

@@ -53,8 +53,6 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         public List<string> selectedParameters;
         public Modify2State _formState;
         public BidBrowserElementManagerModify2 _bem;
-        public string selectedParametersFilePreffix;
-        public string groupingFilePreffix;
         public List<Autodesk.Revit.DB.Category> assCategories;
 
         /// <summary>
@@ -82,10 +80,6 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
         #region Constructor
 
-        public ElementBrowserModify2()
-        {
-            InitializeComponent();
-        }
      
 
         #endregion
@@ -306,7 +300,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                     // A grouping column that is not a schedulable field gets this
                                     // colour and returns at once. The no-filter colour below is
                                     // only reached for schedulable fields.
-                                    if (!_schedulableFields.Any(f => f.ParameterId == kvp.Value.ParameterId))
+                                    if (!_schedulableFields.Any(f => f.ParameterId.IntegerValue == kvp.Value.ParameterId))
                                     {
                                         e.CellStyle.BackColor = notSchedulableFieldColor;
                                         return;
@@ -329,7 +323,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         {
                             if (parInfo.Name == _dataGridView.Columns[e.ColumnIndex].Name)
                             {
-                                if (!_schedulableFields.Any(c => c.ParameterId == parInfo.ParameterId))
+                                if (!_schedulableFields.Any(c => c.ParameterId.IntegerValue == parInfo.ParameterId))
                                 {
                                     e.CellStyle.BackColor = notSchedulableFieldColor;
                                     return;

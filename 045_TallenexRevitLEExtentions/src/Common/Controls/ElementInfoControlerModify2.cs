@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
+using ElementFilter = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter;
+using Group = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Group;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Mechanical;
 using System.Xml.Serialization;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
@@ -17,12 +17,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
     /// <summary>
     /// Контроллер формы настроек для отображения таблицы свойств элементов (6 Table Selected Parameters Settings)
     /// </summary>
-    public class ElementInfoControlerModify2: ElementInfoControler
+    public partial class ElementInfoControlerModify2: ElementInfoControler
     {
         /// <summary>
         /// Конфигурация плагина для выбора данных для группировок полей при отображении их в таблице свойств
         /// </summary>
-        public DefaultConfigurationControler DefaultConfiguration;
+        public Modify2.Controllers.DefaultConfigurationControler DefaultConfiguration;
 
         /// <summary>
         /// Расположение библиотеки плагина

@@ -1,6 +1,5 @@
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Common.FormSettings;
-using Tallenex.Revit.LE.Extentions.InsertElements.Common.HostingSettings;
 using Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Mui;

@@ -9,19 +9,23 @@ namespace Tallenex.Revit.LE.Extentions.Common.SelectionFilter
     /// </summary>
     public class ElementCategoryFilter : ISelectionFilter
     {
-        private readonly BuiltInCategory[] _categories;
-        private readonly bool _instancesOnly;
+        protected BuiltInCategory[] _allowedCategories;
+        protected bool _checkIfElementIsInstance;
+
+        protected ElementCategoryFilter()
+        {
+        }
 
         public ElementCategoryFilter(BuiltInCategory[] categories, bool instancesOnly)
         {
-            _categories = categories;
-            _instancesOnly = instancesOnly;
+            _allowedCategories = categories;
+            _checkIfElementIsInstance = instancesOnly;
         }
 
-        public bool AllowElement(Element elem)
+        public virtual bool AllowElement(Element elem)
         {
-            return elem.Category != null && _categories.Contains((BuiltInCategory)elem.Category.Id.IntegerValue)
-                && !(_instancesOnly && elem is ElementType);
+            return elem.Category != null && _allowedCategories.Contains((BuiltInCategory)elem.Category.Id.IntegerValue)
+                && !(_checkIfElementIsInstance && elem is ElementType);
         }
 
         public bool AllowReference(Reference reference, XYZ position)

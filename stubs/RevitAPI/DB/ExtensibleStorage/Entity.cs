@@ -20,5 +20,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public T Get<T>(string fieldName) => Get<T>(Schema.GetField(fieldName));
         public void Set<T>(Field field, T value) => values[field.FieldName] = value;
         public void Set<T>(string fieldName, T value) => Set(Schema.GetField(fieldName), value);
+
+        /// <summary>Values are kept as given, so the unit of a number changes nothing here.</summary>
+        public T Get<T>(string fieldName, DisplayUnitType unit) => Get<T>(fieldName);
+        public void Set<T>(string fieldName, T value, DisplayUnitType unit) => Set(fieldName, value);
     }
 }

@@ -5,5 +5,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
     public class FieldBuilder
     {
         internal FieldBuilder() { }
+
+        /// <summary>Units and documentation change nothing here.</summary>
+        public FieldBuilder SetUnitType(UnitType unitType) => this;
+        public FieldBuilder SetDocumentation(string documentation) => this;
     }
 }

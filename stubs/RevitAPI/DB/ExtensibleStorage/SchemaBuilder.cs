@@ -19,6 +19,12 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return this;
         }
 
+        /// <summary>Access levels, vendor and documentation restrict nothing here.</summary>
+        public SchemaBuilder SetReadAccessLevel(AccessLevel accessLevel) => this;
+        public SchemaBuilder SetWriteAccessLevel(AccessLevel accessLevel) => this;
+        public SchemaBuilder SetVendorId(string vendorId) => this;
+        public SchemaBuilder SetDocumentation(string documentation) => this;
+
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
         {
             fieldNames.Add(fieldName);

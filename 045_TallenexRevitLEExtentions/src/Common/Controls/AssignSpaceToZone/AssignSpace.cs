@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB;
-using Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.MEP.Utilities;
 

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using DataManager;
 using System;
 using System.Data;
 using System.IO;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Tallenex.Revit.LE.Extentions.Common.MainCommands;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 

@@ -1,6 +1,4 @@
-using Tallenex.Application;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Utilities.Extentions;
 using Autodesk.Revit.DB;
 using System.Windows.Forms;
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Tallenex.Revit.LE.Extentions.Common.Classes;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3

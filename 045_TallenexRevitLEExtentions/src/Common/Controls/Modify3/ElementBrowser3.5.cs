@@ -1,5 +1,3 @@
-using Tallenex.Revit.LE.Extentions.Common.Utilities;
-using Tallenex.Revit.LE.Extentions.Common.Utilities.UIDataExportImport;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -12,15 +10,10 @@ using System.Windows.Forms;
 using Tallenex.Mui;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Selection;
-using Tallenex.Revit.LE.NetworkLicense;
-using Tallenex.Revit.LE.Extentions.Common.Controls.ModifyCommon;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3;
 using Tallenex.Revit.LE.Extentions.CalculateValue;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands;
-using Tallenex.Revit.LE.Extentions.Common.Utilities.Application;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Sort;
 using Autodesk.Revit.DB.IFC;
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
 {

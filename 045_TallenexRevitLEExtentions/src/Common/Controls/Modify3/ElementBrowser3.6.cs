@@ -12,22 +12,12 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Electrical;
 using Tallenex.Revit.LE.Extentions.Forms;
-using Tallenex.Revit.LE.Extentions.Common.EventArguments;
-using Tallenex.Revit.LE.Extentions.Common.Capturing;
-using Tallenex.Revit.LE.Extentions.Common.Collections;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Utilities.Classes;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.Revit.LE.Extentions.Common.Serializations;
-using Tallenex.Revit.LE.Extentions.Utilities.Enums;
-using Tallenex.Revit.LE.Extentions.Utilities.RevitUtilities;
 
 using elemCategory = Autodesk.Revit.DB.Category;
-using AGAChart;
-using Tallenex.Revit.LE.Extentions.JSON;
-using Tallenex.Forms;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
 {

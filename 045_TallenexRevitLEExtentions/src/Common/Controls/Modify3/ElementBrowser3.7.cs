@@ -3,18 +3,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Structure;
     using Autodesk.Revit.DB.Mechanical;
-    using Tallenex.Revit.LE.Extentions.Commands.DataGridViewCommands.Inserting;
-    using Tallenex.Revit.LE.Extentions.Commands.DataGridViewCommands.Editing;
-    using Tallenex.Revit.LE.Extentions.Commands.DataGridViewCommands.AddRemove;
-    using Tallenex.Revit.LE.Extentions.Commands.RevitCommands.ElementsFiltration;
     using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
-    using Tallenex.Revit.LE.Extentions.Forms.ColumnSelection;
-    using Tallenex.Revit.LE.Extentions.Forms.GridViewFormulas;
-    using Tallenex.Revit.LE.Extentions.Forms.GridViewRenumerating;
-    using Tallenex.Revit.LE.Extentions.Forms.ParameterSetting;
-    using Tallenex.Revit.LE.Extentions.Forms.ParameterSetting.Classes;
-    using Tallenex.Revit.LE.Extentions.Statistics3;
-    using Tallenex.Revit.LE.Extentions.Statistics3.Utils;
     using Tallenex.Revit.LE.Extentions.Utilities;
     using Autodesk.Revit.UI;
     using System;

@@ -10,10 +10,8 @@ using Autodesk.Revit.DB.Mechanical;
 
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
-using Tallenex.Gui.Civil.Extentions.BlueScript;
 using Tallenex.Gui.Forms;
 using System.ComponentModel;
-using Tallenex.Grasshopper.Civil.Integration;
 using Tallenex.Gui.Controls;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.Revit.LE.Extentions.Common.Openings;

@@ -1,3 +1,5 @@
+using Tallenex.Revit.LE.Extentions.Common.FormSettings;
+
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortGrids
 {
     /// <summary>

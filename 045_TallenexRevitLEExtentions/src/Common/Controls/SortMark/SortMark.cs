@@ -5,15 +5,12 @@ using System.Text;
 using Microsoft.VisualBasic;
 using System.Windows.Forms;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Interfaces;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
 using Tallenex.Revit.LE.Extentions.InsertElements.ByCategory;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.MultiConfig;
-using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Forms;
-using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.VM;
 using Tallenex.Gui.Forms;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Tallenex.Mui;
-using Tallenex.Revit.LE.Extentions.Common.Controls.SwingDirection.Controllers;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SwingDirection.Forms;
 using Microsoft.VisualBasic;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SwingDirection.Config;

@@ -19,45 +19,20 @@ using DB = Autodesk.Revit.DB;
 
 using Tallenex.Revit.LE.Extentions;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Utilities.SharedParameteres;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
-using Tallenex.Revit.LE.Extentions.RevitMapping;
-using Tallenex.Revit.LE.Extentions.RevitMapping.RevitMapping;
-using Tallenex.Revit.LE.Extentions.Enums;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
-using Tallenex.Revit.LE.Extentions.Extentions;
-using Tallenex.Revit.LE.Extentions.Revit.Business;
 
 using Tallenex.Gui.Forms;
 using Tallenex.Mui;
 
 using aa = Autodesk.Revit.DB.Architecture;
 using bb = Autodesk.Revit.DB.Structure;
-using R2013Filters = Tallenex.Revit.LE.Extentions.Filters.Revit2013Filters;
-using Tallenex.Revit.LE.Extentions.Revit.IO;
-using Tallenex.Revit.LE.Extentions.Common.Controls.ElementInformation;
 
-using Tallenex.Revit.LE.NetworkLicense.InstallLicense;
-using Tallenex.Revit.LE.NetworkLicense.ManageLicense;
-using Tallenex.Revit.LE.NetworkLicense.Localization;
-using Tallenex.WizardForm;
-using Tallenex.Revit.LE.Extentions.Common.Utilities;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
-using Tallenex.Revit.LE.Extentions.Common.Controls.StructuralTypeMode;
-using Tallenex.Revit.LE.Extentions.Common.Utilities.Orientation;
-using LicenceCommands = Tallenex.Revit.LE.Extentions.Licence.LicenceCommands;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands;
-using Tallenex.Revit.LE.Extentions.Revit.Business.Elements;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SwingDirection;
-using Tallenex.Revit.LE.Extentions.Common.Controls.AccGroupSchedules;
-using Tallenex.Revit.LE.Extentions.GroupsNetOwner.Service;
 using Tallenex.Revit.LE.Extentions.ExplodeWall;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.ElementParameterServices;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.ModifyRefreshTemplates;
-using Tallenex.Revit.LE.Extentions.Common.Controls.UpdateGrids;
-using Tallenex.Revit.LE.Extentions.Common.Controls.UpdateGrids.Elements;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
-using Tallenex.Revit.LE.Extentions.SchemesTransfer.Services;
 
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers

@@ -4,7 +4,6 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Forms;
-using Tallenex.Revit.LE.Extentions.Utilities.Omniclass;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -13,21 +12,14 @@ using System.Text;
 
 using System.Windows.Forms;
 using Tallenex.Mui;
-using Tallenex.Revit.LE.Extentions.Common.Controls.ModifyIfcExportType;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2;
 
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Common.Controls.ModifyOmniClassClassification;
-using Tallenex.Revit.LE.Extentions.Common.Controls.ModifyUniformatClassification;
-using Tallenex.Revit.LE.Extentions.Common.Controls.ModifyReplaceWindow;
 
 using System.Windows;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
-using Tallenex.Revit.LE.Extentions.Common.Controls.MenuMuiCkeckBoxHelper;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify.CommonCommands;
-using Tallenex.Revit.LE.Extentions.Common.Controls.ModifyReplaceDoor;
-using Tallenex.Revit.LE.Extentions.Common.Controls.ModifyReplaceCurtainWall;
+using Localization = Tallenex.Mui.Localization;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 {

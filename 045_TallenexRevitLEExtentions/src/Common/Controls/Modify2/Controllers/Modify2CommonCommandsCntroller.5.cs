@@ -4,23 +4,13 @@ using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.UI.Selection;
 using System;
 using System.Windows.Forms;
-using Tallenex.Common;
-using Tallenex.Revit.Common;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
-using Tallenex.Revit.LE.Extentions.Common.Helpers;
-using Tallenex.Revit.LE.Extentions.Common.Helpers.Parameters;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
-using Tallenex.Revit.LE.Extentions.Common.Rooms;
-using Tallenex.Revit.LE.Extentions.View;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
-using Tallenex.Revit.ReflectionHelp;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
 using Form = System.Windows.Forms.Form;
-using Tallenex.Revit.LE.Extentions.Calculate.Polygons;
-using GisOffice.Models;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.CLModify2;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 {
@@ -49,19 +39,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
         private ToolStripMenuItem menuItemExplodeWall;
         private ToolStripMenuItem menuItemCopyHostElementMark;
 
-        private ToolStripMenuItem menuItemCalculateElevationsProjectTop;
-        private ToolStripMenuItem menuItemCalculateElevationsProjectBottom;
 
-        private ToolStripMenuItem menuItemCalculateElevationsSharedTop;
-        private ToolStripMenuItem menuItemCalculateElevationsSharedBottom;
 
-        private ToolStripMenuItem menuItemCalculateCoordinatesSharedByStartPoint;
-        private ToolStripMenuItem menuItemCalculateCoordinatesSharedByMiddlePoint;
-        private ToolStripMenuItem menuItemCalculateCoordinatesSharedByEndPoint;
 
-        private ToolStripMenuItem menuItemCalculateCoordinatesProjectByStartPoint;
-        private ToolStripMenuItem menuItemCalculateCoordinatesProjectByMiddlePoint;
-        private ToolStripMenuItem menuItemCalculateCoordinatesProjectByEndPoint;
 
         private ToolStripMenuItem menuItemSetFramingLocationMarkStart;
         private ToolStripMenuItem menuItemSetFramingLocationMark;

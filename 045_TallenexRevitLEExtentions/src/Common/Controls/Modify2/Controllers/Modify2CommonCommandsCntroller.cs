@@ -6,25 +6,15 @@ using System.Data;
 using System.Windows.Forms;
 
 using Tallenex;
-using Tallenex.Controls;
-using Tallenex.ElementInformationObjects;
 using Tallenex.Mui;
-using Tallenex.Reflection;
 using Tallenex.Revit.LE.Extentions;
 using Tallenex.Revit.LE.Extentions.BID;
-using Tallenex.Revit.LE.Extentions.BID.ModifyElementsMenuItems;
-using Tallenex.Revit.LE.Extentions.Common.Enum.Modify;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Helpers;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands;
-using Tallenex.Revit.LE.Extentions.Common.Controls.ModifyMenuCommands;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
-using Tallenex.Revit.LE.Extentions.Common.Utilities.Extentions.ExtentionMethods;
-using Tallenex.Revit.LE.Extentions.Common.Infrastructure.RevitExternal;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Utilities.Attributes;
 
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;

@@ -9,7 +9,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2;

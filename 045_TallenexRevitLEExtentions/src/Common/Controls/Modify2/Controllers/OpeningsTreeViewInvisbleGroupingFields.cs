@@ -9,13 +9,13 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 
-using Tallenex.Revit.LE.Extentions.Common.Connect;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Interfaces;
 using Tallenex.Revit.LE.Extentions.Common.Openings;
 using Tallenex.Revit.LE.Extentions.Utilities;
 
 using Tallenex.Mui;
+using Color = System.Drawing.Color;
 
 #endregion
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers

@@ -1,6 +1,5 @@
 using Tallenex.Mui;
 using Tallenex.Revit.LE.Extentions.Common.Openings;
-using Tallenex.Revit.LE.Extentions.Common.BidBrowserGeometry;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Interfaces;
 using Tallenex.Revit.LE.Extentions.Utilities;
@@ -13,6 +12,7 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Color = System.Drawing.Color;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 {

@@ -1,5 +1,3 @@
-using Tallenex.Revit.LE.Extentions.Common.CustomMath.Vectors;
-using Tallenex.Revit.LE.Extentions.Common.Data;
 using Tallenex.Revit.LE.Extentions.Common.Serializations;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Interfaces;
 

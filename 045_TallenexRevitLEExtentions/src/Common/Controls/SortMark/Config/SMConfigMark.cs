@@ -6,7 +6,6 @@ using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.HellperClasses;
 using Tallenex.Revit.LE.Extentions.Utilities;
 
-using SMDataList7 = System.Collections.Generic.List< Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.HellperClasses.SMDataListItem>;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config
 {

@@ -1,6 +1,7 @@
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.HellperClasses;
 using System;
 using System.Xml.Serialization;
+using Tallenex.Revit.LE.Extentions.Common.FormSettings;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config
 {

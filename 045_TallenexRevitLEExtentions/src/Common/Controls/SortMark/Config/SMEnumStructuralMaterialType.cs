@@ -3,6 +3,7 @@ using System.Data;
 using System.Text;
 
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.HellperClasses;
+using Tallenex.Revit.LE.Extentions.Common.FormSettings;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config
 {

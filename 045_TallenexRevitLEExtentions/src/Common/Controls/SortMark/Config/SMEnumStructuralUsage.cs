@@ -1,6 +1,7 @@
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.HellperClasses;
 using Tallenex.Mui;
 using System;
+using Tallenex.Revit.LE.Extentions.Common.FormSettings;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config
 {

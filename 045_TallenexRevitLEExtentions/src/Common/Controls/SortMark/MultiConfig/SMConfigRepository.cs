@@ -9,7 +9,6 @@ using Tallenex.Revit.LE.Extentions.Common.ConfigurationFiles;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using ElementInfoCS = Tallenex.Revit.LE.Extentions.Common.CS.ElementInfo;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.MultiConfig

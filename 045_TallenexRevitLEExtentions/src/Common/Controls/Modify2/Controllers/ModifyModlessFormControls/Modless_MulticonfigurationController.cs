@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using System.Data;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Views;
 using Tallenex.Mui;
 using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using System.IO;

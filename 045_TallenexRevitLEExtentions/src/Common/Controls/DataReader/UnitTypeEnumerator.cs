@@ -1,0 +1,51 @@
+using System;
+using Autodesk.Revit.DB;
+
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.DataReader
+{
+    /// <summary>
+    /// Reads the host's enumerations from the names data files give them: with or without their
+    /// prefix ("Length" or "UT_Length", "mm" as "DUT_MILLIMETERS" or "MILLIMETERS", "Doors" or
+    /// "OST_Doors"), case ignored. An unknown name gives null (0 for the ids).
+    /// </summary>
+    public static class UnitTypeEnumerator
+    {
+        public static object GetParameterType(string name)
+        {
+            return Parse<ParameterType>(name, "");
+        }
+
+        public static object GetUnitTypeFromFormatOptionsName(string name)
+        {
+            return Parse<UnitType>(name, "UT_");
+        }
+
+        public static object GetDisplayUnitType(string name)
+        {
+            return Parse<DisplayUnitType>(name, "DUT_");
+        }
+
+        public static int GetCategoryId(string name)
+        {
+            object category = Parse<BuiltInCategory>(name, "OST_");
+            return category == null ? 0 : (int)category;
+        }
+
+        public static int GetParameterGroup(string name)
+        {
+            object group = Parse<BuiltInParameterGroup>(name, "PG_");
+            return group == null ? 0 : (int)group;
+        }
+
+        private static object Parse<T>(string name, string prefix) where T : struct
+        {
+            if (string.IsNullOrWhiteSpace(name))
+                return null;
+            name = name.Trim();
+            T value;
+            if (Enum.TryParse(name, true, out value) || Enum.TryParse(prefix + name, true, out value))
+                return value;
+            return null;
+        }
+    }
+}

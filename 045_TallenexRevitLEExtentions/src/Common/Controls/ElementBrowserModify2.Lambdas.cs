@@ -1,0 +1,57 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+
+namespace Tallenex.Revit.LE.Extentions.Common.Controls
+{
+    // The small functions the other pieces pass to filters and queries under their compiled
+    // names, with the delegates that cache them, and the members the pieces name without
+    // declaring.
+    public partial class ElementBrowserModify2
+    {
+        /// <summary>
+        /// The hidden column holding each row's element.
+        /// </summary>
+        private string uniqueColumnName = GlobalConstantsBid.AGAElementHIDParameters_ParameterName;
+
+        /// <summary>
+        /// The parameter of the element that a column tagged with another element's data stands
+        /// for (the parameter named as that element); null for an untagged column.
+        /// </summary>
+        private Parameter GetElementForColumn(ElementInfoCS columnElement, Element element, Document document)
+        {
+            if (columnElement == null || columnElement.Element == null || element == null)
+                return null;
+            return ElementInfoCS.GetParameter(element, columnElement.Element.Name);
+        }
+
+        private Func<DataGridViewCell, bool> aet;
+        private Func<DataGridViewCell, DataGridViewRow> aeu;
+        private Func<DataGridViewColumn, KeyValuePair<string, object>> aev;
+
+        /// <summary>
+        /// A row shows when its element is among the selected elements.
+        /// </summary>
+        private bool ahg(object row)
+        {
+            return selectedElements.Contains(((DataRow)row)[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS);
+        }
+
+        private bool ahh(DataGridViewCell cell)
+        {
+            return cell.Visible;
+        }
+
+        private DataGridViewRow ahi(DataGridViewCell cell)
+        {
+            return cell.OwningRow;
+        }
+
+        private KeyValuePair<string, object> ahj(DataGridViewColumn column)
+        {
+            return new KeyValuePair<string, object>(column.Name, column.HeaderText);
+        }
+    }
+}
