@@ -16,6 +16,14 @@ namespace Tallenex.Revit.LE.Extentions.Common
         }
 
         /// <summary>
+        /// The document, followed by its loaded linked documents when asked.
+        /// </summary>
+        public static List<Document> GetAllDocuments(Document document, bool includeLinked)
+        {
+            return includeLinked ? GetAllDocuments(document) : new List<Document> { document };
+        }
+
+        /// <summary>
         /// Whether the document is the one open in front.
         /// </summary>
         public static bool IsActiveUIDocument(UIApplication application, Document document)

@@ -1,30 +1,23 @@
-using System;
 using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace Tallenex.Revit.LE.Extentions.Utilities
 {
     /// <summary>
-    /// The levels of a model by elevation, and the level of an element.
+    /// Finds levels by height.
     /// </summary>
-    public static class LevelUtil
+    public class LevelUtil
     {
         /// <summary>
-        /// The level at the elevation: the highest level at or below it (the nearest one when
-        /// below is not asked, or when nothing is below and nearestIfNoneBelow).
+        /// The level an element at the elevation belongs to: the highest level at or below it
+        /// (when below is set; else the lowest at or above it), or, when there is none, the
+        /// nearest level if asked (null otherwise).
         /// </summary>
-        public static Level GetLevelByElevation(double elevation, bool below, Document document, bool nearestIfNoneBelow = true)
+        public static Level GetLevelByElevation(double elevation, bool below, Document document, bool nearestIfNone)
         {
-            Level[] levels = new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToArray();
-            if (levels.Length == 0)
-                return null;
-            if (below)
-            {
-                Level level = levels.LastOrDefault(l => l.Elevation <= elevation + 1e-9);
-                if (level != null || !nearestIfNoneBelow)
-                    return level;
-            }
-            return levels.OrderBy(l => Math.Abs(l.Elevation - elevation)).First();
+            var levels = new FilteredElementCollector(document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToList();
+            Level level = below ? levels.LastOrDefault(l => l.Elevation <= elevation + 1e-9) : levels.FirstOrDefault(l => l.Elevation >= elevation - 1e-9);
+            return level ?? (nearestIfNone ? levels.OrderBy(l => System.Math.Abs(l.Elevation - elevation)).FirstOrDefault() : null);
         }
 
         /// <summary>
