@@ -208,6 +208,19 @@ namespace Tallenex.Revit.LE.Extentions.Common
         }
 
         /// <summary>
+        /// Reads the rows of the model element again from the model.
+        /// </summary>
+        public static void UpdateData(Element element, ref DataTable dataTable)
+        {
+            foreach (DataRow row in dataTable.Rows)
+            {
+                ElementInfoCS rowElement = row[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS;
+                if (rowElement != null && rowElement.Element != null && rowElement.Element.Id.IntegerValue == element.Id.IntegerValue && rowElement.Element.Document == element.Document)
+                    UpdateData(rowElement, ref dataTable);
+            }
+        }
+
+        /// <summary>
         /// Reads the column's values again from each row's element.
         /// </summary>
         public static void RefillColumn(ref DataTable dataTable, string parameterName)
@@ -247,7 +260,10 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 ParameterId = parameter.Id.IntegerValue,
                 BuiltinParam = builtIn,
                 IsBuiltinParameter = builtIn != BuiltInParameter.INVALID,
-                Instance = !(parameter.Element is ElementType)
+                Instance = !(parameter.Element is ElementType),
+                IsShared = parameter.IsShared,
+                SharedGUID = parameter.IsShared ? parameter.GUID : System.Guid.Empty,
+                Guid = parameter.IsShared ? parameter.GUID.ToString() : null
             };
         }
 

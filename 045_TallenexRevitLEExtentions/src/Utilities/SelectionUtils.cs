@@ -137,6 +137,23 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         }
 
         /// <summary>
+        /// Makes the grid's elements of the document the selection.
+        /// </summary>
+        public static void SelectElements(UIDocument uiDocument, List<Common.ElementInfoCS> elements)
+        {
+            SelectElements(uiDocument, elements.Select(e => e.Element).Where(e => e != null && e.Document.Equals(uiDocument.Document)), true);
+        }
+
+        /// <summary>
+        /// Selects the elements of the categories in the document.
+        /// </summary>
+        public static void SelectElementsInDocument(UIDocument uiDocument, List<Category> categories, bool replaceSelection)
+        {
+            HashSet<int> ids = new HashSet<int>(categories.Select(c => c.Id.IntegerValue));
+            SelectElements(uiDocument, new FilteredElementCollector(uiDocument.Document).WhereElementIsNotElementType().Where(e => e.Category != null && ids.Contains(e.Category.Id.IntegerValue)), replaceSelection);
+        }
+
+        /// <summary>
         /// The types among those given whose family's hosting is one of the kinds (by default any
         /// but wall-hosted).
         /// </summary>

@@ -112,8 +112,5 @@ namespace Autodesk.Revit.DB
 
         /// <summary>Records how to undo a change, for the open transaction to roll back.</summary>
         internal void Changed(Action undoStep) => undo?.Add(undoStep);
-
-        /// <summary>Whether a transaction is open, so the document can be changed.</summary>
-        public bool IsModifiable => undo != null;
     }
 }

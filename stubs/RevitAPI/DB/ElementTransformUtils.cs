@@ -16,7 +16,12 @@ namespace Autodesk.Revit.DB
         }
 
         public static void RotateElement(Document document, ElementId elementId, Line axis, double angle)
-            => Apply(document.GetElement(elementId), Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin));
+        {
+            Element element = document.GetElement(elementId);
+            Apply(element, Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin));
+            if (element.Location is LocationPoint point && axis.Direction.CrossProduct(XYZ.BasisZ).IsZeroLength())
+                point.Rotation += axis.Direction.Z > 0 ? angle : -angle;
+        }
 
         public static ICollection<ElementId> CopyElement(Document document, ElementId elementId, XYZ translation) => new List<ElementId>();
 

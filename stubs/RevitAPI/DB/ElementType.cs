@@ -21,8 +21,5 @@ namespace Autodesk.Revit.DB
                 p.CopyTo(copy);
             return copy;
         }
-
-        /// <summary>The type's preview is drawn by the host: a blank picture of the size here.</summary>
-        public System.Drawing.Bitmap GetPreviewImage(System.Drawing.Size size) => new System.Drawing.Bitmap(size.Width, size.Height);
     }
 }

@@ -8,5 +8,13 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         /// assemblies.
         /// </summary>
         private string elementHostCellName = GlobalConstantsBid.HostID;
+
+        /// <summary>
+        /// Keeps shown the rows the test passes, given each row and the tag.
+        /// </summary>
+        public void FilterRows<T>(System.Func<System.Data.DataRow, T, bool> showRow, T tag = default(T))
+        {
+            FilterRows(new ShowRow<object>(row => showRow((System.Data.DataRow)row, tag)));
+        }
     }
 }

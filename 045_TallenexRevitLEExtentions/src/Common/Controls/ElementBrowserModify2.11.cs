@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
+using Tallenex.Revit.LE.Extentions.Migrate2013.Schedules;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {

@@ -56,10 +56,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     bool isInstance = false;
                     Category cat = null;
 
-                    // Reads the grid's category, selected parameter name and elements. With
-                    // doNoShowGetParameterForm set to true, the parameter prompt is suppressed
-                    // here, so the instance branch below asks for the target instead.
-                    if (CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out isInstance, ref cat, ref selectedParameterName, ref elements, bid: ref bid, doc: commandData.Application.ActiveUIDocument.Document, doNoShowGetParameterForm: true))
+                    // Reads the grid's category, selected parameter name and elements (no
+                    // parameter prompt here), so the instance branch below asks for the target.
+                    if (CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out isInstance, ref cat, ref selectedParameterName, ref elements, dg: ref bid, doc: commandData.Application.ActiveUIDocument.Document))
                     {
 
                         // For instance parameters, the user picks the target text parameter from
@@ -247,7 +246,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     bool isInstance = false;
                     Category cat = null;
 
-                    if (CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out isInstance, ref cat, ref selectedParameterName, ref elements, bid: ref bid, doc: commandData.Application.ActiveUIDocument.Document, doNoShowGetParameterForm: true))
+                    if (CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out isInstance, ref cat, ref selectedParameterName, ref elements, dg: ref bid, doc: commandData.Application.ActiveUIDocument.Document))
                     {
 
                         if (isInstance)

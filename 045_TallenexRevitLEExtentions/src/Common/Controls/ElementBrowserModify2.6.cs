@@ -104,7 +104,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 {
                     // Duplicates are removed before the table is bound, because the same element
                     // can appear under several keys.
-                    this.AddUniqueIDandRemoveDublicatedRows(ref builtTable);
+                    AddUniqueIDandRemoveDublicatedRows(ref builtTable);
                     this.bidBrowser.dataGridView.SuspendLayout();
                     this.bidBrowser.treeView.SuspendLayout();
                     this._dataTable = builtTable;

@@ -308,7 +308,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
             }
             if( this.bidBrowser != null && ( this.bidBrowser.treeViewController != null ) ) {
                 // Duplicated rows are removed only when a tree view controller is present.
-                this.AddUniqueIDandRemoveDublicatedRows(ref _dataTable);
+                AddUniqueIDandRemoveDublicatedRows(ref _dataTable);
             }
             this.bidBrowser.Init(this.commandData , this._dataTable , this.selectedParameters , (BidBrowserControler)this.controler , this._allElements , this._allDocuments);
             this.bidBrowser.AfterConfigure += this.bidBrowser.FillMoreElementInfoIfNeeded; // change height of row when we have to dispaly mutliple values. 
@@ -535,7 +535,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
             }
         }
         public bool IsAfterSelectParametersDefined() {
-            if( this.afterSelectParameters == null ) {
+            if( this.AfterSelectParameters == null ) {
                 return false;
             }
             return true;

@@ -53,5 +53,14 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         {
             return new KeyValuePair<string, object>(column.Name, column.HeaderText);
         }
+
+
+        /// <summary>
+        /// The browser's control of the name (at any depth), or null.
+        /// </summary>
+        public Control GetControlByName(string name)
+        {
+            return Utilities.FormsUtilities.GetControlByName(this, name);
+        }
     }
 }

@@ -16,6 +16,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         public BuiltInParameter BuiltinParam = BuiltInParameter.INVALID;
         public int ParameterId;
         public string Group;
+        public string Value;
+        public bool IsShared;
+        public System.Guid SharedGUID;
+        public DisplayUnitType DisplayUnitType = DisplayUnitType.DUT_UNDEFINED;
 
         public ParameterInfo()
         {
@@ -26,6 +30,29 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             Name = name;
             StorageType = storageType;
             this.mlCode = mlCode;
+        }
+
+        /// <summary>
+        /// The shared parameter's GUID as text (the key of its column); null when not shared.
+        /// </summary>
+        public string Guid;
+
+        public ParameterInfo(string name, StorageType storageType) : this(name, storageType, null)
+        {
+        }
+
+        /// <summary>
+        /// The parameter as found on an element (instance) or on its type.
+        /// </summary>
+        public ParameterInfo(Parameter parameter, bool instance) : this(parameter.Definition.Name, parameter.StorageType, null)
+        {
+            Instance = instance;
+            ParameterId = parameter.Id.IntegerValue;
+            BuiltinParam = ParameterId < 0 ? (BuiltInParameter)ParameterId : BuiltInParameter.INVALID;
+            IsBuiltinParameter = ParameterId < 0;
+            IsShared = parameter.IsShared;
+            SharedGUID = parameter.IsShared ? parameter.GUID : System.Guid.Empty;
+            Guid = parameter.IsShared ? parameter.GUID.ToString() : null;
         }
     }
 }

@@ -164,7 +164,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
                     column.HeaderText = _columnNames[i];
                 if (i == _fillColumn)
                     column.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
-                if (_hideElementList && column.Name == Logger.ColumnName_ElementList)
+                if (_hideElementList && column.Name == "ElementList")
                     column.Visible = false;
             }
         }

@@ -80,7 +80,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark
 			}
 			
 			Dictionary<string, Definition> parameters = new Dictionary<string, Definition>();
-			parameters[ SMConfig.ElementDataParameterName] = new Definition( SMConfig.ElementDataParameterName, ParameterType.Text, catSet, BuiltInParameterGroup.INVALID, false);
+			parameters[ SMConfig.ElementDataParameterName] = new Definition( SMConfig.ElementDataParameterName, ParameterType.Text, catSet, BuiltInParameterGroup.INVALID, false, false);
 			Tallenex.Revit.LE.Extentions.Utilities.SharedParameters.CreateSharedParametersNew(app.ActiveUIDocument.Document, "VELRIVIA_SharedParameters.txt", SortMarkGlobalParameters.SortMarkSharedParameterGroup, parameters, false);
 		}
 

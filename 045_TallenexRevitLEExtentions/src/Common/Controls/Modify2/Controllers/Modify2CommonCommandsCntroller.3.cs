@@ -565,7 +565,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 					if (elems.Count == 0) return;
 					if (!CheckIfChangeTypeIsAvailable(elems)) return;
 
-					Forms.CategoryBrowserForm cbf = new Forms.CategoryBrowserForm(null);
+					Extentions.Forms.CategoryBrowserForm cbf = new Extentions.Forms.CategoryBrowserForm(null);
 					cbf.ShowKeepOldDimensionsCheckBox(false);
 					cbf.buttonEditFamilySetVisible(false);
 					cbf.buttonCloseVisible(true);
