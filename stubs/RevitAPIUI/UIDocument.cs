@@ -22,5 +22,6 @@ namespace Autodesk.Revit.UI
         /// <summary>Zooming to elements is a matter of the screen: nothing happens here.</summary>
         public void ShowElements(System.Collections.Generic.ICollection<ElementId> elementIds) { }
         public void ShowElements(ElementId elementId) { }
+        public void ShowElements(ElementSet elements) { }
     }
 }

@@ -15,6 +15,26 @@ namespace Tallenex.Revit.LE.Extentions.Common
             return GetAllDocumentsInformation(document).Where(info => info.instance != null).Select(info => info.document).ToList();
         }
 
+        /// <summary>
+        /// The document of each loaded link instance placed in the document, with that instance.
+        /// </summary>
+        public static List<LinkedDocumentInformation> GetLinkedDocumentsInformation(Document document)
+        {
+            return GetLinkedDocumentsInformation(document, GetLinkedDocumentsFromLinkElements(GetLinkedDocumentsInstances(document), document));
+        }
+
+        /// <summary>
+        /// Whether the project information can be written (the document has it); says so when not
+        /// and asked to.
+        /// </summary>
+        public static bool IsProjectInformationAccesibile(Document document, bool showMessage)
+        {
+            bool accessible = document.ProjectInformation != null;
+            if (!accessible && showMessage)
+                Utilities.MessageBoxUtilities.ShowMessage1(Mui.Localization.GetString("messageProjectInformationNotAccessible"), System.Windows.Forms.MessageBoxIcon.Warning);
+            return accessible;
+        }
+
         public static void RegenerateWithRefreshActiveView(UIDocument uiDocument)
         {
             RegenerateWithRefreshActiveView(uiDocument.Document);

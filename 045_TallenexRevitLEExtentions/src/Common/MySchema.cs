@@ -9,7 +9,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
     /// <summary>
     /// Finds the extensible storage schemas the tools keep their data in.
     /// </summary>
-    public class MySchema
+    public partial class MySchema
     {
         /// <summary>
         /// The schema of the guid, null when none is made in this session.

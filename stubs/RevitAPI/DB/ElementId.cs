@@ -7,6 +7,7 @@ namespace Autodesk.Revit.DB
 
         public ElementId(int id) { IntegerValue = id; }
         public ElementId(BuiltInParameter parameterId) : this((int)parameterId) { }
+        public ElementId(BuiltInCategory categoryId) : this((int)categoryId) { }
 
         public int IntegerValue { get; }
 

@@ -19,10 +19,14 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        public IEnumerator<Element> GetEnumerator() => elements.GetEnumerator();
+        /// <summary>Walks a copy, so the set may change while it is walked.</summary>
+        public IEnumerator<Element> GetEnumerator() => new List<Element>(elements).GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public bool Contains(Element element) => elements.Contains(element);
         public void Clear() => elements.Clear();
+
+        /// <summary>Removes the element; 1 when it was in the set, else 0.</summary>
+        public int Erase(Element element) => elements.Remove(element) ? 1 : 0;
     }
 }

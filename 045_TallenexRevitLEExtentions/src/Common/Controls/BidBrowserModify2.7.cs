@@ -600,7 +600,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         // Any controller that is not one of the two known types fails the cast.
                         // temp is then null, the next line throws, and the catch falls back to the
                         // default controller.
-                        var temp = treeViewController as SprinklerSystemIntersectTreeView_ReverseSpace_Controller;
+                        var temp = treeViewController as SprinklerSystemIntersectTreeView_Reverse_Controller;
                         temp.bidBrowser = this;
                         this.treeViewController = (ITreeViewController)temp;
                     }

@@ -15,6 +15,7 @@ using ElementFilter = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializa
 using Tallenex.Revit.LE.Extentions.Common.Serializations;
 using Tallenex.Revit.LE.Extentions.UniformatClasificationReader;
 using Tallenex.Revit.LE.Extentions;
+using Tallenex.Revit.LE.Extentions.UniformatClasificationReader.Controls;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Interfaces;
 using System.Reflection;
 

@@ -11,12 +11,13 @@ using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
 using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using Tallenex.Revit.LE.Extentions.Common.Openings;
+using Tallenex.Revit.LE.Extentions.Common.Openings.Controllers;
+using Tallenex.Revit.LE.Extentions.Common.Enums;
 using Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable;
 using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRun;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Autodesk.Revit.DB;
 using ElementFilter = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter;
-using Tallenex.Revit.LE.Extentions.Common.Enums;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {

@@ -1,9 +1,11 @@
 namespace Tallenex.Revit.LE.Extentions.Common.Interfaces
 {
     /// <summary>
-    /// Marks a form that reports how it was closed through its ExitCode.
+    /// A form that reports how it was closed through its ExitCode, and closes asking its
+    /// caller to read the data again.
     /// </summary>
     public interface IExitCodes
     {
+        void CloseDataRefresh();
     }
 }

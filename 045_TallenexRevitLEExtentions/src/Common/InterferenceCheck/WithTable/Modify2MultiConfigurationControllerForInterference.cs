@@ -8,6 +8,7 @@ using System.Windows;
 using System.Data;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Mui;
+using Localization = Tallenex.Mui.Localization;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;

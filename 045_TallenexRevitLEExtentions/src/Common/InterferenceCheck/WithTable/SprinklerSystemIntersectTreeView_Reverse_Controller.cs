@@ -9,17 +9,11 @@ using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Electrical;
 using System.Data;
 using Autodesk.Revit.UI.Selection;
-using Tallenex.Application;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.UI;
-using Tallenex.Revit.LE.Extentions.Utilities.Operations.Sheets;
-using Tallenex.Revit.LE.Extentions.Utilities.Extentions;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Analysis;
-using Tallenex.Revit.LE.Extentions.Utilities.Revit;
 
 namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
 {
@@ -262,7 +256,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
         {
             try
             {
-                ElementInfoCS eInfos = dr[Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS;
+                ElementInfoCS eInfos = dr[Tallenex.Revit.LE.Extentions.GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS;
                 if (eInfos != null && eInfos.Element != null)
                 {
                     string families = "";

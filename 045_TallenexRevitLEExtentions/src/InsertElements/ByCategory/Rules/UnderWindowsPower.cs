@@ -9,9 +9,7 @@ using Tallenex;
 
 using Tallenex.Revit.LE.Extentions.Calculate.Heating;
 using Tallenex.Revit.LE.Extentions.Common;
-using Tallenex.Revit.LE.Extentions.Common.Systems;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.GlobalParams;
 using Tallenex.Revit.LE.Extentions.InsertElements.ByCategory.Interfaces;
 using Tallenex.Revit.LE.Extentions.InsertElements.ByCategory.RulesConfiguration;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;

@@ -324,7 +324,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
         private void menuItemSortGrids_Click(object sender, EventArgs e)
         {
             // The heavy refresh follows so the table reflects the sorted grids.
-            SortGrids.Sort(_commandData.Application.ActiveUIDocument.Document, true);
+            SortGrids.SortGrids.Sort(_commandData.Application.ActiveUIDocument.Document, true);
             //refresh elements
             _elementBrowser.RefreshDataHEAVY(false, false);
         }

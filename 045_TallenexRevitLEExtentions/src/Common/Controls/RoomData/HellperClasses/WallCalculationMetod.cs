@@ -1,7 +1,8 @@
 namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.HellperClasses
 {
     /// <summary>
-    /// How the rooms' wall areas are worked out: less the walls' openings, or up to the ceiling.
+    /// How high the rooms' walls are counted: to the lower of the wall and the room (LessWall), or to
+    /// the room's ceiling (CeilingHeight).
     /// </summary>
     public enum WallCalculationMetod
     {

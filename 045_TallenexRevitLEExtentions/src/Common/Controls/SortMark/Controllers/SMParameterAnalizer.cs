@@ -40,7 +40,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
                         // A rebar is kept when its type is new or its shape is new. For example,
                         // rebars typed T1/S1, T1/S2, T2/S1 and T1/S1 keep the first three: S2 is a
                         // new shape and T2 is a new type.
-                        var shape = rebar.GetRebarShape();
+                        var shape = ElementInfoCS.GetRebarShape(rebar);
                         if (shape != null)
                         {
                             // The shape is recorded even when the type is new, so a later rebar of
@@ -191,7 +191,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
 
                     // Wykonujemy dodatkowe testy - ustaumy typ Storage i sprawdzmy czy istnieje
                     // dla parametru
-                    newParameter.StorageType = par.StorageType;
+                    newParameter.StorageType = (SMParameter.ParameterStorageType)(int)par.StorageType;
                     // ElementId values are shown as text. The other storage types are cast by
                     // their numeric value, which assumes ParameterStorageType uses the same
                     // numbering as StorageType.
@@ -239,7 +239,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
                         }
                     case SMParameter.ParameterSource.Host:
                         {
-                            var elementInfo = element.GetHostData();
+                            var elementInfo = ElementInfoCS.GetHostData(element);
                             // This assumes GetHostData never returns null; the HostType branch
                             // below guards only HostElement.
                             parameterElement = elementInfo.HostElement;
@@ -247,7 +247,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
                         }
                     case SMParameter.ParameterSource.HostType:
                         {
-                            var elementInfo = element.GetHostData();
+                            var elementInfo = ElementInfoCS.GetHostData(element);
                             if (elementInfo.HostElement != null)
                             {
                                 parameterElement = elementInfo.HostElement.GetObjectTypeAsElement();
@@ -275,7 +275,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
                                 par = parameterElement.get_Parameter(parameter.InternalName);
                                 break;
                             }
-                        case SMParameter.ParameterType.BuiltInParameter:
+                        case SMParameter.ParameterType.BuildInParameter:
                             {
                                 // InternalName must be an exact BuiltInParameter member name,
                                 // otherwise Enum.Parse throws and stops the whole collection.

@@ -50,11 +50,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
             Element elementToSearchIn = null;
             switch (param.Source)
             {
-                case SMParameter.ParameterSource.Element:
+                case SMParameter.ParameterSource.Instance:
                     elementToSearchIn = element;
                     break;
 
-                case SMParameter.ParameterSource.ElementType:
+                case SMParameter.ParameterSource.Type:
                     elementToSearchIn = ElementInfoCS.GetObjectTypeAsElement(element);
                     break;
 
@@ -69,18 +69,18 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
                     }
                     break;
 
-                case SMParameter.ParameterSource.HostElement:
+                case SMParameter.ParameterSource.Host:
                     {
-                        HostData hData = ElementInfoCS.GetHostData(element);
+                        ElementInfoCS hData = ElementInfoCS.GetHostData(element);
                         // HostElement is read without a null check on the host data, unlike the
                         // next case which checks before getting the type.
                         elementToSearchIn = hData.HostElement;
                     }
                     break;
 
-                case SMParameter.ParameterSource.HostElementType:
+                case SMParameter.ParameterSource.HostType:
                     {
-                        HostData hData = ElementInfoCS.GetHostData(element);
+                        ElementInfoCS hData = ElementInfoCS.GetHostData(element);
                         if (hData.HostElement != null)
                         {
                             elementToSearchIn = ElementInfoCS.GetObjectTypeAsElement(hData.HostElement);
@@ -109,20 +109,20 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
             {
                 switch (param.Type)
                 {
-                    case SMParameter.ParameterType.BuildIn:
-                    case SMParameter.ParameterType.Shared:
+                    case SMParameter.ParameterType.BuildInParameter:
+                    case SMParameter.ParameterType.Parameter:
                         {
                             Parameter p = null;
                             Autodesk.Revit.DB.BuiltInParameter bip;
                             switch (param.Type)
                             {
-                                case SMParameter.ParameterType.BuildIn:
+                                case SMParameter.ParameterType.BuildInParameter:
                                     // InternalName must be the exact name of a BuiltInParameter
                                     // member, because Enum.Parse throws for any other text.
                                     bip = (BuiltInParameter)Enum.Parse(typeof(BuiltInParameter), param.InternalName);
                                     p = elementToSearchIn.get_Parameter(bip);
                                     break;
-                                case SMParameter.ParameterType.Shared:
+                                case SMParameter.ParameterType.Parameter:
                                     p = elementToSearchIn.get_Parameter(param.InternalName);
                                     break;
                             }
@@ -150,17 +150,17 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
             {
                 switch (param.Type)
                 {
-                    case SMParameter.ParameterType.BuildIn:
-                    case SMParameter.ParameterType.Shared:
+                    case SMParameter.ParameterType.BuildInParameter:
+                    case SMParameter.ParameterType.Parameter:
                         Parameter parameter = null;
                         Autodesk.Revit.DB.BuiltInParameter bip;
                         switch (param.Type)
                         {
-                            case SMParameter.ParameterType.BuildIn:
+                            case SMParameter.ParameterType.BuildInParameter:
                                 bip = (BuiltInParameter)Enum.Parse(typeof(BuiltInParameter), param.InternalName);
                                 parameter = elementToSearchIn.get_Parameter(bip);
                                 break;
-                            case SMParameter.ParameterType.Shared:
+                            case SMParameter.ParameterType.Parameter:
                                 parameter = elementToSearchIn.get_Parameter(param.InternalName);
                                 break;
                         }
@@ -206,7 +206,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
                                 break;
                         }
                         break;
-                    case SMParameter.ParameterType.Predefined:
+                    case SMParameter.ParameterType.Calculated:
                         if (param == config.PredefinedParameters.ParameterPositionMinusZ ||
                             param == config.PredefinedParameters.ParameterPositionX ||
                             param == config.PredefinedParameters.ParameterPositionMinusX ||

@@ -9,5 +9,13 @@ namespace Tallenex.Revit.LE.Extentions.Common
         {
             get { return (elementDocument != null ? elementDocument.PathName : "") + ":" + Id; }
         }
+
+        /// <summary>
+        /// The same element: the same id, and of the same document when sameDocument is set.
+        /// </summary>
+        public bool Equals(ElementInfoCS other, bool sameDocument)
+        {
+            return other != null && other.Id == Id && (!sameDocument || Equals(other.elementDocument, elementDocument));
+        }
     }
 }
