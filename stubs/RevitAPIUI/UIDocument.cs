@@ -23,5 +23,8 @@ namespace Autodesk.Revit.UI
         public void ShowElements(System.Collections.Generic.ICollection<ElementId> elementIds) { }
         public void ShowElements(ElementId elementId) { }
         public void ShowElements(ElementSet elements) { }
+
+        /// <summary>The user places instances of the type in the host's view: nothing to place here.</summary>
+        public void PromptForFamilyInstancePlacement(FamilySymbol familySymbol) { }
     }
 }

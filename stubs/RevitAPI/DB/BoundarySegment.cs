@@ -3,9 +3,11 @@ namespace Autodesk.Revit.DB
 {
     public class BoundarySegment
     {
-        private BoundarySegment() { }
+        private readonly Curve curve;
 
-        public Curve GetCurve() => null;
+        internal BoundarySegment(Curve curve) { this.curve = curve; }
+
+        public Curve GetCurve() => curve;
 
         /// <summary>The element bounding the room along the segment.</summary>
         public ElementId ElementId { get; internal set; } = ElementId.InvalidElementId;

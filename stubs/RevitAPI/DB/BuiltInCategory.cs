@@ -57,5 +57,6 @@ namespace Autodesk.Revit.DB
         OST_Viewports = -2000510,
         OST_TitleBlocks = -2000280,
         OST_MultiCategoryTags = -2008037,
+        OST_SpecialityEquipment = -2001350,
     }
 }

@@ -137,8 +137,10 @@ namespace Autodesk.Revit.DB
         {
             entities.TryGetValue(entity.Schema.GUID, out ExtensibleStorage.Entity old);
             Document.Changed(() => { if (old == null) entities.Remove(entity.Schema.GUID); else entities[entity.Schema.GUID] = old; });
-            entities[entity.Schema.GUID] = entity;
+            entities[entity.Schema.GUID] = entity.Copy();
         }
+
+        public IList<Guid> GetEntitySchemaGuids() => entities.Keys.ToList();
 
         public bool DeleteEntity(ExtensibleStorage.Schema schema)
         {

@@ -13,6 +13,15 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Schema Schema { get; }
 
+        /// <summary>Stand-in only: an entity of the same schema holding the same values.</summary>
+        internal Entity Copy()
+        {
+            Entity copy = new Entity(Schema);
+            foreach (KeyValuePair<string, object> value in values)
+                copy.values[value.Key] = value.Value;
+            return copy;
+        }
+
         /// <summary>An empty entity (of no schema) is what elements give for a schema they lack.</summary>
         public bool IsValid() => Schema != null;
 

@@ -31,6 +31,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return new FieldBuilder();
         }
 
+        public FieldBuilder AddMapField(string fieldName, Type keyType, Type valueType) => AddSimpleField(fieldName, typeof(System.Collections.Generic.IDictionary<,>).MakeGenericType(keyType, valueType));
+
         public Schema Finish()
         {
             Schema schema = new Schema(guid, schemaName);
