@@ -77,6 +77,13 @@ namespace Tallenex.Gui.Forms
                     Apply();
                     return;
                 }
+                // Mono's WinForms reads its one X connection from every UI thread, and a second
+                // one takes the events the caller's thread waits for: there it shows on the caller's.
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    CreateForm().Show();
+                    return;
+                }
 
                 ManualResetEvent ready = new ManualResetEvent(false);
                 Thread thread = new Thread(() =>

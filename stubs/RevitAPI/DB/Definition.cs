@@ -16,7 +16,7 @@ namespace Autodesk.Revit.DB
         /// it has one, else from how its value is stored).</summary>
         public BuiltInParameterGroup ParameterGroup { get; internal set; } = BuiltInParameterGroup.INVALID;
         internal ParameterType parameterType;
-        public ParameterType ParameterType => dataType == SpecTypeId.Length ? ParameterType.Length : dataType == SpecTypeId.Number ? ParameterType.Number : parameterType;
+        public ParameterType ParameterType => dataType == SpecTypeId.Length ? ParameterType.Length : dataType == SpecTypeId.Number ? ParameterType.Number : dataType == SpecTypeId.Area ? ParameterType.Area : parameterType;
 
         /// <summary>Parameters here belong to no group.</summary>
         public ForgeTypeId GetGroupTypeId() => new ForgeTypeId();

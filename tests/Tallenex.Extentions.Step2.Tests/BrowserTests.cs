@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataReader;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SwingDirection.Forms;
+using Tallenex.Revit.LE.Extentions.Common.Forms;
+using Xunit;
+
+namespace Tallenex.Extentions.Step2.Tests
+{
+    /// <summary>
+    /// The element browser on the elements selected in the model, and its grid commands.
+    /// </summary>
+    public class BrowserTests : Host
+    {
+        private readonly Level _level;
+        private readonly WallType _brick;
+
+        public BrowserTests()
+        {
+            _level = new Level(Doc, "Level 0", 0);
+            _brick = NewWallType("Brick", (0.5, MaterialFunctionAssignment.Structure));
+        }
+
+        private Wall SelectedWall(double y, string mark, string comments)
+        {
+            Wall wall = NewWall(_brick, _level, new XYZ(0, y, 0), new XYZ(10, y, 0));
+            new Parameter(wall, "Mark", mark, null, BuiltInParameter.ALL_MODEL_MARK, Guid.Empty, false);
+            new Parameter(wall, "Comments", comments);
+            UiDoc.Selection.SetElementIds(UiDoc.Selection.GetElementIds().Concat(new[] { wall.Id }).ToList());
+            return wall;
+        }
+
+        private static string[] Column(ElementBrowserModify2 browser, string column)
+            => browser.bidBrowser.dataGridView.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToString(r.Cells[column].Value)).ToArray();
+
+        /// <summary>A dialog of the type is handled once, after it is shown.</summary>
+        private static Func<Form, bool> Answer<T>(Action<T> answer) where T : Form
+            => f =>
+            {
+                if (!(f is T) || f.Tag != null)
+                    return f is T;
+                f.Tag = "answered";
+                f.BeginInvoke((Action)(() => answer((T)f)));
+                return true;
+            };
+
+        [Fact]
+        public void TheBrowserShowsTheSelectedElementsGroupedByLevelWithTheirParameters()
+        {
+            SelectedWall(0, "W1", "north");
+            SelectedWall(5, "W2", "south");
+            string[] marks = null, groups = null;
+
+            Browse(browser =>
+            {
+                marks = Column(browser, "Mark");
+                groups = browser.bidBrowser.treeView.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+            });
+
+            Assert.Equal(new[] { "W1", "W2" }, marks);
+            Assert.Equal(new[] { "Level 0" }, groups);
+        }
+
+        [Fact]
+        public void TheGridIsSortedByAColumnAndFilteredByTheSelectedValue()
+        {
+            SelectedWall(0, "W2", "north");
+            SelectedWall(5, "W1", "south");
+            string[] sorted = null, filtered = null, unfiltered = null;
+
+            Browse(browser =>
+            {
+                browser.bidBrowser.SortDataGridView(new List<string> { "Mark" });
+                sorted = Column(browser, "Mark");
+                SelectCells(browser, "Mark", 1);
+                MenuItem(browser, "menuItemFilterBySelectedData").PerformClick();
+                filtered = Column(browser, "Mark");
+                MenuItem(browser, "menuItemRemoveFilter").PerformClick();
+                unfiltered = Column(browser, "Mark");
+            });
+
+            Assert.Equal(new[] { "W1", "W2" }, sorted);
+            Assert.Equal(new[] { "W2" }, filtered);
+            Assert.Equal(2, unfiltered.Length);
+        }
+
+        [Fact]
+        public void CopyValueWritesAHiddenColumnsValuesIntoTheSelectedParameterOfTheCategory()
+        {
+            Wall a = SelectedWall(0, "W1", "north"), b = SelectedWall(5, "W2", "south");
+
+            Browse(browser =>
+            {
+                browser.AddToSelectedParameters("Comments");
+                browser.RefreshDataLIGHT("Comments");
+                TreeView tree = browser.bidBrowser.treeView;
+                tree.SelectedNode = tree.Nodes[0];
+                tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                browser.bidBrowser.dataGridView.Columns["Comments"].Visible = false;
+                SelectCells(browser, "Mark", 0);
+                MenuItem(browser, "menuItemCopyValue").PerformClick();
+            }, Answer<FormShowData>(form =>
+            {
+                foreach (DataGridViewRow row in form.dataGrid.Rows)
+                    row.Selected = Equals(row.Cells[0].Value, "Comments");
+                form.buttonOK.PerformClick();
+            }));
+
+            Assert.Equal(("north", "south"), (a.LookupParameter("Mark").AsString(), b.LookupParameter("Mark").AsString()));
+        }
+
+        [Fact]
+        public void CalculateAreasWritesTheOpeningsWidthTimesHeight()
+        {
+            FamilySymbol type = NewSymbol("Window", "3x2", BuiltInCategory.OST_Windows);
+            new Parameter(type, "Width", 3.0, null, BuiltInParameter.GENERIC_WIDTH, Guid.Empty, false);
+            new Parameter(type, "Height", 2.0, null, BuiltInParameter.GENERIC_HEIGHT, Guid.Empty, false);
+            FamilyInstance window = new FamilyInstance(Doc, "Window", BuiltInCategory.OST_Windows) { LevelId = _level.Id, Location = new LocationPoint(new XYZ(5, 0, 3)) };
+            window.ChangeTypeId(type.Id);
+            new Parameter(window, "Mark", "O1", null, BuiltInParameter.ALL_MODEL_MARK, Guid.Empty, false);
+            new Parameter(window, "Opening Area", 0.0, SpecTypeId.Area, BuiltInParameter.INVALID, Guid.Empty, false);
+            UiDoc.Selection.SetElementIds(new[] { window.Id });
+
+            Browse(browser =>
+            {
+                browser.AddToSelectedParameters("Opening Area");
+                browser.RefreshDataLIGHT("Opening Area");
+                TreeView tree = browser.bidBrowser.treeView;
+                tree.SelectedNode = tree.Nodes[0];
+                tree.SelectedNode = tree.Nodes[0].Nodes[0];
+                SelectCells(browser, "Opening Area", 0);
+                MenuItem(browser, "menuItemCalculateAreas").PerformClick();
+            });
+
+            Assert.Equal(6.0, window.LookupParameter("Opening Area").AsDouble(), 9);
+        }
+
+        [Fact]
+        public void CalculateCoordinatesWritesEachWallsStartPointInMillimetres()
+        {
+            Wall a = SelectedWall(0, "W1", ""), b = SelectedWall(5, "W2", "");
+
+            Browse(browser =>
+            {
+                SelectCells(browser, "Mark", 0);
+                MenuItem(browser, "menuItemCalculateCoordinatesProjectByStartPoint").PerformClick();
+            });
+
+            Assert.Equal(("0; 0; 0", "0; 1524; 0"), (a.LookupParameter("Mark").AsString(), b.LookupParameter("Mark").AsString()));
+        }
+
+        [Fact]
+        public void SortMarkNumbersTheCategoryByPositionWithANewConfiguration()
+        {
+            Wall a = SelectedWall(5, "x", ""), b = SelectedWall(0, "y", "");
+
+            Browse(browser =>
+            {
+                SelectCells(browser, "Mark", 0);
+                MenuItem(browser, "menuItemSortMark").PerformClick();
+            }, f => Answer<FormSortMark>(form =>
+            {
+                form.comboBoxConfigurations.SelectedIndex = 0;
+                form.buttonNew.PerformClick();
+                form.buttonOK.PerformClick();
+            })(f) || Answer<FormGetValue>(form =>
+            {
+                form.tbValue.Text = "By position";
+                form.buttonOK.PerformClick();
+            })(f));
+
+            Assert.Equal(("2", "1"), (a.LookupParameter("Mark").AsString(), b.LookupParameter("Mark").AsString()));
+        }
+
+        [Fact]
+        public void SwingDirectionMarksEachDoorBySideItOpensTo()
+        {
+            FamilySymbol type = NewSymbol("Door", "D", BuiltInCategory.OST_Doors);
+            FamilyInstance left = Door(type, 2), right = Door(type, 6);
+            right.flipHand();
+            UiDoc.Selection.SetElementIds(new[] { left.Id, right.Id });
+
+            Browse(browser =>
+            {
+                SelectCells(browser, "Mark", 0);
+                MenuItem(browser, "menuItemSetSwingDirection").PerformClick();
+            }, Answer<FormSDConfig>(form =>
+            {
+                form.textBoxMarkLeft.Text = "L";
+                form.textBoxMarkRight.Text = "R";
+                form.buttonOK.PerformClick();
+            }));
+
+            Assert.Equal(("L", "R"), (left.LookupParameter("Mark").AsString(), right.LookupParameter("Mark").AsString()));
+        }
+
+        private FamilyInstance Door(FamilySymbol type, double x)
+        {
+            FamilyInstance door = new FamilyInstance(Doc, "Door", BuiltInCategory.OST_Doors) { LevelId = _level.Id, Location = new LocationPoint(new XYZ(x, 0, 0)) };
+            door.ChangeTypeId(type.Id);
+            new Parameter(door, "Mark", "", null, BuiltInParameter.ALL_MODEL_MARK, Guid.Empty, false);
+            return door;
+        }
+
+        [Fact]
+        public void TheDataReaderCreatesTheTablesParametersAndWritesEachElementTheRowOfItsType()
+        {
+            Wall a = SelectedWall(0, "W1", ""), b = SelectedWall(5, "W2", "");
+            string file = Path.Combine(Root, "walls.txt");
+            File.WriteAllLines(file, new[] { "Type##other,FireRating##other", "Concrete,EI120", "Brick,EI60" });
+            GeneralParameterCreatorForm form = new GeneralParameterCreatorForm(CommandData, "Data", new List<Element> { a, b });
+            form.dataReader.InitialFilePath = file;
+
+            using (new Windows(Answer<GeneralParameterCreatorForm>(f => f.buttonOK.PerformClick())))
+                Assert.Equal(DialogResult.OK, form.ShowDialog());
+
+            Assert.Equal(("EI60", "EI60"), (a.LookupParameter("FireRating").AsString(), b.LookupParameter("FireRating").AsString()));
+        }
+    }
+}
