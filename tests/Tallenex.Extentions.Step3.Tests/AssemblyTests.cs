@@ -83,7 +83,7 @@ namespace Tallenex.Extentions.Step3.Tests
         public void AScheduleIsMadeUnderTheNameGivenFilteredAndSortedByTheSampleValue()
         {
             ViewSchedule schedule;
-            using (new Windows(form => form is Revit.LE.Extentions.Common.Controls.FormGetValue named && Click(named, "OK"), "OK"))
+            using (new Windows(form => form is Revit.LE.Extentions.Common.Controls.FormGetValue named && Click(named, named.buttonOK.Text), "OK"))
                 schedule = new ScheduleManager().CreateShedule(Doc, new ElementId((int)BuiltInCategory.OST_StructuralFraming), new List<ElementId> { new ElementId((int)BuiltInParameter.ALL_MODEL_MARK) },
                     new List<ElementAndParameter> { new ElementAndParameter(_frame[1], new ElementId((int)BuiltInParameter.ALL_MODEL_MARK)) }, "Frames", true);
 
