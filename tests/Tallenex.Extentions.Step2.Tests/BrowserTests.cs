@@ -68,6 +68,33 @@ namespace Tallenex.Extentions.Step2.Tests
         }
 
         [Fact]
+        public void AnEditedCellIsWrittenBackToItsElement()
+        {
+            Wall wall = SelectedWall(0, "W1", "north");
+
+            Browse(browser => browser.bidBrowser.dataGridView.Rows[0].Cells["Mark"].Value = "W9");
+
+            Assert.Equal("W9", wall.LookupParameter("Mark").AsString());
+        }
+
+        [Fact]
+        public void TheParametersChosenAreSavedAndShownAgainNextTime()
+        {
+            SelectedWall(0, "W1", "north");
+            string[] comments = null;
+
+            Browse(browser => browser.bidBrowser.GenericButton.PerformClick(), Answer<SelectElementsForm>(form =>
+            {
+                foreach (System.Data.DataRow row in ((System.Data.DataTable)form.dgAvailable.DataSource).Rows)
+                    row["Selected"] = (bool)row["Selected"] || Equals(row["Description"], "Comments");
+                form.buttonOK.PerformClick();
+            }));
+            Browse(browser => comments = Column(browser, "Comments"));
+
+            Assert.Equal(new[] { "north" }, comments);
+        }
+
+        [Fact]
         public void TheGridIsSortedByAColumnAndFilteredByTheSelectedValue()
         {
             SelectedWall(0, "W2", "north");

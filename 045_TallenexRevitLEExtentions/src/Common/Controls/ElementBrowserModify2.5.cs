@@ -281,7 +281,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 {
                     this.bidBrowser.FilterRows(delegate (object eElem)
                     {
-                        if (selectedElementsFromCurrentGridView.Contains((ElementInfoCS)eElem))
+                        if (selectedElementsFromCurrentGridView.Contains((ElementInfoCS)((DataRow)eElem)["AGAElementHid"]))
                         {
                             return true;
                         }
@@ -456,7 +456,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     {
                         bidBrowser.FilterRows(delegate(object eElem)
                         {
-                            if (selectedElementsFromCurrentGridView.Contains((ElementInfoCS)eElem))
+                            if (selectedElementsFromCurrentGridView.Contains((ElementInfoCS)((DataRow)eElem)["AGAElementHid"]))
                             {
                                 return true;
                             }
@@ -515,7 +515,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     {
                         bidBrowser.FilterRows(delegate(object eElem)
                         {
-                            if (selectedElementsFromCurrentGridView.Contains((ElementInfoCS)eElem))
+                            if (selectedElementsFromCurrentGridView.Contains((ElementInfoCS)((DataRow)eElem)["AGAElementHid"]))
                             {
                                 return true;
                             }
@@ -558,7 +558,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             {
                 this.bidBrowser.FilterRows(delegate(object eElem)
                 {
-                    if (selectedElementsFromCurrentGridView.Contains((ElementInfoCS)eElem))
+                    if (selectedElementsFromCurrentGridView.Contains((ElementInfoCS)((DataRow)eElem)["AGAElementHid"]))
                     {
                         return true;
                     }
