@@ -11,7 +11,13 @@ namespace Autodesk.Revit.UI
         }
 
         public Document Document { get; }
-        public UIApplication Application { get; internal set; }
+        /// <summary>The session's application; a document opened on its own gets one with it in front.</summary>
+        public UIApplication Application
+        {
+            get { return application ?? new UIApplication(Document.Application) { ActiveUIDocument = this }; }
+            internal set { application = value; }
+        }
+        private UIApplication application;
         /// <summary>The document's selection: every UIDocument of the document shares it.</summary>
         public Selection.Selection Selection => selections.GetValue(Document, d => new Selection.Selection { document = d });
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection> selections = new System.Runtime.CompilerServices.ConditionalWeakTable<Document, Selection.Selection>();

@@ -4,11 +4,14 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Common.Controls.DataReader;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SwingDirection.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
+using Tallenex.Revit.LE.Extentions.DrawDataTable;
+using Tallenex.Revit.LE.Extentions.Forms;
 using Xunit;
 
 namespace Tallenex.Extentions.Step2.Tests
@@ -140,6 +143,111 @@ namespace Tallenex.Extentions.Step2.Tests
             }));
 
             Assert.Equal(("north", "south"), (a.LookupParameter("Mark").AsString(), b.LookupParameter("Mark").AsString()));
+        }
+
+        [Fact]
+        public void CopyHostMarkWritesEachWindowTheMarkOfItsWall()
+        {
+            Wall a = SelectedWall(0, "W1", ""), b = SelectedWall(5, "W2", "");
+            FamilySymbol type = NewSymbol("Window", "W", BuiltInCategory.OST_Windows);
+            FamilyInstance[] windows = { Window(type, a), Window(type, b) };
+            UiDoc.Selection.SetElementIds(windows.Select(w => w.Id).ToList());
+
+            Browse(browser =>
+            {
+                SelectCells(browser, "Mark", 0, 1);
+                MenuItem(browser, "menuItemCopyHostElementMark").PerformClick();
+            });
+
+            Assert.Equal(("W1", "W2"), (windows[0].LookupParameter("Mark").AsString(), windows[1].LookupParameter("Mark").AsString()));
+        }
+
+        private FamilyInstance Window(FamilySymbol type, Wall host)
+        {
+            FamilyInstance window = new FamilyInstance(Doc, "Window", BuiltInCategory.OST_Windows) { LevelId = _level.Id, Host = host, Location = new LocationPoint(new XYZ(5, ((LocationCurve)host.Location).Curve.GetEndPoint(0).Y, 3)) };
+            window.ChangeTypeId(type.Id);
+            new Parameter(window, "Mark", "", null, BuiltInParameter.ALL_MODEL_MARK, Guid.Empty, false);
+            return window;
+        }
+
+        [Fact]
+        public void SetZoneMovesTheSelectedSpacesIntoANewZoneAndDeletesTheZoneLeftEmpty()
+        {
+            Phase phase = new Phase(Doc, "New Construction");
+            Zone old = new Zone(Doc, "Old");
+            Space[] spaces = { NewSpace("1", phase), NewSpace("2", phase) };
+            SpaceSet first = new SpaceSet();
+            first.Insert(spaces[0]);
+            old.AddSpaces(first);
+            UiDoc.Selection.SetElementIds(spaces.Select(s => s.Id).ToList());
+
+            Browse(browser =>
+            {
+                SelectCells(browser, "Mark", 0, 1);
+                browser.menuItemSetZone_Click(null, EventArgs.Empty);
+            }, f => Answer<FormListSelector>(form =>
+            {
+                form.listItems.SelectedIndex = form.listItems.Items.Count - 1;
+                form.buttonOK.PerformClick();
+            })(f) || Answer<FormGetValue>(form =>
+            {
+                form.tbValue.Text = "East";
+                form.buttonOK.PerformClick();
+            })(f));
+
+            Assert.Equal(new[] { "East", "East" }, spaces.Select(s => s.Zone?.Name));
+            Assert.Null(Doc.GetElement(old.Id));
+        }
+
+        private Space NewSpace(string number, Phase phase)
+        {
+            Space space = new Space(Doc, "Office " + number) { LevelId = _level.Id, Number = number };
+            new Parameter(space, "Phase", phase.Id, null, BuiltInParameter.ROOM_PHASE, Guid.Empty, false);
+            new Parameter(space, "Mark", number, null, BuiltInParameter.ALL_MODEL_MARK, Guid.Empty, false);
+            return space;
+        }
+
+        [Fact]
+        public void TheGroupingChosenInTheFilterFormRegroupsTheTree()
+        {
+            SelectedWall(0, "W1", "");
+            SelectedWall(5, "W2", "");
+            string[] groups = null;
+
+            Browse(browser =>
+            {
+                browser.bidBrowser.buttonConfigureGrouping.PerformClick();
+                groups = browser.bidBrowser.treeView.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray();
+            }, Answer<FormConfgirueFilterModify2>(form =>
+            {
+                ListView fields = form.elementFilter.listViewFields;
+                fields.Items.Cast<ListViewItem>().Single(i => (string)i.Tag == "Mark").Checked = true;
+                fields.Items.Cast<ListViewItem>().Single(i => (string)i.Tag == "Level").Checked = false;
+                Windows.AllControls(form).OfType<Button>().Single(b => b.Name == "buttonOK").PerformClick();
+            }));
+
+            Assert.Equal(new[] { "W1", "W2" }, groups);
+        }
+
+        [Fact]
+        public void DrawTableWritesTheGridsHeaderRowsAndTotalsAsTextsInTheActiveView()
+        {
+            DataGridView grid = new DataGridView { AllowUserToAddRows = false };
+            grid.Columns.Add("Mark", "Mark");
+            grid.Columns.Add("Length", "Length");
+            grid.Rows.Add("W1", "10");
+            grid.Rows.Add("W2", "5");
+
+            using (new Windows(Answer<TableDataFormatForm>(form =>
+            {
+                form.listTotals.SetItemChecked(1, true);
+                form.buttonOK.PerformClick();
+            })))
+                Revit.LE.Extentions.BidInterface.BidInterface.DrawTable(grid, CommandData, "Walls");
+
+            List<TextNote> texts = new FilteredElementCollector(Doc).OfClass(typeof(TextNote)).Cast<TextNote>().ToList();
+            Assert.Equal(new[] { "Mark", "Length", "W1", "10", "W2", "5", "15" }, texts.Select(t => t.Text));
+            Assert.All(texts, t => Assert.Equal(Doc.ActiveView.Id, t.OwnerViewId));
         }
 
         [Fact]

@@ -108,7 +108,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         /// <summary>
         /// 存放zonesBM data
         /// </summary>
-        List<Autodesk.Revit.DB.Mechanical.Zone> _zones;
+        List<Autodesk.Revit.DB.Mechanical.Zone> _zones = new List<Autodesk.Revit.DB.Mechanical.Zone>();
         private ToolStripMenuItem menuItemShowGeneralParameterCreationForm;
 
         #endregion
