@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 
@@ -84,6 +85,14 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             {
                 DebugUtilities.WriteLine(" ShowTextError(string text)  ", ex);
             }
+        }
+
+        /// <summary>
+        /// A copy of the list (empty when there is none).
+        /// </summary>
+        public static List<string> Clone(List<string> oldValue)
+        {
+            return oldValue == null ? new List<string>() : new List<string>(oldValue);
         }
     }
 }

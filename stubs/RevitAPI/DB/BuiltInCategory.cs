@@ -4,6 +4,8 @@ namespace Autodesk.Revit.DB
     public enum BuiltInCategory
     {
         INVALID = -1,
+        OST_Materials = -2000700,
+        OST_StructuralColumns = -2001330,
         OST_Walls = -2000011,
         OST_Windows = -2000014,
         OST_Doors = -2000023,

@@ -4,6 +4,15 @@ namespace Autodesk.Revit.DB
     public enum BuiltInParameter
     {
         INVALID = -1,
+        GENERIC_WIDTH = -1050001,
+        GENERIC_HEIGHT = -1050002,
+        TEXT_ALIGN_HORZ = -1050003,
+        ROOM_PHASE = -1050004,
+        WALL_ATTR_WIDTH_PARAM = -1050005,
+        SPACE_NUMBER = -1050006,
+        SPACE_NAME = -1050007,
+        STRUCTURAL_START_RELEASE_TYPE = -1050008,
+        STRUCTURAL_END_RELEASE_TYPE = -1050009,
         ELEM_TYPE_PARAM = -1002001,
         ELEM_FAMILY_PARAM = -1002002,
         HOST_ID_PARAM = -1001001,

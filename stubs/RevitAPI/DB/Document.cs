@@ -75,6 +75,9 @@ namespace Autodesk.Revit.DB
         /// <summary>The project's information element, made on first request.</summary>
         public ProjectInfo ProjectInformation => projectInformation ?? (projectInformation = new ProjectInfo(this));
 
+        /// <summary>Where the shared coordinates lie.</summary>
+        public ProjectLocation ActiveProjectLocation { get; } = new ProjectLocation();
+
         /// <summary>Nothing here is computed from other elements, so there is nothing to bring up to date.</summary>
         public void Regenerate() { }
 

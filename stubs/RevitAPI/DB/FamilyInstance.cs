@@ -72,5 +72,9 @@ namespace Autodesk.Revit.DB
         public Architecture.Room get_Room(Phase phase) => Room;
         public Architecture.Room get_FromRoom(Phase phase) => FromRoom;
         public Architecture.Room get_ToRoom(Phase phase) => ToRoom;
+
+        /// <summary>Any type of the family can be given here, and the hand can always be flipped.</summary>
+        public bool CanHaveTypeAssigned() => true;
+        public bool CanFlipHand => true;
     }
 }

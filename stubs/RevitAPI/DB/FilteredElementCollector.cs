@@ -33,6 +33,7 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) => Narrow(type.IsInstanceOfType);
         public FilteredElementCollector OfCategory(BuiltInCategory category) => Narrow(e => e.Category?.Id.IntegerValue == (int)category);
+        public FilteredElementCollector OfCategoryId(ElementId categoryId) => Narrow(e => e.Category != null && e.Category.Id == categoryId);
         public FilteredElementCollector OwnedByView(ElementId viewId) => Narrow(e => e.OwnerViewId == viewId);
         public FilteredElementCollector WhereElementIsViewIndependent() => Narrow(e => e.OwnerViewId == ElementId.InvalidElementId);
         public FilteredElementCollector WhereElementIsNotElementType() => Narrow(e => !(e is ElementType));

@@ -32,5 +32,11 @@ namespace Autodesk.Revit.UI.Selection
 
         public IEnumerator<Element> GetEnumerator() => elements.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public void Remove(Element element)
+        {
+            elements.Remove(element);
+            owner?.SetElementIds(elements.ConvertAll(e => e.Id));
+        }
     }
 }

@@ -49,7 +49,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             {
                 // The row must be a DataRow whose hidden column holds an ElementInfoCS. Any other
                 // object or value makes the cast throw instead of returning false.
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 
@@ -59,7 +59,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             internal bool IsSelected(object a)
             {
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 
@@ -69,7 +69,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             internal bool IsSelected(object a)
             {
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 
@@ -178,7 +178,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             internal bool IsSelected(object a)
             {
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 
@@ -188,7 +188,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             internal bool IsSelected(object a)
             {
-                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["ZALTEZAElementHid"]);
+                return selectedElementsFromCurrentGridView.Contains((ElementInfoCS) ((DataRow) a)["AGAElementHid"]);
             }
         }
 

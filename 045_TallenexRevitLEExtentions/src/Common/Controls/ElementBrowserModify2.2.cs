@@ -11,9 +11,6 @@ using Tallenex.Mui;
 using Tallenex.Revit.LE.Extentions;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
-using Tallenex.Revit.LE.Extentions.Family;
-using Tallenex.Revit.LE.Extentions.Esri;
-using RObjectBrowser;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using System.Text;
 using System.Globalization;
@@ -59,10 +56,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     bool isInstance = false;
                     Category cat = null;
 
-                    // Reads the grid's category, selected parameter name and elements. With
-                    // doNoShowGetParameterForm set to true, the parameter prompt is suppressed
-                    // here, so the instance branch below asks for the target instead.
-                    if (CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out isInstance, ref cat, ref selectedParameterName, ref elements, bid: ref bid, doc: commandData.Application.ActiveUIDocument.Document, doNoShowGetParameterForm: true))
+                    // Reads the grid's category, selected parameter name and elements (no
+                    // parameter prompt here), so the instance branch below asks for the target.
+                    if (CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out isInstance, ref cat, ref selectedParameterName, ref elements, dg: ref bid, doc: commandData.Application.ActiveUIDocument.Document))
                     {
 
                         // For instance parameters, the user picks the target text parameter from
@@ -250,7 +246,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     bool isInstance = false;
                     Category cat = null;
 
-                    if (CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out isInstance, ref cat, ref selectedParameterName, ref elements, bid: ref bid, doc: commandData.Application.ActiveUIDocument.Document, doNoShowGetParameterForm: true))
+                    if (CopyHostElementMarkCommand.CopyHostElementMarkGetDataFromDataGridREFACTORED(out isInstance, ref cat, ref selectedParameterName, ref elements, dg: ref bid, doc: commandData.Application.ActiveUIDocument.Document))
                     {
 
                         if (isInstance)

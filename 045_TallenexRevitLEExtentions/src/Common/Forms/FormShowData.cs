@@ -1,10 +1,14 @@
+using System;
 using System.Data;
+using System.Drawing;
 using System.Windows.Forms;
+using Tallenex.Mui;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Forms
 {
     /// <summary>
-    /// Shows a table of data in a grid, with OK and Cancel buttons in a row below it.
+    /// Shows a table in a grid for the user to look at or to pick rows from (OK/Cancel). The
+    /// picked rows are read from dataGrid.SelectedRows.
     /// </summary>
     public class FormShowData : Form
     {
@@ -12,35 +16,167 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
         public TableLayoutPanel TableLayoutPanel1;
         public Button buttonOK;
         public Button buttonCancel;
+        public ContextMenuStrip GridContextMenuStrip;
 
         /// <summary>
-        /// The columns of the view are shown as the flags say, with the widths given (a column
-        /// beyond the arrays keeps its defaults).
+        /// When set, the form opens where the mouse is.
         /// </summary>
-        public FormShowData(DataView data, string caption, DataGridViewSelectionMode selectionMode, bool[] visibleColumns, int[] columnWidths)
+        public bool SetFormLocationByMouse = true;
+
+        public event DataGridViewCellEventHandler ShowDataCellDoubleClick;
+        public event EventHandler ShowDataAfterShown;
+
+        private readonly DataView _dataSource;
+        private bool[] _columnVisibility;
+        private int[] _columnWidth;
+        private string[] _columnNames;
+        private int _fillColumn = -1;
+        private bool _doubleClickIsOk;
+        private bool _hideElementList;
+
+        /// <summary>
+        /// columnVisibility, columnWidth and columnNames (header texts) go by column index; the
+        /// column fillColumn takes the width left.
+        /// </summary>
+        public FormShowData(DataView dataGridViewDataSource, string captionDisplay, DataGridViewSelectionMode selectionMode,
+            bool[] columnVisibility = null, int[] columnWidth = null, string[] columnNames = null, int fillColumn = -1,
+            Size? size = null, Point? location = null)
         {
-            Text = caption;
-            dataGrid = new DataGridView { Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, SelectionMode = selectionMode };
-            buttonOK = new Button { Text = "OK", DialogResult = DialogResult.OK, AutoSize = true };
-            buttonCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, AutoSize = true };
-            TableLayoutPanel1 = new TableLayoutPanel { Dock = DockStyle.Bottom, AutoSize = true, ColumnCount = 3 };
+            _dataSource = dataGridViewDataSource;
+            _columnVisibility = columnVisibility;
+            _columnWidth = columnWidth;
+            _columnNames = columnNames;
+            _fillColumn = fillColumn;
+            InitializeComponent(captionDisplay, selectionMode);
+            if (size.HasValue)
+                Size = size.Value;
+            if (location.HasValue)
+            {
+                SetFormLocationByMouse = false;
+                StartPosition = FormStartPosition.Manual;
+                Location = location.Value;
+            }
+        }
+
+        /// <summary>
+        /// A report: the rows can only be read; a column holding element lists is not shown when
+        /// hideElementList is set.
+        /// </summary>
+        public FormShowData(DataView dataGridViewDataSource, string captionDisplay, DataGridViewSelectionMode selectionMode, bool readOnly, bool hideElementList = false)
+        {
+            _dataSource = dataGridViewDataSource;
+            _hideElementList = hideElementList;
+            InitializeComponent(captionDisplay, selectionMode);
+            dataGrid.ReadOnly = readOnly;
+        }
+
+        private void InitializeComponent(string caption, DataGridViewSelectionMode selectionMode)
+        {
+            dataGrid = new DataGridView();
+            TableLayoutPanel1 = new TableLayoutPanel();
+            buttonOK = new Button();
+            buttonCancel = new Button();
+
+            dataGrid.Dock = DockStyle.Fill;
+            dataGrid.Name = "dataGrid";
+            dataGrid.AllowUserToAddRows = false;
+            dataGrid.AllowUserToDeleteRows = false;
+            dataGrid.ReadOnly = true;
+            dataGrid.RowHeadersVisible = false;
+            dataGrid.SelectionMode = selectionMode;
+            dataGrid.DataBindingComplete += dataGrid_DataBindingComplete;
+            dataGrid.CellDoubleClick += dataGrid_CellDoubleClick;
+
+            buttonOK.Name = "buttonOK";
+            buttonOK.Text = Localization.GetString("buttonOK");
+            buttonOK.DialogResult = DialogResult.OK;
+            buttonOK.AutoSize = true;
+            buttonCancel.Name = "buttonCancel";
+            buttonCancel.Text = Localization.GetString("buttonCancel");
+            buttonCancel.DialogResult = DialogResult.Cancel;
+            buttonCancel.AutoSize = true;
+
+            TableLayoutPanel1.Name = "TableLayoutPanel1";
+            TableLayoutPanel1.Dock = DockStyle.Bottom;
+            TableLayoutPanel1.AutoSize = true;
+            TableLayoutPanel1.ColumnCount = 3;
+            TableLayoutPanel1.RowCount = 1;
+            TableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.Percent, 100F));
+            TableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+            TableLayoutPanel1.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
             TableLayoutPanel1.Controls.Add(buttonOK, 1, 0);
             TableLayoutPanel1.Controls.Add(buttonCancel, 2, 0);
-            Controls.Add(dataGrid);
-            Controls.Add(TableLayoutPanel1);
+
+            Text = caption;
+            Name = "FormShowData";
+            Size = new Size(400, 400);
+            StartPosition = FormStartPosition.CenterParent;
             AcceptButton = buttonOK;
             CancelButton = buttonCancel;
-            dataGrid.DataBindingComplete += (s, e) =>
+            Controls.Add(dataGrid);
+            Controls.Add(TableLayoutPanel1);
+            dataGrid.DataSource = _dataSource;
+        }
+
+        /// <summary>
+        /// A double click on a row closes the form as OK.
+        /// </summary>
+        public void EnableDoubleClick()
+        {
+            _doubleClickIsOk = true;
+        }
+
+        /// <summary>
+        /// Gives the grid of the form a context menu (GridContextMenuStrip) for the caller's items.
+        /// </summary>
+        public void InitGridContextMenuStrip(FormShowData form)
+        {
+            form.GridContextMenuStrip = new ContextMenuStrip();
+            form.dataGrid.ContextMenuStrip = form.GridContextMenuStrip;
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            if (SetFormLocationByMouse && StartPosition != FormStartPosition.Manual)
             {
-                for (int i = 0; i < dataGrid.Columns.Count; i++)
-                {
-                    if (visibleColumns != null && i < visibleColumns.Length)
-                        dataGrid.Columns[i].Visible = visibleColumns[i];
-                    if (columnWidths != null && i < columnWidths.Length)
-                        dataGrid.Columns[i].Width = columnWidths[i];
-                }
-            };
-            dataGrid.DataSource = data;
+                StartPosition = FormStartPosition.Manual;
+                Location = Cursor.Position;
+            }
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            ShowDataAfterShown?.Invoke(this, e);
+        }
+
+        private void dataGrid_DataBindingComplete(object sender, DataGridViewBindingCompleteEventArgs e)
+        {
+            for (int i = 0; i < dataGrid.Columns.Count; i++)
+            {
+                DataGridViewColumn column = dataGrid.Columns[i];
+                if (_columnVisibility != null && i < _columnVisibility.Length)
+                    column.Visible = _columnVisibility[i];
+                if (_columnWidth != null && i < _columnWidth.Length)
+                    column.Width = _columnWidth[i];
+                if (_columnNames != null && i < _columnNames.Length && _columnNames[i] != null)
+                    column.HeaderText = _columnNames[i];
+                if (i == _fillColumn)
+                    column.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+                if (_hideElementList && column.Name == "ElementList")
+                    column.Visible = false;
+            }
+        }
+
+        private void dataGrid_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
+        {
+            ShowDataCellDoubleClick?.Invoke(this, e);
+            if (_doubleClickIsOk && e.RowIndex >= 0)
+            {
+                DialogResult = DialogResult.OK;
+                Close();
+            }
         }
     }
 }

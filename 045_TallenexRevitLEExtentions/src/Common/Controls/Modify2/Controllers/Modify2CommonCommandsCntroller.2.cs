@@ -6,18 +6,13 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using ADB = Autodesk.Revit.DB;
-using AWin = Autodesk.Windows;
 using AUI = Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.UnitUtilities;
 using System.Xml.Serialization;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
-using Tallenex.Revit.LE.Extentions.Common.Formulas;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortGrids;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
-using Tallenex.Revit.LE.Extentions.Common.Controls.RenameFile;
-using Tallenex.Revit.LE.Extentions.Rooms;
 using Autodesk.Revit.DB.Architecture;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
@@ -329,7 +324,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
         private void menuItemSortGrids_Click(object sender, EventArgs e)
         {
             // The heavy refresh follows so the table reflects the sorted grids.
-            SortGrids.Sort(_commandData.Application.ActiveUIDocument.Document, true);
+            SortGrids.SortGrids.Sort(_commandData.Application.ActiveUIDocument.Document, true);
             //refresh elements
             _elementBrowser.RefreshDataHEAVY(false, false);
         }
