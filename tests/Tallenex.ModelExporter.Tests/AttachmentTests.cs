@@ -39,6 +39,8 @@ namespace Tallenex.ModelExporter.Tests
             }
         }
 
+        static AttachmentTests() => Wpf.Install();
+
         public AttachmentTests()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);

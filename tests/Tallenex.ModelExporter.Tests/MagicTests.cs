@@ -14,8 +14,6 @@ namespace Tallenex.ModelExporter.Tests
     /// </summary>
     public class MagicTests
     {
-        static MagicTests() => Wpf.Install();
-
         [Fact]
         public void TheSelectedRowsAreHiddenAndShownAgain_AllRowsAreIsolatedAndTheViewReset()
         {

@@ -20,12 +20,14 @@ namespace Tallenex.ModelExporter.Tests
     {
         /// <summary>
         /// The test host has loaded its own, newer System.Collections.Immutable; the parts'
-        /// reference is pointed at it, or Mono fails to match their ImmutableArray members.
+        /// reference is pointed at it, or Mono fails to match their ImmutableArray members. The
+        /// grid stand-in is installed before any test touches the view commands.
         /// </summary>
         static Model()
         {
             AppDomain.CurrentDomain.AssemblyResolve += (sender, e) =>
                 new AssemblyName(e.Name).Name == "System.Collections.Immutable" ? typeof(ImmutableArray).Assembly : null;
+            Wpf.Install();
         }
 
         public Model()
