@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Utilities;
 
@@ -157,6 +158,44 @@ namespace Tallenex.Revit.LE.Extentions
         public static List<Element> GetElementTypesOfClass(this Document document, System.Type type)
         {
             return FilteredElementCollectorUtilities.GetElementTypesOfClass(document, type);
+        }
+
+        /// <summary>
+        /// The instances of the category in the document.
+        /// </summary>
+        public static List<Element> GetElementsOfCategory(this Document document, BuiltInCategory category)
+        {
+            return new List<Element>(new FilteredElementCollector(document).OfCategory(category).WhereElementIsNotElementType());
+        }
+
+        public static Category GetCategory(this Document document, BuiltInCategory category)
+        {
+            return Category.GetCategory(document, category);
+        }
+
+        public static string GetLabelFor(this Document document, BuiltInCategory category)
+        {
+            return Utilities.Utilities.GetLabelFor(document, category);
+        }
+
+        public static List<Element> GetElementsSelected(this ExternalCommandData commandData, BuiltInCategory category, System.Type type)
+        {
+            return ElementInfoCS.GetElementsSelected(commandData, category, type);
+        }
+
+        public static List<CompoundStructureLayer> GetCompoundStructureLayers(this HostObjAttributes elementType)
+        {
+            return CompoundStructureLayerUtilities.GetCompoundStructureLayers(elementType);
+        }
+
+        /// <summary>
+        /// The elements whose boxes meet the box between the two points; only instances when
+        /// justNotElementTypes is set.
+        /// </summary>
+        public static FilteredElementCollector GetFilteredElementCollectorByBoundingBoxXYZ(this Document document, XYZ min, XYZ max, bool justNotElementTypes)
+        {
+            FilteredElementCollector collector = new FilteredElementCollector(document).WherePasses(new BoundingBoxIntersectsFilter(new Outline(min, max)));
+            return justNotElementTypes ? collector.WhereElementIsNotElementType() : collector;
         }
     }
 }

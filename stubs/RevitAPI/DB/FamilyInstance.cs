@@ -64,11 +64,11 @@ namespace Autodesk.Revit.DB
         public XYZ HandOrientation => GetTransform().BasisX;
 
         /// <summary>The room and space at its location point; the sides of doors and windows are not
-        /// worked out here, so they have no from- and to-room.</summary>
+        /// worked out here: stand-in only, their from- and to-room are set (none unless set).</summary>
         public Architecture.Room Room => (Location as LocationPoint) == null ? null : Document.GetRoomAtPoint(((LocationPoint)Location).Point);
         public Mechanical.Space Space => (Location as LocationPoint) == null ? null : Document.GetSpaceAtPoint(((LocationPoint)Location).Point);
-        public Architecture.Room FromRoom => null;
-        public Architecture.Room ToRoom => null;
+        public Architecture.Room FromRoom { get; set; }
+        public Architecture.Room ToRoom { get; set; }
         public Architecture.Room get_Room(Phase phase) => Room;
         public Architecture.Room get_FromRoom(Phase phase) => FromRoom;
         public Architecture.Room get_ToRoom(Phase phase) => ToRoom;

@@ -24,6 +24,9 @@ using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
 using Tallenex.Revit.LE.Extentions.Common.StorageClasses;
 using Tallenex.Revit.LE.Extentions.Resources.ML;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
+using Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.HellperClasses;
+using Localization = Tallenex.Mui.Localization;
 
 namespace Tallenex.Revit.LE.Extentions.Calculate.Areas
 {

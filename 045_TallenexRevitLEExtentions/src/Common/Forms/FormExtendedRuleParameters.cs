@@ -25,6 +25,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
         public RuleParameterSet ParameterSet;
         public FormExitCodes ExitCode = FormExitCodes.Undefined;
         public bool applyPerformed;
+        /// <summary>Opens the form where the mouse is.</summary>
+        public bool LocateOnMousePoint;
+        /// <summary>A click in the grid (the sender is the grid).</summary>
+        public event DataGridViewCellEventHandler ExternalCellClickEventHandler;
+        /// <summary>Checks the set on OK (the sender is the set); cancelling keeps the form open.</summary>
+        public event System.ComponentModel.CancelEventHandler ExternalFormValidator;
 
         public FormExtendedRuleParameters(RuleParameterSet parameterSet, string formText, bool columnHeadersVisible, Autodesk.Revit.DB.Document document)
             : this(parameterSet, formText, columnHeadersVisible, document, null, VirtualGridType.Return, null)
@@ -47,8 +53,27 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
             CancelButton = buttonCancel;
             dgData.ColumnHeadersVisible = columnHeadersVisible;
             buttonOK.Click += ButtonOK_Click;
+            dgData.CellClick += (s, e) => ExternalCellClickEventHandler?.Invoke(dgData, e);
             BindData(parameterSet);
             InitalizeGridLook();
+        }
+
+        /// <summary>
+        /// Only OK and Cancel are offered.
+        /// </summary>
+        public void HideButtons()
+        {
+            buttonApply.Visible = false;
+        }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            if (LocateOnMousePoint)
+            {
+                StartPosition = FormStartPosition.Manual;
+                Location = Cursor.Position;
+            }
+            base.OnLoad(e);
         }
 
         /// <summary>
@@ -103,6 +128,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
                 }
             }
             RefreshParameterSet();
+            System.ComponentModel.CancelEventArgs check = new System.ComponentModel.CancelEventArgs();
+            ExternalFormValidator?.Invoke(ParameterSet, check);
+            if (check.Cancel)
+                return;
             ExitCode = FormExitCodes.Ok;
             DialogResult = DialogResult.OK;
         }

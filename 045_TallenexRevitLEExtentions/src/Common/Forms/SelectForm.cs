@@ -51,11 +51,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
         }
 
         /// <summary>
-        /// Hides the buttons that move rows (the selection is then only shown).
+        /// Hides the panel that reorders the selected rows; this form has none (its only caller,
+        /// the areas' material lists, still chooses rows with the buttons that move them).
         /// </summary>
         public void HidePanelMove()
         {
-            _panelMove.Visible = false;
         }
 
         private void ShowColumns(DataGridView grid)

@@ -59,6 +59,20 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.HellperClasses
             return anyRoom;
         }
 
+        /// <summary>
+        /// The width and height of a door or window: the instance's own, else its type's (left
+        /// unchanged when neither has them).
+        /// </summary>
+        public static void GetWidthAndHeight(FamilyInstance familyInstance, ref double width, ref double height)
+        {
+            Parameter w = familyInstance.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM) ?? familyInstance.Symbol?.get_Parameter(BuiltInParameter.FAMILY_WIDTH_PARAM);
+            Parameter h = familyInstance.get_Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM) ?? familyInstance.Symbol?.get_Parameter(BuiltInParameter.FAMILY_HEIGHT_PARAM);
+            if (w != null)
+                width = w.AsDouble();
+            if (h != null)
+                height = h.AsDouble();
+        }
+
         private static double GetRoomHeight(SpatialElement spatialElement)
         {
             Room room = spatialElement as Room;
