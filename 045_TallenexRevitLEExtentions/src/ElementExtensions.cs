@@ -45,6 +45,11 @@ namespace Tallenex.Revit.LE.Extentions
             return ElementInfoCS.SetParameterValue(element, parameter, value);
         }
 
+        public static bool SetParameterValue(this Element element, string parameterName, object value)
+        {
+            return ElementInfoCS.SetParameterValue(element, parameterName, value);
+        }
+
         public static XYZ GetXYZWithZ(this XYZ point, double z)
         {
             return new XYZ(point.X, point.Y, z);

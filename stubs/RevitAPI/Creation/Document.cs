@@ -46,6 +46,15 @@ namespace Autodesk.Revit.Creation
             return instance;
         }
 
+        /// <summary>An instance of the type at the point of the face, hosted by the face's element
+        /// (its reference direction is not kept here).</summary>
+        public FamilyInstance NewFamilyInstance(Face face, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
+        {
+            FamilyInstance instance = NewFamilyInstance(location, symbol, (View)null);
+            instance.Host = face.Reference == null ? null : document.GetElement(face.Reference.ElementId);
+            return instance;
+        }
+
         /// <summary>An instance of the type at the point, hosted by the element.</summary>
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, DB.Structure.StructuralType structuralType)
         {

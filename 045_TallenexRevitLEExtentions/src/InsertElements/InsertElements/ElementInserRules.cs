@@ -12,12 +12,10 @@ using System.Data;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;
-using Tallenex.Revit.LE.Extentions.MEP.Insulation.InsulationCommon;
 using Tallenex.Revit.LE.Extentions.MEP.Common;
 using Tallenex.Revit.LE.Extentions.MEP.Utilities;
 using Tallenex.Revit.LE.Extentions.Common.StorageClasses;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.MEP.Insulation.InsulationSetup;
 
 namespace Tallenex.Revit.LE.Extentions.InsertElements.InsertElements
 {
