@@ -7,5 +7,8 @@ namespace Autodesk.Revit.UI
         public ExternalCommandData(UIApplication application) { Application = application; }
 
         public UIApplication Application { get; }
+
+        /// <summary>Stand-in only: the active view the command starts in.</summary>
+        public Autodesk.Revit.DB.View View => Application.ActiveUIDocument?.ActiveView;
     }
 }

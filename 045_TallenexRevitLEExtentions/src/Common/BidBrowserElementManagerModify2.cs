@@ -212,5 +212,13 @@ namespace Tallenex.Revit.LE.Extentions.Common
             if (_dynamicSectionBoxStatus)
                 _dynamicSectionBox.BoxPoint(point, hostElement);
         }
+
+        /// <summary>
+        /// The quantities grid has no menu of its own: the manager is only marked loaded.
+        /// </summary>
+        public void GenerateMenuDl()
+        {
+            _isLoaded = true;
+        }
     }
 }

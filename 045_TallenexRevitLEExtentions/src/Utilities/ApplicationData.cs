@@ -125,5 +125,10 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                 InputOutputUtilities.DeleteFile(path);
             return path;
         }
+
+        public static void DeleteFile(string sFileName)
+        {
+            InputOutputUtilities.DeleteFile(GetFileName(sFileName, false));
+        }
     }
 }

@@ -1,13 +1,9 @@
 using System.Windows.Forms;
-using Tallenex.Products.Common;
 using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Utilities;
-using Tallenex.Revit.LE.Extentions.Forams;
-using Tallenex.Revit.LE.Extentions.Common.Controls.BidParameters;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
-using Tallenex.Revit.LE.Extentions.Common.Controls.BidParameters.FormulaScripts;
 using Tallenex.Revit.LE.Extentions.Common.Interfaces;
 using Autodesk.Revit.ApplicationServices;
 using Tallenex.MELVOTOR.Revit.UnitUtilities;

@@ -17,7 +17,6 @@ using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Serializations;
 using Tallenex.Revit.LE.Extentions.Common.EventHandlers;
-using LE.Common.UnitUtilities;
 using ElementFilter = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter;
 
 namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities

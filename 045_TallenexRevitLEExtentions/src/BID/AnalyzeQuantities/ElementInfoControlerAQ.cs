@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.UI;
 using Microsoft.Win32;
-using Xml;
 
 namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
 {
@@ -143,7 +142,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
 	class BidBrowserElementManagerAQ1 : BidBrowserElementManager
 	{
 		public BidBrowserElementManagerAQ1(Common.Controls.BidBrowser formBidBrowser,
-		string elementObjectColumnName, ExternalCommandData commandData, Panel panel)
+		string elementObjectColumnName, ExternalCommandData commandData, System.Windows.Forms.Panel panel)
 			:
 			base(formBidBrowser, elementObjectColumnName, commandData, panel)
 		{

@@ -219,8 +219,8 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
            
             // The progress window stays up while the data loads. It is hidden before the modal
             // dialog opens, except on the early Cancel return.
-            Forms.Progress.Show("Processing Data", true);
-            Forms.Progress.ProgressMargue();
+            Gui.Forms.Progress.Show("Processing Data", true);
+            Gui.Forms.Progress.ProgressMargue();
 
             if (controller == null)
             {
@@ -258,8 +258,8 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
                 }
             }
 
-            if (Forms.Progress.IsShown)
-                Forms.Progress.Hide();
+            if (Gui.Forms.Progress.IsShown)
+                Gui.Forms.Progress.Hide();
 
 
             if (CheckForScheduleColumns)

@@ -54,5 +54,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             SharedGUID = parameter.IsShared ? parameter.GUID : System.Guid.Empty;
             Guid = parameter.IsShared ? parameter.GUID.ToString() : null;
         }
+
+        /// <summary>
+        /// How the column is worked out (the quantities browser's "Total": summed over a group).
+        /// </summary>
+        public System.Collections.Generic.List<Serializations.KeyValue> KeyValueList;
     }
 }
