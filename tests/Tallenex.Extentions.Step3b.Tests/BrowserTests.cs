@@ -1,0 +1,108 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities;
+using Tallenex.Revit.LE.Extentions.BID.FamilyBrowser;
+using Tallenex.Revit.LE.Extentions.BID.ReplaceType;
+using Tallenex.Revit.LE.Extentions.Forms;
+using Xunit;
+
+namespace Tallenex.Extentions.Step3b.Tests
+{
+    /// <summary>
+    /// Replacing the type of the selected instances, the project's family browser and the
+    /// quantities of the selection's categories.
+    /// </summary>
+    public class BrowserTests : Host
+    {
+        private readonly FamilySymbol _chairA, _chairB, _desk, _door;
+
+        public BrowserTests()
+        {
+            Family chair = new Family(Doc, "Chair", BuiltInCategory.OST_Furniture);
+            _chairA = new FamilySymbol(chair, "A");
+            _chairB = new FamilySymbol(chair, "B");
+            _desk = new FamilySymbol(new Family(Doc, "Desk", BuiltInCategory.OST_Furniture), "C");
+            _door = new FamilySymbol(new Family(Doc, "Door", BuiltInCategory.OST_Doors), "D");
+        }
+
+        private static string[] Types(CategoryBrowserForm form)
+            => form.listViewTypes.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+
+        private static void Choose(CategoryBrowserForm form, string type)
+            => form.listViewTypes.Items.Cast<ListViewItem>().Single(i => i.Text == type).Selected = true;
+
+        [Fact]
+        public void ReplaceTypeGivesTheSelectedInstancesTheTypeChosenAmongTheirCategorysTypes()
+        {
+            FamilyInstance one = NewInstance(_chairA, XYZ.Zero), two = NewInstance(_chairA, new XYZ(2, 0, 0));
+            UiDoc.Selection.SetElementIds(new[] { one.Id, two.Id });
+            string[] offered = null;
+            Result result;
+
+            using (new Windows(Answer<CategoryBrowserForm>(f => { offered = Types(f); Choose(f, "Chair : B"); f.buttonOk.PerformClick(); })))
+                result = ReplaceType.ReplaceTypeForSelection(CommandData);
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Equal(new[] { "Chair : A", "Chair : B", "Desk : C" }, offered);
+            Assert.Equal(new[] { _chairB.Id, _chairB.Id }, new[] { one.GetTypeId(), two.GetTypeId() });
+        }
+
+        [Fact]
+        public void ReplaceTypeRefusesASelectionHoldingOtherElementsThanFamilyInstances()
+        {
+            FamilyInstance chair = NewInstance(_chairA, XYZ.Zero);
+            Level level = new Level(Doc, "Level 0", 0);
+            UiDoc.Selection.SetElementIds(new[] { chair.Id, level.Id });
+            Windows windows;
+            Result result;
+
+            using (windows = new Windows())
+                result = ReplaceType.ReplaceTypeForSelection(CommandData);
+
+            Assert.Equal(Result.Cancelled, result);
+            Assert.Single(windows.Seen);
+            Assert.Equal(_chairA.Id, chair.GetTypeId());
+        }
+
+        [Fact]
+        public void TheFamilyBrowserOffersTheTypesOfTheSelectedElementsCategories()
+        {
+            UiDoc.Selection.SetElementIds(new[] { NewInstance(_chairA, XYZ.Zero).Id });
+            Transaction transaction = new Transaction(Doc, "Browser");
+            transaction.Start();
+            string[] offered = null;
+
+            using (new Windows(Answer<CategoryBrowserForm>(f => { offered = Types(f); f.buttonClose.PerformClick(); })))
+                ProjectFamilyBrowser.ShowProjectFamilyBrowser(CommandData, transaction);
+
+            Assert.Equal(new[] { "Chair : A", "Chair : B", "Desk : C" }, offered);
+            Assert.Equal(TransactionStatus.Started, transaction.GetStatus());
+        }
+
+        [Fact]
+        public void QuantitiesCountTheInstancesOfTheSelectionsCategoriesByLevel()
+        {
+            Level ground = new Level(Doc, "Ground", 0), first = new Level(Doc, "First", 3);
+            NewInstance(_chairA, XYZ.Zero).LevelId = ground.Id;
+            NewInstance(_chairA, new XYZ(2, 0, 0)).LevelId = ground.Id;
+            NewInstance(_desk, new XYZ(4, 0, 0)).LevelId = first.Id;
+            NewInstance(_door, new XYZ(6, 0, 0)).LevelId = first.Id;
+            FamilyInstance selected = NewInstance(_chairB, new XYZ(8, 0, 0));
+            selected.LevelId = first.Id;
+            UiDoc.Selection.SetElementIds(new[] { selected.Id });
+            string[] groups = null;
+
+            using (new Windows(Answer<FormAnalyseQuantities1>(f =>
+            {
+                groups = f.elementBrowser._dataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["Level"] + " " + r["res_Quantity"]).ToArray();
+                Windows.AllControls(f).OfType<Button>().Single(b => b.Name == "buttonCancel").PerformClick();
+            })))
+                new AnalyseQuantities1().Proceed(CommandData);
+
+            Assert.Equal(new[] { "First 2", "Ground 2" }, groups);
+        }
+    }
+}
