@@ -39,6 +39,12 @@ namespace Tallenex.Revit.LE.Extentions.Common
         }
 
         public DataTable BuildTable(List<ElementInfoCS> elements, HashSet<string> hiddenColumns, ref Dictionary<string, ParameterInfo> allParameters,
+            ref Dictionary<string, ParameterInfo> commonParameters, List<Document> allDocuments)
+        {
+            return BuildTable(elements, hiddenColumns, ref allParameters, ref commonParameters, allDocuments, false);
+        }
+
+        public DataTable BuildTable(List<ElementInfoCS> elements, HashSet<string> hiddenColumns, ref Dictionary<string, ParameterInfo> allParameters,
             ref Dictionary<string, ParameterInfo> commonParameters, List<Document> allDocuments, bool addBidGouping)
         {
             Dictionary<string, ParameterInfo> groupingFields = new Dictionary<string, ParameterInfo>();

@@ -40,6 +40,11 @@ namespace Tallenex.Revit.LE.Extentions.DrawDataTable
         {
         }
 
+        public TableDataFormatForm(DataGridView dgData, ExternalCommandData commandData)
+            : this(dgData, commandData, "", null)
+        {
+        }
+
         /// <summary>
         /// The caption (when not empty) names the drawn table's group and view.
         /// </summary>

@@ -64,6 +64,14 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         }
 
         /// <summary>
+        /// The same in the active document, telling whether the user cancelled.
+        /// </summary>
+        public static Reference PromptUserToSelectInModelReference(ExternalCommandData commandData, ObjectType objectType, ISelectionFilter filter, string prompt, ref bool cancel)
+        {
+            return PromptUserToSelectInModelReference(commandData.Application.ActiveUIDocument.Document, objectType, filter, prompt, ref cancel);
+        }
+
+        /// <summary>
         /// The picked reference in the active document; null when the user cancels.
         /// </summary>
         public static Reference PromptUserToSelectInModelReference(ExternalCommandData commandData, ObjectType objectType, ISelectionFilter filter, string prompt)
@@ -134,6 +142,12 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         public static void SelectElementsInDocument(UIDocument uiDocument, List<Element> elements, bool replaceSelection)
         {
             SelectElements(uiDocument, elements, replaceSelection);
+        }
+
+        /// <summary>Makes the elements the selection.</summary>
+        public static void SelectElementsInDocument(UIDocument uiDocument, List<Element> elements)
+        {
+            SelectElements(uiDocument, elements, true);
         }
 
         /// <summary>

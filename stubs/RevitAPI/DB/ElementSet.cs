@@ -11,7 +11,7 @@ namespace Autodesk.Revit.DB
         public int Size => elements.Count;
 
         /// <summary>Adds the element unless it is already in the set.</summary>
-        public bool Insert(Element element)
+        public virtual bool Insert(Element element)
         {
             if (elements.Contains(element))
                 return false;
@@ -24,7 +24,7 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public bool Contains(Element element) => elements.Contains(element);
-        public void Clear() => elements.Clear();
+        public virtual void Clear() => elements.Clear();
 
         /// <summary>Removes the element; 1 when it was in the set, else 0.</summary>
         public int Erase(Element element) => elements.Remove(element) ? 1 : 0;

@@ -16,6 +16,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         public Button buttonOK;
         public Button buttonCancel;
 
+        public DistinctValuesForm(DataTable values)
+            : this(values, new Dictionary<string, string>())
+        {
+        }
+
         public DistinctValuesForm(DataTable values, Dictionary<string, string> columnCaptions)
         {
             dataGridView = new DataGridView { Name = "dataGridView", Dock = DockStyle.Fill, ReadOnly = true, AllowUserToAddRows = false, RowHeadersVisible = false, DataSource = values };

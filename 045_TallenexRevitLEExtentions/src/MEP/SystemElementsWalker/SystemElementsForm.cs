@@ -953,7 +953,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
                 var row = dataRow.Row;
                 try
                 {
-                    var eid = row["ZALTEZAElementHid"] as ElementInfoCS;
+                    var eid = row[SystemGlobalParameters.ZALTEZAElementHid_ParameterName] as ElementInfoCS;
                     if (eid!=null && eid.Id == elementId)
                     {
                         return row;

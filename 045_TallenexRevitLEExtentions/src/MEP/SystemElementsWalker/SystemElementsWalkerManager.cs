@@ -16,6 +16,7 @@ using Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker;
 using Tallenex.Revit.LE.Extentions.Common.SelectionFilter;
 using Tallenex.Gui.Forms;
 using ElementCategoryFilter = Tallenex.Revit.LE.Extentions.Common.SelectionFilter.ElementCategoryFilter;
+using LanguageType = Autodesk.Revit.ApplicationServices.LanguageType;
 
 namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
 {

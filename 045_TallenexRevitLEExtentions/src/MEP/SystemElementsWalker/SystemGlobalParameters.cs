@@ -17,8 +17,8 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
         /// The two hidden-element names are not localized and must stay identical in every language
         /// version of a model.
         /// </summary>
-        public static string ZALTEZAElementHid_ParameterName = "ZALTEZAElementHid";
-        public static string ZALTEZAElementHIDParameters_ParameterName = "ZALTEZAElementHIDParameters";
+        public static string ZALTEZAElementHid_ParameterName = "AGAElementHid";
+        public static string ZALTEZAElementHIDParameters_ParameterName = "AGAElementHIDParameters";
         public static string Mark_ParameterName = Localization.GetString("globalCaptionMark");
         public static string SelectedParametersRadiatorsDataFile = "SM_SP.xml";
         public static string Balanced_ParameterName = Localization.GetString("globalCaptionBalanced");

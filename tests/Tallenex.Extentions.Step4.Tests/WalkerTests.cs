@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Mechanical;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Selection;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
+using Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker;
+using Xunit;
+
+namespace Tallenex.Extentions.Step4.Tests
+{
+    /// <summary>The MEP walker: a picked pipe's system shown as a tree with its pressure drops.</summary>
+    public class WalkerTests : IDisposable
+    {
+        private readonly string Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ext4w-" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly Document Doc;
+        private readonly ExternalCommandData CommandData;
+
+        public WalkerTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "appdata"));
+            Doc = new Document(new Autodesk.Revit.ApplicationServices.Application(), Path.Combine(Root, "Model.rvt"));
+            CommandData = new ExternalCommandData(new UIApplication(Doc.Application) { ActiveUIDocument = new UIDocument(Doc) });
+        }
+
+        public void Dispose()
+        {
+            Selection.Picks.Clear();
+            Directory.Delete(Root, true);
+        }
+
+        private static IEnumerable<Control> AllControls(Control control)
+            => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+
+        [Fact]
+        public void SystemOfThePickedPipeIsShownAsATreeWithTheElbowsPressureDrop()
+        {
+            Autodesk.Revit.DB.Plumbing.PipeType pipeType = new Autodesk.Revit.DB.Plumbing.PipeType(Doc, "Steel");
+            Element Pipe(XYZ start, XYZ end)
+            {
+                Autodesk.Revit.DB.Plumbing.Pipe pipe = Autodesk.Revit.DB.Plumbing.Pipe.Create(Doc, ElementId.InvalidElementId, pipeType.Id, ElementId.InvalidElementId, start, end);
+                new Parameter(pipe, "Velocity", MyUnit.CovertToAPI(2, DisplayUnitType.DUT_METERS_PER_SECOND), null, BuiltInParameter.RBS_PIPE_VELOCITY_PARAM, Guid.Empty, true);
+                new Parameter(pipe, "Size", "50 mm", null, BuiltInParameter.RBS_CALCULATED_SIZE, Guid.Empty, true);
+                return pipe;
+            }
+            Element first = Pipe(XYZ.Zero, new XYZ(10, 0, 0)), second = Pipe(new XYZ(10, 1, 0), new XYZ(10, 10, 0));
+            FamilyInstance elbow = new FamilyInstance(Doc, "Elbow", BuiltInCategory.OST_PipeFitting) { Location = new LocationPoint(new XYZ(10, 0.5, 0)), MEPModel = new MechanicalFitting { PartType = PartType.Elbow } };
+            foreach (Element element in new[] { first, second, elbow })
+                new Parameter(element, "System Classification", SystemGlobalParameters.supplyDirection, null, BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, Guid.Empty, true);
+            new Connector(first, XYZ.Zero, FlowDirectionType.In, Domain.DomainPiping);
+            Connector firstOut = new Connector(first, new XYZ(10, 0, 0), FlowDirectionType.Out, Domain.DomainPiping);
+            Connector elbowIn = new Connector(elbow, new XYZ(10, 0, 0), FlowDirectionType.In, Domain.DomainPiping), elbowOut = new Connector(elbow, new XYZ(10, 1, 0), FlowDirectionType.Out, Domain.DomainPiping);
+            firstOut.ConnectTo(elbowIn);
+            elbowOut.ConnectTo(new Connector(second, new XYZ(10, 1, 0), FlowDirectionType.In, Domain.DomainPiping));
+            new Connector(second, new XYZ(10, 10, 0), FlowDirectionType.Out, Domain.DomainPiping);
+            Selection.Picks.Enqueue(new Reference(first, new XYZ(5, 0, 0)));
+
+            List<string> shown = new List<string>();
+            DialogResult result;
+            using (Timer closer = new Timer { Interval = 100 })
+            {
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.OfType<SystemElementsForm>().Where(f => f.Visible).ToList())
+                    {
+                        TreeView tree = AllControls(form).OfType<TreeView>().Single();
+                        for (TreeNode node = tree.Nodes.Cast<TreeNode>().Single(); node != null; node = node.Nodes.Cast<TreeNode>().SingleOrDefault())
+                            shown.Add(node.Text);
+                        AllControls(form).OfType<Button>().Single(b => b.Name == "buttonOK").PerformClick();
+                    }
+                };
+                closer.Start();
+                result = new SystemElementsWalkerManager(false, CommandData).ShowSelectedElementsSystem(CommandData);
+            }
+
+            Assert.Equal(DialogResult.OK, result);
+            // An elbow without radius and diameter: 0.7 v² / 2g metres of water column, 9807 Pa each.
+            double elbowDrop = Math.Round(0.7 * 2 * 2 / (2 * 9.8) * 9807, 3);
+            Assert.Equal(new[] { first.Category.Name + ": PD=0;  LPD=" + elbowDrop, elbow.Category.Name + ": PD=" + elbowDrop + ";  LPD=0", second.Category.Name + ": PD=0;  LPD=0" }, shown.Select(t => t.Substring(0, t.IndexOf("; NPF"))));
+        }
+    }
+}
