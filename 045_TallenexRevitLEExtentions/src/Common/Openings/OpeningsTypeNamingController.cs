@@ -1,4 +1,6 @@
 using Autodesk.Revit.DB;
+using Tallenex.Revit.LE.Extentions.Common.Forms;
+using Tallenex.Revit.LE.Extentions.Forms;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Openings
 {
