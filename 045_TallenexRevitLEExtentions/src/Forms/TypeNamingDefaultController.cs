@@ -2,6 +2,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 {
     using System;
     using Autodesk.Revit.DB;
+    using Tallenex.Revit.LE.Extentions.Common.Forms;
 
     /// <summary>
     /// Интерфейс к форме переименования типоразмера
