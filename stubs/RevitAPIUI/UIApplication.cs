@@ -25,5 +25,8 @@ namespace Autodesk.Revit.UI
 
         /// <summary>Stand-in only: the host raises Idling when it waits between commands.</summary>
         public void RaiseIdling() => Idling?.Invoke(this, new IdlingEventArgs());
+
+        /// <summary>The add-in whose command runs (the application's).</summary>
+        public Autodesk.Revit.DB.AddInId ActiveAddInId => Application.ActiveAddInId;
     }
 }

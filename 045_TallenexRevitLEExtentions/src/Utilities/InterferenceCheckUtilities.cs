@@ -1,7 +1,5 @@
 namespace Tallenex.Revit.LE.Extentions.Utilities
 {
-    using Tallenex.Gui.Common;
-    using Tallenex.Gui.Dialog;
     using Tallenex.Gui.Forms;
     using Tallenex.Mui;
     using Tallenex.Revit.LE.Extentions.Common;
@@ -143,11 +141,11 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         {
             if (filter == null)
             {
-                filter = new FamilyInstanceFilter();
+                filter = new Tallenex.FENNOTOR.ElementUtils.SelectionFilter.FamilyInstanceFilter();
             }
             if (selectedElementFillManager == null)
             {
-                fillManager = new StandartInterferenceElementFillManager();
+                fillManager = new Common.InterferenceCheck.WithTable.StandartInterferenceElementFillManager();
             }
             else
             {

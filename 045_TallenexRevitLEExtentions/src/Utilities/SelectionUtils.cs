@@ -11,7 +11,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
     /// <summary>
     /// Asks the user to pick in the model.
     /// </summary>
-    public class SelectionUtils
+    public partial class SelectionUtils
     {
         /// <summary>
         /// The picked reference, of what the filter allows; null, with cancel set, when the user

@@ -28,6 +28,8 @@ namespace Autodesk.Revit.DB
 
         public static void AddTrigger(UpdaterId id, Document document, ElementFilter filter, ChangeType change) => triggers.Add((id, document, filter, change));
 
+        public static void AddTrigger(UpdaterId id, Document document, ICollection<ElementId> elementIds, ChangeType change) => triggers.Add((id, document, null, change));
+
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change) => triggers.Add((id, null, filter, change));
 
         /// <summary>Stand-in only: how many triggers the updater has.</summary>

@@ -6,9 +6,7 @@ using Tallenex.Revit.LE.Extentions.Common.SelectionFilter;
 using Tallenex.Revit.LE.Extentions.UniformatClasificationReader;
 using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Controllers;
-using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Controllers.CoordinationReviews;
 using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Enums;
-using Tallenex.Revit.LE.Extentions.ObjectExtensions;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRun;
 using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckUtilitiesSelectionMethods;
@@ -16,8 +14,6 @@ using Tallenex.Revit.LE.Extentions;
 using Element = Autodesk.Revit.DB.Element;
 using Form = System.Windows.Forms.Form;
 using ElementCategoryFilter = Tallenex.Revit.LE.Extentions.Common.SelectionFilter.ElementCategoryFilter;
-using Tallenex.Revit.LE.Extentions.Models;
-using Tallenex.Revit.LE.Extentions.Extensions;
 
 namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck
 {

@@ -38,7 +38,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
             Dictionary<int, SpatialElement> spatialElementsDictionary,
             ref List<Element> selectedElements,
             ref Dictionary<int, int> elementSpaceDictionary,
-            Document doc = null)
+            Document doc = null,
+            bool searchOnlyForElementsWithSameType = false)
         {
             // A caller may pass null. A new dictionary is then created and handed back through the
             // ref parameter.

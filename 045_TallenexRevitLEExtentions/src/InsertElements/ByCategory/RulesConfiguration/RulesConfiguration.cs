@@ -22,6 +22,21 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory.RulesConfigurat
             return ApplicationData.DeserializeXml(typeof(RulesConfiguration), FileName, true) as RulesConfiguration ?? new RulesConfiguration();
         }
 
+        /// <summary>
+        /// The built-in categories as an Id/Name table (Id the category's integer id), by name.
+        /// </summary>
+        public static System.Data.DataTable GetRelatedCategories()
+        {
+            System.Data.DataTable dt = new System.Data.DataTable();
+            dt.Columns.Add("Id", typeof(int));
+            dt.Columns.Add("Name");
+            foreach (BuiltInCategory category in System.Enum.GetValues(typeof(BuiltInCategory)).Cast<BuiltInCategory>().Where(c => c != BuiltInCategory.INVALID).Distinct().OrderBy(c => c.ToString()))
+            {
+                dt.Rows.Add((int)category, category.ToString().Replace("OST_", ""));
+            }
+            return dt;
+        }
+
         public void Serialize()
         {
             ApplicationData.SerializeXml(this, FileName);

@@ -30,6 +30,21 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Enums
         /// <summary>
         /// Element solid (uses element location curve)
         /// </summary>
-        ElementSolid = 0
+        ElementSolid = 0,
+
+        /// <summary>
+        /// No proximity shape: the element's own solids (as ElementSolid)
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// Round shape: a sphere about the connector (as Sphere)
+        /// </summary>
+        Round = 3,
+
+        /// <summary>
+        /// Half of the round shape (as Halfsphere)
+        /// </summary>
+        Half = 4
     }
 }
