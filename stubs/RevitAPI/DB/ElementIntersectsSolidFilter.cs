@@ -6,7 +6,8 @@ namespace Autodesk.Revit.DB
 {
     /// <summary>Elements whose geometry meets the solid. Here solids are compared by their boxes
     /// (exact for boxes along the axes): an element passes when the box of one of its solids (or,
-    /// without solids, its own box) overlaps the solid's with some volume.</summary>
+    /// without solids, its own box) overlaps the solid's with some volume. Rooms, spaces and areas
+    /// are not taken by the host's intersection filters.</summary>
     public class ElementIntersectsSolidFilter : ElementFilter, System.IDisposable
     {
         private readonly BoundingBoxXYZ box;
@@ -15,6 +16,8 @@ namespace Autodesk.Revit.DB
 
         internal override bool Passes(Element element)
         {
+            if (element is SpatialElement)
+                return false;
             List<BoundingBoxXYZ> boxes = element.get_Geometry(null).OfType<Solid>().Select(Box).Where(b => b != null).ToList();
             if (boxes.Count == 0 && element.get_BoundingBox(null) != null)
                 boxes.Add(element.get_BoundingBox(null));
