@@ -26,6 +26,53 @@ namespace LoadFamily
         public bool ParameterIsDouble = false;
 
 
+        // What the newer catalogue also stores of a parameter (read back by Families by these
+        // attribute names), and the modify form's state of it.
+        [XmlAttribute]
+        public string ParameterUnits = string.Empty;
+
+        [XmlAttribute]
+        public string ParameterGroup = string.Empty;
+
+        [XmlAttribute]
+        public string ParameterType = string.Empty;
+
+        [XmlAttribute]
+        public double ParameterApiValue = 0.0;
+
+        [XmlAttribute]
+        public Autodesk.Revit.DB.DisplayUnitType DisplayUnitTypeParameter = Autodesk.Revit.DB.DisplayUnitType.DUT_UNDEFINED;
+
+        [XmlAttribute]
+        public Autodesk.Revit.DB.StorageType BuiltInStorageType = Autodesk.Revit.DB.StorageType.None;
+
+        [XmlAttribute]
+        public Autodesk.Revit.DB.BuiltInParameterGroup BuiltInParamGroup = Autodesk.Revit.DB.BuiltInParameterGroup.INVALID;
+
+        [XmlAttribute]
+        public Autodesk.Revit.DB.BuiltInParameter BuiltInParam = Autodesk.Revit.DB.BuiltInParameter.INVALID;
+
+        [XmlAttribute]
+        public Autodesk.Revit.DB.ParameterType BuiltInParameterType = Autodesk.Revit.DB.ParameterType.Invalid;
+
+        [XmlAttribute]
+        public bool isShared = false;
+
+        [XmlAttribute]
+        public bool isReadOnly = false;
+
+        [XmlAttribute]
+        public bool IsDeterminedByFormula = false;
+
+        [XmlAttribute]
+        public string Formula = string.Empty;
+
+        [XmlIgnore]
+        public Tallenex.Revit.SmartBrowser.ModifyManager.ParamInfoForModifyState parameterState;
+
+        [XmlIgnore]
+        public XMLDataClases.FamilyComparisionResult comparisionResult;
+
         public ParameterData(string ParameterName, string ParameterValue, bool ParameterIsInstance, bool ParameterIsDouble)
         {
             this.ParameterName = ParameterName;

@@ -1,3 +1,4 @@
+using Tallenex.Revit.SmartBrowser.ThumbnailCreator;
 #region Namespaces
 using System;
 using System.Collections.Generic;
@@ -7,15 +8,13 @@ using System.Collections;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.MEP.Global;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.MEP.Global;
 using Tallenex.Revit.SmartBrowser.LoggerUtilities;
-using Tallenex.Revit.SmartBrowser.Manager;
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using Tallenex.Revit.SmartBrowser.FailuresHandling;
-using Tallenex.Revit.SmartBrowser.ThumbnailCreator;
 using Tallenex.Gui.Forms;
 using Tallenex.Mui;
 #endregion

@@ -19,6 +19,9 @@ namespace Autodesk.Revit.DB
 
         internal BuiltInCategory FamilyCategoryId { get; }
 
+        /// <summary>The family's category (of the family's own document).</summary>
+        public Category FamilyCategory => FamilyCategoryId == BuiltInCategory.INVALID ? null : Category.GetCategory(Document, FamilyCategoryId);
+
         /// <summary>Older API: the family's types.</summary>
         public FamilySymbolSet Symbols => new FamilySymbolSet(Document.Elements.OfType<FamilySymbol>().Where(s => s.Family == this));
     }

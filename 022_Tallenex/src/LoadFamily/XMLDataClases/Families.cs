@@ -8,10 +8,9 @@ using System.IO;
 
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
 using Tallenex.Revit.SmartBrowser.ModifyManager;
-using Tallenex.Revit.SmartBrowser.Constants;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 using Autodesk.Revit.DB;
 using Tallenex.Mui;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.SmartBrowser.ModifyManager;
 
 namespace LoadFamily.XMLDataClases

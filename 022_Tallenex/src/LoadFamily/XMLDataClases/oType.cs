@@ -23,6 +23,13 @@ namespace LoadFamily.XMLDataClases
         [XmlElement(ElementName = "Parameters")]
         public List<ParameterData> Parameters { get { return parameters; } set { parameters = value; } }
 
+        // The modify form's state of the type and the comparison with the library's copy.
+        [XmlIgnore]
+        public Tallenex.Revit.SmartBrowser.ModifyManager.FamilyAndTypeInfo TypeStatus;
+
+        [XmlIgnore]
+        public FamilyComparisionResult comparisionResult;
+
     }
 
 

@@ -1,6 +1,6 @@
 using System.IO;
 using System.Xml.Serialization;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 namespace LoadFamily.XMLDataSellClases
 {

@@ -4,23 +4,18 @@ using System.Security.Permissions;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Tallenex.Gui.Forms;
-using Ac.Licence;
-using Tallenex.Revit.Licence;
 using Tallenex.Products;
 using Tallenex.Revit.Menu;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.SmartBrowser.Applications;
 using Tallenex.Revit.SmartBrowser.Forms;
 using Tallenex.Revit.SmartBrowser.Properties;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Relations;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using Autodesk.Revit.UI.Selection;
 using Tallenex.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.Forms;
+using Tallenex.Revit.LE.Extentions.Forms;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Forms.Moddles;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Dialogs;
 using Tallenex.Revit.SmartBrowser.Core;
 
 namespace Tallenex.Revit.SmartBrowser

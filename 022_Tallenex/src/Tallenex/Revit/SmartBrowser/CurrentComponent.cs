@@ -96,7 +96,7 @@ namespace Tallenex.Revit.SmartBrowser
 					{
 						Image img = mainButton.LargeImage;
 
-						PelreLia.Revit.BID.ExtentionsLC.Utilities.ImageUtilities.AddUpdateImage(ref img, Tallenex.Revit.SmartBrowser.Properties.Resources.RecommendedUpdate32);
+						Tallenex.Revit.LE.Extentions.Utilities.ImageUtilities.AddUpdateImage(ref img, Tallenex.Revit.SmartBrowser.Properties.Resources.RecommendedUpdate32);
 
 						mainButton.LargeImage = new Bitmap(img);
 

@@ -1,10 +1,10 @@
+using Tallenex.Revit.AcListView;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Tallenex.Revit.AcListView;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Mui;
 using Tallenex.Gui.Forms;
 using LoadFamily.XMLDataClases;

@@ -5,10 +5,10 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
-using PelreLia.Revit.BID.ExtentionsLC;
+using Tallenex.Revit.LE.Extentions;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using Tallenex.Gui.Forms;
 using Tallenex.Gui.Controls;
@@ -215,7 +215,7 @@ namespace Tallenex.Revit.SmartBrowser.Applications
 		/// </summary>
 		public static void CheckForReviewShow()
 		{
-			string countStr = PelreLia.Revit.BID.ExtentionsLC.Utilities.RegistryConfig.LoadLastValue(Properties.Resources.SoftwareName, StartUp.RegistryKey, "1");
+			string countStr = Tallenex.Revit.LE.Extentions.Utilities.RegistryConfig.LoadLastValue(Properties.Resources.SoftwareName, StartUp.RegistryKey, "1");
 
 			int count = 1;
 
@@ -266,7 +266,7 @@ namespace Tallenex.Revit.SmartBrowser.Applications
 					// prompt never shows.
 					if (count < 32)
 					{
-						PelreLia.Revit.BID.ExtentionsLC.Utilities.RegistryConfig.SaveLastValue(Properties.Resources.SoftwareName, StartUp.RegistryKey, Convert.ToString(count));
+						Tallenex.Revit.LE.Extentions.Utilities.RegistryConfig.SaveLastValue(Properties.Resources.SoftwareName, StartUp.RegistryKey, Convert.ToString(count));
 					}
 				}
 			}

@@ -1,7 +1,7 @@
 namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
 {
-    using PelreLia.Revit.BID.ExtentionsLC.Common;
-    using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+    using Tallenex.Revit.LE.Extentions.Common;
+    using Tallenex.Revit.LE.Extentions.Utilities;
     using Tallenex.Gui.Forms;
     using Tallenex.Mui;
     using LoadFamily;
@@ -104,9 +104,9 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
             }
         }
 
-        internal static XMLDataClases.oFamily GetFamilyFromWeb(List<XMLDataClases.oFamily> families)
+        internal static LoadFamily.XMLDataClases.oFamily GetFamilyFromWeb(List<LoadFamily.XMLDataClases.oFamily> families)
         {
-            XMLDataClases.oFamily family = null;
+            LoadFamily.XMLDataClases.oFamily family = null;
             if ((families != null) && (families.Count > 0))
             {
                 try
@@ -310,7 +310,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
             }
         }
 
-        public static HashSet<string> ExtractAllParameterNames(XMLDataClases.oFamily familyForSale)
+        public static HashSet<string> ExtractAllParameterNames(LoadFamily.XMLDataClases.oFamily familyForSale)
         {
             HashSet<string> names = new HashSet<string>();
             for (int i = 0; i < familyForSale.Types.Count; i++)
@@ -354,7 +354,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
             return result;
         }
 
-        public static string CreateSalesHTML(XMLDataClases.oFamily familyForSale, bool useStyle = false)
+        public static string CreateSalesHTML(LoadFamily.XMLDataClases.oFamily familyForSale, bool useStyle = false)
         {
             if ((familyForSale.Types != null) && (familyForSale.Types.Count > 0))
             {
@@ -448,7 +448,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
             return string.Empty;
         }
 
-        public static void RetrieveWebFamilies(ref XMLDataClases.Families familiesWeb, ref XMLDataClases.Families families, ref System.Windows.Forms.TreeNode webFamiliesRoot, Tallenex.Revit.SmartBrowser.XMLDataClases.TreeConfigurationSettings cofiguration, System.Windows.Forms.TreeView treeViewFamilies, ref Dictionary<System.Windows.Forms.TreeNode, List<XMLDataClases.oFamily>> treeFamilies, System.Windows.Forms.CheckBox checkBoxShowCgTrader, bool updateTree)
+        public static void RetrieveWebFamilies(ref LoadFamily.XMLDataClases.Families familiesWeb, ref LoadFamily.XMLDataClases.Families families, ref System.Windows.Forms.TreeNode webFamiliesRoot, Tallenex.Revit.SmartBrowser.XMLDataClases.TreeConfigurationSettings cofiguration, System.Windows.Forms.TreeView treeViewFamilies, ref Dictionary<System.Windows.Forms.TreeNode, List<LoadFamily.XMLDataClases.oFamily>> treeFamilies, System.Windows.Forms.CheckBox checkBoxShowCgTrader, bool updateTree)
         {
             if (updateTree)
             {
@@ -457,7 +457,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
                     webFamiliesRoot = ConnectionManager.UpdateTreeWithWeb(familiesWeb, treeViewFamilies, cofiguration);
                     if ((ConnectionManager._treeFamiliesWeb != null) && (ConnectionManager._treeFamiliesWeb.Count > 0))
                     {
-                        foreach (KeyValuePair<System.Windows.Forms.TreeNode, List<XMLDataClases.oFamily>> pair in ConnectionManager._treeFamiliesWeb)
+                        foreach (KeyValuePair<System.Windows.Forms.TreeNode, List<LoadFamily.XMLDataClases.oFamily>> pair in ConnectionManager._treeFamiliesWeb)
                         {
                             treeFamilies.Add(pair.Key, pair.Value);
                         }
@@ -479,18 +479,18 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
                     {
                         if (families == null)
                         {
-                            families = new XMLDataClases.Families();
-                            families.OFamily = new List<XMLDataClases.oFamily>();
+                            families = new LoadFamily.XMLDataClases.Families();
+                            families.OFamily = new List<LoadFamily.XMLDataClases.oFamily>();
                         }
                         if ((families != null) && (families.OFamily == null))
                         {
-                            families.OFamily = new List<XMLDataClases.oFamily>();
+                            families.OFamily = new List<LoadFamily.XMLDataClases.oFamily>();
                         }
                         families.OFamily.AddRange(familiesWeb.OFamily);
                         webFamiliesRoot = ConnectionManager.UpdateTreeWithWeb(familiesWeb, treeViewFamilies, cofiguration);
                         if ((ConnectionManager._treeFamiliesWeb != null) && (ConnectionManager._treeFamiliesWeb.Count > 0))
                         {
-                            foreach (KeyValuePair<System.Windows.Forms.TreeNode, List<XMLDataClases.oFamily>> webPair in ConnectionManager._treeFamiliesWeb)
+                            foreach (KeyValuePair<System.Windows.Forms.TreeNode, List<LoadFamily.XMLDataClases.oFamily>> webPair in ConnectionManager._treeFamiliesWeb)
                             {
                                 treeFamilies.Add(webPair.Key, webPair.Value);
                             }
@@ -596,9 +596,9 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
             return result;
         }
 
-        private static List<XMLDataClases.oType> RetrieveTypesFromHtmlTable(string familyDescription)
+        private static List<LoadFamily.XMLDataClases.oType> RetrieveTypesFromHtmlTable(string familyDescription)
         {
-            List<XMLDataClases.oType> types = new List<XMLDataClases.oType>();
+            List<LoadFamily.XMLDataClases.oType> types = new List<LoadFamily.XMLDataClases.oType>();
             List<string> rowsHtml = new List<string>();
             MatchCollection rowMatches = Regex.Matches(familyDescription, @"<tr\b[^>]*>(.*?)(?:</tr\s*>|(?=<tr\b)|(?=</table\s*>))", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             foreach (Match rowMatch in rowMatches)
@@ -659,7 +659,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
                 cellCount = tableCells[tableIndex][0].Count;
                 for (int column = 1; column < cellCount; column++)
                 {
-                    XMLDataClases.oType type = new XMLDataClases.oType {
+                    LoadFamily.XMLDataClases.oType type = new LoadFamily.XMLDataClases.oType {
                         TypeName = tableCells[tableIndex][0][column],
                         Parameters = new List<ParameterData>()
                     };
@@ -772,18 +772,18 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
             }
         }
 
-        public static void FillFamiliesFromJsonString(ref XMLDataClases.Families familiesWeb, string cgTraderFamiliesString)
+        public static void FillFamiliesFromJsonString(ref LoadFamily.XMLDataClases.Families familiesWeb, string cgTraderFamiliesString)
         {
             try
             {
-                familiesWeb = new XMLDataClases.Families {
-                    OFamily = new List<XMLDataClases.oFamily>()
+                familiesWeb = new LoadFamily.XMLDataClases.Families {
+                    OFamily = new List<LoadFamily.XMLDataClases.oFamily>()
                 };
                 object parsed = JsonConvert.DeserializeObject(cgTraderFamiliesString);
                 JObject root = (JObject)parsed;
                 foreach (KeyValuePair<string, JToken> pair in root)
                 {
-                    XMLDataClases.oFamily family = new XMLDataClases.oFamily {
+                    LoadFamily.XMLDataClases.oFamily family = new LoadFamily.XMLDataClases.oFamily {
                         fromWeb = true
                     };
                     try
@@ -928,17 +928,17 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
                             }
                         }
                     }
-                    family.Types = new List<XMLDataClases.oType>();
+                    family.Types = new List<LoadFamily.XMLDataClases.oType>();
                     if ((description.Contains("<table>") && description.Contains("</table>")) && description.Contains("<tr>"))
                     {
                         try
                         {
-                            List<XMLDataClases.oType> types = RetrieveTypesFromHtmlTable(description);
+                            List<LoadFamily.XMLDataClases.oType> types = RetrieveTypesFromHtmlTable(description);
                             family.Types = types;
                         }
                         catch
                         {
-                            family.Types = new List<XMLDataClases.oType>();
+                            family.Types = new List<LoadFamily.XMLDataClases.oType>();
                         }
                     }
                     else
@@ -947,7 +947,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
                         {
                             description = string.Empty;
                         }
-                        XMLDataClases.oType descriptionType = new XMLDataClases.oType
+                        LoadFamily.XMLDataClases.oType descriptionType = new LoadFamily.XMLDataClases.oType
                         {
                             TypeName = family.oFamilyName,
                             Parameters = new List<ParameterData>()

@@ -1,7 +1,7 @@
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Common;
 
 namespace Tallenex.Revit.SmartBrowser.Commands
 {

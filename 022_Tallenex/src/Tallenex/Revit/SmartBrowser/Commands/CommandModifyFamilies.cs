@@ -8,8 +8,8 @@ using Tallenex.Revit.SmartBrowser.XMLDataClases;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using LoadFamily.XMLDataClases;
 
 namespace Tallenex.Revit.SmartBrowser.Commands

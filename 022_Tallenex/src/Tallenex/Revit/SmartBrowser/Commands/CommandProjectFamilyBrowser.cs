@@ -6,13 +6,9 @@ using System.Windows.Forms;
 
 using Tallenex.Gui.Forms;
 using Tallenex.Mui;
-using Tallenex.Products.License;
 using Tallenex.Revit.SmartBrowser.Core;
 using Tallenex.Revit.SmartBrowser.Forms;
-using Tallenex.Revit.SmartBrowser.NetworkProvider;
-using Tallenex.Revit.SmartBrowser.NetworkProvider.Forms;
 using Tallenex.Revit.SmartBrowser.DwfxManager;
-using AC.CA;
 
 namespace Tallenex.Revit.SmartBrowser.Commands
 {

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.SmartBrowser.LoggerUtilities;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;

@@ -3,7 +3,6 @@ using Tallenex.Revit.SmartBrowser.Core;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.Security;
 
 namespace Tallenex.Revit.SmartBrowser.Commands
 {

@@ -6,6 +6,7 @@
 
 namespace Tallenex.Revit.SmartBrowser.CommonFunctions
 {
+    using Tallenex.Revit.SmartBrowser.OleStorageRead;
     using System;
     using System.Data;
     using System.Text;
@@ -28,14 +29,13 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
     using Tallenex.Revit.SmartBrowser.FailuresHandling;
     using Tallenex.Revit.SmartBrowser.ParameterUtils;
     using Tallenex.Revit.SmartBrowser.LoggerUtilities;
-    using Tallenex.Revit.SmartBrowser.OleStorageRead;
 
-    using PelreLia.Revit.BID.ExtentionsLC;
-    using PelreLia.Revit.BID.ExtentionsLC.Common;
-    using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+    using Tallenex.Revit.LE.Extentions;
+    using Tallenex.Revit.LE.Extentions.Common;
+    using Tallenex.Revit.LE.Extentions.Utilities;
 
-    using SharedParameters = PelreLia.Revit.BID.ExtentionsLC.Utilities.SharedParameters;
-    using ParameterInfo = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ParameterInfo;
+    using SharedParameters = Tallenex.Revit.LE.Extentions.Utilities.SharedParameters;
+    using ParameterInfo = Tallenex.Revit.LE.Extentions.Common.Controls.ParameterInfo;
     using Parameter = Autodesk.Revit.DB.Parameter;
     using Image = System.Drawing.Image;
     using Bitmap = System.Drawing.Bitmap;
@@ -161,7 +161,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
 
             try
             {
-                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLCompanyDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);                
+                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLCompanyDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);                
             }
             catch
             {
@@ -174,7 +174,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
 
                 try
                 {                    
-                    Tallenex.Revit.NetworkLicenseLC.Classes.InstallArgsParser installArgsParser = new Tallenex.Revit.NetworkLicenseLC.Classes.InstallArgsParser(CurrentPackage.InstalledPackage);
+                    Tallenex.Revit.LE.NetworkLicense.Classes.InstallArgsParser installArgsParser = new Tallenex.Revit.LE.NetworkLicense.Classes.InstallArgsParser(CurrentPackage.InstalledPackage);
 
                     if (installArgsParser.Parameters != null)
                     {
@@ -214,7 +214,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
             
             try
             {
-                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
             }
             catch
             {
@@ -225,7 +225,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
             {
                 // With no stored configuration the default families file becomes both Path and the
                 // only entry in Paths.
-                string appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                string appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
 
                 string XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
 
@@ -243,7 +243,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
                 // added to Paths further down.
                 if (string.IsNullOrEmpty(existingPathInXml) && (configurationFields.Paths == null || (configurationFields.Paths != null && configurationFields.Paths.Count == 0)))
                 {
-                    string appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                    string appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
 
                     string XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
 
@@ -286,7 +286,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
             {
                 try
                 {
-                    string appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                    string appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                     string XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
 
                     if (configurationFields.Paths.Contains(XMLFilePath) && !File.Exists(XMLFilePath))
@@ -428,7 +428,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
                 {
                     try
                     {
-                        xmlLocation = (XMLLocation)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(xmlLocation.GetType(), "XMLDataLocationFile.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                        xmlLocation = (XMLLocation)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(xmlLocation.GetType(), "XMLDataLocationFile.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                     }
                     catch
                     {
@@ -623,7 +623,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
         {
             // For undefined or custom unit types this returns true with DUT_UNDEFINED and leaves
             // storageType as the caller passed it.
-            ut = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader.UnitTypeEnumerator.GetUnitType(parameterType);
+            ut = Tallenex.Revit.LE.Extentions.Common.Controls.DataReader.UnitTypeEnumerator.GetUnitType(parameterType);
 
             if (ut != UnitType.UT_Undefined && ut != UnitType.UT_Custom)
             {
@@ -1324,14 +1324,14 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
 
             try
             {
-                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
             }
             catch
             {
                 configurationFields = null;
             }
 
-            string appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+            string appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
 
             if (configurationFields == null)
             {
@@ -1352,13 +1352,13 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
                 }
                 else
                 {
-                    appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                    appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                     XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
                 }
             }
             catch
             {
-                appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                 XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
             }
         }
@@ -1372,14 +1372,14 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
 
             try
             {
-                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
             }
             catch
             {
                 configurationFields = null;
             }
 
-            string appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+            string appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
 
             if (configurationFields == null)
             {
@@ -1411,13 +1411,13 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
                 }
                 else
                 {
-                    appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                    appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                     XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
                 }
             }
             catch
             {
-                appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                 XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
             }
         }
@@ -1432,14 +1432,14 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
 
             try
             {
-                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
             }
             catch
             {
                 configurationFields = null;
             }
 
-            string appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+            string appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
 
             if (configurationFields == null)
             {
@@ -1469,14 +1469,14 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
 
             try
             {
-                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
             }
             catch
             {
                 configurationFields = null;
             }
 
-            string appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+            string appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
 
             // On false, XMLFilePath keeps the value the caller passed.
             if (configurationFields == null || (configurationFields != null && string.IsNullOrEmpty(configurationFields.Path)) || (configurationFields != null && !string.IsNullOrEmpty(configurationFields.Path) && !Directory.Exists(configurationFields.Path)))
@@ -1500,14 +1500,14 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
 
             try
             {
-                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
             }
             catch
             {
                 configurationFields = null;
             }
 
-            string appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+            string appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
 
             if (configurationFields == null)
             {
@@ -1525,7 +1525,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
                 {
                     if (hasPermission)
                     {
-                        hasPermission = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.CheckWritePermissionsInApplicationDataFolder(configurationFields.Path);
+                        hasPermission = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.CheckWritePermissionsInApplicationDataFolder(configurationFields.Path);
                     }
                 }
 
@@ -1548,13 +1548,13 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
                         MessageBox.Show(string.Format(Localization.GetString("messageFolderNotFound"), configurationFields.Path, CurrentPackage.Package.DisplayName), CurrentPackage.Package.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
 
-                    appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                    appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                     XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
                 }
             }
             catch
             {
-                appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                 XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
             }
         }
@@ -1569,14 +1569,14 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
 
             try
             {
-                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                configurationFields = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(configurationFields.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
             }
             catch
             {
                 configurationFields = null;
             }
 
-            string appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+            string appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
 
             if (configurationFields == null)
             {
@@ -1607,7 +1607,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
                 {
                     if (hasPermission)
                     {
-                        hasPermission = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.CheckWritePermissionsInApplicationDataFolder(configurationFields.Path);
+                        hasPermission = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.CheckWritePermissionsInApplicationDataFolder(configurationFields.Path);
                     }
                 }
 
@@ -1628,13 +1628,13 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
                         MessageBox.Show(string.Format(Localization.GetString("messageFolderNotFound"), configurationFields.Path, CurrentPackage.Package.DisplayName), CurrentPackage.Package.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     }
 
-                    appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                    appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                     XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
                 }
             }
             catch
             {
-                appFolder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                appFolder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                 XMLFilePath = Path.Combine(appFolder, Tallenex.Revit.SmartBrowser.Properties.Resources.SmartBrowser_FamiliesFile);
             }
         }

@@ -41,26 +41,26 @@ namespace Tallenex.Revit.SmartBrowser.Core
 
             // Ordinary is the fallback. A missing or unreadable LicenseType parameter falls into
             // it, because the exception below is swallowed.
-            Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType licType = Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType.CommercialOrdinary;
+            Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType licType = Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType.CommercialOrdinary;
             try
             {
-                licType = Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.GetLicenseType(CurrentPackage.Package.Parameters.GetValue("LicenseType"));
+                licType = Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.GetLicenseType(CurrentPackage.Package.Parameters.GetValue("LicenseType"));
             }
             catch { }
             switch (licType)
             {
-                case Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType.CommercialOrdinary:
+                case Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType.CommercialOrdinary:
                     {
                         // Any refused check returns before Result is assigned and before the
                         // application domain is set up.
                         if (!CurrentPackage.CheckLicence()) return;
                         break;
                     }
-                case Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType.CommercialShared:
+                case Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType.CommercialShared:
                     {
                         // A shared licence is requested from the network licence manager for this
                         // package and component.
-                        if (!Tallenex.Revit.NetworkLicenseLC.Classes.NetworkLicenseManager_Runner.NetworkLicenseManager.GetLicense(CurrentPackage.Package, CurrentComponent.Component)) return;
+                        if (!Tallenex.Revit.LE.NetworkLicense.Classes.NetworkLicenseManager_Runner.NetworkLicenseManager.GetLicense(CurrentPackage.Package, CurrentComponent.Component)) return;
                         break;
                     }
                 default:
@@ -73,21 +73,21 @@ namespace Tallenex.Revit.SmartBrowser.Core
 
             // Done only after a licence is granted, so a refused call leaves the application
             // domain as it was.
-            PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.InitAppDomain(Tallenex.Mui.Localization.Language, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct, SmartBrowser.Commands.EHelpWeb.GetHelpURL(), CurrentComponent.Component.DisplayName);
-            PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.SetComponentName(CurrentComponent.Component.Definition.Name);
+            Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.InitAppDomain(Tallenex.Mui.Localization.Language, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct, SmartBrowser.Commands.EHelpWeb.GetHelpURL(), CurrentComponent.Component.DisplayName);
+            Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.SetComponentName(CurrentComponent.Component.Definition.Name);
 
             // Stays Failed when global errors exist or when action matches no case below.
             Result = Autodesk.Revit.UI.Result.Failed;
 
             // Ensure that external application does not have errors
-            if (PelreLia.Revit.BID.ExtentionsLC.Utilities.GlobalErrorHandler.HaveGlobalErrors()) return;
+            if (Tallenex.Revit.LE.Extentions.Utilities.GlobalErrorHandler.HaveGlobalErrors()) return;
 
             Tallenex.Mui.Localization.DebugMode = false;
             // Only shared licences restart the manager's timer, once per command that gets this
             // far.
-            if (licType == Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType.CommercialShared)
+            if (licType == Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType.CommercialShared)
             {
-                Tallenex.Revit.NetworkLicenseLC.Classes.NetworkLicenseManager_Runner.NetworkLicenseManager.ResetTimer();
+                Tallenex.Revit.LE.NetworkLicense.Classes.NetworkLicenseManager_Runner.NetworkLicenseManager.ResetTimer();
             }
 
             // Matching is exact and case-sensitive. An unknown or null action runs nothing and
@@ -165,17 +165,17 @@ namespace Tallenex.Revit.SmartBrowser.Core
         {
             try
             {
-                Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType licType = Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType.CommercialOrdinary;
+                Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType licType = Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType.CommercialOrdinary;
                 try
                 {
-                    licType = Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.GetLicenseType(CurrentPackage.Package.Parameters.GetValue("LicenseType"));
+                    licType = Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.GetLicenseType(CurrentPackage.Package.Parameters.GetValue("LicenseType"));
                 }
                 catch { }
                 switch (licType)
                 {
-                    case Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType.CommercialShared:
+                    case Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType.CommercialShared:
                         {
-                            Tallenex.Revit.NetworkLicenseLC.Classes.NetworkLicenseManager_Runner.AddModlessForm(code);
+                            Tallenex.Revit.LE.NetworkLicense.Classes.NetworkLicenseManager_Runner.AddModlessForm(code);
                             break;
                         }
                 }
@@ -190,17 +190,17 @@ namespace Tallenex.Revit.SmartBrowser.Core
         {
             try
             {
-                Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType licType = Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType.CommercialOrdinary;
+                Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType licType = Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType.CommercialOrdinary;
                 try
                 {
-                    licType = Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.GetLicenseType(CurrentPackage.Package.Parameters.GetValue("LicenseType"));
+                    licType = Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.GetLicenseType(CurrentPackage.Package.Parameters.GetValue("LicenseType"));
                 }
                 catch { }
                 switch (licType)
                 {
-                    case Tallenex.Revit.NetworkLicenseLC.Classes.LicenseTypeManager.LicenseType.CommercialShared:
+                    case Tallenex.Revit.LE.NetworkLicense.Classes.LicenseTypeManager.LicenseType.CommercialShared:
                         {
-                            Tallenex.Revit.NetworkLicenseLC.Classes.NetworkLicenseManager_Runner.RemoveModlessForm(code);
+                            Tallenex.Revit.LE.NetworkLicense.Classes.NetworkLicenseManager_Runner.RemoveModlessForm(code);
                             break;
                         }
                 }

@@ -3,7 +3,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using LoadFamily.XMLDataClases;
-using LoadFamily.XMLUtils;
 
 namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 {

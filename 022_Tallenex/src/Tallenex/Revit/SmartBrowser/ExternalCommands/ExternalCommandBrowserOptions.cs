@@ -1,19 +1,14 @@
 using System.Web;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.LicenceCore;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Nentwork;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using System.ServiceModel;
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.ReportsBrowser;
-using PelreLia.Revit.BID.ExtentionsLC.ReportsBrowser.My;
 using Tallenex.Mui;
 using Tallenex.Revit.SmartBrowser.Applications;
 using Tallenex.Revit.SmartBrowser.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Brender.MessageBox;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
 
 namespace Tallenex.Revit.SmartBrowser.ExternalCommands

@@ -8,8 +8,8 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 
-using PelreLia.Revit.BID.ExtentionsLC.BID;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.BID;
+using Tallenex.Revit.LE.Extentions.Common;
 
 using Tallenex.Revit.SmartBrowser.SharedParameterCreationManager;
 

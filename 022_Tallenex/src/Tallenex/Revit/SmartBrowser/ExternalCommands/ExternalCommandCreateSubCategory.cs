@@ -7,11 +7,9 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.UI.Selection;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using Tallenex.Revit.SmartBrowser.Models;
+using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Mui;
 using Tallenex.Revit.SmartBrowser.Forms;
-using Tallenex.Revit.SmartBrowser.Helpers;
 using Tallenex.Revit.SmartBrowser.ModifyManager;
 using Tallenex.Revit.SmartBrowser.SubCategoryManager;
 

@@ -15,7 +15,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
             var Settings = new Forms.DataLoadConfigurationFields();
             try
             {
-                Settings = (Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(Settings.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                Settings = (Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(Settings.GetType(), "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
             }
             catch 
             { 
@@ -29,9 +29,9 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
             // folder.
             if (((Settings == null) || (Settings != null && string.IsNullOrEmpty(Settings.Path))) || ((Settings != null && !string.IsNullOrEmpty(Settings.Path) && !System.IO.Directory.Exists(Settings.Path))))
             {
-                Folder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                Folder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                 Settings = new Forms.DataLoadConfigurationFields(Folder);
-                PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXml(Settings, "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXml(Settings, "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
             }
             else
             {
@@ -39,18 +39,18 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
                 {
                     if (!string.IsNullOrEmpty(Settings.Path) && !System.IO.Directory.Exists(Settings.Path))
                     {
-                        Folder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                        Folder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                         Settings = new Forms.DataLoadConfigurationFields(Folder);
-                        PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXml(Settings, "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                        Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXml(Settings, "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                     }
                 }
                 catch
                 {
                     // Any failure while checking the folder also falls back to the default folder
                     // and rewrites the file.
-                    Folder = PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                    Folder = Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFolderPath(Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                     Settings = new Forms.DataLoadConfigurationFields(Folder);
-                    PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXml(Settings, "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
+                    Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXml(Settings, "XMLDataLoadConfiguration.xml", Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_Product, Tallenex.Revit.SmartBrowser.Properties.Resources.ApplicationData_SubProduct);
                 }
             }
 

@@ -3,10 +3,7 @@ using Autodesk.Revit.UI;
 using Tallenex.Revit.SmartBrowser.Applications;
 using Tallenex.Revit.SmartBrowser.Forms;
 
-using PelreLia.Revit.BID.ExtentionsLC.Core;
-using Tallenex.Revit.SmartBrowser.Forms.Controls;
 using Tallenex.Products.Licence;
-using Tallenex.RevitNetwork.AcLicense;
 
 namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 {

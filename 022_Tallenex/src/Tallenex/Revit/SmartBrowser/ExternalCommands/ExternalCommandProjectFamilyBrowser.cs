@@ -3,10 +3,9 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using PelreLia.Revit.BID.ExtentionsLC.Forms.Moddles;
 using System.Windows.Forms;
 using Tallenex.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Common;
 
 namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 {

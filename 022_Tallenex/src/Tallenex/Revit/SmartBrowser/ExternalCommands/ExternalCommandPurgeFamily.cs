@@ -1,7 +1,7 @@
 using System.Text;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using SMCommon = PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain;
+using SMCommon = Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain;
 
 using System.Windows.Forms;
 using Tallenex.Mui;

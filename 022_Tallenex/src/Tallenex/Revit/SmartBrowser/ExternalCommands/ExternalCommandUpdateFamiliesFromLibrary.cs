@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using AC.MD.Revit.UI;
 
 using Tallenex.Revit.SmartBrowser.Core;
 using Tallenex.Revit.SmartBrowser.Forms;

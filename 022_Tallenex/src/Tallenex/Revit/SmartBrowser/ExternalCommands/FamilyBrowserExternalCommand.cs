@@ -7,7 +7,6 @@ using Autodesk.Revit.DB.Architecture;
 
 using System.Diagnostics;
 using Autodesk.Revit.ApplicationServices;
-using Tallenex.Revit.SmartBrowser.GetObjectsUtils;
 
 namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 {

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
-using testForm.My;
 using Autodesk.Revit.DB;
 using System.IO;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Common;
 using Autodesk.Revit.UI;
 
 namespace Tallenex.Revit.SmartBrowser.FailuresHandling

@@ -6,7 +6,7 @@ using Tallenex.Revit.SmartBrowser.Common;
 using Tallenex.Revit.SmartBrowser.Forms;
 using Tallenex.Revit.SmartBrowser.Properties;
 using Tallenex.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
 
 namespace Tallenex.Revit.SmartBrowser.Forms
@@ -14,7 +14,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
    /// <summary>
    /// Purge settings dialog
    /// </summary>
-   public class CleanSettingsForm : Form, PelreLia.Revit.BID.ExtentionsLC.Utilities.F1Help
+   public class CleanSettingsForm : Form, Tallenex.Revit.LE.Extentions.Utilities.F1Help
    {
       private IContainer components;
       private CheckBox checkBoxFillPatterns;
@@ -311,7 +311,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
 
        public void OpenHelp(object sender, HelpEventArgs hlpevent)
        {
-          PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.ShowHelp();
+          Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.ShowHelp();
        }
    }
 }

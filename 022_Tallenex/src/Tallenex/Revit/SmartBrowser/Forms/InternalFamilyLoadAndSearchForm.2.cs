@@ -1,3 +1,4 @@
+using Tallenex.Revit.AcListView;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -7,15 +8,13 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Gui.Forms;
 using Tallenex.Mui;
-using Tallenex.Revit.AcListView;
 using Tallenex.Revit.SmartBrowser.Applications;
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
-using Tallenex.Revit.SmartBrowser.ImageCropTools;
 using Tallenex.Revit.SmartBrowser.ModifyManager;
 using Tallenex.Revit.SmartBrowser.Properties;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
@@ -31,45 +30,6 @@ namespace Tallenex.Revit.SmartBrowser.Forms
 {
     public partial class InternalFamilyLoadAndSearchForm : Form, F1Help
     {
-        #region Variables
-
-        #region Native Windows methods
-
-        [DllImport("user32")]
-        private static extern int ShowWindow(int hwnd, int nCmdShow);
-
-        #endregion
-
-        private TreeConfigurationSettings _cofiguration;
-
-        private List<oFamily> _currentFamilies = new List<oFamily>();
-
-        private Families _families;
-
-        private bool growingPrice;
-
-        private List<oFamily> FoundFamilies { get; set; }
-
-        public Dictionary<string, List<ParameterData>> CurrentFamilyTypesParameters { get; set; }
-
-        private DataTable parametersDT = new DataTable();
-
-        public oFamily selectedFamily;
-
-        public ExternalCommandData _commandData;
-
-        public FamilySymbol selectedFamilySymbol;
-
-        public bool FamilyReloadMode = false;
-
-        /// <summary>
-        /// Window handle of the DWFX viewer, set in InvokeShowDWF and used to restore that window.
-        /// </summary>
-        internal int hWnd;
-
-        public string exitCode;
-
-        #endregion
 
         #region ModifyFamilies
 
@@ -655,7 +615,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
             if (textBoxFileLocation.Text.Length > 0 &&
                 System.IO.File.Exists(textBoxFileLocation.Text))
             {
-                PelreLia.Revit.BID.ExtentionsLC.Utilities.InputOutputUtilities.GotoLocationAndSelectFile(textBoxFileLocation.Text);
+                Tallenex.Revit.LE.Extentions.Utilities.InputOutputUtilities.GotoLocationAndSelectFile(textBoxFileLocation.Text);
             }
         }
 

@@ -1,3 +1,4 @@
+using Tallenex.Revit.AcListView;
 using System;
 using System.Windows.Forms;
 using System.Collections;
@@ -17,7 +18,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.Events;
 
 using LoadFamily.XMLDataClases;
@@ -28,28 +28,18 @@ using Tallenex.Mui;
 using Tallenex.Gui.Forms;
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
-using Tallenex.Revit.AcListView;
 using Tallenex.Revit.SmartBrowser.Applications;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.DataStore;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 using Tallenex.Revit.SmartBrowser.DwfxManager;
-using Tallenex.Revit.SmartBrowser.AfterRatingManager;
 using Tallenex.Revit.SmartBrowser.LoggerUtilities;
 using Tallenex.Revit.SmartBrowser.Tool4RevitManager;
 using Tallenex.Revit.SmartBrowser.CgTraderWeb;
 using Tallenex.Revit.SmartBrowser.Core;
-using Tallenex.Revit.SmartBrowser.FileFormats;
-using Tallenex.Revit.SmartBrowser.Analyzers;
-using Tallenex.Revit.SmartBrowser.FamilyEditManager;
 
 
-using Tallenex.Controls.Tools.Extension;
-using Tallenex.Revit.Menu.ElementMenuAddition;
-using Tallenex.Revit.SmartBrowser.DataModel;
 using Tallenex.Revit.SmartBrowser.Forms;
-using Tallenex.Revit.SmartBrowser.LogMonitor;
 
 namespace Tallenex.Revit.SmartBrowser.Forms
 {

@@ -9,21 +9,13 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.SmartBrowser;
 using Tallenex.Products.Licence;
-using Tallenex.Revit.SmartBrowser.Interfaces;
 using Tallenex.Revit.SmartBrowser.Applications;
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
-using Tallenex.Revit.SmartBrowser.SbElementLoader;
-using Tallenex.Revit.SmartBrowser.ParameterUtils.ParameterProcessors;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
-using Tallenex.Revit.NetworkLicense;
 using Microsoft.Win32;
-using NetworkLicenseLibrary = Tallenex.Revit.NetworkLicense;
-using DataXMLZipClient = Tallenex.Revit.SmartBrowser.DataHomePageAccess;
-using PelreLia.Revit.BID.ExtentionsLC;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using Tallenex.Revit.SmartBrowser.WindowsManager;
-using PelreLia.Revit.BID.ExtentionsLC.PropertiesViews;
+using Tallenex.Revit.LE.Extentions;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using LoadFamily.XMLDataClases;
 
 namespace Tallenex.Revit.SmartBrowser.Forms
@@ -82,7 +74,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
 
                         // Any error while writing the settings file is swallowed, so a failed save
                         // never stops the form from closing.
-                        PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXml(cgTraderState, "FormSetting.xml", Properties.Resources.ApplicationData_Product, Properties.Resources.ApplicationData_SubProduct);
+                        Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXml(cgTraderState, "FormSetting.xml", Properties.Resources.ApplicationData_Product, Properties.Resources.ApplicationData_SubProduct);
                     }
                     catch (Exception)
                     {
@@ -113,7 +105,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
 
         public void OpenHelp(object sender, HelpEventArgs hlpevent)
         {
-            PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.ShowHelp();
+            Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.ShowHelp();
         }
 
         private void familySmartCleanToolStripMenuItem_Click(object sender, EventArgs e)
@@ -236,7 +228,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                 // land together as a single undoable step.
                 using (Transaction _transaction = new Transaction(_commandData.Application.ActiveUIDocument.Document))
                 {
-                    _transaction.Start(PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName());
+                    _transaction.Start(Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName());
                     Tallenex.Gui.Forms.Progress.Show(Tallenex.Mui.Localization.GetString("messageLoadingData"), true);
                     Tallenex.Gui.Forms.Progress.ProgressMargue();
                     foreach (oFamily _oFamily in selectedFamilies)

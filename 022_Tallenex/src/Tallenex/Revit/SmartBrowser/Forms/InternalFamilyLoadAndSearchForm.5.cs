@@ -8,14 +8,11 @@ using System.Text;
 using System.Windows.Forms;
 using System.IO;
 
-using PelreLia.Common.ApplicationServices;
-using Tallenex.Revit.SmartBrowser.JsonDataClases.Revit;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
 
 using Newtonsoft.Json;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
-using Tallenex.Revit.SmartBrowser.XMLDataClases.Revit;
 using Tallenex.Revit.SmartBrowser.ModifyManager;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using LoadFamily.XMLDataClases;
@@ -23,7 +20,7 @@ using System.Linq.Expressions;
 
 namespace Tallenex.Revit.SmartBrowser.Forms
 {
-    public partial class InternalFamilyLoadAndSearchForm : Form, PelreLia.Revit.BID.ExtentionsLC.Utilities.F1Help
+    public partial class InternalFamilyLoadAndSearchForm : Form, Tallenex.Revit.LE.Extentions.Utilities.F1Help
     {
         public bool ViewerOk { get; set; }
 
@@ -182,7 +179,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
 
                                                 try
                                                 {
-                                                    PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXmlWithPath(families, path);
+                                                    Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXmlWithPath(families, path);
                                                     if (!isAddedFileFamilyLibrary)
                                                         isAddedFileFamilyLibrary = true;
                                                 }
@@ -252,12 +249,12 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                     }
 
                     string jobName = string.Empty;
-                    PelreLia.Revit.BID.ExtentionsLC.Common.Controls.FormGetValue frm1 = null;
+                    Tallenex.Revit.LE.Extentions.Common.Controls.FormGetValue frm1 = null;
                     // Loops until a non-empty name is entered. OK on an empty name asks again, and
                     // Cancel on either dialog returns false.
                     while (true)
                     {
-                        frm1 = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.FormGetValue(Tallenex.Mui.Localization.GetString("FormEnterModificationName"), typeof(string), Tallenex.Mui.Localization.GetString("labelEnterModificationName"));
+                        frm1 = new Tallenex.Revit.LE.Extentions.Common.Controls.FormGetValue(Tallenex.Mui.Localization.GetString("FormEnterModificationName"), typeof(string), Tallenex.Mui.Localization.GetString("labelEnterModificationName"));
                         if (frm1.ShowDialog() == DialogResult.OK)
                         {
                             if (string.IsNullOrEmpty(frm1.ReturnValue))
@@ -336,7 +333,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
 
                         families.XmlInformation = xmlInformation;
 
-                        PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXmlWithPath(families, filePathForSavedJobs);
+                        Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXmlWithPath(families, filePathForSavedJobs);
 
                         #endregion
 
@@ -346,7 +343,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                         {
                             savedJobs.SavedJobs.Add(savedJob);
 
-                            PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXml(savedJobs, Tallenex.Revit.SmartBrowser.ModifyManager.ModifyGlobalConstants.File_SavedJobs);
+                            Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXml(savedJobs, Tallenex.Revit.SmartBrowser.ModifyManager.ModifyGlobalConstants.File_SavedJobs);
                         }
 
                         bool isConfiguration = false;

@@ -1,3 +1,4 @@
+using Tallenex.Revit.SmartBrowser.EvbeVikManager;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,28 +11,19 @@ using System.Text;
 using System.Web;
 using System.Windows.Forms;
 using System.Windows.Interop;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using System.Diagnostics.Eventing.Reader;
 using Tallenex.Gui.Forms;
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
-using Tallenex.Revit.SmartBrowser.Exceptions;
-using Tallenex.Revit.SmartBrowser.DescriptionManager;
 using Tallenex.Revit.SmartBrowser.DwfxManager;
-using Tallenex.Revit.SmartBrowser.RemoteServices;
 using Tallenex.Revit.SmartBrowser.ProjectManager;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
-using Tallenex.Revit.SmartBrowser.XMLProcessing;
-using Tallenex.Revit.SmartBrowser.Preview3DManager;
-using Tallenex.Revit.SmartBrowser.EvbeVikManager;
 using LoadFamily;
 using LoadFamily.XMLDataClases;
 using Tallenex.Revit.SmartBrowser.Properties;
-using Tallenex.Revit.SmartBrowser.Preview3DManager.Extentions;
-using Tallenex.Revit.SmartBrowser.LogManager;
 using Tallenex.Revit.SmartBrowser.Applications;
 using Newtonsoft.Json.Linq;
 using Form = System.Windows.Forms.Form;
@@ -39,7 +31,7 @@ using System.Runtime.InteropServices;
 
 namespace Tallenex.Revit.SmartBrowser.Forms
 {
-    public partial class InternalFamilyLoadAndSearchForm : Form, PelreLia.Revit.BID.ExtentionsLC.Utilities.F1Help
+    public partial class InternalFamilyLoadAndSearchForm : Form, Tallenex.Revit.LE.Extentions.Utilities.F1Help
     {
         /// <summary>
         /// Called with the handle held in hWnd and one of the SW_ constants below.
@@ -502,7 +494,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                     {
                         stateCG = new CgTraderState();
                         // A failed read or a null result falls back to a new CgTraderState.
-                        stateCG = (CgTraderState) PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(stateCG.GetType(), "FormSetting.xml", Resources.ApplicationData_Product, Resources.ApplicationData_SubProduct);
+                        stateCG = (CgTraderState) Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(stateCG.GetType(), "FormSetting.xml", Resources.ApplicationData_Product, Resources.ApplicationData_SubProduct);
                     }
                     catch
                     {

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 using Tallenex.Mui;
 using Tallenex.Revit.SmartBrowser.Properties;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Gui.Controls;
 
 namespace Tallenex.Revit.SmartBrowser.Forms

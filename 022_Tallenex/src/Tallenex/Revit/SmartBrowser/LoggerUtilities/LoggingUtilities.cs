@@ -5,10 +5,10 @@ using System.Threading;
 using System.Linq;
 using Tallenex.Mui;
 using Tallenex.Products;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.SmartBrowser.CgTraderWeb;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
-using Tallenex.Revit.NetworkLicenseLC.Classes;
+using Tallenex.Revit.LE.NetworkLicense.Classes;
 
 namespace Tallenex.Revit.SmartBrowser.LoggerUtilities
 {

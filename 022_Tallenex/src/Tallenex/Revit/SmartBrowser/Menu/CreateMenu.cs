@@ -5,9 +5,9 @@ using System.Text;
 using Tallenex.Revit.Menu;
 
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.VersionCheck;
+using Tallenex.Revit.LE.Extentions.VersionCheck;
 using Tallenex.Revit.SmartBrowser.Applications;
-using Tallenex.Revit.NetworkLicenseLC.Classes;
+using Tallenex.Revit.LE.NetworkLicense.Classes;
 using Tallenex.Revit.SmartBrowser.Commands;
 
 #endregion

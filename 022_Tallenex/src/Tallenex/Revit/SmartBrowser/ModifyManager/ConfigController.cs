@@ -3,10 +3,9 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Tallenex.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.ExternalApplicProvider;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {

@@ -8,15 +8,14 @@ using System.Drawing;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Information;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using LoadFamily.XMLDataClases;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
 using Tallenex.Revit.SmartBrowser.DwfxManager;
-using CircuitsLoad = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.ParameterInfo;
+using CircuitsLoad = Tallenex.Revit.LE.Extentions.Common.Controls.ParameterInfo;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {

@@ -4,11 +4,9 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Data;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.AssemblyChecker;
+using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.SmartBrowser.CgTraderWeb;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using P2 = PelreLia.Revit.BID.ExtentionsLC.Common.ConfigurationFileGenerator2.Properties;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using System.IO;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
@@ -193,7 +191,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
         /// </summary>
         private void buttonShowHistory_Click(object sender, EventArgs e)
         {
-            List<DataGridViewRow> selectedRows = PelreLia.Revit.BID.ExtentionsLC.Utilities.DataGridViewUtilities.GetSelectedRows(dataGrid);
+            List<DataGridViewRow> selectedRows = Tallenex.Revit.LE.Extentions.Utilities.DataGridViewUtilities.GetSelectedRows(dataGrid);
             SavedJob savedJob = selectedRows[0].Cells[ModifyGlobalConstants.column_SavedJob].Value as SavedJob;
             savedJob.ShowHistory();
         }
@@ -384,7 +382,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                 buttonShowHistory.Enabled = false;
                 try
                 {
-                    List<DataGridViewRow> selectedRows = PelreLia.Revit.BID.ExtentionsLC.Utilities.DataGridViewUtilities.GetSelectedRows(dataGrid);
+                    List<DataGridViewRow> selectedRows = Tallenex.Revit.LE.Extentions.Utilities.DataGridViewUtilities.GetSelectedRows(dataGrid);
                     if (selectedRows.Count == 1)
                     {
                         string jobFolder = (string)selectedRows[0].Cells[ModifyGlobalConstants.column_JobFolder].Value;
@@ -415,7 +413,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                 DataGridView dataGridView = sender as DataGridView;
                 if (dataGridView != null)
                 {
-                    PelreLia.Revit.BID.ExtentionsLC.Common.Forms.FormShowData formShowData = dataGridView.FindForm() as PelreLia.Revit.BID.ExtentionsLC.Common.Forms.FormShowData;
+                    Tallenex.Revit.LE.Extentions.Common.Forms.FormShowData formShowData = dataGridView.FindForm() as Tallenex.Revit.LE.Extentions.Common.Forms.FormShowData;
 
                     if (formShowData != null && formShowData._isLoded)
                     {
@@ -435,7 +433,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
             }
             catch (Exception ex)
             {
-                PelreLia.Revit.BID.ExtentionsLC.Utilities.DebugUtilities.WriteLine(" aaaa  ", ex);
+                Tallenex.Revit.LE.Extentions.Utilities.DebugUtilities.WriteLine(" aaaa  ", ex);
             }
         }
 

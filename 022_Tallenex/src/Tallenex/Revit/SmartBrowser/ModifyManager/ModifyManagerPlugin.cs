@@ -1,21 +1,16 @@
 using System.Collections.Generic;
 
 using Tallenex.Mui;
-using Tallenex.Revit.SmartBrowser.Models;
-using Tallenex.Revit.SmartBrowser.ParameterMappingManager;
-using Tallenex.Revit.SmartBrowser.Helpers;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using Tallenex.Revit.NetworkLicense;
+using Tallenex.Revit.LE.Extentions.Common;
 using Autodesk.Revit.UI.Selection;
 using Tallenex.Revit.SmartBrowser.Forms;
 using System.Windows.Forms;
 using Tallenex.Revit.SmartBrowser.ExternalCommands;
-using Tallenex.Revit.SmartBrowser.Overlays;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {
@@ -35,7 +30,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
         /// Earlier names of the parameter, so it can hold more than one entry.
         /// </summary>
         public List<string> oldParameterName = new List<string>();
-        public ActionStatus parameterStatus = null;
+        public ActionStatus parameterStatus = ActionStatus.Empty;
 
     }
 

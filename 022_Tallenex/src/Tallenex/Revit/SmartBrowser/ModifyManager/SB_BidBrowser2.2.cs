@@ -8,19 +8,15 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Families.Parameters;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using Tallenex.Revit.Menu.QuantityTakeOff.ModifyManager;
 
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
-using Tallenex.Revit.SmartBrowser.Custom_Controls;
-using Tallenex.Revit.SmartBrowser.DataProcessing;
 using LoadFamily;
 using LoadFamily.XMLDataClases;
 

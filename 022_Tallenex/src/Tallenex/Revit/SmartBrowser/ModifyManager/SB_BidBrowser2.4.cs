@@ -1,12 +1,9 @@
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {
-    using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-    using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.SortMark;
-    using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
-    using PelreLia.Revit.BID.ExtentionsLC.FamilyUI.Common;
-    using PelreLia.Revit.BID.ExtentionsLC.FamilyUI.WinForms;
-    using PelreLia.Revit.BID.ExtentionsLC.RevitUtilities;
-    using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+    using Tallenex.Revit.LE.Extentions.Common.Controls;
+    using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
+    using Tallenex.Revit.LE.Extentions.Common.Forms;
+    using Tallenex.Revit.LE.Extentions.Utilities;
     using Tallenex.Revit.SmartBrowser.XMLDataClases;
     using Autodesk.Revit.DB;
     using LoadFamily;
@@ -26,20 +23,8 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
     /// a timestamped entry to a copy of the XML information and passes that copy to
     /// ReininBrowserData.
     /// </summary>
-    public class SB_BidBrowser2 : BidBrowserModify2
+    public partial class SB_BidBrowser2 : BidBrowserModify2
     {
-        private XMLController _xmlController;
-        private string _originalFilePath;
-        private LoadFamily.XMLDataClases.Families _originalFamilies;
-        private bool _formulaDelete;
-        private ToolStripMenuItem menuItemChangeParameterTypeAndGroup;
-        private ToolStripMenuItem menuItemRemoveFormula;
-        private ToolStripMenuItem menuItemAddNewType;
-        private int i;
-        public int steps;
-        public LoadFamily.XMLDataClases.Families UserFamilies;
-        private Dictionary<string, List<ParameterData>> _parameterNamesWithAllData;
-        private HashSet<string> _currentDataGridRows;
 
         private void menuItemRemoveFormula_Click(object sender, EventArgs e)
         {
@@ -56,7 +41,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     string str;
                     string str2;
                     string str3;
-                    Dictionary<string, List<string>> familyPathsAndTypeNamesFromSelectedCells = base.GetFamilyPathsAndTypeNamesFromSelectedCells();
+                    Dictionary<string, List<string>> familyPathsAndTypeNamesFromSelectedCells = this.GetFamilyPathsAndTypeNamesFromSelectedCells();
                     List<DataGridViewColumn> columns = base.GetSelectedColumns();
                     bool flag2 = false;
                     // The copy is edited so the controller's information changes only when
@@ -164,7 +149,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                     }
                                     // The grid is refreshed only for a family in which at least
                                     // one parameter was cleared.
-                                    PelreLia.Revit.BID.ExtentionsLC.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
+                                    Tallenex.Revit.LE.Extentions.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
                                     flag2 = true;
                                     break;
                                 }
@@ -379,7 +364,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                             {
                                                 list.Add(family.oFamilyName + " -> " + str2);
                                             }
-                                            PelreLia.Revit.BID.ExtentionsLC.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
+                                            Tallenex.Revit.LE.Extentions.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
                                             flag = true;
                                             break;
                                         }
@@ -458,7 +443,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                 family.FamilyStatus = new FamilyAndTypeInfo();
                             }
                             family.FamilyStatus.action = ActionStatus.DeleteFamily;
-                            PelreLia.Revit.BID.ExtentionsLC.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
+                            Tallenex.Revit.LE.Extentions.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
                             // Family file names without extension are listed one per line for the
                             // history entry.
                             if (i != (familiesForRemove.Count - 1))
@@ -675,7 +660,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                 // The type is added only after the history text and its parameters
                                 // are ready.
                                 family.Types.Add(item);
-                                PelreLia.Revit.BID.ExtentionsLC.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
+                                Tallenex.Revit.LE.Extentions.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
                                 this.ReininBrowserData(null, newXMLInformation, false, true);
                             }
                         }

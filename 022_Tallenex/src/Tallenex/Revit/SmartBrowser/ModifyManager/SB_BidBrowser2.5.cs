@@ -4,17 +4,15 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Forms;
 using MessageBox = System.Windows.Forms.MessageBox;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Mui;
 using LoadFamily;
 using LoadFamily.XMLDataClases;
 using Tallenex.Revit.SmartBrowser;
 using Tallenex.Revit.SmartBrowser.CgTraderWeb;
 using Tallenex.Revit.SmartBrowser.ModifyManager;
-using Tallenex.Revit.SmartBrowser.UserSubscription;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
-using Tallenex.Revit.SmartBrowserBase;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using PelreLia.Revit.BID.ExtentionsLC;
+using Tallenex.Revit.LE.Extentions;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
 using LoadFamily;
 using LoadFamily.XMLDataClases;
 using Autodesk.Revit.DB;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
@@ -96,7 +96,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                 // Create parameters for each type in each family from content
                 if(canCreate)
                 {
-                    string serializedInfo = (string)PelreLia.Revit.BID.ExtentionsLC.Utilities.Serializer.SerializeXml(newParameterData);
+                    string serializedInfo = (string)Tallenex.Revit.LE.Extentions.Utilities.Serializer.SerializeXml(newParameterData);
                     // Changes go into a copy of the controller's XML information, and that copy is
                     // passed to ReininBrowserData.
                     XMLInformation xmlInfo = XMLInformation.DublicateXMLInformation(_xmlController.XmlInformation);
@@ -240,7 +240,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                     // The first recorded data for a name is the template for every
                                     // type. If that list is empty or serialization fails, the
                                     // exception is caught and that parameter is left out.
-                                    string serializedInfo = (string)PelreLia.Revit.BID.ExtentionsLC.Utilities.Serializer.SerializeXml(parameter.Value[0]);
+                                    string serializedInfo = (string)Tallenex.Revit.LE.Extentions.Utilities.Serializer.SerializeXml(parameter.Value[0]);
                                     parametersToAdd[parameter.Key] = serializedInfo;
                                 }
                                 catch (Exception)

@@ -6,25 +6,20 @@ using System.Linq;
 using System.Windows.Forms;
 using Tallenex.Revit.SmartBrowser.CgTraderWeb;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
-using Tallenex.Revit.SmartBrowser.SearchManager;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
 using Tallenex.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.BidTreeView2;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataReader;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using SB;
 using LoadFamily;
 using LoadFamily.XMLDataClases;
 using Tallenex.Revit.SmartBrowser.SharedParameterCreationManager;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using Serializer = PelreLia.Revit.BID.ExtentionsLC.Utilities.Serializer;
-using Tallenex.Revit.RatingControl;
+using Serializer = Tallenex.Revit.LE.Extentions.Utilities.Serializer;
 using System.Collections.Concurrent;
-using Tallenex.Revit.SmartBrowser.SmartBrowserForms;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {

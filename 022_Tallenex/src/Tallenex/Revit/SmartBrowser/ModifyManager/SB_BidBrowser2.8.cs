@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using LoadFamily;
@@ -15,9 +15,7 @@ using System.Threading;
 using System.ComponentModel;
 using Tallenex.Revit.SmartBrowser.Common;
 using System.Data;
-using Tallenex.Controls;
 using Tallenex.Mui;
-using Tallenex.Common.Utilities;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {

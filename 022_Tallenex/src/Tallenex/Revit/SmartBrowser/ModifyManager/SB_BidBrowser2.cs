@@ -6,10 +6,10 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
 using LoadFamily;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.UI;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.Modify2.Controllers;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
+using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {

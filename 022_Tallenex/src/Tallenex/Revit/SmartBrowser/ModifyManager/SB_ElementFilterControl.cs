@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {

@@ -10,7 +10,7 @@ using System.Web;
 using System.Windows.Forms;
 using Microsoft.VisualBasic.Devices;
 using Tallenex.Revit;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.SmartBrowser;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;

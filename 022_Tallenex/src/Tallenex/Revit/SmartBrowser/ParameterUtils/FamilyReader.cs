@@ -266,7 +266,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 							{
 								if (updateXml && families != null && families.OFamily != null && families.OFamily.Count > 0)
 								{
-									PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
+									Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
 									updateXml = false;
 									serialized = true;
 								}
@@ -313,7 +313,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 				{
 					try
 					{
-						PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
+						Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
 					}
 					catch (Exception exception)
 					{
@@ -333,7 +333,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 				}
 
 
-				System.Windows.Forms.MessageBox.Show(message2, PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName(),
+				System.Windows.Forms.MessageBox.Show(message2, Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(),
 					System.Windows.Forms.MessageBoxButtons.OK,
 					System.Windows.Forms.MessageBoxIcon.Information);
 				return true;
@@ -430,9 +430,9 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 								FamilyUtility.DeleteBackupFiles(notFoundFamily.oPath);
 							}
 
-							PelreLia.Revit.BID.ExtentionsLC.Utilities.InputOutputUtilities.DeleteFile
+							Tallenex.Revit.LE.Extentions.Utilities.InputOutputUtilities.DeleteFile
 								(notFoundFamily.oPathPng);
-							PelreLia.Revit.BID.ExtentionsLC.Utilities.InputOutputUtilities.DeleteFile
+							Tallenex.Revit.LE.Extentions.Utilities.InputOutputUtilities.DeleteFile
 								(notFoundFamily.oPathDWFX);
 
 							// Removes every entry sharing this path, so duplicates of a missing
@@ -454,7 +454,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 								families.XmlInformation.Version = Tallenex.Revit.SmartBrowser.Properties.Resources.XML_Version;
 							}
 
-							PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
+							Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
 
 							if (Tallenex.Gui.Forms.Progress.IsShown)
 							{
@@ -466,7 +466,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 								System.Windows.Forms.MessageBox.Show(string.Format(
 									Tallenex.Mui.Localization.GetString("messageRemovedElementsFromLibrary"),
 									removedCount.ToString(), count.ToString()),
-									PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName(),
+									Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(),
 									System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 							}
 
@@ -500,7 +500,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 								if (!pngFolders.Contains(folderPath))
 								{
 									if (!notWritable.Contains(folderPath) && 
-										!PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.CheckWritePermissionsInApplicationDataFolder(folderPath))
+										!Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.CheckWritePermissionsInApplicationDataFolder(folderPath))
 									{
 										notWritable.Add(folderPath);
 
@@ -597,7 +597,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 								{
 									if (updateSingleFamily && families != null && families.OFamily != null && families.OFamily.Count > 0)
 									{
-										PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
+										Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
 										updateSingleFamily = false;
 										serialized = true;
 									}
@@ -648,7 +648,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 								families.XmlInformation.Version = Tallenex.Revit.SmartBrowser.Properties.Resources.XML_Version;
 							}
 
-							PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
+							Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXmlWithPath(families, this._XML);
 						}
 					}
 
@@ -668,7 +668,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 									removedCount.ToString(), families.OFamily.Count.ToString());
 							}
 
-							System.Windows.Forms.MessageBox.Show(message, PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName(),
+							System.Windows.Forms.MessageBox.Show(message, Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(),
 								System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 						}
 					}

@@ -6,15 +6,14 @@ using System.Windows.Forms;
 using System.IO;
 using System.Xml.Serialization;
 using Tallenex.Gui.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Tallenex.Revit.SmartBrowser.LoggerUtilities;
 using Tallenex.Revit.SmartBrowser.ModifyManager;
-using Tallenex.Revit.SmartBrowser.ParameterManager;
 
 namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 {
@@ -167,7 +166,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                     viewElementId = views[0].Id;
                     if (parameterView == null)
                     {
-                        parameterView = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetElement(familyDoc, viewElementId) as View;
+                        parameterView = Tallenex.Revit.LE.Extentions.Common.ElementInfoCS.GetElement(familyDoc, viewElementId) as View;
                     }
                 }
                 SaveAsOptions op = new SaveAsOptions();

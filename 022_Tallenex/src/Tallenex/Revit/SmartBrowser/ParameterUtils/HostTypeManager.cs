@@ -1,7 +1,7 @@
 using Autodesk.Revit;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using static PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS;
+using static Tallenex.Revit.LE.Extentions.Common.ElementInfoCS;
 
 namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 {

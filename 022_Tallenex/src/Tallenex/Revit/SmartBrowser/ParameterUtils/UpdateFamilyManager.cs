@@ -6,8 +6,8 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using System.Linq;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
 
 namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 {
@@ -96,7 +96,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                 // The first count is files saved, the second files where both parameters were
                 // stamped. A file with no types is still re-saved and counted as saved, so 10
                 // files with 2 typeless gives 10 saved and 8 stamped.
-                System.Windows.Forms.MessageBox.Show(string.Format(Mui.Localization.GetString("messageResavedFiles"), updatedSuccesfuly.ToString(), createdParametersSuccesfuly.ToString(), updateFFmliesCount.ToString()), PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                System.Windows.Forms.MessageBox.Show(string.Format(Mui.Localization.GetString("messageResavedFiles"), updatedSuccesfuly.ToString(), createdParametersSuccesfuly.ToString(), updateFFmliesCount.ToString()), Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
                 if (deleteBuckupFiles)
                 {
 
@@ -117,7 +117,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                     {
                         Tallenex.Gui.Forms.Progress.Hide();
                     }
-                    System.Windows.Forms.MessageBox.Show(string.Format(Mui.Localization.GetString("messageDeletedFiles"), deletedFiles.ToString(), buckupFilesCount.ToString()), PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                    System.Windows.Forms.MessageBox.Show(string.Format(Mui.Localization.GetString("messageDeletedFiles"), deletedFiles.ToString(), buckupFilesCount.ToString()), Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
                 }
             }
             ViewLogFile();
@@ -131,7 +131,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
         {
             if (File.Exists(logFile))
             {
-                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(Mui.Localization.GetString("messageLogFile"), PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(Mui.Localization.GetString("messageLogFile"), Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.YesNo, System.Windows.Forms.MessageBoxIcon.Asterisk);
                 if (result == System.Windows.Forms.DialogResult.Yes)
                 {
                     if (File.Exists(logFile))
@@ -142,7 +142,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                     }
                     else
                     {
-                        System.Windows.Forms.MessageBox.Show(Mui.Localization.GetString("messageLogFileWasNotCreated"), PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                        System.Windows.Forms.MessageBox.Show(Mui.Localization.GetString("messageLogFileWasNotCreated"), Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
                     }
                     
                 }
@@ -209,7 +209,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                     idView3D = views[0].Id;
                     if (viewDefault == null)
                     {
-                        viewDefault = PelreLia.Revit.BID.ExtentionsLC.Common.ElementInfoCS.GetElement(document, idView3D) as View;
+                        viewDefault = Tallenex.Revit.LE.Extentions.Common.ElementInfoCS.GetElement(document, idView3D) as View;
                     }
                 }
 
@@ -377,7 +377,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                                 WriteToLogFile(mistake, rfaFilePathsDelete.ElementAt(i));
                                 // Each failed delete shows a modal error, then the loop continues
                                 // with the next file.
-                                System.Windows.Forms.MessageBox.Show(ex.Message, PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                                System.Windows.Forms.MessageBox.Show(ex.Message, Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                             }
                         }
                     }
@@ -421,7 +421,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                         FileInfo fileInfo1 = new FileInfo(filePath);
                         if (fileInfo.IsReadOnly)
                         {
-                            System.Windows.Forms.MessageBox.Show(string.Format(Mui.Localization.GetString("messageFileIsLocked"), filePath), PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
+                            System.Windows.Forms.MessageBox.Show(string.Format(Mui.Localization.GetString("messageFileIsLocked"), filePath), Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Exclamation);
                             return false;
                             
                         }

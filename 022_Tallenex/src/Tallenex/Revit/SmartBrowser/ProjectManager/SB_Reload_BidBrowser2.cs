@@ -9,8 +9,8 @@ using System.Windows.Forms;
 
 using Autodesk.Revit.UI;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Mui;
 
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
@@ -18,7 +18,7 @@ using Tallenex.Revit.SmartBrowser.ModifyManager;
 
 namespace Tallenex.Revit.SmartBrowser.ProjectManager
 {
-    public class SB_Reload_BidBrowser2 : PelreLia.Revit.BID.ExtentionsLC.Common.Controls.BidBrowserModify2
+    public class SB_Reload_BidBrowser2 : Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserModify2
     {
         private IContainer components;
         private List<ParameterInfo> _selectedParametersInfoList;

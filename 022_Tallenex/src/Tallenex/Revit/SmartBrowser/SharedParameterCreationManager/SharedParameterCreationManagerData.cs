@@ -1,6 +1,6 @@
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataReader;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.SmartBrowser;
 using Tallenex.Revit.SmartBrowser.Applications;
 using Tallenex.Revit.SmartBrowser.ModifyManager;

@@ -1,5 +1,5 @@
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
@@ -14,7 +14,7 @@ using Tallenex.Revit.SmartBrowser.Applications;
 
 namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
 {
-    public class SharedParameterCreationManagerForm : System.Windows.Forms.Form, PelreLia.Revit.BID.ExtentionsLC.Utilities.F1Help
+    public class SharedParameterCreationManagerForm : System.Windows.Forms.Form, Tallenex.Revit.LE.Extentions.Utilities.F1Help
     {
         /// <summary>
         /// Copy of the loaded rows, taken after the first file and after each added file.
@@ -22,7 +22,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
         private DataTable InitialDataTable = new DataTable();
 
         private IContainer components;
-        private PelreLia.Revit.BID.ExtentionsLC.Common.Controls.BidBrowser bidBrowser;
+        private Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowser bidBrowser;
         private ToolStripMenuItem menuItemFile;
         private ToolStripMenuItem menuItemOpen;
         private ToolStripMenuItem menuItemSave;
@@ -97,7 +97,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
             this.labelNumberOfElements = new Label();
             this.tableLayoutPanel2 = new TableLayoutPanel();
             this.buttonCreateSubcategories = new Button();
-            this.bidBrowser = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.BidBrowser();
+            this.bidBrowser = new Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowser();
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.checkBoxShowAllCategories = new System.Windows.Forms.CheckBox();
             this.tableLayoutPanelMain = new System.Windows.Forms.TableLayoutPanel();
@@ -469,7 +469,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
                         if (storageType == StorageType.Double)
                             isElementType = true;
 
-                    if (!PelreLia.Revit.BID.ExtentionsLC.Utilities.ParameterUtilities.ValidateValue(isElementType, storageType, externalDefinition.ParameterType, e.FormattedValue.ToString()))
+                    if (!Tallenex.Revit.LE.Extentions.Utilities.ParameterUtilities.ValidateValue(isElementType, storageType, externalDefinition.ParameterType, e.FormattedValue.ToString()))
                     {
                         e.Cancel = true;
                     }
@@ -488,7 +488,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
             {
                 try
                 {
-                    previouslyCreatedParameters = (SelectedRowsToRemember)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(typeof(SelectedRowsToRemember), "CreatedSharedParametersFile.xml");
+                    previouslyCreatedParameters = (SelectedRowsToRemember)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(typeof(SelectedRowsToRemember), "CreatedSharedParametersFile.xml");
                 }
                 catch
                 {
@@ -499,7 +499,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
 
         private void FillParameterGroupNamesDictionary()
         {
-            _parameterGroupNames = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader.UnitTypeEnumerator.StandartGroupeNames();
+            _parameterGroupNames = Tallenex.Revit.LE.Extentions.Common.Controls.DataReader.UnitTypeEnumerator.StandartGroupeNames();
         }
 
         /// <summary>
@@ -584,7 +584,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
             {
                 // A settings file that is missing or unreadable leaves saveSettings null and the
                 // folder list empty, so nothing is opened automatically.
-                saveSettings = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(saveSettings.GetType(), "SharedParametersLocationsConfigurationFile.xml", Properties.Resources.ApplicationData_Product, Properties.Resources.ApplicationData_SubProduct);
+                saveSettings = (Tallenex.Revit.SmartBrowser.Forms.DataLoadConfigurationFields)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(saveSettings.GetType(), "SharedParametersLocationsConfigurationFile.xml", Properties.Resources.ApplicationData_Product, Properties.Resources.ApplicationData_SubProduct);
             }
             catch
             {
@@ -815,15 +815,15 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
         {
             try
             {
-                if (File.Exists(PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.GetFilePath(_XmlSelectedParametersFile)))
+                if (File.Exists(Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.GetFilePath(_XmlSelectedParametersFile)))
                 {
-                    return (List<ParameterInfo>)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(typeof(List<ParameterInfo>), _XmlSelectedParametersFile);
+                    return (List<ParameterInfo>)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(typeof(List<ParameterInfo>), _XmlSelectedParametersFile);
                 }
                 else
                     if (_defaultParameters != null && _defaultParameters.Count > 0)
                     {
                         SaveSelectedParameters(_defaultParameters);
-                        var selectedParameters = (List<ParameterInfo>)PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.DeserializeXml(typeof(List<ParameterInfo>), _XmlSelectedParametersFile);
+                        var selectedParameters = (List<ParameterInfo>)Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.DeserializeXml(typeof(List<ParameterInfo>), _XmlSelectedParametersFile);
                         this.selectedParameters = new List<string>(selectedParameters.Select(x => x.Name));
                         return selectedParameters;
                     }
@@ -839,7 +839,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
         {
             try
             {
-                PelreLia.Revit.BID.ExtentionsLC.Utilities.ApplicationData.SerializeXml((Object)selectedParameters, _XmlSelectedParametersFile);
+                Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXml((Object)selectedParameters, _XmlSelectedParametersFile);
             }
             catch (Exception ex)
             {
@@ -1287,7 +1287,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
                                         if(!sharedParameters[dataRow[SharedCreationManagerConstants.column_FilePath].ToString()][definition.OwnerGroup.Name].ContainsKey(definition.Name))
                                         {
                                             BuiltInParameterGroup paramGroup = BuiltInParameterGroup.INVALID;
-                                            var tempParamGroup = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader.UnitTypeEnumerator.GetParameterGroup(dataRow[SharedCreationManagerConstants.column_ParameterGroup].ToString());
+                                            var tempParamGroup = Tallenex.Revit.LE.Extentions.Common.Controls.DataReader.UnitTypeEnumerator.GetParameterGroup(dataRow[SharedCreationManagerConstants.column_ParameterGroup].ToString());
                                             if (tempParamGroup != null)
                                             {
                                                 paramGroup = (BuiltInParameterGroup)tempParamGroup;
@@ -1342,7 +1342,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
                 {
                     // The result depends only on the summary box. OK gives true and Cancel gives
                     // false, whatever was created.
-                    if (MessageBox.Show(msg, PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.GetComponentName(), MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
+                    if (MessageBox.Show(msg, Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.GetComponentName(), MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
                         return true;
                     else
                         return false;
@@ -1433,7 +1433,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
                                                 defParamTypeLabel.Equals(dataRow[SharedCreationManagerConstants.column_ParameterType].ToString().ToLower())
                                                 )
                                             {
-                                                var paramGroup = PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader.UnitTypeEnumerator.GetParameterGroup(dataRow[SharedCreationManagerConstants.column_ParameterGroup].ToString());
+                                                var paramGroup = Tallenex.Revit.LE.Extentions.Common.Controls.DataReader.UnitTypeEnumerator.GetParameterGroup(dataRow[SharedCreationManagerConstants.column_ParameterGroup].ToString());
                                                 // An unknown group text falls back to INVALID. The
                                                 // instance flag comes straight from the row, and a
                                                 // DBNull value there makes the cast throw, which
@@ -1673,7 +1673,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
 
         public void OpenHelp(object sender, HelpEventArgs hlpevent)
         {
-            PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain.ShowHelp();
+            Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain.ShowHelp();
         }
 
         private void checkBoxShowAllCategories_CheckedChanged(object sender, EventArgs e)

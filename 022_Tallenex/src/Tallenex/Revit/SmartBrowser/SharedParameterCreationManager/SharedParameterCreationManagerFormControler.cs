@@ -12,18 +12,11 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.DB.Structure;
 
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Debugging;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Exceptions;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Parameters;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Shared;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Utils;
-using PelreLia.Revit.BID.ExtentionsLC.Common.XMLData;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.AssemblyChecker;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
+using Tallenex.Revit.LE.Extentions.Common.Forms;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 
 namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
@@ -35,8 +28,8 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
         /// returns the saved selection, or a default one that is then saved. The outer catch
         /// swallows everything, so on failure either output can come back null.
         /// </summary>
-        public override void GetFilter(out PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.ElementFilter filter,
-                                          out PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.ElementFilterSelected filterSelected)
+        public override void GetFilter(out Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter filter,
+                                          out Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilterSelected filterSelected)
         {
             // Out parameters must be assigned on every path, including the swallowed exception, so
             // both start as null.
@@ -44,37 +37,37 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
             filterSelected = null;
             try
             {
-                PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.ElementFilter elementFilter = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.ElementFilter();
-                elementFilter.Fields = new List<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.Field>();
-                elementFilter.Groups = new List<PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.Group>();
+                Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter elementFilter = new Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter();
+                elementFilter.Fields = new List<Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Field>();
+                elementFilter.Groups = new List<Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Group>();
                 // This file name ties the saved column selection to this list only.
                 elementFilter.SerializationName = "_SharedParameterCreationConfigurationData.xml";
 
                 #region manage filter fields
 
-                PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.Field field = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.Field();
+                Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Field field = new Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Field();
                 // Name and mlCode use the same key. The default selection below refers to fields
                 // by these same strings.
                 field.Name = "globalCaptionFileName";
                 field.mlCode = "globalCaptionFileName";
                 elementFilter.Fields.Add(field);
 
-                field = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.Field();
+                field = new Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Field();
                 field.Name = "globalCaptionGroup";
                 field.mlCode = "globalCaptionGroup";
                 elementFilter.Fields.Add(field);
 
-                field = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.Field();
+                field = new Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Field();
                 field.Name = "globalCaptionParameterName";
                 field.mlCode = "globalCaptionParameterName";
                 elementFilter.Fields.Add(field);
 
-                field = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.Field();
+                field = new Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Field();
                 field.Name = "globalCaptionParameterType";
                 field.mlCode = "globalCaptionParameterType";
                 elementFilter.Fields.Add(field);
 
-                field = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.Field();
+                field = new Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Field();
                 field.Name = "globalCaptionParameterGroup";
                 field.mlCode = "globalCaptionParameterGroup";
                 elementFilter.Fields.Add(field);
@@ -98,7 +91,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
                 // next call loads it instead of rebuilding it.
                 if (filterSelected == null)
                 {
-                    filterSelected = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations.ElementFilterSelected();
+                    filterSelected = new Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilterSelected();
 
                     filterSelected.Fields = new List<string>();
                     filterSelected.Groups = new List<string>();

@@ -1,7 +1,5 @@
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using Tallenex.Revit.SmartBrowser.DataBase;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Utils;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Microsoft.VisualBasic;
 
 namespace Tallenex.Revit.SmartBrowser.SubCategoryManager

@@ -5,11 +5,8 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.GISSOFT.EntityExtentions;
-using PelreLia.Revit.BID.ExtentionsLC.Revit8.Parameters;
-using PelreLia.Revit.BID.ExtentionsLC.Revit8.Schema;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 

@@ -31,7 +31,7 @@ namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
             this.labelNumberOfElements = new System.Windows.Forms.Label();
             this.tableLayoutPanel2 = new System.Windows.Forms.TableLayoutPanel();
             this.buttonCreateSubcategories = new System.Windows.Forms.Button();
-            this.bidBrowser = new PelreLia.Revit.BID.ExtentionsLC.Common.Controls.BidBrowser();
+            this.bidBrowser = new Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowser();
             this.splitContainer1 = new System.Windows.Forms.SplitContainer();
             this.checkBoxShowAllCategories = new System.Windows.Forms.CheckBox();
             this.tableLayoutPanelMain = new System.Windows.Forms.TableLayoutPanel();
@@ -268,7 +268,7 @@ namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
 
         #endregion
 
-        private PelreLia.Revit.BID.ExtentionsLC.Common.Controls.BidBrowser bidBrowser;
+        private Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowser bidBrowser;
         private System.Windows.Forms.ToolStripMenuItem menuItemFile;
         private System.Windows.Forms.ToolStripMenuItem menuItemOpen;
         private System.Windows.Forms.ToolStripMenuItem menuItemSave;

@@ -6,15 +6,15 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Tallenex.Revit.SmartBrowser.Properties;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using Tallenex.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Common;
 
 
 namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
@@ -24,7 +24,7 @@ namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
     /// The user will select the input file with subcategories.
     /// </summary>
 
-    public partial class SubCategoryDataForm : System.Windows.Forms.Form, PelreLia.Revit.BID.ExtentionsLC.Utilities.F1Help
+    public partial class SubCategoryDataForm : System.Windows.Forms.Form, Tallenex.Revit.LE.Extentions.Utilities.F1Help
     {
         /// <summary> This contains the source data, read from file. </summary>
         private DataTable InitialDataTable = new DataTable();

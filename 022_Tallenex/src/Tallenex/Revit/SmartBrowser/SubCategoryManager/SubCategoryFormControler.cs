@@ -1,7 +1,6 @@
 using System.Collections.Generic;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
-using PelreLia.Revit.BID.ExtentionsLC.Common.FilterManager;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 
 namespace Tallenex.Revit.SmartBrowser.SubCategoryManager

@@ -1,10 +1,10 @@
+using Tallenex.Revit.SmartBrowser.EvbeVikManager;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using Tallenex.Revit.SmartBrowser.Properties;
-using Tallenex.Revit.SmartBrowser.EvbeVikManager;
 using Tallenex.Mui;
 
 namespace Tallenex.Revit.SmartBrowser.Tool4RevitManager {

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml.Serialization;
 
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.SmartBrowser.LoggerUtilities;
-using LoadFamily.Utilities;
 using Tallenex.Revit.SmartBrowser.Properties;
 
 namespace Tallenex.Revit.SmartBrowser.XMLDataClases

@@ -1,0 +1,56 @@
+using System.Collections.Generic;
+using System.Linq;
+using LoadFamily;
+using LoadFamily.XMLDataClases;
+using Xunit;
+
+namespace Tallenex.SmartBrowser.Tests
+{
+    /// <summary>
+    /// The catalogue's search (SearchManager) over families as the library XML holds them, with
+    /// the texts the browser's search boxes offer.
+    /// </summary>
+    public class SearchTests
+    {
+        private static List<oFamily> Library() => new List<oFamily>
+        {
+            Family("Single Door", Type("900 x 2100", ("Width", "0.9", true)), Type("1000 x 2100", ("Width", "1.0", true))),
+            Family("Desk", Type("Office", ("Material", "Oak", false)))
+        };
+
+        private static oFamily Family(string name, params oType[] types) => new oFamily { oFamilyName = name, Types = types.ToList() };
+
+        private static oType Type(string name, params (string name, string value, bool isDouble)[] parameters) => new oType
+        {
+            TypeName = name,
+            Parameters = parameters.Select(p => new ParameterData(p.name, p.value, false, p.isDouble)).ToList()
+        };
+
+        private static List<oFamily> Search(string type, string condition, string text, string conditionAnd = "", string textAnd = "") =>
+            new SearchManager(Library(), new SearchRequestManager { SearchType = type, SearchCondition = condition, SearchText = text, SearchConditionAnd = conditionAnd, SearchTextAnd = textAnd }).Search();
+
+        [Fact]
+        public void ByFamilyNameInAnyCaseAndNothingFoundIsNull()
+        {
+            Assert.Equal(new[] { "Single Door" }, Search("family name", "contains", "DOOR").Select(f => f.oFamilyName));
+            Assert.Equal(new[] { "Desk" }, Search("Family Name", "does not begin with", "single").Select(f => f.oFamilyName));
+            Assert.Null(Search("Family Name", "equals", "Window"));
+        }
+
+        [Fact]
+        public void ByTypeKeepsOnlyTheMatchingTypes()
+        {
+            oFamily door = Search("Family Type", "begins with", "1000").Single();
+            Assert.Equal(new[] { "1000 x 2100" }, door.Types.Select(t => t.TypeName));
+        }
+
+        [Fact]
+        public void ByParameterNameAndValueComparesNumbersAsNumbers()
+        {
+            Assert.Equal(new[] { "Single Door", "Desk" }, Search("Parameter Name", "ends with", "h").Concat(Search("Parameter Name", "equals", "Material")).Select(f => f.oFamilyName));
+            oFamily door = Search("Parameter Name", "equals", "Width", "is greater than", "0,95").Single();
+            Assert.Equal(new[] { "1000 x 2100" }, door.Types.Select(t => t.TypeName));
+            Assert.Null(Search("Parameter Name", "equals", "Material", "is greater than", "1"));
+        }
+    }
+}
