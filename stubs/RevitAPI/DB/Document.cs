@@ -44,14 +44,14 @@ namespace Autodesk.Revit.DB
         /// <summary>The view on screen, made on first request.</summary>
         public View ActiveView => activeView ?? (activeView = new View(this, "3D View"));
 
-        private readonly Units units = new Units();
+        private readonly Units units = new ProjectUnit();
         public Units GetUnits() => units;
 
         /// <summary>Whether a transaction is open on it.</summary>
         public bool IsModifiable => undo != null;
 
         /// <summary>Older API: the document's units.</summary>
-        public Units ProjectUnit => units;
+        public ProjectUnit ProjectUnit => (ProjectUnit)units;
 
         /// <summary>The first room whose box holds the point.</summary>
         public Architecture.Room GetRoomAtPoint(XYZ point) => Elements.OfType<Architecture.Room>().FirstOrDefault(r => r.get_BoundingBox(null)?.Contains(point) == true);

@@ -42,8 +42,8 @@ namespace Autodesk.Revit.DB
         }
 
         public void Set(FamilyParameter familyParameter, double value) => CurrentType.values[familyParameter] = value;
-        public void Set(FamilyParameter familyParameter, int value) => CurrentType.values[familyParameter] = value;
-        public void Set(FamilyParameter familyParameter, string value) => CurrentType.values[familyParameter] = value;
+        public void Set(FamilyParameter familyParameter, int value) { CurrentType.values[familyParameter] = value; familyParameter.StorageType = StorageType.Integer; }
+        public void Set(FamilyParameter familyParameter, string value) { CurrentType.values[familyParameter] = value; familyParameter.StorageType = StorageType.String; }
         public void SetFormula(FamilyParameter familyParameter, string formula) => familyParameter.Formula = formula;
     }
 }

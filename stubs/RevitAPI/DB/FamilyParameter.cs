@@ -17,6 +17,8 @@ namespace Autodesk.Revit.DB
         public bool IsInstance { get; }
         public string Formula { get; internal set; }
         public bool IsDeterminedByFormula => !string.IsNullOrEmpty(Formula);
+        /// <summary>How its values are kept: as the last value set keeps them (numbers until one is set).</summary>
+        public StorageType StorageType { get; internal set; } = StorageType.Double;
 
         /// <summary>The unit the family document shows the parameter's spec in.</summary>
         public ForgeTypeId GetUnitTypeId() => document.GetUnits().GetFormatOptions(Definition.GetDataType()).GetUnitTypeId();
