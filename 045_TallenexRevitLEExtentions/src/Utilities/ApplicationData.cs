@@ -9,7 +9,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
     /// sub-product folders that ConfigAppDomain.InitAppDomain sets, and reading and writing them as
     /// XML. (023's ApplicationData has the same members but reads its own product keys.)
     /// </summary>
-    public class ApplicationData
+    public partial class ApplicationData
     {
         /// <summary>
         /// The file's path in the product's sub-product folder, which is created; an existing file
@@ -85,7 +85,14 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         public enum FileExistsAction
         {
             None,
-            Delete
+            Delete,
+            // 022's (see ApplicationData.Folders.cs):
+            NoActionIfFileExists,
+            Overwrite,
+            overwrite,
+            Rename,
+            AutoGenerateName,
+            ThrowException
         }
 
         /// <summary>
@@ -94,6 +101,8 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         /// </summary>
         public static string GetFileName(string FileName, FileExistsAction fileExistsAction)
         {
+            if (fileExistsAction > FileExistsAction.Delete)
+                return ApplyFileExistsAction(GetFileName(FileName, false), fileExistsAction);
             return GetFileName(FileName, fileExistsAction == FileExistsAction.Delete);
         }
 
