@@ -20,8 +20,17 @@ namespace Autodesk.Revit.UI
             set { activeUIDocument = value; value.Application = this; }
         }
 
+        /// <summary>Opens the file and makes it the document on screen.</summary>
+        public UIDocument OpenAndActivateDocument(string fileName)
+        {
+            ActiveUIDocument = new UIDocument(Application.OpenDocumentFile(fileName));
+            return ActiveUIDocument;
+        }
+
         public event EventHandler<IdlingEventArgs> Idling;
         public event EventHandler<DialogBoxShowingEventArgs> DialogBoxShowing;
+        /// <summary>No view is switched here: never raised.</summary>
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
 
         /// <summary>Stand-in only: the host raises Idling when it waits between commands.</summary>
         public void RaiseIdling() => Idling?.Invoke(this, new IdlingEventArgs());

@@ -9,7 +9,8 @@ namespace Tallenex.Revit.LE.Extentions.Common
         // Simple -you can't select spaces from revit model
         // Power- usual type of our addin
         // Free (simple similar)
-        public enum InstallationType { Simple, Power, Free}
+        // Paid (022: the bought package)
+        public enum InstallationType { Simple, Power, Free, Paid}
 
         /// <summary>
         /// Both sides are lower-cased, so "POWER" or "Power" gives Power and "free" gives Free.
@@ -30,6 +31,10 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 else if(licenseTypeString == Enum.GetName(typeof(InstallationType), InstallationType.Free).ToLower())
                 {
                     retInstallationType = InstallationType.Free;
+                }
+                else if (licenseTypeString == Enum.GetName(typeof(InstallationType), InstallationType.Paid).ToLower())
+                {
+                    retInstallationType = InstallationType.Paid;
                 }
             }
             catch

@@ -11,7 +11,13 @@ namespace Tallenex.Revit.LE.NetworkLicense.Classes
         {
             Undefined,
             Single,
-            Network
+            Network,
+            // 022's names: a licence of one machine, seats shared over the network, added seats,
+            // and none given.
+            CommercialOrdinary,
+            CommercialShared,
+            AddSeats,
+            NotDefined
         }
 
         /// <summary>

@@ -12,6 +12,19 @@ namespace Autodesk.Revit.ApplicationServices
         public LanguageType Language { get; } = LanguageType.English_USA;
         public Creation.Application Create { get; } = new Creation.Application();
         public DB.DocumentSet Documents { get; } = new DB.DocumentSet();
+
+        /// <summary>Documents are neither closed nor saved by the stand-in host: never raised.</summary>
+        public event EventHandler<DB.Events.DocumentClosingEventArgs> DocumentClosing;
+        public event EventHandler<DB.Events.DocumentClosedEventArgs> DocumentClosed;
+        public event EventHandler<DB.Events.DocumentSavedAsEventArgs> DocumentSavedAs;
+
+        /// <summary>Opens the file (which must exist) as an empty document of its path: its content is the host's.</summary>
+        public DB.Document OpenDocumentFile(string filename)
+        {
+            if (!System.IO.File.Exists(filename))
+                throw new System.IO.FileNotFoundException("No such file.", filename);
+            return new DB.Document(this, filename);
+        }
         public ProductType Product => ProductType.Unknown;
 
         /// <summary>The shared-parameter file in use; opening it reads it (null when it does not exist).</summary>

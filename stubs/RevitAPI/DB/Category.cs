@@ -21,6 +21,12 @@ namespace Autodesk.Revit.DB
         public ElementId Id { get; }
         public string Name { get; }
 
+        /// <summary>The material and line weights the category draws with.</summary>
+        public Material Material { get; set; }
+        private readonly System.Collections.Generic.Dictionary<GraphicsStyleType, int> lineWeights = new System.Collections.Generic.Dictionary<GraphicsStyleType, int>();
+        public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => lineWeights[graphicsStyleType] = lineWeight;
+        public int? GetLineWeight(GraphicsStyleType graphicsStyleType) => lineWeights.TryGetValue(graphicsStyleType, out int w) ? w : (int?)null;
+
         /// <summary>The document's category, made on first request.</summary>
         /// <summary>Older API: whether the category shows in the view.</summary>
         public bool get_Visible(View view) => view.getVisibility(this);

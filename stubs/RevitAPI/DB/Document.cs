@@ -131,6 +131,44 @@ namespace Autodesk.Revit.DB
         /// nothing to do.</summary>
         public void AutoJoinElements() { }
 
+        private Family ownerFamily;
+
+        /// <summary>The family a family document defines (named after the file; a generic model here).</summary>
+        public Family OwnerFamily => IsFamilyDocument ? ownerFamily ?? (ownerFamily = new Family(this, Title, BuiltInCategory.OST_GenericModel)) : null;
+
+        public event EventHandler<Events.DocumentSavingEventArgs> DocumentSaving;
+        public event EventHandler<Events.DocumentSavedAsEventArgs> DocumentSavedAs;
+
+        /// <summary>Writing the file is the host's work: here only its events are raised.</summary>
+        public void SaveAs(string filepath, SaveAsOptions options)
+        {
+            DocumentSaving?.Invoke(this, new Events.DocumentSavingEventArgs(this));
+            DocumentSavedAs?.Invoke(this, new Events.DocumentSavedAsEventArgs(this));
+        }
+
+        /// <summary>
+        /// Stand-in only: loads a type of a family file (which must exist) as a family named after
+        /// the file and a type of the name; false when the file is missing or the type is loaded.
+        /// </summary>
+        public bool LoadFamilySymbol(string filename, string symbolName, out FamilySymbol symbol)
+        {
+            symbol = null;
+            if (!File.Exists(filename))
+                return false;
+            string familyName = Path.GetFileNameWithoutExtension(filename);
+            Family family = elements.OfType<Family>().FirstOrDefault(f => f.Name == familyName) ?? new Family(this, familyName, BuiltInCategory.OST_GenericModel);
+            if (elements.OfType<FamilySymbol>().Any(s => s.Family == family && s.Name == symbolName))
+                return false;
+            symbol = new FamilySymbol(family, symbolName);
+            return true;
+        }
+
+        public bool LoadFamilySymbol(string filename, string symbolName) => LoadFamilySymbol(filename, symbolName, out FamilySymbol symbol);
+
+        /// <summary>Exporting is rendering, the host's work: nothing is written here.</summary>
+        public bool Export(string folder, string name, ViewSet views, DWFXExportOptions options) => false;
+        public void ExportImage(ImageExportOptions options) { }
+
         internal ElementId Add(Element element)
         {
             elements.Add(element);

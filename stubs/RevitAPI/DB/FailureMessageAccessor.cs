@@ -7,5 +7,6 @@ namespace Autodesk.Revit.DB
 
         public FailureSeverity GetSeverity() => FailureSeverity.Warning;
         public string GetDescriptionText() => "";
+        public FailureDefinitionId GetFailureDefinitionId() => new FailureDefinitionId(System.Guid.Empty);
     }
 }

@@ -12,5 +12,8 @@ namespace Autodesk.Revit.DB
         public void DeleteWarning(FailureMessageAccessor failure) { }
         public void DeleteAllWarnings() { }
         public void ResolveFailure(FailureMessageAccessor failure) { }
+        /// <summary>No failure is resolved here, so none has been tried.</summary>
+        public IList<FailureResolutionType> GetAttemptedResolutionTypes(FailureMessageAccessor failure) => new List<FailureResolutionType>();
+        public string GetTransactionName() => "";
     }
 }

@@ -15,7 +15,7 @@ namespace Autodesk.Revit.DB
         internal FamilyManager(Document document) { this.document = document; }
 
         public IList<FamilyParameter> Parameters => parameters.ToList();
-        public IList<FamilyType> Types => types.ToList();
+        public FamilyTypeSet Types => new FamilyTypeSet(types);
         public FamilyType CurrentType { get; set; }
 
         /// <summary>A new type of the name, made current; names must be unique.</summary>
@@ -40,6 +40,19 @@ namespace Autodesk.Revit.DB
             parameters.Add(parameter);
             return parameter;
         }
+
+        /// <summary>Older API: by group and parameter type (text parameters keep text).</summary>
+        public FamilyParameter AddParameter(string parameterName, BuiltInParameterGroup parameterGroup, ParameterType parameterType, bool isInstance)
+        {
+            FamilyParameter parameter = AddParameter(parameterName, new ForgeTypeId(parameterGroup.ToString()), new ForgeTypeId(parameterType.ToString()), isInstance);
+            if (parameterType == ParameterType.Text)
+                parameter.StorageType = StorageType.String;
+            return parameter;
+        }
+
+        /// <summary>Older API: a shared parameter of the definition.</summary>
+        public FamilyParameter AddParameter(ExternalDefinition familyDefinition, BuiltInParameterGroup parameterGroup, bool isInstance)
+            => AddParameter(familyDefinition.Name, parameterGroup, familyDefinition.ParameterType, isInstance);
 
         public void Set(FamilyParameter familyParameter, double value) => CurrentType.values[familyParameter] = value;
         public void Set(FamilyParameter familyParameter, int value) { CurrentType.values[familyParameter] = value; familyParameter.StorageType = StorageType.Integer; }

@@ -13,6 +13,10 @@ namespace Autodesk.Revit.DB
         /// <summary>Older API: a parameter group is shown by its name here.</summary>
         public static string GetLabelFor(BuiltInParameterGroup parameterGroup) => parameterGroup.ToString();
 
+        /// <summary>Older API: the names of parameter types and display units.</summary>
+        public static string GetLabelFor(ParameterType parameterType) => parameterType.ToString();
+        public static string GetLabelFor(DisplayUnitType displayUnitType) => displayUnitType.ToString();
+
         /// <summary>Parameters here have no group, which the host shows as "Other".</summary>
         public static string GetLabelForGroup(ForgeTypeId groupTypeId) => string.IsNullOrEmpty(groupTypeId.TypeId) ? "Other" : groupTypeId.TypeId;
     }

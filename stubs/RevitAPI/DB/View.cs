@@ -7,6 +7,9 @@ namespace Autodesk.Revit.DB
     /// hide and isolate modes only switch on and off, since nothing is drawn here.</summary>
     public class View : Element
     {
+        /// <summary>Printing is the host's: every view counts as printable here.</summary>
+        public bool CanBePrinted => true;
+
         internal readonly HashSet<ElementId> hidden = new HashSet<ElementId>();
         private bool temporaryHideIsolate;
 

@@ -20,6 +20,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         public bool IsShared;
         public System.Guid SharedGUID;
         public DisplayUnitType DisplayUnitType = DisplayUnitType.DUT_UNDEFINED;
+        // 022's: the parameter's type and whether it can be changed.
+        public ParameterType ParameterType = ParameterType.Invalid;
+        public bool IsReadOnly;
 
         public ParameterInfo()
         {
@@ -36,6 +39,17 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         /// The shared parameter's GUID as text (the key of its column); null when not shared.
         /// </summary>
         public string Guid;
+
+        /// <summary>
+        /// A column of a table (022's grids): instance or type, its group and caption code.
+        /// </summary>
+        public ParameterInfo(string name, bool instance, string group, string mlCode)
+        {
+            Name = name;
+            Instance = instance;
+            Group = group;
+            this.mlCode = mlCode;
+        }
 
         public ParameterInfo(string name, StorageType storageType) : this(name, storageType, null)
         {

@@ -17,6 +17,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         public DataGridView dgAvailable;
         public Button buttonOK;
         public Button buttonCancel;
+        /// <summary>Shows only the parameters all the elements have.</summary>
+        public CheckBox CheckBoxCommonParameters;
 
         public List<ParameterInfo> SelectedParameters = new List<ParameterInfo>();
 
@@ -55,7 +57,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             StartPosition = FormStartPosition.CenterParent;
             AcceptButton = buttonOK;
             CancelButton = buttonCancel;
-            Controls.AddRange(new Control[] { dgAvailable, buttonOK, buttonCancel });
+            CheckBoxCommonParameters = new CheckBox { Name = "CheckBoxCommonParameters", Text = Localization.GetString("checkBoxCommonParameters"), Location = new Point(12, 322), AutoSize = true };
+            CheckBoxCommonParameters.CheckedChanged += (s, e) => table.DefaultView.RowFilter = CheckBoxCommonParameters.Checked ? "Common = true" : "";
+            Controls.AddRange(new Control[] { dgAvailable, buttonOK, buttonCancel, CheckBoxCommonParameters });
         }
     }
 }

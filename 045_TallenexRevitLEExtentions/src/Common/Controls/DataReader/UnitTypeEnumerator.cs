@@ -37,6 +37,17 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.DataReader
             return group == null ? 0 : (int)group;
         }
 
+        /// <summary>The unit type a parameter type is measured in (022); UT_Undefined when none.</summary>
+        public static UnitType GetUnitType(ParameterType parameterType)
+        {
+            switch (parameterType)
+            {
+                case ParameterType.Length: return UnitType.UT_Length;
+                case ParameterType.Number: return UnitType.UT_Number;
+                default: return UnitType.UT_Undefined;
+            }
+        }
+
         private static object Parse<T>(string name, string prefix) where T : struct
         {
             if (string.IsNullOrWhiteSpace(name))

@@ -434,7 +434,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
 				if (System.IO.File.Exists(fullPath))
 				{
 
-					Utilities.ShowText(Localization.GetString("messageConfiguration001", configurationName));
+					Tallenex.Revit.LE.Extentions.Utilities.Utilities.ShowText(Localization.GetString("messageConfiguration001", configurationName));
 					return;
 				}
 
@@ -495,7 +495,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
 				if (System.IO.File.Exists(fullPath))
 				{
 
-					Utilities.ShowText(Localization.GetString("messageConfiguration001", configurationName));
+					Tallenex.Revit.LE.Extentions.Utilities.Utilities.ShowText(Localization.GetString("messageConfiguration001", configurationName));
 					return;
 				}
 

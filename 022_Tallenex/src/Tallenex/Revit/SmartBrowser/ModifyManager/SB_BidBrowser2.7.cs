@@ -152,7 +152,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                     }
                                     catch
                                     {
-                                        pData.DisplayUnitTypeParameter = DisplayUnitType.UT_Undefined;
+                                        pData.DisplayUnitTypeParameter = DisplayUnitType.DUT_UNDEFINED;
 
                                     }
 
@@ -167,7 +167,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                         pData.ParameterValue =
                                             rowS[SharedCreationManagerConstants.column_ParameterValue].ToString();
 
-                                        if (pData.DisplayUnitTypeParameter != DisplayUnitType.UT_Undefined)
+                                        if (pData.DisplayUnitTypeParameter != DisplayUnitType.DUT_UNDEFINED)
                                         {
 
                                             double pApiValue = 0;
@@ -409,7 +409,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                                         }
                                                         catch
                                                         {
-                                                            pData.DisplayUnitTypeParameter = DisplayUnitType.UT_Undefined;
+                                                            pData.DisplayUnitTypeParameter = DisplayUnitType.DUT_UNDEFINED;
 
                                                         }
 
@@ -419,7 +419,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                                                 rowS[SharedCreationManagerConstants.column_ParameterValue].ToString();
 
 
-                                                            if (pData.DisplayUnitTypeParameter != DisplayUnitType.UT_Undefined)
+                                                            if (pData.DisplayUnitTypeParameter != DisplayUnitType.DUT_UNDEFINED)
                                                             {
 
                                                                 double pApiValue = 0;
