@@ -82,6 +82,26 @@ namespace LoadFamily
         }
 
         /// <summary>
+        /// A parameter as the family grid lists it: its storage, unit, type, group and built-in id,
+        /// the grid's group name, and whether it is an instance, shared or read-only parameter.
+        /// </summary>
+        public ParameterData(string ParameterName, Autodesk.Revit.DB.StorageType storageType, Autodesk.Revit.DB.DisplayUnitType displayUnitType,
+            Autodesk.Revit.DB.ParameterType parameterType, Autodesk.Revit.DB.BuiltInParameterGroup parameterGroup, Autodesk.Revit.DB.BuiltInParameter builtInParameter,
+            string group, bool isInstance, bool isShared, bool isReadOnly)
+        {
+            this.ParameterName = ParameterName;
+            this.BuiltInStorageType = storageType;
+            this.DisplayUnitTypeParameter = displayUnitType;
+            this.BuiltInParameterType = parameterType;
+            this.BuiltInParamGroup = parameterGroup;
+            this.BuiltInParam = builtInParameter;
+            this.ParameterGroup = group;
+            this.ParameterIsInstance = isInstance;
+            this.isShared = isShared;
+            this.isReadOnly = isReadOnly;
+        }
+
+        /// <summary>
         /// XmlSerializer needs this parameterless constructor to rebuild instances when it reads
         /// the XML.
         /// </summary>

@@ -11,6 +11,7 @@ namespace Autodesk.Revit.Creation
         public CurveArray NewCurveArray() => new CurveArray();
         public Options NewGeometryOptions() => new Options();
         public Line NewLineBound(XYZ start, XYZ end) => Line.CreateBound(start, end);
+        public Line NewLine(XYZ start, XYZ end, bool bound) => bound ? Line.CreateBound(start, end) : Line.CreateUnbound(start, end - start);
         public Line NewLineUnbound(XYZ origin, XYZ direction) => Line.CreateUnbound(origin, direction);
         public Plane NewPlane(XYZ xVec, XYZ yVec, XYZ origin) => Plane.CreateByOriginAndBasis(origin, xVec, yVec);
         public Plane NewPlane(XYZ normal, XYZ origin) => Plane.CreateByNormalAndOrigin(normal, origin);

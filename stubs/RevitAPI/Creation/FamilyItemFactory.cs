@@ -10,6 +10,10 @@ namespace Autodesk.Revit.Creation
 
         internal FamilyItemFactory(DB.Document document) { this.document = document; }
 
+        /// <summary>The same as the document's factory makes.</summary>
+        public DB.SketchPlane NewSketchPlane(DB.Plane plane) => document.Create.NewSketchPlane(plane);
+        public DB.ModelCurve NewModelCurve(DB.Curve curve, DB.SketchPlane sketchPlane) => document.Create.NewModelCurve(curve, sketchPlane);
+
         /// <summary>An instance for each item, of its type at its point.</summary>
         public ICollection<ElementId> NewFamilyInstances2(List<FamilyInstanceCreationData> dataList)
         {

@@ -116,6 +116,8 @@ namespace Autodesk.Revit.DB
             return false;
         }
 
+        public bool LoadFamily(string filename, IFamilyLoadOptions familyLoadOptions, out Family family) => LoadFamily(filename, out family);
+
         /// <summary>Older API: the title block types of the document.</summary>
         public FamilySymbolSet TitleBlocks => new FamilySymbolSet(elements.OfType<FamilySymbol>().Where(s => s.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_TitleBlocks));
 

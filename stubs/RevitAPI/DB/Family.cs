@@ -19,6 +19,9 @@ namespace Autodesk.Revit.DB
 
         internal BuiltInCategory FamilyCategoryId { get; }
 
+        /// <summary>Whether the family can be opened for editing: every loaded family can here.</summary>
+        public bool IsEditable => true;
+
         /// <summary>The family's category (of the family's own document).</summary>
         public Category FamilyCategory => FamilyCategoryId == BuiltInCategory.INVALID ? null : Category.GetCategory(Document, FamilyCategoryId);
 

@@ -6,8 +6,9 @@ namespace Autodesk.Revit.DB
     public enum ImageResolution { DPI_72, DPI_150, DPI_300, DPI_600 }
     public enum ImageFileType { BMP, JPEGLossless, JPEGMedium, JPEGSmallest, PNG, TARGA, TIFF }
 
-    public class ImageExportOptions
+    public class ImageExportOptions : System.IDisposable
     {
+        public void Dispose() { }
         public ExportRange ExportRange { get; set; }
         public string FilePath { get; set; }
         public ZoomFitType ZoomType { get; set; }

@@ -16,6 +16,7 @@ namespace Autodesk.Revit.DB
         /// <summary>Older API: the names of parameter types and display units.</summary>
         public static string GetLabelFor(ParameterType parameterType) => parameterType.ToString();
         public static string GetLabelFor(DisplayUnitType displayUnitType) => displayUnitType.ToString();
+        public static string GetLabelFor(UnitType unitType) => unitType.ToString();
 
         /// <summary>Parameters here have no group, which the host shows as "Other".</summary>
         public static string GetLabelForGroup(ForgeTypeId groupTypeId) => string.IsNullOrEmpty(groupTypeId.TypeId) ? "Other" : groupTypeId.TypeId;

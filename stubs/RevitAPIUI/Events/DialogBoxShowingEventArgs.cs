@@ -9,6 +9,9 @@ namespace Autodesk.Revit.UI.Events
 
         public string DialogId { get; }
 
+        /// <summary>Older API: the dialog's help id (none here).</summary>
+        public int HelpId => -1;
+
         /// <summary>The host here shows no dialogs of its own, so there is nothing to answer.</summary>
         public bool OverrideResult(int resultCode) => true;
     }

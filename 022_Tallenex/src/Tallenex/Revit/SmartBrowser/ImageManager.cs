@@ -22,13 +22,13 @@ namespace Tallenex.Revit.SmartBrowser
                 {
                     switch (listViewFiles.View)
                     {
-                        case View.LargeIcon:
+                        case System.Windows.Forms.View.LargeIcon:
                             lw.ImageKey = lw.Text;
                             break;
-                        case View.List:
+                        case System.Windows.Forms.View.List:
                             lw.ImageIndex = 0;
                             break;
-                        case View.Details:
+                        case System.Windows.Forms.View.Details:
                             lw.ImageIndex = 0;
                             break;
                     }
@@ -115,7 +115,7 @@ namespace Tallenex.Revit.SmartBrowser
                             try
                             {
                                 string sPrice = "0";
-                                if (item.oPrice < 0.001)
+                                if (Convert.ToDouble(item.oPrice) < 0.001)
                                 {
                                     sPrice = "Free";
                                 }
@@ -238,7 +238,7 @@ namespace Tallenex.Revit.SmartBrowser
                         string sPrice = "0";
                         try
                         {
-                            if (fam.oPrice < 0.001)
+                            if (Convert.ToDouble(fam.oPrice) < 0.001)
                             {
                                 sPrice = "Free";
                             }
@@ -340,7 +340,7 @@ namespace Tallenex.Revit.SmartBrowser
                                 }
 
                                 string sPrice = "0";
-                                if (listFamily[i].oPrice < 0.001)
+                                if (Convert.ToDouble(listFamily[i].oPrice) < 0.001)
                                 {
                                     sPrice = "Free";
                                 }
@@ -402,7 +402,7 @@ namespace Tallenex.Revit.SmartBrowser
                 {
                     ListViewItem lvPartForLaterUse = new ListViewItem(listFamily[i].oFamilyName, listFamily[i].WEBID);
                     string sPrice = "0";
-                    if (listFamily[i].oPrice < 0.001)
+                    if (Convert.ToDouble(listFamily[i].oPrice) < 0.001)
                     {
                         sPrice = "Free";
                     }

@@ -143,7 +143,7 @@ namespace Tallenex.Revit.SmartBrowser.Applications
 			}
 
 			// The culture is reset before the package check and before the language is chosen.
-			Utils.Culture.ResetCurrentCultureToOriginal();
+			Tallenex.Mui.Utils.Culture.ResetCurrentCultureToOriginal();
 
 			// If the check fails, the add-in loads no menu.
 			if (!CheckCurrentPackageAndSoftware.Check())

@@ -20,7 +20,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
         /// company tab is set up only when StartUp.HideCompanyTab is false. Always reports success,
         /// whatever the dialog result.
         /// </summary>
-        public static Autodesk.Revit.UI.Result ZALTEZAExecute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, Autodesk.Revit.DB.ElementSet elements)
+        public static Autodesk.Revit.UI.Result AGAExecute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, Autodesk.Revit.DB.ElementSet elements)
         {
             Utilities.FamilyBrowserFormShutDown();
             Utilities.DWFViewerFormShutDown();

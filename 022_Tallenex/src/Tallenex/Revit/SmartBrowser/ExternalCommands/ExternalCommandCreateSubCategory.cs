@@ -17,7 +17,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 {
     public class ExternalCommandCreateSubCategory
     {
-        internal static Result ZALTEZAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        internal static Result AGAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             Document mainDocument = commandData.Application.ActiveUIDocument.Document;
             Document doc = commandData.Application.ActiveUIDocument.Document;

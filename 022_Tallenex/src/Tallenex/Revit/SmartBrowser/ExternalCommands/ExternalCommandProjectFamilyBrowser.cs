@@ -3,6 +3,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+using Tallenex.Revit.LE.Extentions.Forms.Moddles;
 using System.Windows.Forms;
 using Tallenex.Mui;
 using Tallenex.Revit.LE.Extentions.Common;

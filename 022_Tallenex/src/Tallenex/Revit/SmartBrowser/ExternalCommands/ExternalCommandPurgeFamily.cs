@@ -10,7 +10,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 {
    public class ExternalCommandPurgeFamily
     {
-        public static Result ZALTEZAExecute(ExternalCommandData commandData,ref string message, ElementSet elements)
+        public static Result AGAExecute(ExternalCommandData commandData,ref string message, ElementSet elements)
         {
             Document doc= commandData.Application.ActiveUIDocument.Document;
 

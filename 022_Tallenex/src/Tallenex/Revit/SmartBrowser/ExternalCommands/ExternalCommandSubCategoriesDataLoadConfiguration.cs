@@ -8,7 +8,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 {
     public class ExternalCommandSubCategoriesDataLoadConfiguration
     {
-        internal static Result ZALTEZAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        internal static Result AGAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             LoadSettingsForm _form = new LoadSettingsForm();
             // ShowDialog blocks until the form closes.

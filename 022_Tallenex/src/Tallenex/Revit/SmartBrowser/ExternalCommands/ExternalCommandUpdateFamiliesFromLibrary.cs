@@ -21,7 +21,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 
         private UIApplication revitApp;
 
-        public Result ZALTEZAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        public Result AGAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             Assembly thisAssemblyName = Assembly.GetExecutingAssembly();
 

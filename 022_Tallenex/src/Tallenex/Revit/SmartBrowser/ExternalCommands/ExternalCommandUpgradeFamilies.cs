@@ -19,7 +19,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 		/// Asks first whether backups were made. Answering No ends the command and touches no
 		/// files.
 		/// </summary>
-		internal static Result ZALTEZAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
+		internal static Result AGAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
 		{
 			DialogResult dialogResult = MessageBox.Show(Localization.GetString("messageMakeBuckUp"), CurrentComponent.Component.DisplayName, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 

@@ -12,6 +12,7 @@ using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
+using View = Autodesk.Revit.DB.View;
 using Tallenex.Revit.SmartBrowser.LoggerUtilities;
 using Tallenex.Revit.SmartBrowser.ModifyManager;
 

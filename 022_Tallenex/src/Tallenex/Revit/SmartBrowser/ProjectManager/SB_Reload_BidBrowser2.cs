@@ -11,6 +11,7 @@ using Autodesk.Revit.UI;
 
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Forms;
 using Tallenex.Mui;
 
 using Tallenex.Revit.SmartBrowser.CommonFunctions;
