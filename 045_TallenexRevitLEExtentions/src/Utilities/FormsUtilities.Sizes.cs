@@ -38,6 +38,11 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 
     public static class DataGridViewRowsExtension
     {
+        public static int GetFirstMenuSeparatorIndex(this ToolStripItemCollection items)
+        {
+            return FormsUtilities.GetFirstMenuSeparatorIndex(items);
+        }
+
         public static List<DataGridViewRow> GetDataGridViewRows(this DataGridView dataGridView)
         {
             return FormsUtilities.GetDataGridViewRows(dataGridView);

@@ -9,8 +9,18 @@ namespace Autodesk.Revit.DB
         public bool CanAddSubcategory { get; set; } = true;
         public CategoryType CategoryType { get; set; } = CategoryType.Model;
 
-        /// <summary>Categories here have no subcategories.</summary>
+        /// <summary>The subcategories made with Categories.NewSubcategory.</summary>
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
+
+        /// <summary>A subcategory of the category (Categories.NewSubcategory).</summary>
+        internal Category(Category parent, string name, ElementId id)
+        {
+            Parent = parent;
+            Name = name;
+            Id = id;
+        }
+
+        public Category Parent { get; }
 
         internal Category(BuiltInCategory category)
         {
@@ -23,6 +33,9 @@ namespace Autodesk.Revit.DB
 
         /// <summary>The material and line weights the category draws with.</summary>
         public Material Material { get; set; }
+        public Color LineColor { get; set; }
+        /// <summary>Stand-in only: settable, whether elements of the category can be cut.</summary>
+        public bool IsCuttable { get; set; }
         private readonly System.Collections.Generic.Dictionary<GraphicsStyleType, int> lineWeights = new System.Collections.Generic.Dictionary<GraphicsStyleType, int>();
         public void SetLineWeight(int lineWeight, GraphicsStyleType graphicsStyleType) => lineWeights[graphicsStyleType] = lineWeight;
         public int? GetLineWeight(GraphicsStyleType graphicsStyleType) => lineWeights.TryGetValue(graphicsStyleType, out int w) ? w : (int?)null;

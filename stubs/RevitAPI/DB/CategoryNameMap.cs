@@ -11,5 +11,7 @@ namespace Autodesk.Revit.DB
 
         public int Size => categories.Count;
         public IEnumerator GetEnumerator() => categories.GetEnumerator();
+        public bool Contains(string name) => categories.Exists(c => c.Name == name);
+        internal void Insert(Category category) => categories.Add(category);
     }
 }

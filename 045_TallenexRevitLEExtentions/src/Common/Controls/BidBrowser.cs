@@ -6,7 +6,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
     /// <summary>
     /// The plain element grid of the older insertion layout: the table given, in a grid.
     /// </summary>
-    public class BidBrowser : UserControl
+    public partial class BidBrowser : UserControl
     {
         public DataGridView dataGridView;
 

@@ -17,6 +17,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
         public Button buttonOK;
         public Button buttonCancel;
         public ContextMenuStrip GridContextMenuStrip;
+        // 022's: a message line above the buttons, and whether the form has been shown.
+        public Label _msg = new Label { Name = "_msg", Dock = DockStyle.Bottom, AutoSize = true };
+        public bool _isLoded;
 
         /// <summary>
         /// When set, the form opens where the mouse is.
@@ -56,6 +59,16 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
                 StartPosition = FormStartPosition.Manual;
                 Location = location.Value;
             }
+        }
+
+        /// <summary>
+        /// The same, a double click on a row choosing it when doubleClickIsOk (022's job list).
+        /// </summary>
+        public FormShowData(DataView dataGridViewDataSource, string captionDisplay, DataGridViewSelectionMode selectionMode,
+            bool[] columnVisibility, int[] columnWidth, string[] columnNames, bool doubleClickIsOk)
+            : this(dataGridViewDataSource, captionDisplay, selectionMode, columnVisibility, columnWidth, columnNames)
+        {
+            _doubleClickIsOk = doubleClickIsOk;
         }
 
         /// <summary>
@@ -115,6 +128,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
             CancelButton = buttonCancel;
             Controls.Add(dataGrid);
             Controls.Add(TableLayoutPanel1);
+            Controls.Add(_msg);
             dataGrid.DataSource = _dataSource;
         }
 
@@ -148,6 +162,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
+            _isLoded = true;
             ShowDataAfterShown?.Invoke(this, e);
         }
 

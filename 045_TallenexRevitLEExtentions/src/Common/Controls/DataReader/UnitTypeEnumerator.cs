@@ -48,6 +48,24 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.DataReader
             }
         }
 
+        /// <summary>The names of the parameter groups (022's shared parameter screen), each by itself.</summary>
+        public static System.Collections.Generic.Dictionary<string, string> StandartGroupeNames()
+        {
+            System.Collections.Generic.Dictionary<string, string> names = new System.Collections.Generic.Dictionary<string, string>();
+            foreach (BuiltInParameterGroup group in Enum.GetValues(typeof(BuiltInParameterGroup)))
+                names[group.ToString()] = LabelUtils.GetLabelFor(group);
+            return names;
+        }
+
+        /// <summary>The document's categories (022's subcategory screen): each name with its built-in name.</summary>
+        public static System.Collections.Generic.Dictionary<string, string> GetAllCategoryStandartName(Document document)
+        {
+            System.Collections.Generic.Dictionary<string, string> names = new System.Collections.Generic.Dictionary<string, string>();
+            foreach (Category category in document.Settings.Categories)
+                names[category.Name] = ((BuiltInCategory)category.Id.IntegerValue).ToString();
+            return names;
+        }
+
         private static object Parse<T>(string name, string prefix) where T : struct
         {
             if (string.IsNullOrWhiteSpace(name))

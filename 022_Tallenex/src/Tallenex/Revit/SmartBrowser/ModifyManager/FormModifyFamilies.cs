@@ -10,6 +10,7 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.FamilyUI.WinForms;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using LoadFamily.XMLDataClases;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;

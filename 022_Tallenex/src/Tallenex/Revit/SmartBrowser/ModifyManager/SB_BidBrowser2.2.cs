@@ -11,6 +11,7 @@ using System.Xml.Serialization;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Forms;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;

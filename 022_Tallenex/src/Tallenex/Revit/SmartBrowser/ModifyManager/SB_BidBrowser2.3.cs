@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Tallenex.Mui;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.FamilyUI.WinForms;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
 using Tallenex.Revit.SmartBrowser.CgTraderWeb;
 using Autodesk.Revit.DB;

@@ -510,7 +510,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     }
                     table.DefaultView.Sort = ModifyGlobalConstants.column_ParametrName;
                     string caption = Mui.Localization.GetString("globalCaptionSelectWhereToCopy");
-                    FormShowData form = new FormShowData(table.DefaultView, caption, DataGridViewSelectionMode.FullRowSelect, new bool[] { true }, new int[] { 300 }, new string[] { Mui.Localization.GetString("globalCaptionParameterName") }, 0.0);
+                    FormShowData form = new FormShowData(table.DefaultView, caption, DataGridViewSelectionMode.FullRowSelect, new bool[] { true }, new int[] { 300 }, new string[] { Mui.Localization.GetString("globalCaptionParameterName") }, 0);
                     form.ShowDataCellDoubleClick += new DataGridViewCellEventHandler(InstaceTextParametersGetter.FormShowData_CellDoubleClick);
                     // Only one target column can be chosen.
                     form.dataGrid.MultiSelect = false;

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using MessageBox = System.Windows.Forms.MessageBox;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.FamilyUI.WinForms;
 using Tallenex.Mui;
 using LoadFamily;
 using LoadFamily.XMLDataClases;

@@ -8,6 +8,7 @@ using LoadFamily;
 using LoadFamily.XMLDataClases;
 using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.FamilyUI.WinForms;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager

@@ -12,6 +12,8 @@ using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Common.Controls.DataReader;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
+using Tallenex.Revit.LE.Extentions.FamilyUI.WinForms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using LoadFamily;

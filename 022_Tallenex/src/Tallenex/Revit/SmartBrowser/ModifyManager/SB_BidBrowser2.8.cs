@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.FamilyUI.WinForms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using LoadFamily;

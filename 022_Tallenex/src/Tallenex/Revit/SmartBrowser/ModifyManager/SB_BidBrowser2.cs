@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using LoadFamily;
 using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.Common;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager

@@ -93,7 +93,7 @@ namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
             this.commandData = commandData;
             // This must run before CreateCategoriesDataGridViewCombobox, which enumerates the
             // dictionary.
-            CategoryNamesList = DataReader.UnitTypeEnumerator.GetAllCategoryStandartName(commandData.Application.ActiveUIDocument.Document);
+            CategoryNamesList = Tallenex.Revit.LE.Extentions.Common.Controls.DataReader.UnitTypeEnumerator.GetAllCategoryStandartName(commandData.Application.ActiveUIDocument.Document);
             try
             {
                 _categoriesComboBoxCell = this.CreateCategoriesDataGridViewCombobox();
