@@ -49,7 +49,15 @@ namespace RevitHost
                 try
                 {
                     IExternalApplication externalApplication = (IExternalApplication)Create(Path.Combine(manifestFolder, (string)addIn.Element("Assembly")), (string)addIn.Element("FullClassName"));
-                    Console.WriteLine("add-in " + name + ": OnStartup " + externalApplication.OnStartup(controlledApplication));
+                    // A window the start opens (a failed check's message) is shown and closed too.
+                    Result startResult;
+                    using (Forms.Timer closer = new Forms.Timer { Interval = 200 })
+                    {
+                        closer.Tick += (sender, e) => CloseModalWindows();
+                        closer.Start();
+                        startResult = externalApplication.OnStartup(controlledApplication);
+                    }
+                    Console.WriteLine("add-in " + name + ": OnStartup " + startResult);
                     started[name] = externalApplication;
                 }
                 catch (Exception ex)
