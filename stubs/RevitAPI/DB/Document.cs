@@ -44,14 +44,14 @@ namespace Autodesk.Revit.DB
         /// <summary>The view on screen, made on first request.</summary>
         public View ActiveView => activeView ?? (activeView = new View(this, "3D View"));
 
-        private readonly Units units = new Units();
+        private readonly Units units = new ProjectUnit();
         public Units GetUnits() => units;
 
         /// <summary>Whether a transaction is open on it.</summary>
         public bool IsModifiable => undo != null;
 
         /// <summary>Older API: the document's units.</summary>
-        public Units ProjectUnit => units;
+        public ProjectUnit ProjectUnit => (ProjectUnit)units;
 
         /// <summary>The first room whose box holds the point.</summary>
         public Architecture.Room GetRoomAtPoint(XYZ point) => Elements.OfType<Architecture.Room>().FirstOrDefault(r => r.get_BoundingBox(null)?.Contains(point) == true);
@@ -116,6 +116,8 @@ namespace Autodesk.Revit.DB
             return false;
         }
 
+        public bool LoadFamily(string filename, IFamilyLoadOptions familyLoadOptions, out Family family) => LoadFamily(filename, out family);
+
         /// <summary>Older API: the title block types of the document.</summary>
         public FamilySymbolSet TitleBlocks => new FamilySymbolSet(elements.OfType<FamilySymbol>().Where(s => s.Category?.Id.IntegerValue == (int)BuiltInCategory.OST_TitleBlocks));
 
@@ -130,6 +132,44 @@ namespace Autodesk.Revit.DB
         /// <summary>Joins here are worked out when asked for (see LocationCurve), so there is
         /// nothing to do.</summary>
         public void AutoJoinElements() { }
+
+        private Family ownerFamily;
+
+        /// <summary>The family a family document defines (named after the file; a generic model here).</summary>
+        public Family OwnerFamily => IsFamilyDocument ? ownerFamily ?? (ownerFamily = new Family(this, Title, BuiltInCategory.OST_GenericModel)) : null;
+
+        public event EventHandler<Events.DocumentSavingEventArgs> DocumentSaving;
+        public event EventHandler<Events.DocumentSavedAsEventArgs> DocumentSavedAs;
+
+        /// <summary>Writing the file is the host's work: here only its events are raised.</summary>
+        public void SaveAs(string filepath, SaveAsOptions options)
+        {
+            DocumentSaving?.Invoke(this, new Events.DocumentSavingEventArgs(this));
+            DocumentSavedAs?.Invoke(this, new Events.DocumentSavedAsEventArgs(this));
+        }
+
+        /// <summary>
+        /// Stand-in only: loads a type of a family file (which must exist) as a family named after
+        /// the file and a type of the name; false when the file is missing or the type is loaded.
+        /// </summary>
+        public bool LoadFamilySymbol(string filename, string symbolName, out FamilySymbol symbol)
+        {
+            symbol = null;
+            if (!File.Exists(filename))
+                return false;
+            string familyName = Path.GetFileNameWithoutExtension(filename);
+            Family family = elements.OfType<Family>().FirstOrDefault(f => f.Name == familyName) ?? new Family(this, familyName, BuiltInCategory.OST_GenericModel);
+            if (elements.OfType<FamilySymbol>().Any(s => s.Family == family && s.Name == symbolName))
+                return false;
+            symbol = new FamilySymbol(family, symbolName);
+            return true;
+        }
+
+        public bool LoadFamilySymbol(string filename, string symbolName) => LoadFamilySymbol(filename, symbolName, out FamilySymbol symbol);
+
+        /// <summary>Exporting is rendering, the host's work: nothing is written here.</summary>
+        public bool Export(string folder, string name, ViewSet views, DWFXExportOptions options) => false;
+        public void ExportImage(ImageExportOptions options) { }
 
         internal ElementId Add(Element element)
         {

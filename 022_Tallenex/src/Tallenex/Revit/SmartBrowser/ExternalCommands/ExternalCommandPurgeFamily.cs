@@ -1,7 +1,7 @@
 using System.Text;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using SMCommon = PelreLia.Revit.BID.ExtentionsLC.Common.ConfigAppDomain;
+using SMCommon = Tallenex.Revit.LE.Extentions.Common.ConfigAppDomain;
 
 using System.Windows.Forms;
 using Tallenex.Mui;
@@ -10,7 +10,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 {
    public class ExternalCommandPurgeFamily
     {
-        public static Result ZALTEZAExecute(ExternalCommandData commandData,ref string message, ElementSet elements)
+        public static Result AGAExecute(ExternalCommandData commandData,ref string message, ElementSet elements)
         {
             Document doc= commandData.Application.ActiveUIDocument.Document;
 

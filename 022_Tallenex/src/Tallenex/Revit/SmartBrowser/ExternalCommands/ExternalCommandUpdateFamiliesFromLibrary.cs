@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
-using AC.MD.Revit.UI;
 
 using Tallenex.Revit.SmartBrowser.Core;
 using Tallenex.Revit.SmartBrowser.Forms;
@@ -22,7 +21,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 
         private UIApplication revitApp;
 
-        public Result ZALTEZAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
+        public Result AGAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
             Assembly thisAssemblyName = Assembly.GetExecutingAssembly();
 

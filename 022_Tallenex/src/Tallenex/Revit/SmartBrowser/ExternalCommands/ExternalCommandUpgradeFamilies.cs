@@ -6,9 +6,9 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using System.Linq;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions;
 using Tallenex.Mui;
 
 namespace Tallenex.Revit.SmartBrowser.ExternalCommands
@@ -19,7 +19,7 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 		/// Asks first whether backups were made. Answering No ends the command and touches no
 		/// files.
 		/// </summary>
-		internal static Result ZALTEZAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
+		internal static Result AGAExecute(ExternalCommandData commandData, ref string message, ElementSet elements)
 		{
 			DialogResult dialogResult = MessageBox.Show(Localization.GetString("messageMakeBuckUp"), CurrentComponent.Component.DisplayName, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
 

@@ -3,10 +3,9 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Tallenex.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataSerializations;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities.ExternalApplicProvider;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {
@@ -435,7 +434,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
 				if (System.IO.File.Exists(fullPath))
 				{
 
-					Utilities.ShowText(Localization.GetString("messageConfiguration001", configurationName));
+					Tallenex.Revit.LE.Extentions.Utilities.Utilities.ShowText(Localization.GetString("messageConfiguration001", configurationName));
 					return;
 				}
 
@@ -496,7 +495,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
 				if (System.IO.File.Exists(fullPath))
 				{
 
-					Utilities.ShowText(Localization.GetString("messageConfiguration001", configurationName));
+					Tallenex.Revit.LE.Extentions.Utilities.Utilities.ShowText(Localization.GetString("messageConfiguration001", configurationName));
 					return;
 				}
 

@@ -6,25 +6,22 @@ using System.Linq;
 using System.Windows.Forms;
 using Tallenex.Revit.SmartBrowser.CgTraderWeb;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
-using Tallenex.Revit.SmartBrowser.SearchManager;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
 using Tallenex.Mui;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.BidTreeView2;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls.DataReader;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataReader;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
+using Tallenex.Revit.LE.Extentions.FamilyUI.WinForms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using SB;
 using LoadFamily;
 using LoadFamily.XMLDataClases;
 using Tallenex.Revit.SmartBrowser.SharedParameterCreationManager;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using Serializer = PelreLia.Revit.BID.ExtentionsLC.Utilities.Serializer;
-using Tallenex.Revit.RatingControl;
+using Serializer = Tallenex.Revit.LE.Extentions.Utilities.Serializer;
 using System.Collections.Concurrent;
-using Tallenex.Revit.SmartBrowser.SmartBrowserForms;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {
@@ -157,7 +154,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                     }
                                     catch
                                     {
-                                        pData.DisplayUnitTypeParameter = DisplayUnitType.UT_Undefined;
+                                        pData.DisplayUnitTypeParameter = DisplayUnitType.DUT_UNDEFINED;
 
                                     }
 
@@ -172,7 +169,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                         pData.ParameterValue =
                                             rowS[SharedCreationManagerConstants.column_ParameterValue].ToString();
 
-                                        if (pData.DisplayUnitTypeParameter != DisplayUnitType.UT_Undefined)
+                                        if (pData.DisplayUnitTypeParameter != DisplayUnitType.DUT_UNDEFINED)
                                         {
 
                                             double pApiValue = 0;
@@ -414,7 +411,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                                         }
                                                         catch
                                                         {
-                                                            pData.DisplayUnitTypeParameter = DisplayUnitType.UT_Undefined;
+                                                            pData.DisplayUnitTypeParameter = DisplayUnitType.DUT_UNDEFINED;
 
                                                         }
 
@@ -424,7 +421,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                                                 rowS[SharedCreationManagerConstants.column_ParameterValue].ToString();
 
 
-                                                            if (pData.DisplayUnitTypeParameter != DisplayUnitType.UT_Undefined)
+                                                            if (pData.DisplayUnitTypeParameter != DisplayUnitType.DUT_UNDEFINED)
                                                             {
 
                                                                 double pApiValue = 0;

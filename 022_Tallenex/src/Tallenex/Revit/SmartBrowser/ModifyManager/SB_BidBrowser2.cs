@@ -6,10 +6,11 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using PelreLia.Revit.BID.ExtentionsLC.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
 using LoadFamily;
-using PelreLia.Revit.BID.ExtentionsLC.Utilities;
-using PelreLia.Revit.BID.ExtentionsLC.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
+using Tallenex.Revit.LE.Extentions.Common;
 
 namespace Tallenex.Revit.SmartBrowser.ModifyManager
 {
