@@ -78,6 +78,25 @@ namespace Tallenex.SmartBrowser.Step2.Tests
 
         protected List<string> Seen;
 
+        /// <summary>The text of a message box (null for other windows).</summary>
+        protected static string MessageText(Form form)
+            => form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form) as string;
+
+        /// <summary>Clicks the window's button of the text.</summary>
+        protected static void Click(Form form, string button) => Windows.AllControls(form).OfType<Button>().First(b => b.Text == button).PerformClick();
+
+        /// <summary>Answers a folder browser (true) with the folder.</summary>
+        protected static bool ChooseFolder(Form form, string folder)
+        {
+            // Mono's dialog window: its owner keeps the path chosen.
+            FolderBrowserDialog dialog = form.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form) as FolderBrowserDialog;
+            if (dialog == null)
+                return false;
+            typeof(FolderBrowserDialog).GetField("selectedPath", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dialog, folder);
+            Click(form, "OK");
+            return true;
+        }
+
         protected static T Control<T>(Form form, string name) where T : System.Windows.Forms.Control
             => Windows.AllControls(form).OfType<T>().First(c => c.Name == name);
     }

@@ -1,0 +1,41 @@
+using System.IO;
+using Autodesk.Revit.UI;
+using Tallenex.Revit.SmartBrowser.ExternalCommands;
+using Tallenex.Revit.SmartBrowser.ParameterUtils;
+using Xunit;
+
+namespace Tallenex.SmartBrowser.Step2.Tests
+{
+    /// <summary>Families of a folder re-saved with their version and date parameters, backups deleted on request.</summary>
+    public class UpdateFamilyTests : Host
+    {
+        public UpdateFamilyTests() : base("Model.rvt") { }
+
+        [Fact]
+        public void TheFolderIsResavedTheBackupsDeletedAndTheFailuresLogged()
+        {
+            string chair = Write("lib/Chair.rfa", "family"), backup = Write("lib/sub/Chair.0001.rfa", "backup");
+            string message = "";
+            Result result;
+            using (Windows windows = new Windows(f =>
+            {
+                string text = MessageText(f);
+                if (text == null)
+                    return ChooseFolder(f, Path.Combine(Root, "lib"));
+                Click(f, text.Contains("messageLogFile") ? "No" : text.Contains("messageMakeBuckUp") || text.Contains("messageDeleteBuckUpFiles") ? "Yes" : "OK");
+                return true;
+            }))
+            {
+                result = ExternalCommandUpdateFamilyWithParameter.AGAExecute(CommandData, ref message, null);
+                Seen = windows.Seen;
+            }
+
+            Assert.Equal(Result.Succeeded, result);
+            Assert.True(File.Exists(chair));
+            Assert.False(File.Exists(backup));
+            Assert.Contains(Seen, s => s.Contains("messageDeletedFiles"));
+            // The host's family files opened here have no types: nothing is stamped, and the log says so.
+            Assert.Contains("Family does not have any type", File.ReadAllText(UpdateFamilyManager.logFile));
+        }
+    }
+}
