@@ -38,4 +38,33 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             Assert.Contains("Family does not have any type", File.ReadAllText(UpdateFamilyManager.logFile));
         }
     }
+
+    /// <summary>Families of a folder upgraded (re-saved by this release), backups deleted on request.</summary>
+    public class UpgradeFamilyTests : Host
+    {
+        public UpgradeFamilyTests() : base("Model.rvt") { }
+
+        [Fact]
+        public void TheFolderIsUpgradedAndItsBackupsDeleted()
+        {
+            string chair = Write("lib/Chair.rfa", "family"), backup = Write("lib/Chair.0002.rfa", "backup"), kept = Write("lib/Chair.v2.rfa", "family");
+            string message = "";
+            using (Windows windows = new Windows(f =>
+            {
+                string text = MessageText(f);
+                if (text == null)
+                    return ChooseFolder(f, Path.Combine(Root, "lib"));
+                Click(f, text.Contains("messageMakeBuckUp") || text.Contains("messageDeleteBuckUpFiles") ? "Yes" : "OK");
+                return true;
+            }))
+            {
+                ExternalCommandUpgradeFamilies.AGAExecute(CommandData, ref message, null);
+                Seen = windows.Seen;
+            }
+
+            Assert.Contains(Seen, s => s.Contains("messageResavedFilesUpgraded"));
+            Assert.True(File.Exists(chair) && File.Exists(kept));
+            Assert.False(File.Exists(backup));
+        }
+    }
 }
