@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using LoadFamily;
+using LoadFamily.XMLDataClases;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.SmartBrowser.ExternalCommands;
+using Tallenex.Revit.SmartBrowser.Forms;
+using Tallenex.Revit.SmartBrowser.ModifyManager;
+using Tallenex.Revit.SmartBrowser.XMLDataClases;
+using Xunit;
+
+namespace Tallenex.SmartBrowser.Step2.Tests
+{
+    /// <summary>Modify families: a library picked, a value changed in the grid, the job saved and reopened from history.</summary>
+    public class ModifyFamiliesTests : Host, IDisposable
+    {
+        private readonly string _name = "Lib" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        public ModifyFamiliesTests() : base("Model.rvt")
+        {
+            string library = Path.Combine(Root, _name + ".xml");
+            ApplicationData.SerializeXmlWithPath(new Families { XmlInformation = new XMLInformation("Ann", "", "2026-01-01", "", "", "Chairs"), OFamily = new List<oFamily> { new oFamily { oFamilyName = "Chair", oCategory = "Generic Models",
+                oPath = Write("lib/Chair.rfa", "family"), Types = new List<oType> { new oType { TypeName = "Small",
+                    Parameters = new List<ParameterData> { new ParameterData { ParameterName = "Width", ParameterValue = "10" } } } } } } }, library);
+            ApplicationData.SerializeXml(new DataLoadConfigurationFields { Path = library }, "XMLDataLoadConfiguration.xml", "Tallenex", "SmartBrowser");
+        }
+
+        public new void Dispose()
+        {
+            string jobs = Path.Combine(ModifyGlobalConstants.InitialDirectory, _name);
+            if (Directory.Exists(jobs))
+                Directory.Delete(jobs, true);
+            base.Dispose();
+        }
+
+        /// <summary>Runs the command: the first row of the picker is ticked, then the edit form is handed to edit.</summary>
+        private void Modify(Action<FormModifyFamilies> edit)
+        {
+            Exception error = null;
+            var done = new HashSet<Form>();
+            using (Windows windows = new Windows(f =>
+            {
+                if (!done.Add(f))
+                    return true;
+                Action act;
+                if (f is FormSelectItem select)
+                    act = () =>
+                    {
+                        ((DataRowView)select.dataGrid.Rows[0].DataBoundItem)[ModifyGlobalConstants.column_Select] = true;
+                        select.buttonOK.PerformClick();
+                    };
+                else if (f is FormModifyFamilies modify)
+                    act = () =>
+                    {
+                        DateTime end = DateTime.Now.AddSeconds(20);
+                        while (modify.bidBrowser.dataGridView.Rows.Count == 0 && DateTime.Now < end)
+                        {
+                            Application.DoEvents();
+                            Thread.Sleep(20);
+                        }
+                        // The grid shows the parameters picked.
+                        modify.bidBrowser.GenericButton.PerformClick();
+                        edit(modify);
+                    };
+                else if (f is FormXMLInformation info)
+                    act = () =>
+                    {
+                        info.TextBoxShortDescription.Text = "Wider chair";
+                        info.ButtonOK.PerformClick();
+                    };
+                else if (f is SelectElementsForm parameters)
+                    act = () =>
+                    {
+                        foreach (DataGridViewRow row in parameters.dgAvailable.Rows)
+                            ((DataRowView)row.DataBoundItem)["Selected"] = row.Cells["Description"].Value as string == "Width";
+                        parameters.buttonOK.PerformClick();
+                    };
+                else
+                    return false;
+                f.BeginInvoke((Action)(() =>
+                {
+                    try { act(); }
+                    catch (Exception e) { error = error ?? e; f.Close(); }
+                }));
+                return true;
+            }, "Yes", "OK"))
+            {
+                string message = "";
+                ExternalCommandModifyFamilies.ModifyFamilies(CommandData, ref message, null);
+                Seen = windows.Seen;
+            }
+            if (error != null)
+                throw new Exception("In the modify job", error);
+        }
+
+        private static DataGridViewCell Cell(FormModifyFamilies form, string column)
+            => form.bidBrowser.dataGridView.Rows[0].Cells[column];
+
+        [Fact]
+        public void AValueChangedInTheGridIsSavedAndTheJobReopensFromHistory()
+        {
+            Modify(form =>
+            {
+                Assert.Equal("10", Cell(form, "Width").Value);
+                DataGridViewCell cell = Cell(form, "Width");
+                form.bidBrowser.dataGridView.CurrentCell = cell;
+                cell.Value = "20";
+                Assert.Equal(1, form.bidBrowser.steps);
+                Windows.AllControls(form).OfType<Button>().First(b => b.Name == "buttonClose").PerformClick();
+            });
+            SavedJob job = Assert.Single(SavedJobsData.GetExistingSavedJobs().SavedJobs);
+            Assert.Equal(_name, job.JobName);
+
+            string reopened = null;
+            Modify(form => { reopened = Cell(form, "Width").Value as string; form.Close(); });
+            Assert.Equal("20", reopened);
+        }
+    }
+}
