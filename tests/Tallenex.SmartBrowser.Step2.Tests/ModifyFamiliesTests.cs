@@ -39,6 +39,9 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             base.Dispose();
         }
 
+        /// <summary>The names typed, in turn, into the value dialogs.</summary>
+        private readonly Queue<string> _names = new Queue<string>();
+
         /// <summary>Runs the command: the first row of the picker is ticked, then the edit form is handed to edit.</summary>
         private void Modify(Action<FormModifyFamilies> edit)
         {
@@ -74,6 +77,12 @@ namespace Tallenex.SmartBrowser.Step2.Tests
                         info.TextBoxShortDescription.Text = "Wider chair";
                         info.ButtonOK.PerformClick();
                     };
+                else if (f is FormGetValue value)
+                    act = () =>
+                    {
+                        value.TexBoxValue.Text = _names.Dequeue();
+                        value.buttonOK.PerformClick();
+                    };
                 else if (f is SelectElementsForm parameters)
                     act = () =>
                     {
@@ -102,6 +111,16 @@ namespace Tallenex.SmartBrowser.Step2.Tests
         private static DataGridViewCell Cell(FormModifyFamilies form, string column)
             => form.bidBrowser.dataGridView.Rows[0].Cells[column];
 
+        /// <summary>Picks the grid's context menu item on the first row.</summary>
+        private static void Menu(FormModifyFamilies form, string item)
+        {
+            form.bidBrowser.dataGridView.CurrentCell = Cell(form, "Width");
+            form.bidBrowser.cmGrid.Items.Find(item, true)[0].PerformClick();
+        }
+
+        private static void CloseSaving(FormModifyFamilies form)
+            => Windows.AllControls(form).OfType<Button>().First(b => b.Name == "buttonClose").PerformClick();
+
         [Fact]
         public void AValueChangedInTheGridIsSavedAndTheJobReopensFromHistory()
         {
@@ -112,7 +131,7 @@ namespace Tallenex.SmartBrowser.Step2.Tests
                 form.bidBrowser.dataGridView.CurrentCell = cell;
                 cell.Value = "20";
                 Assert.Equal(1, form.bidBrowser.steps);
-                Windows.AllControls(form).OfType<Button>().First(b => b.Name == "buttonClose").PerformClick();
+                CloseSaving(form);
             });
             SavedJob job = Assert.Single(SavedJobsData.GetExistingSavedJobs().SavedJobs);
             Assert.Equal(_name, job.JobName);
@@ -120,6 +139,27 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             string reopened = null;
             Modify(form => { reopened = Cell(form, "Width").Value as string; form.Close(); });
             Assert.Equal("20", reopened);
+        }
+
+        [Fact]
+        public void ATypeAddedCopiesTheFirstTypesValuesAndIsKeptInTheJob()
+        {
+            _names.Enqueue("Large");
+            Modify(form =>
+            {
+                Menu(form, "menuItemAddNewType");
+                CloseSaving(form);
+            });
+
+            List<FamilyTypeInfo> types = null;
+            Modify(form =>
+            {
+                types = form.bidBrowser.dataGridView.Rows.Cast<DataGridViewRow>()
+                    .Select(r => (FamilyTypeInfo)r.Cells[ModifyGlobalConstants.column_AGACurrentFamilyTypeInfo].Value).ToList();
+                form.Close();
+            });
+            Assert.Equal(new[] { "Large", "Small" }, types.Select(t => t.typeName).OrderBy(n => n));
+            Assert.All(types, t => Assert.Equal("10", t.typeParamsCurrent.Single(p => p.ParameterName == "Width").ParameterValue));
         }
     }
 }
