@@ -39,6 +39,9 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             base.Dispose();
         }
 
+        /// <summary>The columns picked for the grid.</summary>
+        private static readonly string[] Shown = { "Width", ModifyGlobalConstants.column_TypeName };
+
         /// <summary>The names typed, in turn, into the value dialogs.</summary>
         private readonly Queue<string> _names = new Queue<string>();
 
@@ -87,7 +90,7 @@ namespace Tallenex.SmartBrowser.Step2.Tests
                     act = () =>
                     {
                         foreach (DataGridViewRow row in parameters.dgAvailable.Rows)
-                            ((DataRowView)row.DataBoundItem)["Selected"] = row.Cells["Description"].Value as string == "Width";
+                            ((DataRowView)row.DataBoundItem)["Selected"] = Shown.Contains(row.Cells["Description"].Value as string);
                         parameters.buttonOK.PerformClick();
                     };
                 else
@@ -160,6 +163,23 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             });
             Assert.Equal(new[] { "Large", "Small" }, types.Select(t => t.typeName).OrderBy(n => n));
             Assert.All(types, t => Assert.Equal("10", t.typeParamsCurrent.Single(p => p.ParameterName == "Width").ParameterValue));
+        }
+    
+        [Fact]
+        public void ATypeRenamedAndTheFamilyDeletedAreKeptInTheJob()
+        {
+            _names.Enqueue("Medium");
+            Modify(form =>
+            {
+                Menu(form, "menuItemRenameTypeName");
+                Menu(form, "menuItemDeleteFamily");
+                CloseSaving(form);
+            });
+
+            oFamily family = null;
+            Modify(form => { family = form.UserFamilies.OFamily.Single(); form.Close(); });
+            Assert.Equal("Medium", family.Types.Single().TypeName);
+            Assert.Equal(ActionStatus.DeleteFamily, family.FamilyStatus.action);
         }
     }
 }
