@@ -86,6 +86,13 @@ namespace Tallenex.SmartBrowser.Step2.Tests
                         value.TexBoxValue.Text = _names.Dequeue();
                         value.buttonOK.PerformClick();
                     };
+                else if (f is FormAddParameter add)
+                    act = () =>
+                    {
+                        add.textBoxName.Text = _names.Dequeue();
+                        add.comboBoxParameterType.SelectedItem = Autodesk.Revit.DB.ParameterType.Text;
+                        add.buttonOK.PerformClick();
+                    };
                 else if (f is SelectElementsForm parameters)
                     act = () =>
                     {
@@ -180,6 +187,21 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             Modify(form => { family = form.UserFamilies.OFamily.Single(); form.Close(); });
             Assert.Equal("Medium", family.Types.Single().TypeName);
             Assert.Equal(ActionStatus.DeleteFamily, family.FamilyStatus.action);
+        }
+    
+        [Fact]
+        public void AParameterAddedGoesToEveryTypeOfTheFamilyInTheJob()
+        {
+            _names.Enqueue("Maker");
+            Modify(form =>
+            {
+                Menu(form, "menuItemCreateFamilyParameters");
+                CloseSaving(form);
+            });
+
+            ParameterData maker = null;
+            Modify(form => { maker = form.UserFamilies.OFamily.Single().Types.Single().Parameters.SingleOrDefault(p => p.ParameterName == "Maker"); form.Close(); });
+            Assert.Equal(Autodesk.Revit.DB.StorageType.String, maker.BuiltInStorageType);
         }
     }
 }
