@@ -93,6 +93,12 @@ namespace Tallenex.SmartBrowser.Step2.Tests
                         add.comboBoxParameterType.SelectedItem = Autodesk.Revit.DB.ParameterType.Text;
                         add.buttonOK.PerformClick();
                     };
+                else if (f is FormFormulaManager formula)
+                    act = () =>
+                    {
+                        formula.comboBoxFormula.Text = _names.Dequeue();
+                        formula.buttonOK.PerformClick();
+                    };
                 else if (f is SelectElementsForm parameters)
                     act = () =>
                     {
@@ -202,6 +208,21 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             ParameterData maker = null;
             Modify(form => { maker = form.UserFamilies.OFamily.Single().Types.Single().Parameters.SingleOrDefault(p => p.ParameterName == "Maker"); form.Close(); });
             Assert.Equal(Autodesk.Revit.DB.StorageType.String, maker.BuiltInStorageType);
+        }
+    
+        [Fact]
+        public void AFormulaSetOnAParameterIsKeptInTheJob()
+        {
+            _names.Enqueue("Depth * 2");
+            Modify(form =>
+            {
+                Menu(form, "menuItemAddFormula");
+                CloseSaving(form);
+            });
+
+            ParameterData width = null;
+            Modify(form => { width = form.UserFamilies.OFamily.Single().Types.Single().Parameters.Single(p => p.ParameterName == "Width"); form.Close(); });
+            Assert.Equal("Depth * 2", width.Formula);
         }
     }
 }
