@@ -224,5 +224,78 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             Modify(form => { width = form.UserFamilies.OFamily.Single().Types.Single().Parameters.Single(p => p.ParameterName == "Width"); form.Close(); });
             Assert.Equal("Depth * 2", width.Formula);
         }
+            [Fact]
+        public void AFamilyRenamedShowsInTheGridAndIsKeptInTheJob()
+        {
+            _names.Enqueue("Stool");
+            string shown = null;
+            Modify(form =>
+            {
+                Menu(form, "menuItemRenameFamilyName");
+                shown = Cell(form, ModifyGlobalConstants.column_FamilyName).Value as string;
+                CloseSaving(form);
+            });
+            Assert.Equal("Stool", shown);
+
+            oFamily family = null;
+            Modify(form => { family = form.UserFamilies.OFamily.Single(); form.Close(); });
+            Assert.Equal("Stool", family.oFamilyName);
+            Assert.Equal(ActionStatus.RenameFamily, family.FamilyStatus.action);
+            Assert.Equal(new[] { "Chair" }, family.FamilyStatus.OldFamilyName);
+        }
+
+        [Fact]
+        public void AParameterRenamedKeepsItsOldNameInTheJob()
+        {
+            _names.Enqueue("Breadth");
+            Modify(form =>
+            {
+                Menu(form, "menuItemRenameParameters");
+                CloseSaving(form);
+            });
+
+            ParameterData parameter = null;
+            Modify(form => { parameter = form.UserFamilies.OFamily.Single().Types.Single().Parameters.Single(); form.Close(); });
+            Assert.Equal("Breadth", parameter.ParameterName);
+            Assert.Equal(ActionStatus.RenameParameter, parameter.parameterState.parameterStatus);
+            Assert.Equal(new[] { "Width" }, parameter.parameterState.oldParameterName);
+        }
+
+        [Fact]
+        public void AParameterDeletedStaysInItsTypeMarkedMissingInTheJob()
+        {
+            Modify(form =>
+            {
+                Menu(form, "menuItemDeleteParameter");
+                CloseSaving(form);
+            });
+
+            ParameterData width = null;
+            Modify(form => { width = form.UserFamilies.OFamily.Single().Types.Single().Parameters.Single(p => p.ParameterName == "Width"); form.Close(); });
+            Assert.Equal(ActionStatus.DeleteParameter, width.parameterState.parameterStatus);
+            Assert.True(width.parameterState.missingParam);
+        }
+
+        [Fact]
+        public void TheOnlyTypeIsNotDeletedButOneOfTwoIsMarkedDeletedInTheJob()
+        {
+            _names.Enqueue("Large");
+            string deleted = null;
+            Modify(form =>
+            {
+                Menu(form, "menuItemDeleteType");
+                Assert.Null(form.UserFamilies.OFamily.Single().Types.Single().TypeStatus);
+                Menu(form, "menuItemAddNewType");
+                deleted = Cell(form, ModifyGlobalConstants.column_TypeName).Value as string;
+                Menu(form, "menuItemDeleteType");
+                CloseSaving(form);
+            });
+            Assert.Contains(Seen, s => s.Contains("messageNoTypeWasSetAsDeleted"));
+
+            List<oType> types = null;
+            Modify(form => { types = form.UserFamilies.OFamily.Single().Types; form.Close(); });
+            Assert.Equal(ActionStatus.DeleteType, types.Single(t => t.TypeName == deleted).TypeStatus.action);
+            Assert.NotEqual(ActionStatus.DeleteType, types.Single(t => t.TypeName != deleted).TypeStatus?.action);
+        }
     }
 }

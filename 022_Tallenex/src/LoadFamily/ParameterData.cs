@@ -67,7 +67,7 @@ namespace LoadFamily
         [XmlAttribute]
         public string Formula = string.Empty;
 
-        [XmlIgnore]
+        [XmlElement(ElementName = "parameterState")]
         public Tallenex.Revit.SmartBrowser.ModifyManager.ParamInfoForModifyState parameterState;
 
         [XmlIgnore]

@@ -24,7 +24,7 @@ namespace LoadFamily.XMLDataClases
         public List<ParameterData> Parameters { get { return parameters; } set { parameters = value; } }
 
         // The modify form's state of the type and the comparison with the library's copy.
-        [XmlIgnore]
+        [XmlElement(ElementName = "TypeStatus")]
         public Tallenex.Revit.SmartBrowser.ModifyManager.FamilyAndTypeInfo TypeStatus;
 
         [XmlIgnore]

@@ -87,7 +87,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                 ef.Fields.Add(fieldCategory);
 
                 Field fieldFamily = new Field();
-                fieldFamily.Name = "Family";
+                fieldFamily.Name = ModifyGlobalConstants.column_FamilyName;
                 fieldFamily.mlCode = "globalCaptionfieldFamily";
                 fieldFamily.GroupCollection = new List<string>();
                 fieldFamily.GroupCollection.Add(groupingCommon.Name);
@@ -178,7 +178,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                         // These strings must match the Name values of the common fields built
                         // above, or the selection matches no column.
                         filterSelected.Fields.Add("Category");
-                        filterSelected.Fields.Add("Family");
+                        filterSelected.Fields.Add(ModifyGlobalConstants.column_FamilyName);
                         filterSelected.Fields.Add("Type");
                         
                         if (!filterSelected.Groups.Any(x => x == "Common"))
@@ -257,7 +257,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
 	            filterSelected.Fields = new List<string>();
 	            filterSelected.Groups = new List<string>();
 	            filterSelected.Fields.Add("Category");
-	            filterSelected.Fields.Add("Family");
+	            filterSelected.Fields.Add(ModifyGlobalConstants.column_FamilyName);
 	            filterSelected.Fields.Add("Type");
 	            filterSelected.Groups.Add("Common");
 	            filter.SerializeSelected(filterSelected);
