@@ -124,6 +124,25 @@ namespace Tallenex.Extentions.Step2.Tests
         {
             return new FamilySymbol(new Family(Doc, family, category), name);
         }
+
+        /// <summary>An instance of the type at the point.</summary>
+        protected FamilyInstance NewInstance(FamilySymbol type, XYZ point)
+        {
+            FamilyInstance instance = new FamilyInstance(Doc, type.Family.Name, (BuiltInCategory)type.Category.Id.IntegerValue) { Location = new LocationPoint(point) };
+            instance.ChangeTypeId(type.Id);
+            return instance;
+        }
+
+        /// <summary>A window of the type is handled once, after it is shown.</summary>
+        protected static Func<Form, bool> Answer<T>(Action<T> answer) where T : Form
+            => f =>
+            {
+                if (!(f is T) || f.Tag != null)
+                    return f is T;
+                f.Tag = "answered";
+                f.BeginInvoke((Action)(() => answer((T)f)));
+                return true;
+            };
     }
 
     /// <summary>

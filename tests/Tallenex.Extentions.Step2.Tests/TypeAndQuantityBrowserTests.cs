@@ -9,17 +9,17 @@ using Tallenex.Revit.LE.Extentions.BID.ReplaceType;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Xunit;
 
-namespace Tallenex.Extentions.Step3.Tests
+namespace Tallenex.Extentions.Step2.Tests
 {
     /// <summary>
     /// Replacing the type of the selected instances, the project's family browser and the
     /// quantities of the selection's categories.
     /// </summary>
-    public class BrowserTests : Host
+    public class TypeAndQuantityBrowserTests : Host
     {
         private readonly FamilySymbol _chairA, _chairB, _desk, _door;
 
-        public BrowserTests()
+        public TypeAndQuantityBrowserTests()
         {
             Family chair = new Family(Doc, "Chair", BuiltInCategory.OST_Furniture);
             _chairA = new FamilySymbol(chair, "A");
