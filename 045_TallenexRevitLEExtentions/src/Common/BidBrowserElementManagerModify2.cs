@@ -156,6 +156,24 @@ namespace Tallenex.Revit.LE.Extentions.Common
             elements.Clear();
         }
 
+        /// <summary>
+        /// Isolates the elements of the grid's selected rows in the active view (nothing when one
+        /// is of a linked model).
+        /// </summary>
+        public void IsoleteSelectedElementsInDataGrid()
+        {
+            RetrieveSelectedRows();
+            ElementSet elements = new ElementSet();
+            if (!_linkedFile)
+                _selectedElements.ForEach(e => elements.Insert(e));
+            IsolateElements(elements, _uidoc.ActiveView);
+        }
+
+        public void UnhideHiddenElemens()
+        {
+            UnhideHiddenElements(_hiddenElements);
+        }
+
         public virtual void CreateDynamicSectionBox()
         {
             if (_checkBoxDynamicSectionBox == null)

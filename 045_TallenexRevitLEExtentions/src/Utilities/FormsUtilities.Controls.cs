@@ -46,6 +46,20 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         }
 
         /// <summary>
+        /// The menu item of the name among the items (at any depth), or null.
+        /// </summary>
+        public static ToolStripMenuItem GetToolStripMenuItemByName(ToolStripItemCollection items, string name)
+        {
+            foreach (ToolStripMenuItem item in items.OfType<ToolStripMenuItem>())
+            {
+                ToolStripMenuItem found = item.Name == name ? item : GetToolStripMenuItemByName(item.DropDownItems, name);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// The index of the menu's first separator, or -1.
         /// </summary>
         public static int GetFirstMenuSeparatorIndex(ToolStripItemCollection items)

@@ -14,11 +14,8 @@ using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Interfaces;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Models.Managers;
-using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Models.DataTableController;
 
 using Tallenex.Revit.LE.Extentions.Common.StorageClasses;
-using Tallenex.Revit.LE.Extentions.Utilities.id;
 
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.ModifyModlessFormControls;
 using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
