@@ -10,6 +10,7 @@ using Tallenex.Revit.LE.Extentions.Common;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
 using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Openings;
+using Tallenex.Revit.LE.Extentions.Common.Openings.Controllers;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Xunit;
 
@@ -29,6 +30,7 @@ namespace Tallenex.Extentions.Step4.Tests
         private readonly FamilyInstance Window;
         private readonly RevitLinkInstance Link;
         private readonly Wall Wall;
+        private readonly FamilySymbol OpeningType;
 
         public OpeningsModlessTests()
         {
@@ -50,9 +52,9 @@ namespace Tallenex.Extentions.Step4.Tests
             Wall = new Wall(Doc, "Wall") { LevelId = new Level(Doc, "Level 1", 0).Id, Location = new LocationCurve(Line.CreateBound(new XYZ(100, 50, 0), new XYZ(120, 50, 0))) };
             Wall.ChangeTypeId(wallType.Id);
             Wall.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(100, 49.5, 0), Max = new XYZ(120, 50.5, 10) });
-            FamilySymbol openingType = new FamilySymbol(new Family(Doc, "Wall Opening", BuiltInCategory.OST_Windows), "Opening");
-            new Parameter(openingType, "Width", 1.0, null, BuiltInParameter.FAMILY_WIDTH_PARAM, Guid.Empty, false);
-            new Parameter(openingType, "Height", 1.0, null, BuiltInParameter.FAMILY_HEIGHT_PARAM, Guid.Empty, false);
+            OpeningType = new FamilySymbol(new Family(Doc, "Wall Opening", BuiltInCategory.OST_Windows), "Opening");
+            new Parameter(OpeningType, "Width", 1.0, null, BuiltInParameter.FAMILY_WIDTH_PARAM, Guid.Empty, false);
+            new Parameter(OpeningType, "Height", 1.0, null, BuiltInParameter.FAMILY_HEIGHT_PARAM, Guid.Empty, false);
         }
 
         public void Dispose()
@@ -124,6 +126,31 @@ namespace Tallenex.Extentions.Step4.Tests
                 Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(105, 50, 3)));
                 OpeningInfo recorded = OpeningsProjectInfoPersistence.Init(Doc, true).GetAllOpeningInfo().Single();
                 Assert.Equal((opening.UniqueId, Window.UniqueId, Link.UniqueId), (recorded.openingUID, recorded.formOpeningFromUID, recorded.linkedInstancesUID));
+                Assert.Equal(new[] { "None" }, Changes(screen));
+            }
+            finally
+            {
+                screen.Close();
+            }
+        }
+
+        [Fact]
+        public void OpeningMovedByHandIsListedAsChangedAndTheMenusUndoPutsItBackAsRecorded()
+        {
+            string lastSymbol = null;
+            OpeningInfo info = new OpeningInfo();
+            FamilyInstance opening = OpeningWinodwsSharedFile.InsertOpening(Doc, DocumentManager.GetAllDocumentsInformation(Doc), OpeningType, new NewTypeNaming("Opening", "-", "1"),
+                ref lastSymbol, OpeningsProjectInfoPersistence.Init(Doc, true), Window, ref info);
+            ((LocationPoint)opening.Location).Point = new XYZ(108, 50, 3);
+            MODIFY2_TEST screen = Open(new ModlessInsertUpdate(CommandData));
+            try
+            {
+                Assert.Equal(new[] { "ChangePosition" }, Changes(screen));
+                ((MenuCommandsController)screen.FormController).comparingNeededWithReal = false;
+
+                Click(screen, "menuItemUndoChanges4DataTable");
+
+                Assert.True(((LocationPoint)opening.Location).Point.IsAlmostEqualTo(new XYZ(105, 50, 3)));
                 Assert.Equal(new[] { "None" }, Changes(screen));
             }
             finally
