@@ -26,6 +26,7 @@ namespace Tallenex.SmartBrowser.Tests
 
         public void Dispose()
         {
+            Host.EndViewers();
             if (Directory.Exists(_root))
                 Directory.Delete(_root, true);
         }
@@ -65,10 +66,9 @@ namespace Tallenex.SmartBrowser.Tests
             return xml;
         }
 
-        [Fact]
-        public void TheBrowserListsTheLibrarySearchesItAndLoadsAType()
+        /// <summary>The browser over the library, as its Load leaves it but the viewer wait, and shown.</summary>
+        private InternalFamilyLoadAndSearchForm Browser(ExternalCommandData data)
         {
-            ExternalCommandData data = CommandData(Path.Combine(_root, "Project.rvt"));
             string xml = Library(data);
             InternalFamilyLoadAndSearchForm browser = new InternalFamilyLoadAndSearchForm(data, false);
             CommonFunctions.PopulateSearchFields((ComboBox)Field(browser, "comboBoxFilterTerm"), (ComboBox)Field(browser, "comboBoxSearchType"), (ComboBox)Field(browser, "comboBoxFilterTermAnd"), (ComboBox)Field(browser, "comboBoxSearchTypeAnd"));
@@ -77,7 +77,14 @@ namespace Tallenex.SmartBrowser.Tests
             browser.GetType().GetField("parametersDT", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(browser, parameters);
             browser.GetType().GetField("XMLFilePath", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(browser, xml);
             Handle(browser, "InternalFamilyLoadAndSearchForm_Shown", browser, EventArgs.Empty);
+            return browser;
+        }
 
+        [Fact]
+        public void TheBrowserListsTheLibrarySearchesItAndLoadsAType()
+        {
+            ExternalCommandData data = CommandData(Path.Combine(_root, "Project.rvt"));
+            InternalFamilyLoadAndSearchForm browser = Browser(data);
             TreeView tree = (TreeView)Field(browser, "treeViewFamilies");
             Assert.Equal("Families/GenericModel", tree.Nodes[0].Text + "/" + tree.Nodes[0].Nodes[0].Text);
             Handle(browser, "treeViewFamilies_AfterSelect", tree, new TreeViewEventArgs(tree.Nodes[0]));
@@ -105,6 +112,29 @@ namespace Tallenex.SmartBrowser.Tests
             Handle(browser, "buttonLoadType_Click", null, EventArgs.Empty);
             Document document = data.Application.ActiveUIDocument.Document;
             Assert.Equal(new[] { "1000 x 2100" }, new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Select(s => s.Name));
+        }
+
+        /// <summary>After a search by type has listed one type, the library still holds both.</summary>
+        [Fact]
+        public void LoadFamilyLoadsTheFamilyWithAllItsTypes()
+        {
+            ExternalCommandData data = CommandData(Path.Combine(_root, "Project.rvt"));
+            InternalFamilyLoadAndSearchForm browser = Browser(data);
+            TreeView tree = (TreeView)Field(browser, "treeViewFamilies");
+            ((ComboBox)Field(browser, "comboBoxSearchType")).SelectedItem = "Family Type";
+            ((ComboBox)Field(browser, "comboBoxFilterTerm")).SelectedItem = "begins with";
+            ((TextBox)Field(browser, "textBoxSearch")).Text = "1000";
+            Handle(browser, "treeViewFamilies_AfterSelect", tree, new TreeViewEventArgs(tree.Nodes[0]));
+            Handle(browser, "buttonSearch_Click", null, EventArgs.Empty);
+            Handle(browser, "treeViewFamilies_AfterSelect", tree, new TreeViewEventArgs(tree.Nodes[0]));
+            Tallenex.Revit.AcListView.AcListView list = (Tallenex.Revit.AcListView.AcListView)Field(browser, "acListView1");
+            IntPtr handle = list.Controls[0].Handle;
+            list.Select(list.Items.Single(i => i.Text == "Single Door"));
+            Handle(browser, "acListView1_SelectionChanged", list, EventArgs.Empty);
+            Handle(browser, "buttonLoadFamily_Click", null, EventArgs.Empty);
+            Document document = data.Application.ActiveUIDocument.Document;
+            Assert.Equal(new[] { "Single Door: 1000 x 2100", "Single Door: 900 x 2100" },
+                new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().Select(s => s.Family.Name + ": " + s.Name).OrderBy(n => n));
         }
     }
 }

@@ -47,6 +47,20 @@ namespace Tallenex.SmartBrowser.Tests
             }
         }
 
+        /// <summary>Ends the viewers the browser started from this build (on Mono their process is
+        /// mono's, known by its command line).</summary>
+        public static void EndViewers()
+        {
+            string viewer = Path.Combine(Bin, "Tallenex.Revit.SmartBrowserDwfxViewer.exe");
+            foreach (string folder in Directory.GetDirectories("/proc"))
+                try
+                {
+                    if (int.TryParse(Path.GetFileName(folder), out int id) && File.ReadAllText(Path.Combine(folder, "cmdline")).Contains(viewer))
+                        Process.GetProcessById(id).Kill();
+                }
+                catch (Exception) { } // a process gone meanwhile
+        }
+
         /// <summary>A family file: structured storage with the build that saved it and a preview.</summary>
         public static void WriteFamily(string path, string build)
         {

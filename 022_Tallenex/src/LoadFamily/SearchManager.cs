@@ -58,11 +58,8 @@ namespace LoadFamily
 
                         if (foundTypes.Count > 0)
                         {
-                            // tmpFamily is the same object held in the input list. Its Types are
-                            // replaced in place, so the caller's family keeps only the matching
-                            // types after the search.
-                            oFamily tmpFamily = Families[familyIndex];
-                            tmpFamily.Types.Clear();
+                            // A copy keeps only the matching types; the library's family keeps all.
+                            oFamily tmpFamily = Families[familyIndex].Copy();
                             tmpFamily.Types = foundTypes;
                             FoundFamilies.Add(tmpFamily);
                         }
@@ -113,8 +110,7 @@ namespace LoadFamily
 
                         if (foundTypes.Count > 0)
                         {
-                            oFamily tmpFamily = Families[familyIndex];
-                            tmpFamily.Types.Clear();
+                            oFamily tmpFamily = Families[familyIndex].Copy();
                             tmpFamily.Types = foundTypes;
                             FoundFamilies.Add(tmpFamily);
                         }

@@ -435,6 +435,9 @@ namespace LoadFamily.XMLDataClases
 
         }
 
+        /// <summary>A copy with the same values (a search narrows a copy's types).</summary>
+        public oFamily Copy() => (oFamily)MemberwiseClone();
+
         /// <summary>
         /// Compares a Revit family (and it's symbols) to the parameter values in the user interface
         /// </summary>

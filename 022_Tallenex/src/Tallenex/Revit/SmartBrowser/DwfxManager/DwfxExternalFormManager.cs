@@ -39,9 +39,9 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
                 Process startExternal = new Process();
                 string assemblyPath = Assembly.GetExecutingAssembly().Location;
                 // The viewer path comes from this assembly's location, e.g.
-                // C:\Addins\Ac.Revit.SmartBrowser.dll becomes
-                // C:\Addins\Ac.Revit.SmartBrowserDwfxViewer.exe. Both files must keep these names.
-                assemblyPath = assemblyPath.Replace("Ac.Revit.SmartBrowser.dll", "Ac.Revit.SmartBrowserDwfxViewer.exe");
+                // C:\Addins\Tallenex.Revit.SmartBrowser.dll becomes
+                // C:\Addins\Tallenex.Revit.SmartBrowserDwfxViewer.exe. Both files must keep these names.
+                assemblyPath = assemblyPath.Replace("Tallenex.Revit.SmartBrowser.dll", "Tallenex.Revit.SmartBrowserDwfxViewer.exe");
                 startExternal.StartInfo.FileName = assemblyPath;
 
                 startExternal.StartInfo.Arguments = parametersString;
@@ -66,7 +66,7 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
                 Process[] explorerProcess;
                 while (true)
                 {
-                    explorerProcess = Process.GetProcessesByName("Ac.Revit.SmartBrowserDwfxViewer");
+                    explorerProcess = Process.GetProcessesByName("Tallenex.Revit.SmartBrowserDwfxViewer");
                     if (explorerProcess.Count() > 0)
                     {
                         // Waits without limit until the viewer's message loop is idle, so its main
@@ -101,7 +101,7 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
             {
                 // Only the first process with this name is examined; if several viewers run, which
                 // one comes first is not defined.
-                Process[] explorerProcess = Process.GetProcessesByName("Ac.Revit.SmartBrowserDwfxViewer");
+                Process[] explorerProcess = Process.GetProcessesByName("Tallenex.Revit.SmartBrowserDwfxViewer");
                 if (explorerProcess.Count() > 0)
                 {
                     explorerProcess[0].WaitForInputIdle(1);
@@ -134,7 +134,7 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
             {
                 Process startExternal = new Process();
                 string assemblyPath = Assembly.GetExecutingAssembly().Location;
-                assemblyPath = assemblyPath.Replace("Ac.Revit.SmartBrowser.dll", "Ac.Revit.SmartBrowserDwfxViewer.exe");
+                assemblyPath = assemblyPath.Replace("Tallenex.Revit.SmartBrowser.dll", "Tallenex.Revit.SmartBrowserDwfxViewer.exe");
                 startExternal.StartInfo.FileName = assemblyPath;
 
                 string parametersString = "\"" + Mui.Localization.GetString("DdwfForm") + "+++++" + 
@@ -198,7 +198,7 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
             {
                 Process startExternal = new Process();
                 string assemblyPath = Assembly.GetExecutingAssembly().Location;
-                assemblyPath = assemblyPath.Replace("Ac.Revit.SmartBrowser.dll", "Ac.Revit.SmartBrowserDwfxViewer.exe");
+                assemblyPath = assemblyPath.Replace("Tallenex.Revit.SmartBrowser.dll", "Tallenex.Revit.SmartBrowserDwfxViewer.exe");
                 startExternal.StartInfo.FileName = assemblyPath;
 
                 string parametersString = "\"" + Mui.Localization.GetString("DdwfForm") + "+++++" + 
@@ -236,7 +236,7 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
         {
             try
             {
-                Process[] explorerProcess = Process.GetProcessesByName("Ac.Revit.SmartBrowserDwfxViewer");
+                Process[] explorerProcess = Process.GetProcessesByName("Tallenex.Revit.SmartBrowserDwfxViewer");
                 if (explorerProcess.Count() > 0)
                 {
                     if (!explorerProcess[0].HasExited)
@@ -264,7 +264,7 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
         {
             try
             {
-                Process[] explorerProcess = Process.GetProcessesByName("Ac.Revit.SmartBrowserDwfxViewer");
+                Process[] explorerProcess = Process.GetProcessesByName("Tallenex.Revit.SmartBrowserDwfxViewer");
                 if (explorerProcess.Count() > 0)
                 {
                     if (!explorerProcess[0].HasExited)
@@ -294,7 +294,7 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
         {
             try
             {
-                Process[] explorerProcess = Process.GetProcessesByName("Ac.Revit.SmartBrowserDwfxViewer");
+                Process[] explorerProcess = Process.GetProcessesByName("Tallenex.Revit.SmartBrowserDwfxViewer");
                 if (explorerProcess.Count() > 0)
                 {
                     if (!explorerProcess[0].HasExited)

@@ -56,9 +56,9 @@ namespace Tallenex.Revit.SmartBrowser.ExternalCommands
 
             System.Diagnostics.Process Process = new System.Diagnostics.Process();
             string Location = this.GetType().Assembly.Location;
-            // The executable must sit beside this assembly, e.g. "...\Ac.Revit.SmartBrowser.dll"
-            // becomes "...\Ac.Revit.SmartBrowserExternal.exe".
-            Location = Location.Replace("Ac.Revit.SmartBrowser.dll", "Ac.Revit.SmartBrowserExternal.exe");
+            // The executable must sit beside this assembly, e.g. "...\Tallenex.Revit.SmartBrowser.dll"
+            // becomes "...\Tallenex.Revit.SmartBrowserExternal.exe".
+            Location = Location.Replace("Tallenex.Revit.SmartBrowser.dll", "Tallenex.Revit.SmartBrowserExternal.exe");
             Process.StartInfo.FileName = Location;
             Process.StartInfo.CreateNoWindow = true;
             // The display name is quoted so a name with spaces stays one argument: language L and
