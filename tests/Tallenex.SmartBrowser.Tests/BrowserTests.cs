@@ -107,6 +107,9 @@ namespace Tallenex.SmartBrowser.Tests
             IntPtr handle = list.Controls[0].Handle; // a list never shown keeps no selection
             list.Select(list.Items[0]);
             Handle(browser, "acListView1_SelectionChanged", list, EventArgs.Empty);
+            // Open folder starts the system's file browser on the family's file (there is none here).
+            Assert.Equal(Path.Combine(_root, "Library", "Doors", "Single Door.rfa"), ((TextBox)Field(browser, "textBoxFileLocation")).Text);
+            Assert.IsType<System.ComponentModel.Win32Exception>(Assert.Throws<TargetInvocationException>(() => Handle(browser, "buttonGoToLocation_Click", null, EventArgs.Empty)).InnerException);
             ComboBox types = (ComboBox)Field(browser, "comboBoxType");
             types.SelectedItem = "1000 x 2100";
             Handle(browser, "buttonLoadType_Click", null, EventArgs.Empty);

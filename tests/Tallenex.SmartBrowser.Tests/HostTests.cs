@@ -41,9 +41,13 @@ namespace Tallenex.SmartBrowser.Tests
         }
 
         [Fact]
-        public void TheAboutBoxIsShownOutsideTheGate()
+        public void TheAboutBoxAndTheHelpLinkAreOutsideTheGate()
         {
-            Assert.Contains("window \"About Smart Browser\"", Host.Run(Host.PaidPackage, null, "$(commandAbout)"));
+            string output = Host.Run(Host.PaidPackage, null, "$(commandAbout)", "$(commandHelp)");
+            Assert.Contains("window \"About Smart Browser\"", output);
+            // The help page goes to the system's web browser, which this machine has not.
+            Assert.Contains("command $(commandHelp): failed: System.ComponentModel.Win32Exception", output);
+            Assert.DoesNotContain("Serial number", output);
         }
 
         [Fact]

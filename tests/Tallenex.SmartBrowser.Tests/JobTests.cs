@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -73,7 +74,7 @@ namespace Tallenex.SmartBrowser.Tests
         }
 
         [Fact]
-        public void PurgingIsRefusedInAProjectDocument()
+        public void PurgingIsRefusedInAProjectDocumentAndInAFamilyDeletesTheMaterialsNoElementUses()
         {
             string message = "";
             using (Windows windows = new Windows())
@@ -81,6 +82,24 @@ namespace Tallenex.SmartBrowser.Tests
                 Assert.Equal(Result.Failed, ExternalCommandPurgeFamily.AGAExecute(CommandData(Path.Combine(_root, "Project.rvt")), ref message, new ElementSet()));
                 Assert.Single(windows.Seen);
             }
+
+            ExternalCommandData family = CommandData(Path.Combine(_root, "Chair.rfa"), d =>
+                new Parameter(new Element(d, "Seat", BuiltInCategory.OST_GenericModel), "Material", new Material(d, "Oak").Id));
+            new Material(family.Application.ActiveUIDocument.Document, "Steel");
+            using (Timer settings = new Timer { Interval = 100 })
+            {
+                settings.Tick += (s, e) =>
+                {
+                    foreach (CleanSettingsForm form in System.Windows.Forms.Application.OpenForms.OfType<CleanSettingsForm>().ToList())
+                    {
+                        ((CheckBox)form.Controls.Find("checkBoxMaterials", true).Single()).Checked = true;
+                        ((Button)form.Controls.Find("buttonOk", true).Single()).PerformClick();
+                    }
+                };
+                settings.Start();
+                Assert.Equal(Result.Succeeded, ExternalCommandPurgeFamily.AGAExecute(family, ref message, new ElementSet()));
+            }
+            Assert.Equal(new[] { "Oak" }, new FilteredElementCollector(family.Application.ActiveUIDocument.Document).OfClass(typeof(Material)).Select(m => m.Name));
         }
     }
 }
