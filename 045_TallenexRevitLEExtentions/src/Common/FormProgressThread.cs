@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace Tallenex.Revit.LorroZo.Common
+namespace Tallenex.Revit.LE.Extentions.Common
 {
     /// <summary>
     /// Shows a FormProgress dialog on its own thread, with static state, so only one window is

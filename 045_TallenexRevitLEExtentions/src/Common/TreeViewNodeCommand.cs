@@ -1,6 +1,6 @@
 using System;
 
-namespace Tallenex.Revit.LorroZo.Common
+namespace Tallenex.Revit.LE.Extentions.Common
 {
     public class
         TreeViewNodeCommand

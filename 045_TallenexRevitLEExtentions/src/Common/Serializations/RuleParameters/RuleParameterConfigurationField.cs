@@ -1,7 +1,7 @@
 using Autodesk.Revit.DB;
 using System.Xml.Serialization;
 
-namespace Tallenex.Revit.LorroZo.Common.Serializations.RuleParameters
+namespace Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters
 {
     /// <summary>
     /// One configurable field of a rule parameter, with its caption, visibility and serialization

@@ -3,7 +3,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Tallenex.Mui;
 
-namespace Tallenex.Revit.LorroZo.Migrate2013.Schedules
+namespace Tallenex.Revit.LE.Extentions.Migrate2013.Schedules
 {
     /// <summary>
     /// Класс для раскраски ячеек "Характеристики спецификации", в зависимости от его типа (свойство Schedulable)

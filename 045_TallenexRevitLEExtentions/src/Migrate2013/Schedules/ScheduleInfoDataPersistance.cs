@@ -5,10 +5,10 @@ using Autodesk.Revit.UI;
 
 using Schema = Autodesk.Revit.DB.ExtensibleStorage.Schema;
 
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-namespace Tallenex.Revit.LorroZo.Migrate2013.Schedules
+namespace Tallenex.Revit.LE.Extentions.Migrate2013.Schedules
 {
     /// <summary>
     /// Extensible storage schema for extra schedule information, one string-to-string map field.

@@ -1,10 +1,10 @@
 using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
-using Tallenex.Revit.LorroZo.Common.Controls.SortMark.Config;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config;
 
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.SortMark.Config {
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config {
     [Serializable()]
     public class SMMark : List<SMMarkPart> {
         /// <summary>

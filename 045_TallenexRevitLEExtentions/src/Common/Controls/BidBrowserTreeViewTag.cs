@@ -1,6 +1,6 @@
 using System;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls
+namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
     /// <summary>
     /// Data carried in a tree node's Tag: a field name, its value and an optional caption.

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using System;
 
-namespace Tallenex.Revit.LorroZo.Common
+namespace Tallenex.Revit.LE.Extentions.Common
 {
     /// <summary>
     /// Класс, который описывает набор команд любого объекта, который реализован на намеспеисе Element из Revit или на основе классов Revit

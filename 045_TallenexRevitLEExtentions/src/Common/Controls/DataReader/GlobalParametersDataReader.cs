@@ -1,4 +1,4 @@
-namespace Tallenex.Revit.LorroZo.Common.Controls.DataReader
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.DataReader
 {
     /// <summary>
     /// Settings file names and type tags shared by the data reader.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Web;
 using Autodesk.Revit.DB;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.SortMark.Config
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config
 {
     /// <summary>
     /// Holds a model curve and the elements associated with it.

@@ -4,7 +4,7 @@ using System.ServiceModel;
 
 using System.Xml.Serialization;
 
-namespace Tallenex.Revit.LorroZo.Common.Serializations.RuleParameters
+namespace Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters
 {
     /// <summary>
     /// Settings object read back from an XML file in application data; FieldDataSources is marked

@@ -3,11 +3,11 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using Autodesk.Revit.DB;
-using Tallenex.Revit.LorroZo.Common.Controls.SortMark.Controllers;
-using Tallenex.Revit.LorroZo.Common.Controls.SortMark.Config;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config;
 using Tallenex.Mui;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.SortMark.Config
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config
 {
   /// <summary>
   /// Contains types of standart

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using System;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 
-namespace Tallenex.Revit.LorroZo.Common
+namespace Tallenex.Revit.LE.Extentions.Common
 {
     /// <summary>
     /// Pairs a document with the link instance that places it in the host; a null instance means

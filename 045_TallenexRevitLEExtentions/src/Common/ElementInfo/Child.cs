@@ -3,7 +3,7 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 
-namespace Tallenex.Revit.LorroZo.Common.ElementInfo
+namespace Tallenex.Revit.LE.Extentions.Common.ElementInfo
 {
     /// <summary>
     /// Holds the ID and descriptive strings of a child element; all fields start as 0 or null.

@@ -2,11 +2,11 @@
 using System;
 
 using Autodesk.Revit.DB;
-using Tallenex.Revit.LorroZo.BID.WallJoins.Enums;
-using Tallenex.Revit.LorroZo.Common;
+using Tallenex.Revit.LE.Extentions.BID.WallJoins.Enums;
+using Tallenex.Revit.LE.Extentions.Common;
 #endregion
 
-namespace Tallenex.Revit.LorroZo.BID.WallJoins
+namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
 {
     /// <summary>
     /// Snapshot of two walls meeting at a point, with ids, types, flips and directions captured at

@@ -1,10 +1,10 @@
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 
-using Tallenex.Revit.LorroZo.Utilities;
-using Tallenex.Revit.LorroZo.Common;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
 
-namespace Tallenex.Revit.LorroZo.Utilities
+namespace Tallenex.Revit.LE.Extentions.Utilities
 {
     public static class StructuralUtilities
     {

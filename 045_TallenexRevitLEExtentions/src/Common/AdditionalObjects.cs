@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 
-namespace Tallenex.Revit.LorroZo.Common
+namespace Tallenex.Revit.LE.Extentions.Common
 {
     /// <summary>
     /// Класс реализует хранение доп. объектов в виде Dictionary . 
