@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
-namespace Tallenex.Revit.LorroZo.Common.Persistence 
+namespace Tallenex.Revit.LE.Extentions.Common.Persistence 
 {
   public class ProjectInfoPersistence 
   {

@@ -9,9 +9,9 @@ using Autodesk.Revit.Attributes;
 using System.Data;
 using System.Data.SqlClient;
 using Tallenex.Mui;
-using Tallenex.Revit.LorroZo.Common.Controls.DataReader;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataReader;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls
+namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
     /// <summary>
     /// Parses one comma-separated data file: an optional tooltip line, a header line whose cells
@@ -778,13 +778,13 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                                 {
                                     // The value is first converted to the API's internal units,
                                     // then into the document's display units.
-                                    v = Tallenex.Revit.UnitUtilitiesLD.MyUnit.CovertToAPI(v, (DisplayUnitType)unitTypeObject);
+                                    v = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.CovertToAPI(v, (DisplayUnitType)unitTypeObject);
 
                                     double b = v;
 
                                     try
                                     {
-                                        v = Tallenex.Revit.UnitUtilitiesLD.MyUnit.CovertFromAPI(doc, (UnitType)dispalyUnitType, v, 4);
+                                        v = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.CovertFromAPI(doc, (UnitType)dispalyUnitType, v, 4);
                                        
                                     }
                                     catch
@@ -792,7 +792,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                                         // If the document conversion fails, the fallback converts
                                         // back to the file's own unit. The value is then left
                                         // unchanged apart from rounding.
-                                        v = Math.Round(Tallenex.Revit.UnitUtilitiesLD.MyUnit.CovertFromAPI((DisplayUnitType)unitTypeObject, b), 4);
+                                        v = Math.Round(Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.CovertFromAPI((DisplayUnitType)unitTypeObject, b), 4);
                                         
                                     }
 

@@ -9,13 +9,14 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Tallenex.Mui;
-using Tallenex.Revit.LorroZo.Common.Controls;
-using Tallenex.Revit.LorroZo.Common.Controls.DataReader;
-using Tallenex.Revit.LorroZo.Common.Forms;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataReader;
+using Tallenex.Revit.LE.Extentions.Common.Forms;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Color = System.Drawing.Color;
 
 
-namespace Tallenex.Revit.LorroZo.Common.Normatives
+namespace Tallenex.Revit.LE.Extentions.Common.Normatives
 {
     /// <summary>
     /// Wraps one reference-data folder under the library path: lists its subfolders and files,

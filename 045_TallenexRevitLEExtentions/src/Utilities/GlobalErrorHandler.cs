@@ -1,6 +1,6 @@
 using System;
 
-namespace Tallenex.Revit.LorroZo.Utilities
+namespace Tallenex.Revit.LE.Extentions.Utilities
 {
     /// <summary>
     /// Reports whether saving settings to disk has failed recently, by writing and deleting a probe

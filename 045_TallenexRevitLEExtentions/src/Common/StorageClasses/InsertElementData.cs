@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-namespace Tallenex.Revit.LorroZo.Common.StorageClasses
+namespace Tallenex.Revit.LE.Extentions.Common.StorageClasses
 {
     /// <summary>
     /// Holds the geometry and sizes needed to insert one element.
@@ -9,7 +9,7 @@ namespace Tallenex.Revit.LorroZo.Common.StorageClasses
     {
         //--- данные для вставки
         public PointsPair LocationPoints = null;
-        public Shape Shape = null;
+        public Shape Shape = Shape.Undefined;
         public BuiltInCategory Category;
         /// <summary>
         /// Dimention0 is the width or diameter and Dimention1 the optional second side; zero means
@@ -45,9 +45,9 @@ namespace Tallenex.Revit.LorroZo.Common.StorageClasses
                     {
                         UnitType unitType = UnitType.UT_Number;
                         DisplayUnitType displayUnits = doc.ProjectUnit.get_FormatOptions(unitType).Units;
-                        double newSize = Revit.UnitUtilitiesLD.MyUnit.ConvertFromApiWithRounding(Dimention1, displayUnits,
+                        double newSize = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.ConvertFromApiWithRounding(Dimention1, displayUnits,
                             unitType, doc);
-                        double newSize1 = Revit.UnitUtilitiesLD.MyUnit.ConvertFromApiWithRounding(Dimention0, displayUnits,
+                        double newSize1 = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.ConvertFromApiWithRounding(Dimention0, displayUnits,
                             unitType, doc);
                         Value = newSize1 + " x " + newSize;
                     }
@@ -55,7 +55,7 @@ namespace Tallenex.Revit.LorroZo.Common.StorageClasses
                     {
                         UnitType unitType = UnitType.UT_Number;
                         DisplayUnitType displayUnits = doc.ProjectUnit.get_FormatOptions(unitType).Units;
-                        double newSize = Revit.UnitUtilitiesLD.MyUnit.ConvertFromApiWithRounding(Dimention0, displayUnits,
+                        double newSize = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.ConvertFromApiWithRounding(Dimention0, displayUnits,
                             unitType, doc);
                         Value = newSize.ToString();
                     }

@@ -1,6 +1,6 @@
 using System;
 
-namespace Tallenex.Revit.LorroZo.Utilities
+namespace Tallenex.Revit.LE.Extentions.Utilities
 {
     public static class DoubleUtilities
     {
@@ -43,7 +43,7 @@ namespace Tallenex.Revit.LorroZo.Utilities
         }
 
 
-        public static bool IsDoublesEqual(double d1, double d2)
+        public static bool IsDoublesEqual(this double d1, double d2)
         {
             // This is an absolute tolerance of 0.0001 in whatever units the values carry.
             if (Math.Abs(d1 - d2) < 0.0001)

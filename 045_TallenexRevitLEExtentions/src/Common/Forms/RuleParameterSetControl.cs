@@ -5,14 +5,14 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Tallenex.Revit.LorroZo;
-using Tallenex.Revit.LorroZo.Common.Controls;
-using Tallenex.Revit.LorroZo.Common.Serializations.RuleParameters;
-using Tallenex.Revit.LorroZo.Utilities;
-using Tallenex.Revit.UnitUtilitiesLD;
-using Tallenex.Revit.LorroZo.Properties;
+using Tallenex.Revit.LE.Extentions;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
+using Tallenex.Revit.LE.Extentions.Properties;
 
-namespace Tallenex.Revit.LorroZo.Common.Forms
+namespace Tallenex.Revit.LE.Extentions.Common.Forms
 {
     /// <summary>
     /// Shows one RuleParameterSet as a two-column grid of captions and values, with an optional
@@ -474,7 +474,7 @@ namespace Tallenex.Revit.LorroZo.Common.Forms
             // 
             this.pictureBoxGroupImage.BackColor = System.Drawing.Color.White;
             this.pictureBoxGroupImage.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
-            this.pictureBoxGroupImage.Image = Resources._Blank128;
+            this.pictureBoxGroupImage.Image = Properties.Resources._Blank128;
             this.pictureBoxGroupImage.Location = new System.Drawing.Point(0, 0);
             this.pictureBoxGroupImage.Margin = new System.Windows.Forms.Padding(0);
             this.pictureBoxGroupImage.Name = "pictureBoxGroupImage";
@@ -506,7 +506,7 @@ namespace Tallenex.Revit.LorroZo.Common.Forms
             // pictureBoxVisualization
             // 
             this.pictureBoxVisualization.BackColor = System.Drawing.Color.White;
-            this.pictureBoxVisualization.Image = Resources._Blank128;
+            this.pictureBoxVisualization.Image = Properties.Resources._Blank128;
             this.pictureBoxVisualization.Location = new System.Drawing.Point(440, 0);
             this.pictureBoxVisualization.Margin = new System.Windows.Forms.Padding(0);
             this.pictureBoxVisualization.Name = "pictureBoxVisualization";

@@ -7,11 +7,11 @@ using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Tallenex.Revit.LorroZo.Common;
-using Tallenex.Revit.LorroZo.Common.Controls;
-using Tallenex.Revit.LorroZo.Export;
-using Tallenex.Revit.LorroZo.Utilities;
-using Tallenex.Revit.UnitUtilitiesLD;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Export;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Binding = Autodesk.Revit.DB.Binding;
 using Color = System.Drawing.Color;
 using DataTable = System.Data.DataTable;
@@ -20,7 +20,7 @@ using Localization = Tallenex.Mui.Localization;
 using Point = System.Drawing.Point;
 
 
-namespace Tallenex.Revit.LorroZo.MEP.SystemElementsWalker
+namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
 {
     public class SystemElementsForm : Form, F1Help
     {
@@ -953,7 +953,7 @@ namespace Tallenex.Revit.LorroZo.MEP.SystemElementsWalker
                 var row = dataRow.Row;
                 try
                 {
-                    var eid = row["ZALTEZAElementHid"] as ElementInfoCS;
+                    var eid = row[SystemGlobalParameters.ZALTEZAElementHid_ParameterName] as ElementInfoCS;
                     if (eid!=null && eid.Id == elementId)
                     {
                         return row;
@@ -1420,13 +1420,13 @@ namespace Tallenex.Revit.LorroZo.MEP.SystemElementsWalker
         {
             if (dataGridView.SelectedCells.Count > 0)
             {
-                var form = new Tallenex.Revit.LorroZo.Common.Controls.FormGetValue(Localization.GetString("globalCaptionChangeValue"), dataGridView.SelectedCells[0]);
+                var form = new Tallenex.Revit.LE.Extentions.Common.Controls.FormGetValue(Localization.GetString("globalCaptionChangeValue"), dataGridView.SelectedCells[0]);
                 form.ShowDialog();
                 if (form.DialogResult == DialogResult.OK)
                 {
                     string sortedColumn;
                     List<Tuple<DataRow, string>> listSelectedRows;
-                    Tallenex.Revit.LorroZo.Common.Controls.BidBrowserModify2.IfColumnSortedBeforeChange(dataGridView, out sortedColumn, out listSelectedRows);
+                    Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserModify2.IfColumnSortedBeforeChange(dataGridView, out sortedColumn, out listSelectedRows);
 
                     foreach (DataGridViewCell c in dataGridView.SelectedCells)
                     {
@@ -1436,7 +1436,7 @@ namespace Tallenex.Revit.LorroZo.MEP.SystemElementsWalker
                         }
                     }
 
-                    Tallenex.Revit.LorroZo.Common.Controls.BidBrowserModify2.IfColumnSortedAfterChange(dataGridView, sortedColumn, listSelectedRows);
+                    Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserModify2.IfColumnSortedAfterChange(dataGridView, sortedColumn, listSelectedRows);
                     buttonExcel.Focus();
                 }
             }
@@ -1539,7 +1539,7 @@ namespace Tallenex.Revit.LorroZo.MEP.SystemElementsWalker
                     index++;
                 }
             }
-            var form = new Tallenex.Revit.LorroZo.Common.Controls.DistinctValuesForm(rDataTable);
+            var form = new Tallenex.Revit.LE.Extentions.Common.Controls.DistinctValuesForm(rDataTable);
             form.ShowDialog();
             if (form.DialogResult == DialogResult.OK)
             {

@@ -2,15 +2,11 @@ using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using SchemaBuilder = Autodesk.Revit.DB.ExtensibleStorage.SchemaBuilder;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.UI;
-using Tallenex.Revit.LorroZo.Interface;
-using Tallenex.Revit.LorroZo.Common.Persistence;
-using Tallenex.Revit.LorroZo.Applications;
-using Tallenex.Revit.BelatedToolsLD.Ribbon;
-using Tallenex.Revit.LorroZo.Ribbon;
+using Tallenex.Revit.LE.Extentions.Common.Persistence;
 
-namespace Tallenex.Revit.LorroZo.Common.Persistence
+namespace Tallenex.Revit.LE.Extentions.Common.Persistence
 {
     /// <summary>
     /// Creates or looks up extensible-storage schemas that hold at most one simple field, with

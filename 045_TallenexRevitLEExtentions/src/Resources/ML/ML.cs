@@ -1,9 +1,8 @@
 using System.Globalization;
 
 using Tallenex.Mui;
-using Tallenex.Revit.LorroZo.Resources.ML.Pages;
 
-namespace Tallenex.Revit.LorroZo.Resources.ML
+namespace Tallenex.Revit.LE.Extentions.Resources.ML
 {
     public class ML
     {

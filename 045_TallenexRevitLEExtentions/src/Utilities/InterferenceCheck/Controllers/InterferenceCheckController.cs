@@ -6,13 +6,12 @@ using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 
-using Tallenex.Revit.LorroZo.Authorization.Results;
-using Tallenex.Revit.LorroZo.Common;
-using Tallenex.Revit.LorroZo.Common.Serializations.RuleParameters;
-using Tallenex.Revit.LorroZo.Common.Forms;
-using Tallenex.Revit.LorroZo.Utilities.InterferenceCheck.Enums;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
+using Tallenex.Revit.LE.Extentions.Common.Forms;
+using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Enums;
 
-namespace Tallenex.Revit.LorroZo.Utilities.InterferenceCheck.Controllers
+namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Controllers
 {
     /// <summary>
     /// Rule grid for interference checks: each row pairs a category with an optional related
@@ -118,7 +117,7 @@ namespace Tallenex.Revit.LorroZo.Utilities.InterferenceCheck.Controllers
             {
                 RulesConfiguration.FieldDataSources = new DataSet();
 
-                DataTable dtCategories = Tallenex.Revit.LorroZo.InsertElements.ByCategory.RulesConfiguration.RulesConfiguration.GetRelatedCategories();
+                DataTable dtCategories = Tallenex.Revit.LE.Extentions.InsertElements.ByCategory.RulesConfiguration.RulesConfiguration.GetRelatedCategories();
                 dtCategories.TableName = InterferenceCheckConstants.RelatedCategory_FieldName;
                 RulesConfiguration.FieldDataSources.Tables.Add(dtCategories);
 
@@ -397,8 +396,8 @@ namespace Tallenex.Revit.LorroZo.Utilities.InterferenceCheck.Controllers
                             if (fieldConfig.Name == InterferenceCheckConstants.RuleParameterSet_FieldName)
                             {
                                 string xml = row[InterferenceCheckConstants.RuleParameterSet_FieldName + Serialize_Postfix].ToString();
-                                RuleParameterSet ruleParameterSet = Serializer.DeserializeXml(xml, typeof(Tallenex.Revit.LorroZo.Common.Serializations.RuleParameters.RuleParameterSet))
-                                    as Tallenex.Revit.LorroZo.Common.Serializations.RuleParameters.RuleParameterSet;
+                                RuleParameterSet ruleParameterSet = Serializer.DeserializeXml(xml, typeof(Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters.RuleParameterSet))
+                                    as Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters.RuleParameterSet;
                                 dgvRow.Cells[fieldConfig.Name].Value = ruleParameterSet;
                             }
                             else

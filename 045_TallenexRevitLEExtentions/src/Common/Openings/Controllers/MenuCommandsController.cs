@@ -1,7 +1,7 @@
-using Tallenex.Revit.LorroZo.Common.Controls.DataSerializations;
-using Tallenex.Revit.LorroZo.Common.Controls.Modify2.Controllers;
-using Tallenex.Revit.LorroZo.Common.Controls.Modify3.Classes;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
+using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
+using Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Classes;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -10,11 +10,11 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using ElementFilter = Tallenex.Revit.LorroZo.Common.Controls.DataSerializations.ElementFilter;
-using Group = Tallenex.Revit.LorroZo.Common.Controls.DataSerializations.Group;
+using ElementFilter = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter;
+using Group = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Group;
 
 
-namespace Tallenex.Revit.LorroZo.Common.Openings.Controllers
+namespace Tallenex.Revit.LE.Extentions.Common.Openings.Controllers
 {
   /// <summary>
   /// This controller builds the openings tree menu and extends the inherited grid menu. It enables
@@ -769,7 +769,7 @@ namespace Tallenex.Revit.LorroZo.Common.Openings.Controllers
         FamilySymbol wallOpeningType = null;
         if (forCategoryBrowserController)
         {
-          Tallenex.Revit.LorroZo.Forms.CategoryBrowserController categoryBrowserController = new Forms.CategoryBrowserController();
+          Tallenex.Revit.LE.Extentions.Forms.CategoryBrowserController categoryBrowserController = new Tallenex.Revit.LE.Extentions.Forms.CategoryBrowserController();
           wallOpeningType = SelectionUtils.PromptUserToSelectFamilySymbolOpening(_elementBrowser.commandData, BuiltInCategory.OST_Windows,
             Tallenex.Mui.Localization.GetString("globalCaptionSelectOpeningType"), categoryBrowserController);
         }
@@ -802,7 +802,7 @@ namespace Tallenex.Revit.LorroZo.Common.Openings.Controllers
         FamilySymbol wallOpeningType = null;
         if (forCategoryBrowserController)
         {
-          Tallenex.Revit.LorroZo.Forms.CategoryBrowserController categoryBrowserController = new Forms.CategoryBrowserController();
+          Tallenex.Revit.LE.Extentions.Forms.CategoryBrowserController categoryBrowserController = new Tallenex.Revit.LE.Extentions.Forms.CategoryBrowserController();
           wallOpeningType = SelectionUtils.PromptUserToSelectFamilySymbolOpening(_elementBrowser.commandData, BuiltInCategory.OST_Windows,
             Tallenex.Mui.Localization.GetString("globalCaptionSelectOpeningType"), categoryBrowserController);
         }
@@ -831,7 +831,7 @@ namespace Tallenex.Revit.LorroZo.Common.Openings.Controllers
         FamilySymbol wallOpeningType = null;
         if (forCategoryBrowserController)
         {
-          Tallenex.Revit.LorroZo.Forms.CategoryBrowserController categoryBrowserController = new Forms.CategoryBrowserController();
+          Tallenex.Revit.LE.Extentions.Forms.CategoryBrowserController categoryBrowserController = new Tallenex.Revit.LE.Extentions.Forms.CategoryBrowserController();
           wallOpeningType = SelectionUtils.PromptUserToSelectFamilySymbolOpening(_elementBrowser.commandData, BuiltInCategory.OST_Windows,
             Tallenex.Mui.Localization.GetString("globalCaptionSelectOpeningType"), categoryBrowserController);
         }

@@ -1,4 +1,4 @@
-namespace Tallenex.Revit.LorroZo.Resources.ML {
+namespace Tallenex.Revit.LE.Extentions.Resources.ML {
     
     
     /// <summary>
@@ -28,7 +28,7 @@ namespace Tallenex.Revit.LorroZo.Resources.ML {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Ac.Revit.LorroZo.Resources.ML.HangersManager", typeof(HangersManager).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Tallenex.Revit.LE.Extentions.Resources.ML.HangersManager", typeof(HangersManager).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -7,11 +7,11 @@ using System.Windows.Forms;
 using System.Linq;
 using System.Text;
 using System.Data;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Mui;
-using Tallenex.Revit.LorroZo.Interface;
+using Localization = Tallenex.Mui.Localization;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.SortGrids
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortGrids
 {
   /// <summary>
   /// Сортировка осей
