@@ -1,4 +1,4 @@
-namespace Tallenex.Revit.SmartBrowser.Resources.Ac.Revit.SmartBrowser {
+namespace Tallenex.Revit.SmartBrowser.MuiResources {
     using System;
     
     
