@@ -169,6 +169,9 @@ namespace Tallenex.Extentions.Tests
 
             public string GetLibraryLocation() => _library;
             public string GetSerializationName() => _name;
+            public string GetConfigurationName() => _name;
+            public bool ChangeConfigurationName(string newName) => false;
+            public IDefaultConfigurationControler DefaultConfiguration { get; set; }
         }
 
         [Fact]

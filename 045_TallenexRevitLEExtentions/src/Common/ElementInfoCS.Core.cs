@@ -50,6 +50,13 @@ namespace Tallenex.Revit.LE.Extentions.Common
             InitalizeFieldsByGroups(element, null, initFull, initFull ? AllFieldGroups : ElementFieldGroups.Common);
         }
 
+        /// <summary>
+        /// For a subclass (ElementInfoAnalysis): no element, no fields filled.
+        /// </summary>
+        protected ElementInfoCS()
+        {
+        }
+
         public Room Room
         {
             get { return _room; }

@@ -16,6 +16,14 @@ namespace Tallenex.Revit.LE.Extentions.Common
         }
 
         /// <summary>
+        /// The schema of RvtPersistence's key-value data kept on the project information.
+        /// </summary>
+        public static class RvtPersistenceSchemaData
+        {
+            public const string SchemaName = "RvtPersistenceSchemaData";
+        }
+
+        /// <summary>
         /// The schema of the name that already holds data on one of the elements, else the one of
         /// the name made in this session, else a new one with one field of the type.
         /// </summary>

@@ -63,5 +63,16 @@ namespace Tallenex.Revit.LE.Extentions.Common
         {
             return Persistence.ProjectInfoSchema.GetOrCreateSchema(schemaName, guid, fieldName, documentation);
         }
+
+        /// <summary>
+        /// Erases the schema of the guid (as text) with the data all elements keep in it; nothing
+        /// when no such schema is made.
+        /// </summary>
+        public static void EraseSchemaAndAllEntities(string guid)
+        {
+            Schema schema = GetSchema(new Guid(guid));
+            if (schema != null)
+                Schema.EraseSchemaAndAllEntities(schema, false);
+        }
     }
 }

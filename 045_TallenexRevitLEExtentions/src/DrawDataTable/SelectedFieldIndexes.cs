@@ -1,4 +1,4 @@
-namespace Tallenex.Revit.LorroZo.DrawDataTable
+namespace Tallenex.Revit.LE.Extentions.DrawDataTable
 {
     /// <summary>
     /// Holds the index choices made for drawing a data table, passed as one value instead of seven

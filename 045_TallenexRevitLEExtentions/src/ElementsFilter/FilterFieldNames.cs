@@ -1,4 +1,4 @@
-namespace Tallenex.Revit.LorroZo.ElementsFilter
+namespace Tallenex.Revit.LE.Extentions.ElementsFilter
 {
     /// <summary>
     /// Field keys shared by the element filters; the strings must stay as they are wherever they

@@ -5,12 +5,10 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
-using Tallenex.Revit.LorroZo.Interface.Sheduler;
-using UiServices = Tallenex.Revit.LorroZo.Common.Services.ServicesUi;
-using Tallenex.Revit.LorroZo.Common;
-using Tallenex.Revit.LorroZo.Common.ElementInfo;
-using Tallenex.Revit.LorroZo.Utilities;
-namespace Tallenex.Revit.LorroZo.Migrate2013
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.ElementInfo;
+using Tallenex.Revit.LE.Extentions.Utilities;
+namespace Tallenex.Revit.LE.Extentions.Migrate2013
 {
     public class MigrationUtilities
     {

@@ -1,4 +1,4 @@
-namespace Tallenex.Revit.LorroZo.Regression
+namespace Tallenex.Revit.LE.Extentions.Regression
 {
     /// <summary>
     /// A plain X/Y pair with public fields; the parameterless constructor leaves both at zero.

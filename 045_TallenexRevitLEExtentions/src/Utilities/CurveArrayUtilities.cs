@@ -1,8 +1,8 @@
 using System;
-using Tallenex.Revit.LorroZo.Common;
+using Tallenex.Revit.LE.Extentions.Common;
 using Autodesk.Revit.DB;
 
-namespace Tallenex.Revit.LorroZo.Utilities
+namespace Tallenex.Revit.LE.Extentions.Utilities
 {
     public static class CurveArrayUtilities
     {

@@ -4,10 +4,9 @@ using System.Reflection;
 using System.Diagnostics;
 using System.IO;
 using Autodesk.Revit.DB;
-using Tallenex.Revit.LorroZo.BID;
-using Tallenex.Revit.LorroZo.Controls;
+using Tallenex.Revit.LE.Extentions.BID;
 
-namespace Tallenex.Revit.LorroZo.Utilities
+namespace Tallenex.Revit.LE.Extentions.Utilities
 {
     /// <summary>
     /// Finds files under the Libraries folder next to the add-in assembly.

@@ -1,4 +1,5 @@
 // Stand-in for the CAD host's API type CurveLoop.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -45,6 +46,24 @@ namespace Autodesk.Revit.DB
                     return Plane.CreateByThreePoints(p0, p0 + d1, p0 + d2);
             }
             return null;
+        }
+
+        /// <summary>Whether the loop is a rectangle in the plane: four lines in it, each starting
+        /// where the one before ends, each square to the next.</summary>
+        public bool IsRectangular(Plane plane)
+        {
+            if (curves.Count != 4)
+                return false;
+            for (int i = 0; i < 4; i++)
+            {
+                if (!(curves[i] is Line line) || !(curves[(i + 1) % 4] is Line next))
+                    return false;
+                if (!line.GetEndPoint(1).IsAlmostEqualTo(next.GetEndPoint(0))
+                    || Math.Abs(line.Direction.DotProduct(next.Direction)) > 1.0e-9
+                    || Math.Abs(line.Direction.DotProduct(plane.Normal)) > 1.0e-9)
+                    return false;
+            }
+            return true;
         }
         public IEnumerator<Curve> GetEnumerator() => curves.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -17,8 +17,9 @@ namespace Autodesk.Revit.DB
         public FormatOptions GetFormatOptions(ForgeTypeId specTypeId) =>
             options.TryGetValue(specTypeId, out FormatOptions formatOptions) ? formatOptions : new FormatOptions(UnitTypeId.General);
 
-        /// <summary>Older API: by unit type (lengths and pipe and duct sizes, else plain numbers).</summary>
-        public FormatOptions GetFormatOptions(UnitType unitType) => GetFormatOptions(unitType == UnitType.UT_Length || unitType == UnitType.UT_PipeSize || unitType == UnitType.UT_HVAC_DuctSize ? SpecTypeId.Length : SpecTypeId.Number);
+        /// <summary>Older API: by unit type (lengths and pipe and duct sizes, areas, volumes, else plain numbers).</summary>
+        public FormatOptions GetFormatOptions(UnitType unitType) => GetFormatOptions(unitType == UnitType.UT_Length || unitType == UnitType.UT_PipeSize || unitType == UnitType.UT_HVAC_DuctSize ? SpecTypeId.Length
+            : unitType == UnitType.UT_Area ? SpecTypeId.Area : unitType == UnitType.UT_Volume ? SpecTypeId.Volume : SpecTypeId.Number);
 
         /// <summary>Older API: the format of a unit type.</summary>
         public FormatOptions get_FormatOptions(UnitType unitType) => GetFormatOptions(unitType);

@@ -1,9 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
 
-namespace Tallenex.Revit.LorroZo.Common.CategoryConfiguration
+namespace Tallenex.Revit.LE.Extentions.Common.CategoryConfiguration
 {
     /// <summary>
     /// Empty subclass that exposes the element browser under this configuration name.

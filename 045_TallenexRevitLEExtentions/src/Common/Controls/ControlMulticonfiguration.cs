@@ -6,10 +6,10 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Tallenex.Mui;
-using Tallenex.Revit.LorroZo.Common.Interfaces;
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Interfaces;
+using Tallenex.Revit.LE.Extentions.Utilities;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls
+namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
     /// <summary>
     /// A combo and four buttons that manage named settings sets stored as XML files in
@@ -85,7 +85,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                             {
                                 // Only rows flagged IsDefault are loaded from their FullPath. The
                                 // placeholder opens nothing.
-                                if (r.Row.GetValueBool("IsDefault"))
+                                if (DataSetUtilities.GetValueBool(r.Row, "IsDefault"))
                                 {
                                     OpenConfiguration(r["FullPath"].ToString());
                                 }

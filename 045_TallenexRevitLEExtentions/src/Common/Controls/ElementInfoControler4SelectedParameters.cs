@@ -4,15 +4,15 @@ using Autodesk.Revit.DB;
 using System.Data;
 using System.Linq;
 
-using Tallenex.Revit.LorroZo.Utilities;
+using Tallenex.Revit.LE.Extentions.Utilities;
 using Autodesk.Revit.UI;
-using Tallenex.Revit.UnitUtilitiesLD;
-using Tallenex.Revit.LorroZo.Common.Controls.DataSerializations;
-using ElementFilter = Tallenex.Revit.LorroZo.Common.Controls.DataSerializations.ElementFilter;
-using ElementFilterSelected = Tallenex.Revit.LorroZo.Common.Controls.DataSerializations.ElementFilterSelected;
-using Field = Tallenex.Revit.LorroZo.Common.Controls.DataSerializations.Field;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations;
+using ElementFilter = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilter;
+using ElementFilterSelected = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilterSelected;
+using Field = Tallenex.Revit.LE.Extentions.Common.Controls.DataSerializations.Field;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls
+namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
 /// <summary>
 /// Loads or creates the saved parameter list and grouping selection for an element list. Both are

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
 
-namespace Tallenex.Revit.LorroZo.Common.FailuresPreprocessors
+namespace Tallenex.Revit.LE.Extentions.Common.FailuresPreprocessors
 {
     /// <summary>
     /// Class to remove pipe warning "Pipe (Id XXX) is too steep."

@@ -26,6 +26,19 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
         /// </summary>
         public bool SetFormLocationByMouse = true;
 
+        /// <summary>
+        /// When set, the message line is not shown.
+        /// </summary>
+        public bool HideMessage
+        {
+            get { return _hideMessage; }
+            set
+            {
+                _hideMessage = value;
+                _msg.Visible = !value;
+            }
+        }
+
         public event DataGridViewCellEventHandler ShowDataCellDoubleClick;
         public event EventHandler ShowDataAfterShown;
 
@@ -36,6 +49,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
         private int _fillColumn = -1;
         private bool _doubleClickIsOk;
         private bool _hideElementList;
+        private bool _hideMessage;
 
         /// <summary>
         /// columnVisibility, columnWidth and columnNames (header texts) go by column index; the

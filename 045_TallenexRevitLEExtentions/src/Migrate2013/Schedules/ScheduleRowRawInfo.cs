@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-namespace Tallenex.Revit.LorroZo.Migrate2013.Schedules
+namespace Tallenex.Revit.LE.Extentions.Migrate2013.Schedules
 {
     /// <summary>
     /// Visible only within its assembly; an instance carries no state or behaviour.

@@ -1,4 +1,4 @@
-namespace Tallenex.Revit.LorroZo.Resources.vz {
+namespace Tallenex.Revit.LE.Extentions.Resources.vz {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>

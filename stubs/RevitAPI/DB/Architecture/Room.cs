@@ -12,6 +12,16 @@ namespace Autodesk.Revit.DB.Architecture
         public double LimitOffset { get; set; }
         public double BaseOffset { get; set; }
 
+        /// <summary>Its volume: that of its box (0 without one).</summary>
+        public double Volume
+        {
+            get
+            {
+                BoundingBoxXYZ box = get_BoundingBox(null);
+                return box == null ? 0 : (box.Max.X - box.Min.X) * (box.Max.Y - box.Min.Y) * (box.Max.Z - box.Min.Z);
+            }
+        }
+
         /// <summary>Whether the point is in its box.</summary>
         public bool IsPointInRoom(XYZ point) => Holds(point);
     }

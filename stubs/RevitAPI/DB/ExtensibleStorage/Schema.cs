@@ -22,6 +22,15 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Guid GUID { get; }
         public string SchemaName { get; }
 
+        /// <summary>As the builder set them.</summary>
+        public string Documentation { get; internal set; }
+        public string VendorId { get; internal set; }
+        public AccessLevel WriteAccessLevel { get; internal set; }
+
+        /// <summary>Removes the schema from the session: Lookup and ListSchemas no longer give it, so
+        /// the data elements keep in it can no longer be read.</summary>
+        public static void EraseSchemaAndAllEntities(Schema schema, bool overrideWriteAccessWithUserPermission) => registered.Remove(schema.GUID);
+
         /// <summary>The schema of the guid, null when none was made.</summary>
         public static Schema Lookup(Guid guid) => registered.TryGetValue(guid, out Schema schema) ? schema : null;
 

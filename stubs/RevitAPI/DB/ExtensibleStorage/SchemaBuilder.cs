@@ -10,6 +10,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         private readonly Guid guid;
         private readonly List<string> fieldNames = new List<string>();
         private string schemaName;
+        private string documentation;
+        private string vendorId;
+        private AccessLevel writeAccessLevel = AccessLevel.Public;
 
         public SchemaBuilder(Guid guid) { this.guid = guid; }
 
@@ -19,11 +22,24 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
             return this;
         }
 
-        /// <summary>Access levels, vendor and documentation restrict nothing here.</summary>
+        /// <summary>Access levels, vendor and documentation restrict nothing here; the schema tells
+        /// its write access level, vendor and documentation.</summary>
         public SchemaBuilder SetReadAccessLevel(AccessLevel accessLevel) => this;
-        public SchemaBuilder SetWriteAccessLevel(AccessLevel accessLevel) => this;
-        public SchemaBuilder SetVendorId(string vendorId) => this;
-        public SchemaBuilder SetDocumentation(string documentation) => this;
+        public SchemaBuilder SetWriteAccessLevel(AccessLevel accessLevel)
+        {
+            writeAccessLevel = accessLevel;
+            return this;
+        }
+        public SchemaBuilder SetVendorId(string vendorId)
+        {
+            this.vendorId = vendorId;
+            return this;
+        }
+        public SchemaBuilder SetDocumentation(string documentation)
+        {
+            this.documentation = documentation;
+            return this;
+        }
 
         public FieldBuilder AddSimpleField(string fieldName, Type fieldType)
         {
@@ -35,7 +51,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
 
         public Schema Finish()
         {
-            Schema schema = new Schema(guid, schemaName);
+            Schema schema = new Schema(guid, schemaName) { Documentation = documentation, VendorId = vendorId, WriteAccessLevel = writeAccessLevel };
             foreach (string name in fieldNames)
                 schema.fields[name] = new Field(schema, name);
             return Schema.registered[guid] = schema;

@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Tallenex.Revit.LorroZo.Utilities;
-using Tallenex.Revit.LorroZo.Common.Controls.SortMark;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2MenuCommands
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
 {
     public class SetFramingLocationMark
     {
@@ -130,7 +130,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2MenuCommands
                 // A whole row or cells of one row always target the "BID" parameter rather than a
                 // column.
                 if (dg.SelectedRows.Count == 1 ||
-                    dg.SelectedCells.IsSelectedCellsOnSameRow()) // if only one row selected
+                    DataGridViewUtilities.IsSelectedCellsOnSameRow(dg.SelectedCells)) // if only one row selected
                 {
                     //initialization of the helper options
                     Element elem = null;
@@ -151,7 +151,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2MenuCommands
                     return false;
                 }
 
-                if (dg.SelectedCells.IsSelectedCellsOnSameColumn()) // if cells of one column selected
+                if (DataGridViewUtilities.IsSelectedCellsOnSameColumn(dg.SelectedCells)) // if cells of one column selected
                 {
                     //initialization of the helper options
                     Element elem = null;
@@ -162,7 +162,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2MenuCommands
                     parameterName = dg.Columns[dg.SelectedCells[0].ColumnIndex].Name;
 
                     //get selected rows
-                    var rows = dg.GetSelectedRows();
+                    var rows = DataGridViewUtilities.GetSelectedRows(dg);
 
                     //we need to check if selected rows have one category
                     foreach (var row in rows)
@@ -237,14 +237,14 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2MenuCommands
                 }
                 // Rows across several columns always use "BID"; rows whose element has no category
                 // are left out of elements.
-                if (dg.SelectedRows.Count > 1 || !dg.SelectedCells.IsSelectedCellsOnSameRow())
+                if (dg.SelectedRows.Count > 1 || !DataGridViewUtilities.IsSelectedCellsOnSameRow(dg.SelectedCells))
                 {
                     //initialization of the helper options
                     Element elem = null;
                     elements = new List<Element>();
 
                     //getting selected rows
-                    var rows = dg.GetSelectedRows();
+                    var rows = DataGridViewUtilities.GetSelectedRows(dg);
 
                     //we need to check if selected rows have one category
                     foreach (var row in rows)

@@ -24,7 +24,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
       , Dictionary<int, SpatialElement> spatialElementsDictionary
       , ref List<Element> selectedElements
       , ref Dictionary<int, int> elementSpaceDictionary
-      , Document doc = null)
+      , Document doc = null
+      , bool searchOnlyForElementsWithSameType = false)
     {
       // The dictionary is made here when null, and the caller sees it because it is passed by ref.
       if (elementSpaceDictionary == null)
@@ -45,7 +46,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
         {
           // Every key must exist in spatialElementsDictionary; a missing room throws here, outside
           // the per-item catch.
-          List<Element> list = spatialElementsDictionary[spatialCategoryElement.Key].GetAllElementsInSpatialElements(categoryId, false);
+          List<Element> list = SpatialElementUtilities.GetAllElementsInSpatialElements(spatialElementsDictionary[spatialCategoryElement.Key], categoryId, false);
           if (list != null && list.Count > 0)
           {
             foreach (Element item in list)
@@ -104,7 +105,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
     {
       foreach (KeyValuePair<int, Dictionary<int, List<Element>>> spatialCategoryElement in spatialCategoryElements)
       {
-        List<Element> list = spatialElementsDictionary[spatialCategoryElement.Key].GetAllElementsInSpatialElements(categoryIdSprinkler, false);
+        List<Element> list = SpatialElementUtilities.GetAllElementsInSpatialElements(spatialElementsDictionary[spatialCategoryElement.Key], categoryIdSprinkler, false);
         if (list != null && list.Count > 0)
         {
           // A room with sprinklers gets an entry even when none has a classification. Its piping

@@ -1,6 +1,6 @@
 using Autodesk.Revit.DB;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.RoomData.HellperClasses
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.HellperClasses
 {
   /// <summary>
   /// Pairs a point with the room or space it was tested against.

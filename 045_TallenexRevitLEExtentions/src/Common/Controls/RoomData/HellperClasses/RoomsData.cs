@@ -8,12 +8,11 @@ using Autodesk.Revit.UI;
 using System.Windows.Forms;
 using System.Data;
 
-using Tallenex.Revit.LorroZo.Utilities;
-using Tallenex.Revit.LorroZo.Common;
-using Tallenex.Revit.LorroZo.Common.Controls;
-using Tallenex.Revit.LorroZo.Common.Controls.Extra;
+using Tallenex.Revit.LE.Extentions.Utilities;
+using Tallenex.Revit.LE.Extentions.Common;
+using Tallenex.Revit.LE.Extentions.Common.Controls;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.RoomData.HellperClasses
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.HellperClasses
 {
     /// <summary>
     /// Column and checkbox settings for the room data views, saved as XML; the four lists hold room

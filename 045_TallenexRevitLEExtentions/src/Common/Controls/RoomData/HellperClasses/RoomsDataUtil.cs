@@ -7,13 +7,10 @@ using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Events;
-using Tallenex.Revit.UnitUtilitiesLD;
-using Tallenex.Revit.BelatedToolsLD.Ribbon;
-using Tallenex.Revit.LorroZo.Ribbon;
-using Dramevan.Revit.BelatedToolsLD.Class.Elements.Walls;
+using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using System.Data;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.RoomData.HellperClasses
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.HellperClasses
 {
     class RoomsDataUtil
     {

@@ -1,9 +1,9 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Tallenex.Revit.LorroZo.Common.Controls.SortMark;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.SortMark.Controls
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controls
 {
     /// <summary>
     /// Picker row for named configurations. The buttons are public and have no handlers here, so

@@ -1,7 +1,7 @@
-using Tallenex.Revit.LorroZo.Common.Controls.SortMark.Config;
-using Tallenex.Revit.LorroZo.Common.Controls.SortMark.HellperClasses;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.HellperClasses;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.SortMark.Controls
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controls
 {
 	[global::Microsoft.VisualBasic.CompilerServices.DesignerGenerated()]
 	partial class SMEnumsConfigurator : System.Windows.Forms.UserControl

@@ -2,10 +2,10 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
-using Tallenex.Revit.LorroZo.Common.Controls.SortMark.Config;
-using Tallenex.Revit.LorroZo.Common.Controls.SortMark.HellperClasses;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config;
+using Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.HellperClasses;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.SortMark.Controls
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controls
 {
 	partial class SMEnumsConfigurator {
 		private SMParameters _params;

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Effects;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.RoomData.Forms.ChartParser
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.Forms.ChartParser
 {
     /// <summary>
     /// Has no members, so there is nothing to construct or call on it.

@@ -1,4 +1,4 @@
-namespace Tallenex.Revit.LorroZo.Common.Controls.RoomData.Forms.ChartParser
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.Forms.ChartParser
 {
     
     /// <summary>

@@ -1,17 +1,7 @@
 using System;
 
-namespace Tallenex.Revit.LorroZo.Common.Controls.RoomData.Forms.ChartParser
+namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.Forms.ChartParser
 {
-    public class DiameterClass
-    {
-        public double diameter;
-        public double A;
-        public double B;
-        public Autodesk.Revit.DB.FamilyType familyType;
-        public MyPoint xyPoint;
-        public MyPoint logPoint;
-        public MyPoint dbPoint;
-    }
     /// <summary>
     /// Weighted linear least squares. Call Regress, then read the fit results from the properties.
     /// The properties hold whatever the last call left in them.

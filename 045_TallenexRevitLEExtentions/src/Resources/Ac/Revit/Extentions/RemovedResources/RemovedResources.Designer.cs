@@ -1,4 +1,4 @@
-namespace Tallenex.Revit.LorroZo.Resources.Ac.Revit.Extentions.RemovedResources {
+namespace Tallenex.Revit.LE.Extentions.Resources.Ac.Revit.Extentions.RemovedResources {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
