@@ -348,7 +348,9 @@ namespace Tallenex.Products.Installer
                 // Default is ProgramFiles\SolutionFolder\ToolFolder\VersionMajorFull when both
                 // parameters are non-blank, otherwise ProgramFiles\Solution\DisplayName. An
                 // exception while reading the parameters is swallowed and leads to the fallback.
-                // The result is cached until set.
+                // The result is made absolute (Program Files may be the current folder, as on
+                // Mono), so that a repair from the installed setup folder sees its own files as
+                // the targets; it is cached until set.
                 if (_programLocation == null)
                 {
                     // по умолчанию:
@@ -376,7 +378,7 @@ namespace Tallenex.Products.Installer
                         pf = Path.Combine(pf, Product.DisplayName);
                     }
                     
-                    _programLocation = pf;
+                    _programLocation = Path.GetFullPath(pf);
                 }
                 return _programLocation;
             }

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -109,6 +110,38 @@ namespace Tallenex.Installer.Tests
                 Assert.Equal("$(Question_AnotherVersionInstalled_Caption)", closer.Seen.Single().Text);
             }
             Assert.Equal("Installer Test 2022", InstalledPackagesAnalizer.GetAllInstalledPackages().Single(p => p.Id == Pid).DisplayName);
+        }
+
+        [Fact]
+        public void ModifyFromTheRegisteredCommandRepairsTheInstall()
+        {
+            // Program Files is the current folder here: the default program folder is made under it.
+            Directory.CreateDirectory(Root);
+            string current = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Root;
+            try
+            {
+                Assert.True(new Setup(new string[0]).InstallRepairOrUninstall(true, "en", true, null, LibraryRoot));
+                // Mono writes a changed key to disk a moment later or at exit; the other process reads it now.
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Product.RegistryKeyPath))
+                    key.Flush();
+                string modify = UninstallRegistryInfo.Load(Product.DisplayName).ModifyPath;
+                int exe = modify.IndexOf(".exe ") + 4;
+                ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + modify.Substring(0, exe) + "\"" + modify.Substring(exe) + " /s") { UseShellExecute = false, RedirectStandardOutput = true };
+                start.EnvironmentVariables["MONO_IOMAP"] = "all";
+                using (Process process = Process.Start(start))
+                {
+                    string output = process.StandardOutput.ReadToEnd();
+                    process.WaitForExit();
+                    Assert.Contains("Repair completed.", output);
+                }
+                string program = Path.Combine(Root, "Tallenex Tests", "Installer Test 2022");
+                Assert.Contains("<Name>Browser</Name><Assembly>" + program + @"\Browser\Tool.dll</Assembly>", File.ReadAllText(Path.Combine(AddinFolder, "Tool.addin")));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+            }
         }
 
         [Fact]
