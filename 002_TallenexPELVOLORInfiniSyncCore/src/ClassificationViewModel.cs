@@ -384,18 +384,7 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core
                 {
                     var tableDto = viewModel.SelectedSystem.GetClassTableDTO(viewModel.SelectedTable, state.ClassifierApi.GetClasses(viewModel.SelectedTable));
                     state.SyncApi.Import(new ImportDto() { ImportType = "classification_table", Project = state.Project.Id, ClassTable = tableDto });
-                    var tables = state.SyncApi.Query<List<Dto.ClassificationTablesDto>>(QueryFactory.GetClassificationSystems(state.Project.Id));
-
-                    state.Classifiers = new System.Collections.ObjectModel.ObservableCollection<ClassifierTableModel>(
-                        tables.Select(x => new ClassifierTableModel()
-                        {
-                            ID = x.CassifierID,
-                            TableName = x.TableName,
-                            SystemId = x.SystemId,
-                            TableId = x.TableId,
-                            SystemName = x.SystemName,
-                            Classes = Extentions.NestFlatClasses(x.CassifierID, x.Classes, 1, "0")
-                        }));
+                    state.LoadClassifiers();
                     addClassifierView.Close();
                 }, "Ok");
                 viewModel.Cancel = new GenericCommand(pp => { addClassifierView.Close(); }, "Cancel");

@@ -61,6 +61,19 @@ namespace Tallenex.InfiniSync.Tests
         }
 
         [Fact]
+        public void ANewSession_LoadsAtLoginTheTablesAddedInAnEarlierOne()
+        {
+            using (var host = new Host())
+            {
+                host.Connected();
+                var next = new SyncState { CurrentServer = host.State.CurrentServer, Project = host.State.Project };
+                Assert.True(next.Login(Host.Email, Host.Key));
+                Assert.Equal("Construction Elements", next.Classifiers.Single().TableName);
+                Assert.Equal(new[] { "EL.10.20", "EL.10.30", "EL.20" }, next.Classifiers[0].BottomClasses.Select(c => c.Dto.Code));
+            }
+        }
+
+        [Fact]
         public void ClassMapping_WritesTheParameterOfEachDefinitionForTheClass_IntoANewMappingFile()
         {
             using (var host = new Host())
