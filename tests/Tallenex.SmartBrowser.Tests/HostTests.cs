@@ -53,9 +53,17 @@ namespace Tallenex.SmartBrowser.Tests
         [Fact]
         public void ANewerReleaseOnTheVersionServiceAddsTheUpdateItem()
         {
-            using (new Stubs.VersionService("http://127.0.0.1:18652/", new Dictionary<string, string> { { "SB", "1500_20100000" } }))
+            using (new Stubs.VersionService("http://127.0.0.1:18652/", new Dictionary<string, string> { { "SB", "1401_20100000" } }))
                 Assert.Contains("Commands.commandUpdate", Host.Run(Host.PaidPackage, "http://127.0.0.1:18652/"));
             Assert.DoesNotContain("Commands.commandUpdate", Host.Run(Host.PaidPackage, "http://127.0.0.1:18652/"));
+        }
+
+        [Fact]
+        public void TheInstalledVersionOnTheVersionServiceAddsNoUpdateItem()
+        {
+            // The package's major 14, minor 0 and build 0, as the service writes them.
+            using (new Stubs.VersionService("http://127.0.0.1:18652/", new Dictionary<string, string> { { "SB", "1400_20100000" } }))
+                Assert.DoesNotContain("Commands.commandUpdate", Host.Run(Host.PaidPackage, "http://127.0.0.1:18652/"));
         }
     }
 }

@@ -75,8 +75,9 @@ namespace Tallenex.Revit.LE.Extentions.VersionCheck
                         }
 
                         // Builds the local version in the server's form, e.g. major 20, minor 5,
-                        // build 12345 gives "2005_20112345".
-                        string currentVersionFormated = currentPackagePackageDefinitionVersionMajor + secondReleasePart + "_" + 201 + currentPackagePackageVersionBuild;
+                        // build 12345 gives "2005_20112345"; the build is padded to five digits,
+                        // as the About box shows it (build 7 gives "2005_20100007").
+                        string currentVersionFormated = currentPackagePackageDefinitionVersionMajor + secondReleasePart + "_" + 201 + currentPackagePackageVersionBuild.ToString().PadLeft(5, '0');
                         #endregion
                         //if version isn't the same
                         if (!currentVersionFormated.Equals(version))
