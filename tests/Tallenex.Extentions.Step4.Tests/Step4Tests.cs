@@ -326,6 +326,8 @@ namespace Tallenex.Extentions.Step4.Tests
             Curve axis = ((LocationCurve)duct.Location).Curve;
             Assert.True(new[] { axis.GetEndPoint(0), axis.GetEndPoint(1) }.OrderBy(p => p.X).Zip(new[] { new XYZ(0, 0.625, 9.375), new XYZ(12, 0.625, 9.375) }, (a, b) => a.IsAlmostEqualTo(b)).All(x => x));
             Assert.Equal("Delete element", asked[0]);
+            // The closing message: the part's text for it with the count and the category filled in.
+            Assert.Equal(Tallenex.Mui.Localization.GetString(typeof(IfcInsertElements).Assembly, "messageElementsOfCategoryProceeded", new object[] { 1, Tallenex.Revit.LE.Extentions.Utilities.Utilities.GetLabelFor(Doc, BuiltInCategory.OST_DuctCurves) }, null, null, false, false), asked.Last());
             Assert.False(imported.IsValidObject);
         }
 

@@ -425,7 +425,7 @@ namespace Tallenex.Revit.LE.Extentions.IFC
                     }
 
                     string name = Utilities.Utilities.GetLabelFor(_document, category);
-                    MessageBoxUtilities.ShowMessage1(Localization.GetString("messageElementsOfCategoryProceeded", countOk.ToString(), name), MessageBoxIcon.Information);
+                    MessageBoxUtilities.ShowMessage1(Localization.GetString("messageElementsOfCategoryProceeded", new object[] { countOk.ToString(), name }), MessageBoxIcon.Information);
                     return Result.Succeeded;
                 }
                 catch
