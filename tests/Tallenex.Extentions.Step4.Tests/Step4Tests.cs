@@ -153,7 +153,7 @@ namespace Tallenex.Extentions.Step4.Tests
             FamilyInstance elbow = new FamilyInstance(Doc, "Elbow", BuiltInCategory.OST_PipeFitting) { Location = new LocationPoint(new XYZ(10, 0.5, 0)), MEPModel = new MechanicalFitting { PartType = PartType.Elbow } };
             Element stray = Pipe(new XYZ(0, 5, 0), new XYZ(5, 5, 0));
             foreach (Element element in new[] { first, second, elbow, stray })
-                new Parameter(element, "System Classification", element == stray ? "Other" : Walker.SystemGlobalParameters.supplyDirection, null, BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, Guid.Empty, true);
+                new Parameter(element, "System Classification", element == stray ? "Hydronic Return" : "Hydronic Supply", null, BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, Guid.Empty, true);
             Connect(first, XYZ.Zero, FlowDirectionType.In);
             Connector firstOut = Connect(first, new XYZ(10, 0, 0), FlowDirectionType.Out);
             Connector elbowOut = Connect(elbow, new XYZ(10, 1, 0), FlowDirectionType.Out);

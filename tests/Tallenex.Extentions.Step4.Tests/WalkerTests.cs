@@ -37,20 +37,23 @@ namespace Tallenex.Extentions.Step4.Tests
             => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
 
         [Fact]
-        public void SystemOfThePickedPipeIsShownAsATreeWithTheElbowsPressureDrop()
+        public void PipeSystemNamedAsTheHostNamesItIsShownAsATreeWithItsPressureDrops()
         {
             Autodesk.Revit.DB.Plumbing.PipeType pipeType = new Autodesk.Revit.DB.Plumbing.PipeType(Doc, "Steel");
-            Element Pipe(XYZ start, XYZ end)
+            Element Pipe(XYZ start, XYZ end, double pascals)
             {
                 Autodesk.Revit.DB.Plumbing.Pipe pipe = Autodesk.Revit.DB.Plumbing.Pipe.Create(Doc, ElementId.InvalidElementId, pipeType.Id, ElementId.InvalidElementId, start, end);
                 new Parameter(pipe, "Velocity", MyUnit.CovertToAPI(2, DisplayUnitType.DUT_METERS_PER_SECOND), null, BuiltInParameter.RBS_PIPE_VELOCITY_PARAM, Guid.Empty, true);
                 new Parameter(pipe, "Size", "50 mm", null, BuiltInParameter.RBS_CALCULATED_SIZE, Guid.Empty, true);
+                new Parameter(pipe, "Pressure Drop", MyUnit.CovertToAPI(pascals, DisplayUnitType.DUT_PASCALS));
                 return pipe;
             }
-            Element first = Pipe(XYZ.Zero, new XYZ(10, 0, 0)), second = Pipe(new XYZ(10, 1, 0), new XYZ(10, 10, 0));
+            Element first = Pipe(XYZ.Zero, new XYZ(10, 0, 0), 120), second = Pipe(new XYZ(10, 1, 0), new XYZ(10, 10, 0), 45);
             FamilyInstance elbow = new FamilyInstance(Doc, "Elbow", BuiltInCategory.OST_PipeFitting) { Location = new LocationPoint(new XYZ(10, 0.5, 0)), MEPModel = new MechanicalFitting { PartType = PartType.Elbow } };
+            new Parameter(elbow, "Center Radius", 0.25);
+            new Parameter(elbow, "Nominal Diameter", 0.125);
             foreach (Element element in new[] { first, second, elbow })
-                new Parameter(element, "System Classification", SystemGlobalParameters.supplyDirection, null, BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, Guid.Empty, true);
+                new Parameter(element, "System Classification", "Hydronic Supply", null, BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, Guid.Empty, true);
             new Connector(first, XYZ.Zero, FlowDirectionType.In, Domain.DomainPiping);
             Connector firstOut = new Connector(first, new XYZ(10, 0, 0), FlowDirectionType.Out, Domain.DomainPiping);
             Connector elbowIn = new Connector(elbow, new XYZ(10, 0, 0), FlowDirectionType.In, Domain.DomainPiping), elbowOut = new Connector(elbow, new XYZ(10, 1, 0), FlowDirectionType.Out, Domain.DomainPiping);
@@ -78,9 +81,10 @@ namespace Tallenex.Extentions.Step4.Tests
             }
 
             Assert.Equal(DialogResult.OK, result);
-            // An elbow without radius and diameter: 0.7 v² / 2g metres of water column, 9807 Pa each.
-            double elbowDrop = Math.Round(0.7 * 2 * 2 / (2 * 9.8) * 9807, 3);
-            Assert.Equal(new[] { first.Category.Name + ": PD=0;  LPD=" + elbowDrop, elbow.Category.Name + ": PD=" + elbowDrop + ";  LPD=0", second.Category.Name + ": PD=0;  LPD=0" }, shown.Select(t => t.Substring(0, t.IndexOf("; NPF"))));
+            // The pipes' drops as the host gives them; the elbow's from its radius and diameter
+            // (diameter / radius 0.5: coefficient 1), 1 v² / 2g metres of water column, 9807 Pa each.
+            double elbowDrop = Math.Round(1 * 2 * 2 / (2 * 9.8) * 9807, 3);
+            Assert.Equal(new[] { first.Category.Name + ": PD=120;  LPD=" + Math.Round(elbowDrop + 45, 3), elbow.Category.Name + ": PD=" + elbowDrop + ";  LPD=45", second.Category.Name + ": PD=45;  LPD=0" }, shown.Select(t => t.Substring(0, t.IndexOf("; NPF"))));
         }
     }
 }
