@@ -44,7 +44,7 @@ namespace Tallenex.Installer.Tests
             Assert.False(new Setup(new string[0]).InstallRepairOrUninstall(true, "en", true, ProgramRoot, LibraryRoot));
 
             Assert.Contains("Install failed!", Output);
-            Assert.Contains("$(Error_Caption): $(Error_UpdatingAddInFile)", Output);
+            Assert.Contains("Error: The add-in file '" + Path.Combine(AddinFolder, "Tool.addin") + "' could not be updated: ", Output);
             Assert.Empty(Directory.GetFileSystemEntries(ProgramRoot));
             Assert.Empty(Directory.GetFileSystemEntries(LibraryRoot));
             Assert.False(Directory.Exists(AddinFolder));
@@ -83,7 +83,8 @@ namespace Tallenex.Installer.Tests
             Directory.Delete(Path.Combine(Root, "Host"));
             SetupController controller = new SetupController(InstallType.Install, true, true, new string[0]);
             Assert.False(controller.Init("en", ProgramRoot, LibraryRoot));
-            Assert.Equal("$(Error_Caption): $(Error_NoRevitsFound)", Output.Trim());
+            Assert.Equal("Error: Installer Test 2022 2022.1 (Build: 20100005) cannot be installed, because none of the following Revit versions is installed:"
+                + System.Environment.NewLine + System.Environment.NewLine + "Test Host 2091", Output.Trim());
             Assert.False(Directory.Exists(ProgramRoot));
         }
 
@@ -106,7 +107,7 @@ namespace Tallenex.Installer.Tests
             using (ModalCloser closer = new ModalCloser())
             {
                 Assert.False(new SetupController(InstallType.Install, true, true, new string[0]).Init("en", ProgramRoot, LibraryRoot));
-                Assert.Equal("$(Question_AnotherVersionInstalled_Caption)", closer.Seen.Single().Text);
+                Assert.Equal("Another version installed", closer.Seen.Single().Text);
             }
             Assert.Equal("Installer Test 2022", InstalledPackagesAnalizer.GetAllInstalledPackages().Single(p => p.Id == Pid).DisplayName);
         }
