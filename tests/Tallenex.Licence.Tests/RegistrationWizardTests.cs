@@ -105,7 +105,7 @@ namespace Tallenex.Licence.Tests
                 Find<TextBox>(wizard, "TextBoxActivationCode").Text = "ABCDEF-123456";
                 Next(wizard);
                 Assert.IsType<PanelEnterActivationCode>(wizard.CurrentPanel);
-                Assert.Equal("$(messageWrongActivationCode)", controller.SetActivationCodeError);
+                Assert.Equal("The activation code is not valid.", controller.SetActivationCodeError);
                 Assert.Single(closer.Seen);
                 Assert.Null(UserValue("AC"));
             }
@@ -124,7 +124,7 @@ namespace Tallenex.Licence.Tests
                 Next(wizard);
                 Assert.IsType<PanelUserData>(wizard.CurrentPanel);
                 Assert.Equal(LicenceServer.RefusedResultCode, controller.RequestActivationCodeResultCode);
-                Assert.Equal("$(messageUnableToActivateViaInternet)", controller.RequestActivationCodeError);
+                Assert.Equal("The product could not be activated via the Internet.", controller.RequestActivationCodeError);
                 Assert.Equal("ann@example.org", controller.UserEmail);
                 Assert.Single(closer.Seen);
                 Assert.Null(UserValue("AC"));
