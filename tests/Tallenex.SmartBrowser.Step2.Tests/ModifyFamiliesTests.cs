@@ -290,7 +290,7 @@ namespace Tallenex.SmartBrowser.Step2.Tests
                 Menu(form, "menuItemDeleteType");
                 CloseSaving(form);
             });
-            Assert.Contains(Seen, s => s.Contains("messageNoTypeWasSetAsDeleted"));
+            Assert.Contains(Seen, s => s.Contains("No type was set as deleted."));
 
             List<oType> types = null;
             Modify(form => { types = form.UserFamilies.OFamily.Single().Types; form.Close(); });

@@ -37,7 +37,7 @@ namespace Tallenex.SmartBrowser.Step2.Tests
         {
             Assert.Equal(Result.Succeeded, Update("Large"));
             // The reload itself (the host's LoadFamily) is asked after the overwrite question.
-            Assert.Contains(Seen, s => s.Contains("messageOverwirteParameterValues"));
+            Assert.Contains(Seen, s => s.Contains("Do you want to overwrite the parameter values of the families already in the project?"));
         }
     }
 }

@@ -30,7 +30,7 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             Assert.Equal("Legs", legs.Name);
             Assert.Equal(16, legs.GetLineWeight(GraphicsStyleType.Projection));
             Assert.Equal(10, legs.LineColor.Red);
-            Assert.Contains(Seen, s => s.Contains("messageToBigLineWeight"));
+            Assert.Contains(Seen, s => s.Contains("The line weight cannot be greater than 16. It is set to 16."));
         }
     }
 }

@@ -22,7 +22,7 @@ namespace Tallenex.SmartBrowser.Step2.Tests
                 string text = MessageText(f);
                 if (text == null)
                     return ChooseFolder(f, Path.Combine(Root, "lib"));
-                Click(f, text.Contains("messageLogFile") ? "No" : text.Contains("messageMakeBuckUp") || text.Contains("messageDeleteBuckUpFiles") ? "Yes" : "OK");
+                Click(f, text.Contains("see the log file") ? "No" : text.Contains("make a backup copy") || text.Contains("delete the backup files") ? "Yes" : "OK");
                 return true;
             }))
             {
@@ -33,7 +33,7 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             Assert.Equal(Result.Succeeded, result);
             Assert.True(File.Exists(chair));
             Assert.False(File.Exists(backup));
-            Assert.Contains(Seen, s => s.Contains("messageDeletedFiles"));
+            Assert.Contains(Seen, s => s.Contains("1 of 1 backup files were deleted."));
             // The host's family files opened here have no types: nothing is stamped, and the log says so.
             Assert.Contains("Family does not have any type", File.ReadAllText(UpdateFamilyManager.logFile));
         }
@@ -54,7 +54,7 @@ namespace Tallenex.SmartBrowser.Step2.Tests
                 string text = MessageText(f);
                 if (text == null)
                     return ChooseFolder(f, Path.Combine(Root, "lib"));
-                Click(f, text.Contains("messageMakeBuckUp") || text.Contains("messageDeleteBuckUpFiles") ? "Yes" : "OK");
+                Click(f, text.Contains("make a backup copy") || text.Contains("delete the backup files") ? "Yes" : "OK");
                 return true;
             }))
             {
@@ -62,7 +62,7 @@ namespace Tallenex.SmartBrowser.Step2.Tests
                 Seen = windows.Seen;
             }
 
-            Assert.Contains(Seen, s => s.Contains("messageResavedFilesUpgraded"));
+            Assert.Contains(Seen, s => s.Contains("3 of 3 files were upgraded."));
             Assert.True(File.Exists(chair) && File.Exists(kept));
             Assert.False(File.Exists(backup));
         }

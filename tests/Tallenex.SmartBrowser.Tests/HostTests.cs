@@ -28,14 +28,14 @@ namespace Tallenex.SmartBrowser.Tests
         [Fact]
         public void AnUnlicensedCommandIsRefusedWithTheManagersAnswerAndASharedLicenceGoesToTheNetworkLicence()
         {
-            string ordinary = Host.Run(Host.PaidPackage, null, "$(commandInternalFamilyBrowser)");
+            string ordinary = Host.Run(Host.PaidPackage, null, "Internal Family Load and Search");
             Assert.Contains("window \"Smart Browser 2014\": Serial number", ordinary);
             Assert.DoesNotContain("InternalFamilyLoadAndSearchForm", ordinary);
 
             // The network licence add-in's component is part of a shared package.
             string sharedPackage = Host.PaidPackage.Replace("CommercialOrdinary", "CommercialShared").Replace("</Components>",
                 "<Component VersionMinor=\"0\" VersionBuild=\"0\"><Definition Id=\"14LE\" Name=\"Network License\" VersionMajor=\"14\" /><Parameters /></Component></Components>");
-            string shared = Host.Run(sharedPackage, null, "$(commandInternalFamilyBrowser)");
+            string shared = Host.Run(sharedPackage, null, "Internal Family Load and Search");
             Assert.Contains("window \"Network License\": Licence was NOT retrieved.", shared);
             Assert.DoesNotContain("Serial number", shared);
         }
@@ -43,10 +43,10 @@ namespace Tallenex.SmartBrowser.Tests
         [Fact]
         public void TheAboutBoxAndTheHelpLinkAreOutsideTheGate()
         {
-            string output = Host.Run(Host.PaidPackage, null, "$(commandAbout)", "$(commandHelp)");
+            string output = Host.Run(Host.PaidPackage, null, "About", "Help");
             Assert.Contains("window \"About Smart Browser\"", output);
             // The help page goes to the system's web browser, which this machine has not.
-            Assert.Contains("command $(commandHelp): failed: System.ComponentModel.Win32Exception", output);
+            Assert.Contains("command Help: failed: System.ComponentModel.Win32Exception", output);
             Assert.DoesNotContain("Serial number", output);
         }
 
