@@ -1,4 +1,10 @@
+using System.Collections;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Text;
+using System.Text.RegularExpressions;
 using Autodesk.Revit.UI;
 using Tallenex.MELVOTOR.Revit.InfiniClassifier.Applications;
 using Tallenex.MELVOTOR.Revit.InfiniClassifier.UI;
@@ -90,6 +96,30 @@ namespace Tallenex.InfiniClassifier.Tests
                 Assert.True(vm.IsConnected);
                 Assert.Equal(("Building Spaces", "Rooms"), (vm.SelectedClassifier.Title, vm.SelectedTable.Title));
                 Assert.Equal("SP.10", vm.FilteredClasses.Single().FullCode);
+            }
+        }
+
+        [Fact]
+        public void WindowView_MergesTheTabTemplatesOf039_AtAnAddressThatNamesThem()
+        {
+            // The address is read at run time only: no compiler checks it, and the tabs stay empty if it names nothing.
+            Match source = Regex.Match(Encoding.UTF8.GetString(Baml("Tallenex.PELVOLOR.Revit.InfiniClassifier.UI", "src/dialog/infiniclassifierview.baml")), @"/([\w.]+);component/([\w/]+)\.xaml");
+            Assert.NotNull(Baml(source.Groups[1].Value, source.Groups[2].Value.ToLowerInvariant() + ".baml"));
+        }
+
+        private static byte[] Baml(string assemblyName, string path)
+        {
+            using (var reader = new ResourceReader(Assembly.Load(assemblyName).GetManifestResourceStream(assemblyName + ".g.resources")))
+            {
+                Stream stream = reader.Cast<DictionaryEntry>().Where(e => (string)e.Key == path).Select(e => (Stream)e.Value).SingleOrDefault();
+                if (stream == null)
+                {
+                    return null;
+                }
+
+                var bytes = new MemoryStream();
+                stream.CopyTo(bytes);
+                return bytes.ToArray();
             }
         }
     }
