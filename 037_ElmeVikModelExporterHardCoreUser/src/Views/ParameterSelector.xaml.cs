@@ -1,6 +1,7 @@
 using RaldaLia.ModelExporter.HardCore.Interfaces;
 using System;
 using System.Linq;
+using System.Windows.Controls;
 using System.Windows.Input;
 
 namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views
@@ -40,6 +41,24 @@ namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views
             // runs.
             AvalibleParamList.UpdateLayout();
             AvalibleParamList.ScrollIntoView(AvalibleParamList.SelectedItem);
+        }
+
+        /// <summary>
+        /// A grid's SelectedItems can't be bound, so the chosen rows are handed to the view model
+        /// here: AddColumnCommand adds what UpdateAvalibleSelection last took.
+        /// </summary>
+        private void AvalibleParamList_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as ParameterSelectionViewModel)?.UpdateAvalibleSelection.Execute(AvalibleParamList.SelectedItems);
+        }
+
+        /// <summary>
+        /// As above for the active columns: RemoveColumnCommand removes what UpdateActiveSelection
+        /// last took.
+        /// </summary>
+        private void SelectedParamList_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as ParameterSelectionViewModel)?.UpdateActiveSelection.Execute(SelectedParamList.SelectedItems);
         }
     }
 }

@@ -40,5 +40,14 @@ namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views.InfoTags
             AvalibleParamList.UpdateLayout();
             AvalibleParamList.ScrollIntoView(AvalibleParamList.SelectedItem);
         }
+
+        /// <summary>
+        /// A grid's SelectedItems can't be bound, so the chosen rows are handed to the view model
+        /// here: AddColumnCommand adds what UpdateAvalibleSelection last took.
+        /// </summary>
+        private void AvalibleParamList_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as ParameterSelectionViewModel)?.UpdateAvalibleSelection.Execute(AvalibleParamList.SelectedItems);
+        }
     }
 }

@@ -14,5 +14,14 @@ namespace RaldaLia.ModelExporter.HardCore.UserInterface.Views.InfoTags
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A grid's SelectedItems can't be bound, so the chosen rows are handed to the view model
+        /// here: RemoveColumnCommand removes what UpdateActiveSelection last took.
+        /// </summary>
+        private void SelectedParamList_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            (DataContext as ParameterSelectionViewModel)?.UpdateActiveSelection.Execute(SelectedParamList.SelectedItems);
+        }
     }
 }
