@@ -442,7 +442,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
             menuItemChangeValue.Text = Localization.GetString("menuItemChangeValue");
             menuItemDeleteRows.Text = Localization.GetString("menuItemDeleteRows");
             menuItemSelectColumn.Text = Localization.GetString("menuItemSelectColumn");
-            menuItemfilterBySelectedData.Text = Localization.GetString("menuItemfilterBySelectedData");
+            menuItemfilterBySelectedData.Text = Localization.GetString("menuItemFilterBySelectedData");
             menuItemdistinctValuesInColumn.Text = Localization.GetString("menuItemdistinctValuesInColumn");
             menuItemRemoveAllFilters.Text = Localization.GetString("menuItemRemoveAllFilters");
             menuItemCopyToClipboard.Text = Localization.GetString("menuItemCopyToClipboard");
