@@ -81,6 +81,28 @@ namespace Tallenex.Extentions.Step2.Tests
         }
 
         [Fact]
+        public void OnlyTheElementsWritableParametersCanBeEdited()
+        {
+            Wall wall = SelectedWall(0, "W1", "north");
+            new Parameter(wall, "Volume", "12", null, BuiltInParameter.INVALID, Guid.Empty, true);
+            bool markEditable = false, volumeEditable = true;
+
+            Browse(browser =>
+            {
+                browser.AddToSelectedParameters("Volume");
+                browser.RefreshDataLIGHT("Volume");
+                DataGridView grid = browser.bidBrowser.dataGridView;
+                grid.CurrentCell = grid.Rows[0].Cells["Mark"];
+                markEditable = grid.BeginEdit(false) && grid.EndEdit();
+                grid.CurrentCell = grid.Rows[0].Cells["Volume"];
+                volumeEditable = grid.BeginEdit(false);
+            });
+
+            Assert.True(markEditable);
+            Assert.False(volumeEditable);
+        }
+
+        [Fact]
         public void TheParametersChosenAreSavedAndShownAgainNextTime()
         {
             SelectedWall(0, "W1", "north");

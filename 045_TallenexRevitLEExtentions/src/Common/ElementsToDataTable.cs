@@ -12,7 +12,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
 {
     /// <summary>
     /// Builds the element browsers' table: one row per element, with the element's data in the
-    /// hidden column AGAElementHid (and the element in AGAElementHIDParameters), a column for each field of ElementInfoCS (the grouping fields)
+    /// hidden column AGAElementHid (and in AGAElementHIDParameters the names of its instance parameters that can be edited), a column for each field of ElementInfoCS (the grouping fields)
     /// and a column for each parameter of the elements (instance first, then type). Values are
     /// typed as the grids edit them: doubles in display units, integers (Yes/No as bool), text.
     /// </summary>
@@ -22,6 +22,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         /// The bookkeeping columns: the row's element, its unique id, and the row flags.
         /// </summary>
         public static readonly string UniqueIdColumn = "UNIQUE_ID";
+        public static readonly string ElementColumn = "ELEMENT";
 
         protected bool _showProgressBar;
 
@@ -107,11 +108,12 @@ namespace Tallenex.Revit.LE.Extentions.Common
             Dictionary<string, ParameterInfo> allParameters, Dictionary<string, ParameterInfo> commonParameters, Dictionary<string, ParameterInfo> groupingFields)
         {
             AddColumn(table, GlobalConstantsBid.BidBrowserField_AGAElementHid, typeof(ElementInfoCS));
-            AddColumn(table, GlobalConstantsBid.AGAElementHIDParameters_ParameterName, typeof(Element));
+            AddColumn(table, GlobalConstantsBid.AGAElementHIDParameters_ParameterName, typeof(HashSet<string>));
             AddColumn(table, UniqueIdColumn, typeof(string));
+            AddColumn(table, ElementColumn, typeof(Element));
             AddColumn(table, GlobalConstantsBid.VIRTUAL_ROW, typeof(bool));
             AddColumn(table, GlobalConstantsBid.AGARowVisible_ParameterName, typeof(bool));
-            foreach (string name in new[] { GlobalConstantsBid.BidBrowserField_AGAElementHid, GlobalConstantsBid.AGAElementHIDParameters_ParameterName, UniqueIdColumn, GlobalConstantsBid.VIRTUAL_ROW, GlobalConstantsBid.AGARowVisible_ParameterName })
+            foreach (string name in new[] { GlobalConstantsBid.BidBrowserField_AGAElementHid, GlobalConstantsBid.AGAElementHIDParameters_ParameterName, UniqueIdColumn, ElementColumn, GlobalConstantsBid.VIRTUAL_ROW, GlobalConstantsBid.AGARowVisible_ParameterName })
                 hiddenColumns?.Add(name);
             foreach (FieldInfo field in ElementFields)
             {
@@ -184,8 +186,10 @@ namespace Tallenex.Revit.LE.Extentions.Common
         public static void NewMethodOpeningsRow(bool withFields, Dictionary<string, Parameter> keynameElements, ElementInfoCS element, List<string> parameterNames, DataRow row)
         {
             row[GlobalConstantsBid.BidBrowserField_AGAElementHid] = element;
-            SetIfColumn(row, GlobalConstantsBid.AGAElementHIDParameters_ParameterName, element.Element);
+            SetIfColumn(row, GlobalConstantsBid.AGAElementHIDParameters_ParameterName,
+                new HashSet<string>(element.Element.Parameters.Cast<Parameter>().Where(p => !p.IsReadOnly).Select(p => p.Definition.Name)));
             SetIfColumn(row, UniqueIdColumn, element.Element.UniqueId);
+            SetIfColumn(row, ElementColumn, element.Element);
             SetIfColumn(row, GlobalConstantsBid.VIRTUAL_ROW, false);
             SetIfColumn(row, GlobalConstantsBid.AGARowVisible_ParameterName, true);
             foreach (string name in parameterNames)

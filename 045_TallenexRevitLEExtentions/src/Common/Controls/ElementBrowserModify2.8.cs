@@ -87,13 +87,16 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
         }
 
         protected void AddSpecialColumns() {
-            // Ensures the two hidden id columns are present exactly once, appended after the
+            // Ensures the hidden id columns are present exactly once, appended after the
             // user's choices.
             if( !this.selectedParameters.Contains("AGAElementHid") ) {
                 this.selectedParameters.Add("AGAElementHid");
             }
             if( !this.selectedParameters.Contains("AGAElementHIDParameters") ) {
                 this.selectedParameters.Add("AGAElementHIDParameters");
+            }
+            if( !this.selectedParameters.Contains(ElementsToDataTable.ElementColumn) ) {
+                this.selectedParameters.Add(ElementsToDataTable.ElementColumn);
             }
         }
 

@@ -14,7 +14,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         /// <summary>
         /// The hidden column holding each row's element.
         /// </summary>
-        private string uniqueColumnName = GlobalConstantsBid.AGAElementHIDParameters_ParameterName;
+        private string uniqueColumnName = ElementsToDataTable.ElementColumn;
 
         /// <summary>
         /// The parameter of the element that a column tagged with another element's data stands
