@@ -78,6 +78,7 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core
 			Upload = new GenericCommand((p) => {
                 // Blocks on the selector task; a faulted task surfaces here as an
                 // AggregateException.
+                if (SelectedParam == null) return;
                 var elements = selector.GetSelectedAsync().Result;
                 if (File.Exists(URL))
                 {
@@ -94,8 +95,8 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core
                             { 
                                 new ParamDto()
                                 {
-                                    // SelectedParam must be set before Upload, or building the
-                                    // parameter throws.
+                                    // SelectedParam is checked for null before anything is
+                                    // uploaded.
                                     Name = SelectedParam.Name,
                                     Key = _selectedParam.Key,
                                     FullCode = _selectedParam.Code,
