@@ -132,6 +132,7 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core
 
                 // A stored mapping for the class is passed to the mapper so existing assignments
                 // are preloaded; without one the mapper starts from the cloud definitions alone.
+                var table = selectedTable;
                 var oldMap = getCurrentMap(mapBehaviour, model);
 
                 parameterMapView.SizeToContent = SizeToContent.Width;
@@ -167,8 +168,9 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core
                                                                            {
                                                                                // Changes reach the stored map only here; Cancel
                                                                                // closes without writing, leaving edits in the
-                                                                               // unsaved CategoryMapModel.
-                                                                               mapBehaviour.UpdateCategory(map.MappingCollection, selectedTable, model);
+                                                                               // unsaved CategoryMapModel. The table is the one selected
+                                                                               // when the window opened.
+                                                                               mapBehaviour.UpdateCategory(map.MappingCollection, table, model);
                                                                                parameterMapView.Close();
                                                                            }, "Save")
                                                                        };
@@ -281,7 +283,12 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core
 
         private ClassMappingDto getCurrentMap(IMappingBehaviour mapBehaviour, ClassModel model)
         {
-            // Null when the selected table has no mapping for this class code.
+            // Null when no project map is loaded or the selected table has no mapping for this class code.
+            if (mapBehaviour.GetMap() == null)
+            {
+                return null;
+            }
+
             return getSelectedTableMap(mapBehaviour).ClassMappings.FirstOrDefault(x => x.ClassCode == model.Dto.Code);
         }
 
