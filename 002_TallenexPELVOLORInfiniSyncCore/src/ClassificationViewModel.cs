@@ -169,7 +169,7 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core
             // Replaces the whole content of the selected class with the current model selection.
             ResetSelected = new GenericCommand((p)=> 
             {
-                if(SelectedClass != null)
+                if(SelectedClass != null && SelectedClass.IsBottom)
                 {
                     var selectedGuids = selector.GetSelected();
                     var duplicates =FindDuplicatesInOtherCats(selectedGuids, SelectedClass);
