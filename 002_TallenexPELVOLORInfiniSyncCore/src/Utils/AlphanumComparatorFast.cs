@@ -72,11 +72,13 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core.Utils
 
                 if (char.IsDigit(space1[0]) && char.IsDigit(space2[0]))
                 {
-                    // int.Parse throws on a digit run longer than int can hold, e.g.
-                    // "99999999999".
-                    var thisNumericChunk = int.Parse(str1);
-                    var thatNumericChunk = int.Parse(str2);
-                    result = thisNumericChunk.CompareTo(thatNumericChunk);
+                    // Digit runs of any length, e.g. "99999999999", compare by significant
+                    // length first, then digit by digit.
+                    var thisNumericChunk = new string(space1, 0, loc1).TrimStart('0');
+                    var thatNumericChunk = new string(space2, 0, loc2).TrimStart('0');
+                    result = thisNumericChunk.Length != thatNumericChunk.Length
+                        ? thisNumericChunk.Length.CompareTo(thatNumericChunk.Length)
+                        : string.CompareOrdinal(thisNumericChunk, thatNumericChunk);
                 }
                 else
                 {
