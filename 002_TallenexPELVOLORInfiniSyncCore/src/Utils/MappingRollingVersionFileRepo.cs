@@ -67,6 +67,7 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core.Utils
                 .Select(x => new { file = x, Name = x.Name, parts = x.NameWithoutExt().Split('.') })
                 .Where(x => x.Name.StartsWith(_file.NameWithoutExt()) && 
                              x.parts.Length > 1 && 
+                             string.Join(".", x.parts.Take(x.parts.Length - 1)) == _file.NameWithoutExt() &&
                              int.TryParse(x.parts.Last(), NumberStyles.Integer, CultureInfo.CurrentCulture, out version))
                 .OrderByDescending(x => int.Parse(x.parts.Last())).Skip(KeepCount)
                 .ToList()
