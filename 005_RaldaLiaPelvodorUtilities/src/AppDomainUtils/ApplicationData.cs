@@ -284,13 +284,14 @@ namespace RaldaLia.Pelvodor.Utilities.AppDomainUtils
 
             if (!Directory.Exists(possibleDeviationFolder))
             {
-                // When Folder is missing, the loop walks the parts of FileName, not of Folder. Its
-                // last part is therefore created as a directory too.
+                // When Folder is missing, it is created and the loop walks the folder parts of
+                // FileName under it. Its last part is the file name and is left out.
+                Directory.CreateDirectory(Folder);
                 string[] folderNames = FileName.Split('\\');
 
                 string folder1 = Folder;
 
-                for (int i = 0; i < folderNames.Length; i++)
+                for (int i = 0; i < folderNames.Length - 1; i++)
                 {
                     folder1 = folder1 + "\\" + folderNames[i];
 
