@@ -70,28 +70,27 @@ namespace Tallenex.MELVOTOR.DataAnalytics.GoogleAnalytics
         }
 
         /// <summary>
-        /// Builds the JSON by hand without escaping, so a quote or backslash in any value breaks
-        /// the payload.
+        /// Builds the JSON by hand, escaping each string value.
         /// </summary>
         string Serialize(IEnumerable<Ga4Event> ga4Events)
         {
             var stringBuilder = new StringBuilder();
 
             stringBuilder.Append("{");
-            stringBuilder.Append($"\"client_id\":\"{clientId}\",");
+            stringBuilder.Append($"\"client_id\":\"{Escape(clientId)}\",");
 
             stringBuilder.Append(@"""events"":[");
             foreach (var ga4Event in ga4Events)
             {
                 stringBuilder.Append("{");
-                stringBuilder.Append($@"""name"":""{ga4Event.Name}"",");
+                stringBuilder.Append($@"""name"":""{Escape(ga4Event.Name)}"",");
                 stringBuilder.Append(@"""params"":{");
 
-                stringBuilder.Append($@"""app_name"":""{ga4Event.ApplicationName}"",");
-                stringBuilder.Append($@"""app_version"":""{ga4Event.ApplicationVersion}"",");
-                stringBuilder.Append($@"""platform_name"":""{ga4Event.PlatformName}"",");
-                stringBuilder.Append($@"""platform_version"":""{ga4Event.PlatformVersion}"",");
-                stringBuilder.Append($@"""additional_info"":""{ga4Event.AdditionalInfo}"",");
+                stringBuilder.Append($@"""app_name"":""{Escape(ga4Event.ApplicationName)}"",");
+                stringBuilder.Append($@"""app_version"":""{Escape(ga4Event.ApplicationVersion)}"",");
+                stringBuilder.Append($@"""platform_name"":""{Escape(ga4Event.PlatformName)}"",");
+                stringBuilder.Append($@"""platform_version"":""{Escape(ga4Event.PlatformVersion)}"",");
+                stringBuilder.Append($@"""additional_info"":""{Escape(ga4Event.AdditionalInfo)}"",");
                 stringBuilder.Append($@"""status"":{ga4Event.Status},");
                 stringBuilder.Append($@"""value"":{ga4Event.Value},");
                 stringBuilder.Append($@"""region"":""{region}""");
@@ -106,6 +105,20 @@ namespace Tallenex.MELVOTOR.DataAnalytics.GoogleAnalytics
 
             stringBuilder.Append("}");
             return stringBuilder.ToString();
+        }
+
+        private static string Escape(object value)
+        {
+            var text = Convert.ToString(value);
+            var builder = new StringBuilder(text.Length);
+            foreach (var c in text)
+            {
+                if (c == '"') builder.Append("\\\"");
+                else if (c == '\\') builder.Append("\\\\");
+                else if (c < 0x20) builder.Append("\\u").Append(((int)c).ToString("x4"));
+                else builder.Append(c);
+            }
+            return builder.ToString();
         }
     }
 }
