@@ -135,7 +135,7 @@ namespace Tallenex.MELVOTOR.DataAnalytics.GoogleAnalytics
         {
             if (_instance?._isGA4Enabled == true)
             {
-                _instance._ga4EventsLogger.Send();
+                _instance._ga4EventsLogger?.Send();
             }
         }
 
