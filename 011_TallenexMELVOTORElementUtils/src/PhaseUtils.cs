@@ -49,8 +49,11 @@ namespace Tallenex.MELVOTOR.ElementUtils {
 
                     if ((param == null || elId == ElementId.InvalidElementId)) {
                         // The parameter found by name counts only if it holds an ElementId; elId
-                        // then still carries any earlier value.
+                        // is then read from it.
                         param = ParameterUtilsAc.GetParameter(element, "Phase");
+                        if (param != null && param.StorageType == StorageType.ElementId) {
+                            elId = param.AsElementId();
+                        }
                     }
 
                     if (param != null && param.StorageType == StorageType.ElementId && elId != ElementId.InvalidElementId) {
