@@ -46,11 +46,12 @@ public class AsyncRevitParamModel(Parameter p, IAsyncExecutor exe) : IAsyncParam
             {
                 case MyStorageType.Double:
                     // value.Result blocks inside the executor callback until the assigned task
-                    // completes; the cast must match the storage type or it throws.
-                    _exe.Run(() => _p.Set((double)value.Result));
+                    // completes; a display string is applied as a value string, otherwise the cast
+                    // must match the storage type or it throws.
+                    _exe.Run(() => value.Result is string s ? _p.SetValueString(s) : _p.Set((double)value.Result));
                     break;
                 case MyStorageType.Integer:
-                    _exe.Run(() => _p.Set((int)value.Result));
+                    _exe.Run(() => value.Result is string s ? _p.SetValueString(s) : _p.Set((int)value.Result));
                     break;
                 case MyStorageType.String:
                     _exe.Run(() => _p.Set((string)value.Result));
