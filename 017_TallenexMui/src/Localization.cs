@@ -216,9 +216,8 @@ namespace Tallenex.Mui
 
                     if (lrm != null)
                     {
-                        // Reinitializing clears the log files and seen lists, so each logged miss
-                        // starts a fresh log.
-                        InitializeDebug(assembly, lrm);
+                        // Initialized once per base name, so earlier logged misses are kept.
+                        if (!_debugNotFoundStringNames.ContainsKey(lrm.ResourceManager.BaseName)) InitializeDebug(assembly, lrm);
 
                         string key = lrm.ResourceManager.BaseName;
 
@@ -362,7 +361,7 @@ namespace Tallenex.Mui
 
                     if (lrm != null)
                     {
-                        InitializeDebug(assembly, lrm);
+                        if (!_debugNotFoundControlNames.ContainsKey(lrm.ResourceManager.BaseName)) InitializeDebug(assembly, lrm);
 
                         string key = lrm.ResourceManager.BaseName;
 
