@@ -26,6 +26,7 @@ namespace Tallenex.Mui
 
         private FileLog _debugNotFoundNamesLogFile;
         private FileLog _debugWrongCultureNamesLogFile;
+        private Assembly _debugAssembly;
 
         public LocalizationResourceManager(string resourceName, Assembly assembly, CultureInfo culture)
         {
@@ -35,9 +36,11 @@ namespace Tallenex.Mui
             if (_resourceManager == null) TryInitResourceManager(resourceName + ".MuiResource", assembly);
 
             var assemblyName = assembly.GetName().Name;
-            // Throws NullReferenceException if the assembly lacks a title or product attribute.
-            var assemblyTitle = ((AssemblyTitleAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyTitleAttribute))).Title;
-            var assemblyProduct = ((AssemblyProductAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyProductAttribute))).Product;
+            // Falls back to the assembly name if the assembly lacks a title or product attribute.
+            var titleAttribute = (AssemblyTitleAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyTitleAttribute));
+            var assemblyTitle = titleAttribute != null ? titleAttribute.Title : assemblyName;
+            var productAttribute = (AssemblyProductAttribute)Attribute.GetCustomAttribute(assembly, typeof(AssemblyProductAttribute));
+            var assemblyProduct = productAttribute != null ? productAttribute.Product : assemblyName;
 
             string[] assemblyTypeNames = { assemblyName, assemblyTitle, assemblyProduct };
 
@@ -54,6 +57,7 @@ namespace Tallenex.Mui
             if (_resourceManager == null) throw new Exception("Unable to find any variation of MUI resource name '" + resourceName + "' in assembly '" + assembly.GetName().Name + "'.");
 
             _culture = culture;
+            _debugAssembly = assembly;
 
             // DebugMode is always false here since it is a field set only after construction, so
             // these logs are never created by the constructor.
@@ -94,6 +98,24 @@ namespace Tallenex.Mui
             }
         }
 
+        private void EnsureDebugLogs()
+        {
+            if (_debugNotFoundNamesLogFile == null)
+            {
+                var path = Path.GetDirectoryName(_debugAssembly.Location);
+                _debugNotFoundNamesLogFile = new FileLog(Path.Combine(path, "Mui_2_NotFoundNames_" + _resourceManager.BaseName + ".log"));
+                _debugNotFoundNamesLogFile.IsStamped = false;
+                _debugNotFoundNamesLogFile.Clear();
+            }
+            if (_debugWrongCultureNamesLogFile == null && _culture != null)
+            {
+                var path = Path.GetDirectoryName(_debugAssembly.Location);
+                _debugWrongCultureNamesLogFile = new FileLog(Path.Combine(path, "Mui_3_NotTranslatedNames_" + _resourceManager.BaseName + "." + _culture.Name + ".log"));
+                _debugWrongCultureNamesLogFile.IsStamped = false;
+                _debugWrongCultureNamesLogFile.Clear();
+            }
+        }
+
         public ResourceManager ResourceManager
         {
             get
@@ -120,6 +142,7 @@ namespace Tallenex.Mui
         {
             // Throws if the resource is found but is not a string.
             string retVal = _resourceManager.GetString(name, _culture);
+            if (DebugMode) EnsureDebugLogs();
 
             if (DebugMode && !skipDebug)
             {
@@ -173,6 +196,7 @@ namespace Tallenex.Mui
         {
             // Invalid cast if the resource is not a Bitmap.
             Bitmap image = (Bitmap)_resourceManager.GetObject(name, _culture);
+            if (DebugMode) EnsureDebugLogs();
 
             if (DebugMode && !skipDebug)
             {
