@@ -159,6 +159,13 @@ namespace Tallenex.Revit.LorroZo.Assemblies
                                                 break;
                                             }
 
+                                            // A rejection that is not a name clash cannot be
+                                            // solved by a suffix, so the retry loop stops.
+                                            if (!new FilteredElementCollector(doc).OfClass(typeof(AssemblyType)).Any(t => string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)))
+                                            {
+                                                break;
+                                            }
+
                                             // The suffix is always added to the original name,
                                             // never to the previous attempt, so the names go "A1",
                                             // "A2" rather than "A12".

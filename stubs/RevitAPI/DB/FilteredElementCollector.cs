@@ -43,6 +43,7 @@ namespace Autodesk.Revit.DB
         public IList<Element> ToElements() => elements.ToList();
         public ICollection<ElementId> ToElementIds() => elements.Select(e => e.Id).ToList();
         public Element FirstElement() => elements.FirstOrDefault();
+        public int GetElementCount() => elements.Count();
 
         public IEnumerator<Element> GetEnumerator() => elements.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
