@@ -482,7 +482,7 @@ namespace Tallenex.Revit.LorroZo.BID.AnalyzeQuantities
                         var controller4BidApp = this.controler as ElementInfoControlerAQ1;
 
                         if (controller4BidApp == null)
-                            break;
+                            return;
 
                         controller4BidApp.DeleteFile();
 
@@ -494,8 +494,13 @@ namespace Tallenex.Revit.LorroZo.BID.AnalyzeQuantities
                 }
             } while (true);
 
-            // Distinct combinations of the filter fields become the group rows.
-            var dtGroups = dtAllElements.DefaultView.ToTable(true, filterbyfields);
+            // Distinct combinations of the filter fields become the group rows. With no filter
+            // fields the controller returns no list, and one group holds every row.
+            if (filterbyfields == null)
+                filterbyfields = new string[0];
+            var dtGroups = filterbyfields.Length > 0 ? dtAllElements.DefaultView.ToTable(true, filterbyfields) : new DataTable();
+            if (filterbyfields.Length == 0)
+                dtGroups.Rows.Add(dtGroups.NewRow());
             dtGroups.TableName = "Groups";
 
             var lst = this.LoadSelectedParameters();
@@ -549,7 +554,8 @@ namespace Tallenex.Revit.LorroZo.BID.AnalyzeQuantities
                     selection = selection + " AND " + DataSetUtilities.GetString4RowFilter(field, row[field]);
                 }
 
-                selection = selection.Substring(5);
+                if (selection.Length > 0)
+                    selection = selection.Substring(5);
 
                 dtv = new DataView(dtAllElements, selection, "", DataViewRowState.CurrentRows);
 
