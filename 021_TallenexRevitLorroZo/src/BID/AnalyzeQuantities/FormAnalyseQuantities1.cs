@@ -223,6 +223,10 @@ namespace Tallenex.Revit.LorroZo.BID.AnalyzeQuantities
                                                     categorySelectedParametersXmlFile, (List<ParameterInfo>) null); 
             if (!elementBrowser.Init(_commandData, allDocuments, elements, selectedElements))
             {
+                if (Progress.IsShown)
+                {
+                    Progress.Hide();
+                }
                 return DialogResult.Cancel;
             }
 
