@@ -101,18 +101,21 @@ namespace Tallenex.Revit.LorroZo.BID.ReplaceType
                             Tallenex.Gui.Forms.Progress.Show(Mui.Localization.GetString("globalCaptionProceedingData"), true);
                             foreach (Element el in famInstances)
                             {
-                                // Stops at the first instance that cannot take the chosen type, so
-                                // earlier instances are already changed and the progress window
-                                // stays open.
-                                if (el.IsValidType(catBrowserForm.SelectedElementId))
+                                // Checks every instance before any type is changed; stops at the
+                                // first instance that cannot take the chosen type.
+                                if (!el.IsValidType(catBrowserForm.SelectedElementId))
                                 {
-                                    el.ChangeTypeId(catBrowserForm.SelectedElementId);
-                                }
-                                else
-                                {
+                                    if (Tallenex.Gui.Forms.Progress.IsShown)
+                                    {
+                                        Tallenex.Gui.Forms.Progress.Hide();
+                                    }
                                     MessageBoxUtilities.ShowMessage("messageFamilyInstanceCantHaveTypeAssigned", System.Windows.Forms.MessageBoxIcon.Warning);
                                     return Autodesk.Revit.UI.Result.Cancelled;
                                 }
+                            }
+                            foreach (Element el in famInstances)
+                            {
+                                el.ChangeTypeId(catBrowserForm.SelectedElementId);
                             }
                             if (Tallenex.Gui.Forms.Progress.IsShown)
                             {
@@ -121,7 +124,14 @@ namespace Tallenex.Revit.LorroZo.BID.ReplaceType
                         }
                     }
                 }
-                catch { }
+                catch
+                {
+                    if (Tallenex.Gui.Forms.Progress.IsShown)
+                    {
+                        Tallenex.Gui.Forms.Progress.Hide();
+                    }
+                    return Autodesk.Revit.UI.Result.Failed;
+                }
                 return Autodesk.Revit.UI.Result.Succeeded;
             }
 
