@@ -389,6 +389,10 @@ namespace Tallenex.Revit.LorroZo.BID.WallJoins
                 foreach (IdWallEndType idwallEndType in wallEnds[endType].JoinsTo)
                 {
                     Wall joinedWall = idwallEndType.GetWall(commandData.Application.ActiveUIDocument.Document);
+                    if (joinedWall == null)
+                    {
+                        continue;
+                    }
 
                     LocationCurve joinedLc = MyGeometry.GetLocationCurve(joinedWall);
 
