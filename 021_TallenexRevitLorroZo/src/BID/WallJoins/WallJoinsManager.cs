@@ -22,6 +22,7 @@ namespace Tallenex.Revit.LorroZo.BID.WallJoins
         private List<Wall> _selectedWalls;
         private WallTypesXmlInformation _wallTypesConfig;
         private Wall _userClickedWall;
+        private bool _useTypeConfig;
 
         public static string wallTypesXmlFileName = "WallTypesJoinsConfiguration.xml";
 
@@ -110,6 +111,7 @@ namespace Tallenex.Revit.LorroZo.BID.WallJoins
         {
             _commandData = commandData;
             _selectedWalls = selectedWalls;
+            _useTypeConfig = useTypeConfig;
             List<WallsToConnectJoin> wallConnections = new List<WallsToConnectJoin>();
 
             foreach (var item in selectedWalls)
@@ -250,6 +252,7 @@ namespace Tallenex.Revit.LorroZo.BID.WallJoins
                 // With both ends requested, a wall that appears exactly once in the selection is
                 // shortened. A wall outside the selection is only lengthened and records a gap of
                 // 0. If both walls are selected, both are shortened.
+                double configuredGapDistanceInFeet = gapDistanceInFeet;
                 bool avaibleAtThisTime0 = _selectedWalls.FindAll(x => x.Id == wtc.Wall0.Id).Count == 1;
                 bool avaibleAtThisTime1 = _selectedWalls.FindAll(x => x.Id == wtc.Wall1.Id).Count == 1;
 
@@ -278,9 +281,9 @@ namespace Tallenex.Revit.LorroZo.BID.WallJoins
                 {
                     if (useTypeConfig)
                     {
-                        // If wall0's type lookup ran above, its result, not the configured gap, is
-                        // the default passed here for wall1.
-                        gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.Wall1, gapDistanceInFeet);
+                        // The configured gap, not wall0's type result, is the default passed here
+                        // for wall1.
+                        gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.Wall1, configuredGapDistanceInFeet);
                     }
 
                     if (unjoinIsAllowedWall1)
@@ -343,7 +346,8 @@ namespace Tallenex.Revit.LorroZo.BID.WallJoins
         /// </summary>
         private void ProceedTJT(WallsToConnectJoin wtc, double gapDistanceInFeet)
         {
-            gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.TTypeJoiner, gapDistanceInFeet);
+            if (_useTypeConfig)
+                gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.TTypeJoiner, gapDistanceInFeet);
 
             bool unjoinIsAllowed = IsUnjoinAllowedFromTypesConfig(wtc.TTypeJoiner);
             if (unjoinIsAllowed == false)
@@ -825,12 +829,15 @@ namespace Tallenex.Revit.LorroZo.BID.WallJoins
         }
 
         /// <summary>
-        /// Single-click T variant. Unlike ProceedTJT, it does not check whether the joiner's type
-        /// permits unjoining and does not disallow joins here, because the caller already did so at
-        /// the clicked end.
+        /// Single-click T variant. Unlike ProceedTJT, it does not disallow joins here, because the
+        /// caller already did so at the clicked end.
         /// </summary>
         private void ProceedTJT2(WallsToConnectJoin wtc, double gapDistanceInFeet)
         {
+            if (IsUnjoinAllowedFromTypesConfig(wtc.TTypeJoiner) == false)
+            {
+                return;
+            }
             gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.TTypeJoiner, gapDistanceInFeet);
             LocationCurve locationCurve = wtc.TTypeJoiner.GetLocationCurve();
 
