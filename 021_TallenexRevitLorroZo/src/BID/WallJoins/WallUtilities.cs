@@ -267,10 +267,10 @@ namespace Tallenex.Revit.LorroZo.BID.WallJoins
             if (curve is Line)
             {
                 Line l = curve as Line;
-                // Direction points from end 0 to end 1, yet end 0 is moved along it and end 1
-                // against it, so the ends move towards each other.
-                XYZ endPointZero = MyGeometry.GetEndPoint(l, 0) + l.Direction * addToZeroEnd;
-                XYZ endPointOne = MyGeometry.GetEndPoint(l, 1) + l.Direction.Negate() * addToOneEnd;
+                // Direction points from end 0 to end 1, so end 0 is moved against it and end 1
+                // along it, and the ends move away from each other.
+                XYZ endPointZero = MyGeometry.GetEndPoint(l, 0) + l.Direction.Negate() * addToZeroEnd;
+                XYZ endPointOne = MyGeometry.GetEndPoint(l, 1) + l.Direction * addToOneEnd;
                 Line l2 = MyGeometry.NewLineBound
                     (doc.Application.Create
                             , endPointZero
