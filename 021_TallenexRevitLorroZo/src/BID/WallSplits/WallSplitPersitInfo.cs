@@ -127,7 +127,8 @@ namespace Tallenex.Revit.LorroZo.BID.WallSplits
             if (wallEndPoint != null)
             {
                 Wall wall1 = WallUtilities.GetWall(WallEndsSplits[endType].SplittedWallAfterGapUID, doc);
-                LocationCurve locationWall1 = MyGeometry.GetLocationCurve(wall1);
+                LocationCurve locationWall1 = wall1 != null ? MyGeometry.GetLocationCurve(wall1) : null;
+                if (locationWall1 == null) return -1.0;
                 // The other wall's line is extended so that the projection can reach an end point
                 // that lies beyond it, across the gap.
                 Curve locationCurveExtented1 = WallUtilities.LengthenCurve(locationWall1.Curve, doc);
