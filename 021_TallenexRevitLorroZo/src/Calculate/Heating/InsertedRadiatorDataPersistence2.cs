@@ -205,7 +205,7 @@ namespace Tallenex.Revit.LorroZo.Calculate.Heating
 
                 RuleParameterSet rps = dr[_rss_Object_FieldName] as RuleParameterSet;
 
-                double offset = rps.GetValueDouble("Offset",0);
+                double offset = rps != null ? rps.GetValueDouble("Offset",0) : 0;
                 // Offsets within 0.001 are treated as zero, so no move toward the room is applied.
                 if (Math.Abs(offset) > 0.001)
                 {
