@@ -431,7 +431,7 @@ namespace Tallenex.Revit.LorroZo.Calculate.Heating
                 }
                 else
                 {
-                    result = Math.Pow(Flow_M3H, 2) * K_Coefficient / 2 * 0.98 / (3.14 * Math.Pow(nominalDiameterMM, 2) / 4) * 1 ;
+                    result = Math.Pow(Flow_M3H, 2) * K_Coefficient / 2 * 0.98 / Math.Pow(3.14 * Math.Pow(nominalDiameterMM, 2) / 4, 2) * 1 ;
                 }
                 
 
