@@ -205,7 +205,7 @@ namespace Tallenex.Revit.LorroZo.Calculate.Heating {
               from element in collector
               let info = new ElementInfoCS(element, true)
               let spaceHeat = ElementInfoCS.GetSpatialElement(info, false)
-              let roomNumber = spaceHeat.Number
+              let roomNumber = spaceHeat != null ? spaceHeat.Number : null
               let fi = element as FamilyInstance
               where IsRadiator(fi) != false && roomNumber == curRoomNumber
               select fi
