@@ -110,7 +110,8 @@ namespace Tallenex.Revit.LorroZo.Calculate.Heating
                         // The elements already placed in the room are passed in. The call may
                         // report radiators marked to count only towards power.
                         var foundAdditionalHeatingElements = GetAdditionalHeatingElements(room, ref additionalHeatingElements);
-                        foundAdditionalHeatingElements.CheckBehavior(radiatorFamily);
+                        if (foundAdditionalHeatingElements != null)
+                            foundAdditionalHeatingElements.CheckBehavior(radiatorFamily);
                                                  
                         if (foundAdditionalHeatingElements != null)
                         {
