@@ -312,6 +312,12 @@ namespace Tallenex.Revit.LorroZo.Calculate.Heating
                                 if (insertedRadiatorData != null)
                                     _radiatorParameters.InsertedRadiatorDataPersistenceData.CorrectRadiatorsPositions(insertedRadiatorData, ref insertedRadiatorsList);
 
+                                if (foundRadiator.WindowsUid != null)
+                                {
+                                    finded = true;
+                                    break;
+                                }
+
                                 #endregion Корректируем кронштейны.
 
                                 #endregion
