@@ -116,16 +116,16 @@ namespace Tallenex.Revit.LorroZo.Calculate.Heating
         {
             if (radiatorElement != null)
             {
-                // If a symbol is present, its parameter replaces the instance one, so the
-                // type-level parameter takes precedence.
+                // The symbol's parameter is used only when the instance has none, so the
+                // instance-level parameter takes precedence.
                 powerCalculatedP = radiatorElement.get_Parameter(PowerCalculated_ParameterName);
-                if (radiatorInstance != null && radiatorInstance != null && radiatorInstance.Symbol != null)
+                if (powerCalculatedP == null && radiatorInstance != null && radiatorInstance.Symbol != null)
                 {
                     powerCalculatedP = radiatorInstance.Symbol.get_Parameter(PowerCalculated_ParameterName);
                 }
 
                 flowP = radiatorElement.get_Parameter(Flow_ParameterName);
-                if (radiatorInstance != null && radiatorInstance != null && radiatorInstance.Symbol != null)
+                if (flowP == null && radiatorInstance != null && radiatorInstance.Symbol != null)
                 {
                     flowP = radiatorInstance.Symbol.get_Parameter(Flow_ParameterName);
                 }
