@@ -707,10 +707,10 @@ namespace Tallenex.Revit.LorroZo.Calculate.Profile
                     {
                         foreach (Curve bottomWallCurve in profileBottomCurves)
                         {
-                            // Intersect gives Equal only for overlapping coincident curves, so
-                            // bottom segments split by an opening do not match.
+                            // Intersect gives Equal for coincident curves and Subset when the
+                            // opening curve is a piece of the bottom segment split by an opening.
                             SetComparisonResult s = openingCurve.Intersect(bottomWallCurve);
-                            if (s == SetComparisonResult.Equal)
+                            if (s == SetComparisonResult.Equal || s == SetComparisonResult.Subset)
                             {
                                 result.Add(openingCurve);
                             }
