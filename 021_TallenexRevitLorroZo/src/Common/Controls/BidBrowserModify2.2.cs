@@ -485,7 +485,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                             }
                         }
 
-                        if (spaceExists)
+                        if (spaceExists && category != null && categoryTreeNode.Nodes.Count > 0)
                         {
                             spaceTreeNode.Nodes.Add(categoryTreeNode);
                         }
