@@ -843,7 +843,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
 
         try
         {
-          foreach (DataGridViewRow dataGridViewRow in this.dataGridView.Rows)
+          foreach (DataGridViewRow dataGridViewRow in this.dataGridView.Rows.Cast<DataGridViewRow>().ToList())
           {
             // A new set is made for every grid row, so each row is checked and removed by itself.
             HashSet<DataGridViewRow> dataGridViewRowForRemove = new HashSet<DataGridViewRow>();
