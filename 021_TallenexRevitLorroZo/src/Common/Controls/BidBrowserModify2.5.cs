@@ -469,7 +469,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                 {
                     var ElId = new ElementId(id);
                     var host = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, ElId);
-                    if (definition != null)
+                    if (definition != null && host != null && host.get_Parameter(definition) != null)
                     {
                         var hostPar = host.get_Parameter(definition);
                         switch (hostPar.StorageType)
@@ -577,6 +577,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
             // parameter.
             transaction.Start();
             int counter = 1;
+            int typeCount = new FilteredElementCollector(_commandData.Application.ActiveUIDocument.Document).OfClass(typeof(ElementType)).GetElementCount() + 1;
             foreach (var item in dictionary)
             {
                 var key = item.Key;
@@ -593,7 +594,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                         // A name that already starts with the desired value is left as it is.
                         // Otherwise the rename is tried, and each failure appends the next index
                         // and retries, so "Wall" becomes "Wall1", then "Wall2", until a rename
-                        // succeeds.
+                        // succeeds or more suffixes than types were tried (a name no rename accepts).
                         if(!AssemblyCreationController.IsAssemblyTypeNameStartingWithString(key.AssemblyTypeName, defaultValue))
                             key.AssemblyTypeName = defaultValue;
 
@@ -602,6 +603,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                     catch (Exception exc)
                     {
                         DebugUtilities.WriteLine(exc);
+                        if (duplicateNameIndex > typeCount) break;
                         defaultValue = item.Value + duplicateNameIndex;
                         duplicateNameIndex++;
                     }
@@ -618,11 +620,11 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
 
         /// <summary>
         /// The parameter list comes only from the host of the first element, and the chosen
-        /// Definition is applied to every group's host. First() throws on an empty list.
+        /// Definition is applied to every group's host. An empty list or a null first element gives null.
         /// </summary>
         private Definition FindHostElementsParameters(List<ElementInfoCS> elementsForAssemblies)
         {
-            if (elementsForAssemblies.First().HostID != null)
+            if (elementsForAssemblies.FirstOrDefault() != null && elementsForAssemblies.First().HostID != null)
             {
                 int hostId;
                 var isInt = int.TryParse(elementsForAssemblies.First().HostID, out hostId);
@@ -711,7 +713,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                 {
                     var ElId = new ElementId(id);
                     var host = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, ElId);
-                    if (definition != null)
+                    if (definition != null && host != null && host.get_Parameter(definition) != null)
                     {
                         var hostPar = host.get_Parameter(definition);
                         switch (hostPar.StorageType)
@@ -797,6 +799,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
 
             transaction.Start();
             int counter = 1;
+            int typeCount = new FilteredElementCollector(_commandData.Application.ActiveUIDocument.Document).OfClass(typeof(ElementType)).GetElementCount() + 1;
             foreach (var item in dictionary)
             {
                 var key = item.Key;
@@ -817,6 +820,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                     catch (Exception exc)
                     {
                         DebugUtilities.WriteLine(exc);
+                        if (duplicateNameIndex > typeCount) break;
                         defaultValue = item.Value + duplicateNameIndex;
                         duplicateNameIndex++;
                     }
