@@ -342,7 +342,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         private void OpenConfiguration1(string configurationName)
         {
             string folder = MultiConfigurationFolder;
-            string file = Path.Combine(folder, configurationName + ".xml");
+            string file = Path.Combine(folder, ConfigurationPrefix + configurationName + ".xml");
             string SelectedItemFile = ApplicationData.GetFileName(file, ApplicationData.FileExistsAction.None);
             string dspFFN = ApplicationData.GetFileName(SelectedItemFileName, ApplicationData.FileExistsAction.Delete);
             InputOutputUtilities.CopyFile(SelectedItemFile, dspFFN);
@@ -393,7 +393,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                     return;
                                 }
 
-                                string cFile = Path.Combine(MultiConfigurationFolder, cName + ".xml");
+                                string cFile = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + cName + ".xml");
 
                                 string dspFFN_del = ApplicationData.GetFileName(cFile, ApplicationData.FileExistsAction.None);
                                 // The existing file is removed first, so the active settings are
@@ -447,11 +447,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                             return;
                         }
 
-                        string cFile = Path.Combine(MultiConfigurationFolder, cNewName + ".xml");
+                        string cFile = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + cNewName + ".xml");
                         string cFFN =
                             ApplicationData.GetFileName(cFile, ApplicationData.FileExistsAction.None);
 
-                        string cFile_del = Path.Combine(MultiConfigurationFolder, cName + ".xml");
+                        string cFile_del = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + cName + ".xml");
                         string cFFN_del = ApplicationData.GetFileName(cFile_del, ApplicationData.FileExistsAction.None);
                         InputOutputUtilities.DeleteFile(cFFN_del);
                         string dspFFN = ApplicationData.GetFileName(SelectedItemFileName, ApplicationData.FileExistsAction.None);
@@ -482,7 +482,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
                 // For saved-file rows the displayed text equals the Value, so it names the file.
                 string cName = this._comboBoxSavedConfiguration.Text;
-                string cFile = Path.Combine(MultiConfigurationFolder, cName + ".xml");
+                string cFile = Path.Combine(MultiConfigurationFolder, ConfigurationPrefix + cName + ".xml");
                 string cFFN = ApplicationData.GetFileName(cFile, ApplicationData.FileExistsAction.None);
                 // Moving to the placeholder first runs the selection handler on a row that opens
                 // nothing and disables the edit buttons, before the file is removed.
