@@ -275,8 +275,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 toolTipLine = streamReader.ReadLine();
 
                 // A first line containing "##" is already the header line, so the file has no
-                // tooltip line. The first line is null on an empty file, and Contains then throws.
-                if (toolTipLine.Contains("##"))
+                // tooltip line. The first line is null on an empty file and is treated the same way.
+                if (toolTipLine == null || toolTipLine.Contains("##"))
                 {
                     hasToolTipLine = true;
                 }
@@ -300,7 +300,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     firstLine = toolTipLine;
                 }
 
-                // Only reached when a tooltip line was present and nothing follows it.
+                // Reached when the file is empty, or a tooltip line was present and nothing follows it.
                 if (firstLine == null)
                 {
                     System. Windows.Forms.MessageBox.Show(string.Format(Localization.GetString("messageWrongFileStructure"), fileName),
@@ -563,7 +563,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         /// <summary>
         /// Overwrites the file with the original tooltip and header lines, followed by the table
         /// rows. The Guid column is left out. Booleans are written as 1 or 0, and other values are
-        /// written with their default string form.
+        /// written with their invariant-culture string form.
         /// </summary>
         public void SaveToFile(DataTable dataTable, string fileName)
         {
@@ -616,7 +616,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                 }
                                 else
                                 {
-                                    line += dataRow[column];
+                                    line += Convert.ToString(dataRow[column], System.Globalization.CultureInfo.InvariantCulture);
                                 }
                             }
 
@@ -833,9 +833,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                             }
 
                         }
-                        else if (newRow.Table.Columns[c.ColumnName].DataType.Equals(typeof(double)) && _dataReaderParameterInfo.ContainsKey(c.ColumnName) && _dataReaderParameterInfo[c.ColumnName].displayUnitType != null)
+                        else if (newRow.Table.Columns[c.ColumnName].DataType.Equals(typeof(double)) && (!_dataReaderParameterInfo.ContainsKey(c.ColumnName) || _dataReaderParameterInfo[c.ColumnName].displayUnitType == null))
                         {
-                            newRow[c.ColumnName] = dr.GetAsDouble(c.ColumnName);
+                            newRow[c.ColumnName] = string.IsNullOrEmpty(dr[c.ColumnName]) ? (object)DBNull.Value : dr.GetAsDouble(c.ColumnName);
 
 
                         }
