@@ -617,8 +617,14 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
             }
             // Appends to the list the caller passed in, so the caller's list grows on every call.
             defaultVisibleParametersCutOpening.AddRange(selectedParameters);
-            // _dataTable is not rebuilt in this method, so the grid gets whatever table the field
-            // already holds.
+            // _dataTable is rebuilt here from the passed elements before it is given to the grid.
+            _dataTable = builder.BuildTable(elements, hiddenColumns, ref allParameters, ref commonParameters, allDocuments, false, true, ref groupingParameters);
+
+            if (_dataTable == null)
+            {
+                return false;
+            }
+
             bidBrowser.InitCutOpening(commandData, _dataTable, defaultVisibleParametersCutOpening, controler, commandData.Application.ActiveUIDocument.Document);
 
             return true;
