@@ -342,7 +342,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
             foreach (var field in filter.Fields) {
                 // Level and Document are left out because InsertIntoListView places them itself,
                 // at indexes 0 and 1, when Common is added.
-                if (field.GroupCollection.Any(x => x == groupName) && field.Name != "Level" && field.Name != "Document") {
+                if (field.GroupCollection.Any(x => x == groupName) && field.Name != "Level" && field.Name != "Document" && !ContainsField(field.Name)) {
                     var item = new ListViewItem();
                     var text = field.Name;
                     if (!string.IsNullOrEmpty(field.Caption)) {
@@ -670,12 +670,8 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                     foreach (ListViewItem field in listViewFields.Items) {
                         var remove = true;
                         foreach (var f in _filter.Fields) {
-                            if (f.GroupCollection.Any(x => x == "Selected Parameters")) {
-                                remove = true;
-                                break;
-                            }
-                            if (field.Text == f.Name) {
-                                remove = false;
+                            if ((field.Tag as string) == f.Name) {
+                                remove = f.GroupCollection.Any(x => x == "Selected Parameters");
                                 break;
                             }
                         }
@@ -817,7 +813,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
         public bool ListViewItemsConains(string value)
         {
             foreach (ListViewItem it in listViewFields.Items) {
-                if (it.Text == value) {
+                if ((it.Tag as string) == value) {
                     return true;
                 }
             }
