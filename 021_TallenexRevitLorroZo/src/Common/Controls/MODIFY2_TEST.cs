@@ -415,10 +415,11 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
             // get categories configurations
             if (this.FormController == null)
             {
-                // With exactly one category, the parameter file is named after the first selected
-                // element's category, e.g. "Doors" gives "sp_Doors.xml". With none or several
-                // categories, "sp_Default.xml" is used and selectedCategoriesName is cleared.
-                if (categories.Count == 1)
+                // With no file passed in and exactly one category, the parameter file is named after
+                // the first selected element's category, e.g. "Doors" gives "sp_Doors.xml". With
+                // none or several categories, "sp_Default.xml" is used and selectedCategoriesName
+                // is cleared.
+                if (string.IsNullOrEmpty(categorySelectedParameterXmlFile) && categories.Count == 1)
                 {
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
@@ -427,7 +428,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
                         break;
                     }
                 }
-                else
+                else if (string.IsNullOrEmpty(categorySelectedParameterXmlFile))
                 {
                     categorySelectedParameterXmlFile = "sp_Default.xml";
                     this.selectedCategoriesName = "";
@@ -1438,10 +1439,11 @@ namespace Tallenex.Revit.LorroZo.Common.Controls
         /// </summary>
         private void MODIFY2_TEST_FormClosing(object sender, FormClosingEventArgs e)
         {
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
-            height = this.Height;
-            width = this.Width;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Minimized ? this.RestoreBounds : this.Bounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            height = bounds.Height;
+            width = bounds.Width;
             try
             {
                 splitterDistance = this.elementBrowser.bidBrowser.splitContainer1.SplitterDistance;
