@@ -72,7 +72,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2.Controllers
                         TreeNode child = null;
                         TreeViewTag treeViewTag = null;
                         ElementInfoCS eici = childDr["AGAElementHid"] as ElementInfoCS;
-                        if (eici != null)
+                        if (eici != null && eici.Element != null)
                         {
                             string categoryName = "";
                             string familyName = "";
@@ -105,6 +105,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2.Controllers
                     }
                 }
             }
+            bidBrowser.treeView.EndUpdate();
             rootNode.Expand();
             // With a single top-level group, it is opened too so the user sees one level deeper
             // without clicking.
