@@ -160,6 +160,15 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2.Controllers.ModifyModle
 
                 if (String.IsNullOrEmpty(name)) return;
 
+                string newFilePath = null;
+                string newSortFilterXmlFile = null;
+                GetFiles(name, out newFilePath, out newSortFilterXmlFile);
+                if (!String.Equals(name, selectedName, StringComparison.OrdinalIgnoreCase) && File.Exists(newFilePath))
+                {
+                    Utilities.Utilities.ShowText(Localization.GetString("messageConfiguration001", name));
+                    return;
+                }
+
                 string filePath = null;
                 string sortFilterXmlFile = null;
                 // Paths for the old name are resolved first for deletion, then recomputed for the
