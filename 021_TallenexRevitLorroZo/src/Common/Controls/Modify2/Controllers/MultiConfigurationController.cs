@@ -175,6 +175,10 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2.Controllers
 
                     string spFileNameExt = ApplicationData.GetFileName(spFileName, ApplicationData.FileExistsAction.None);
                     string sgFileNameExt = ApplicationData.GetFileName(sgFileName, ApplicationData.FileExistsAction.None);
+                    if (!File.Exists(spFileNameExt) || !File.Exists(sgFileNameExt))
+                    {
+                        return;
+                    }
 
                     // The current files are resolved with Delete, so the copies below overwrite
                     // them instead of failing because they exist.
