@@ -364,7 +364,10 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2.Controllers
                 // box passed in by a caller is only filled.
                 if (comboBox == null)
                 {
+                    bool wasLoaded = IsLoaded;
+                    IsLoaded = false;
                     SetSavedConfigurationItem(false);
+                    IsLoaded = wasLoaded;
                 }
             }
             catch (Exception ex)
@@ -989,6 +992,13 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2.Controllers
                 {
                     string dspFFN = null;
                     string dsgFFN = null;
+                    GetFiles(newName, out dspFFN, out dsgFFN);
+                    if (!string.Equals(newName, configurationName, StringComparison.OrdinalIgnoreCase) &&
+                        File.Exists(dspFFN))
+                    {
+                        Utilities.Utilities.ShowText(Localization.GetString("messageConfiguration001", newName));
+                        return;
+                    }
                     GetFiles(configurationName, out dspFFN, out dsgFFN);
                     InputOutputUtilities.DeleteFile(dspFFN);
                     InputOutputUtilities.DeleteFile(dsgFFN);
