@@ -102,7 +102,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.Modify2.Controllers
                     // across refreshes.
                     TreeViewTag tvtnew = new TreeViewTag("new", System.Guid.NewGuid().ToString(), "New Opening");
                     DataRow drAdib = bidBrowser.GetAditionalInfoDataRowUniqueID(bidBrowser.AdditionalInfo, uidr[bidBrowser.UNIQUEID].ToString());
-                    tvtnew.OpeningInf = drAdib["OpeningInfo"] as OpeningInfo;
+                    tvtnew.OpeningInf = drAdib != null ? drAdib["OpeningInfo"] as OpeningInfo : null;
                     parent.Tag = tvtnew;
                 }
                 if (isVirtualRow)
