@@ -142,7 +142,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
 
                     //category of the element from the row selected
                     if (elem.Category != null)
+                    {
+                        elements.Add(elem);
                         category = elem.Category;
+                    }
                     if (category != null)
                     {
                         parameterName = InstaceTextParametersGetter.GetTextParameter(doc, category, "BID");
