@@ -49,7 +49,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.HellperClasses
                             {
                                 string rPtValue = pt.AsString();
                                 // A null department is stored as an empty string, while a null
-                                // room name below is written as null.
+                                // room name below is written as DBNull.
                                 if (rPtValue == null)
                                 {
                                     rPtValue = "";
@@ -65,7 +65,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.HellperClasses
                             }
                             if (pt.StorageType == StorageType.String)
                             {
-                                dr[field] = pt.AsString();
+                                dr[field] = (object)pt.AsString() ?? DBNull.Value;
                             }
 
                             break;
