@@ -213,7 +213,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortGrids
 
           bool success = true;
           string up1 = "'";
-          // Each failed rename adds one more apostrophe: A', then A'', until a free name is found.
+          // Each rename that fails on a name held by another grid adds one more apostrophe: A', then
+          // A'', until a free name is found; any other failure leaves the grid as it is.
           while (success)
           {
             try
@@ -223,7 +224,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortGrids
             }
             catch (Exception e)
             {
-              up1 = up1 + "'";
+              string tried = (string)dataRow["NewName"] + up1;
+              if (new FilteredElementCollector(doc).OfClass(typeof(Grid)).Any(g => g.Name == tried))
+                up1 = up1 + "'";
+              else
+                success = false;
             }
           }
         }
