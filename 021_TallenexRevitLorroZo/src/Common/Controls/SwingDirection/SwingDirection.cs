@@ -122,6 +122,7 @@ namespace Tallenex.Revit.LorroZo.Common.Controls.SwingDirection
 
                     if (category != null)
                     {
+                        elements.Add(element);
                         parameterName = InstaceTextParametersGetter.GetTextParameter(doc, category, "BID", null, 0, 0);
                         return true;
                     }
