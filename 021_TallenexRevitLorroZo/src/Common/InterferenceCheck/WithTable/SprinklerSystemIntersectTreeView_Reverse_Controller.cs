@@ -87,10 +87,10 @@ namespace Tallenex.Revit.LorroZo.Common.InterferenceCheck.WithTable
                         {
                             TreeNode childNd = null;
                             TreeViewTag tag = null;
-                            // When the row has no ElementInfoCS, the leaf falls back to showing
-                            // the unique id as its text.
+                            // When the row has no ElementInfoCS, or its element is null, the leaf
+                            // falls back to showing the unique id as its text.
                             var eleid = openingRow["AGAElementHid"] as ElementInfoCS;
-                            if (eleid != null)
+                            if (eleid != null && eleid.Element != null)
                             {
                                 var fullFamilyName = "";
                                 var familyName = "";
