@@ -627,6 +627,7 @@ namespace Tallenex.Revit.LorroZo.Common
                             case SetComparisonResult.Subset:
                             case SetComparisonResult.Superset:
                             case SetComparisonResult.Overlap:
+                            case SetComparisonResult.Equal:
                             foreach (IntersectionResult result in results)
                             {
                                 {
@@ -654,6 +655,7 @@ namespace Tallenex.Revit.LorroZo.Common
                     {
                             // This is the same test as the previous method, but Overlap is left
                             // out.
+                            case SetComparisonResult.Equal:
                             case SetComparisonResult.Subset:
                             case SetComparisonResult.Superset:
                             case SetComparisonResult.Disjoint:
