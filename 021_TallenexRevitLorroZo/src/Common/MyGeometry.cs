@@ -74,8 +74,35 @@ namespace Tallenex.Revit.LorroZo.Common
                 Line l = MyGeometry.NewLineUnbound(Wall.Document.Application.Create,
                        new XYZ(oInsertionPoint.X, oInsertionPoint.Y, oInsertionPoint.Z), 
                                               vector);
-                List<Face> fcs = null;
-                List<XYZ> tePts = null;
+                List<Face> fcs = new List<Face>();
+                List<XYZ> tePts = new List<XYZ>();
+                Autodesk.Revit.DB.Options opt = Wall.Document.Application.Create.NewGeometryOptions();
+                opt.ComputeReferences = true;
+                Autodesk.Revit.DB.GeometryElement geomElem = Wall.get_Geometry(opt);
+                if (geomElem != null && geomElem.Objects != null)
+                {
+                    GeometryObjectArrayIterator arrayIterator = geomElem.Objects.ForwardIterator();
+                    while (arrayIterator.MoveNext())
+                    {
+                        Solid solid = arrayIterator.Current as Solid;
+                        if (solid == null || solid.Faces == null)
+                        {
+                            continue;
+                        }
+                        foreach (Face face in solid.Faces)
+                        {
+                            IntersectionResultArray results;
+                            if (face.Intersect(l, out results) == SetComparisonResult.Overlap && results != null)
+                            {
+                                foreach (IntersectionResult ir in results)
+                                {
+                                    tePts.Add(ir.XYZPoint);
+                                    fcs.Add(face);
+                                }
+                            }
+                        }
+                    }
+                }
                 double minDesi = double.MaxValue;
                 for (int i = 0; i <= tePts.Count -1; i++)
                 {
