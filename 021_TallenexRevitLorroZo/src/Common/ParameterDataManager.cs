@@ -41,6 +41,8 @@ namespace Tallenex.Revit.LorroZo.Common
 
         public  void ShowToolTips()
         {
+            if (_toolTipsData == null)
+                return;
             DataView dataView = _toolTipsData.DefaultView;
 
             // Two columns are passed with widths 100 and 300.
