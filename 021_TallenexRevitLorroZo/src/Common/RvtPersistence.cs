@@ -162,6 +162,7 @@ namespace Tallenex.Revit.LorroZo.Common
       catch (Exception ex)
       {
         DebugUtilities.WriteLine(" Serialize()  ", ex);
+        throw;
       }
     }
 
