@@ -87,9 +87,11 @@ namespace Tallenex.Revit.LorroZo.Common.Serializations.ParameterDefinitions
             // the instance in the same state.
             p.InitFolders(libraryLocation, builtInParametersFileName, sharedParametersFileName);
             p.InitCommandData(commandData);
-            // Returns null when the XML file cannot be read, and the following InitFolders call
-            // then throws a NullReferenceException to the caller.
+            // Returns null when the XML file cannot be read, and the wrapper then returns null
+            // to the caller.
             ParameterDefinitions pd = p.DeserializeXml();
+            if (pd == null)
+                return null;
             // The deserialized object is built through the parameterless constructor, so its file
             // names, library path and document are empty until they are copied from the arguments
             // here.
