@@ -43,7 +43,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.StorageClasses
                     // A nonzero second side gives "first x second", for example 200 x 100.
                     if (Dimention1 != 0.0)
                     {
-                        UnitType unitType = UnitType.UT_Number;
+                        UnitType unitType = UnitType.UT_Length;
                         DisplayUnitType displayUnits = doc.ProjectUnit.get_FormatOptions(unitType).Units;
                         double newSize = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.ConvertFromApiWithRounding(Dimention1, displayUnits,
                             unitType, doc);
@@ -53,7 +53,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.StorageClasses
                     }
                     else if (Dimention0 != 0.0)
                     {
-                        UnitType unitType = UnitType.UT_Number;
+                        UnitType unitType = UnitType.UT_Length;
                         DisplayUnitType displayUnits = doc.ProjectUnit.get_FormatOptions(unitType).Units;
                         double newSize = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.ConvertFromApiWithRounding(Dimention0, displayUnits,
                             unitType, doc);
