@@ -1895,20 +1895,24 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
                         wall0.WasConnected = true;
                         wall0.Curve = newLn0;
 
-                        SubTransaction tx = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
-                        tx.Start();
                         try
                         {
-                            WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
-                            WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
-                            (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = ((Autodesk.Revit.DB.Curve)newLn0);
-                            WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
-                            WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                            SubTransaction tx = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
+                            tx.Start();
+                            try
+                            {
+                                WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
+                                WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                                (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = ((Autodesk.Revit.DB.Curve)newLn0);
+                                WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
+                                WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                            }
+                            finally
+                            {
+                                tx.Commit();
+                            }
                         }
-                        finally
-                        {
-                            tx.Commit();
-                        }
+                        catch { }
 
                     }
                 }
@@ -1916,8 +1920,9 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
         }
 
         /// <summary>
-        /// Like ConnectWallTType, but used after creation. The straight connector is read from the
-        /// original wall's current location rather than from the stored layer curve. The end point
+        /// Like ConnectWallTType, but used after creation. For a single-layer original, the straight
+        /// connector is read from that wall's current location rather than from the stored layer
+        /// curve. The end point
         /// carries the Z of the line's end points.
         /// </summary>
         private void ConnectWallTType2(NewWallInformation wall0, NewWallInformation wall1, XYZ originalPoint)
@@ -1925,7 +1930,7 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
             if (wall0.IsLine && wall1.IsLine)
             {
                 // Already originals
-                Autodesk.Revit.DB.Line line0 = (Autodesk.Revit.DB.Line)((wall0.OriginalWall.Wall.Location as LocationCurve).Curve);
+                Autodesk.Revit.DB.Line line0 = (Autodesk.Revit.DB.Line)(wall0.OriginalWall.OneLayerWall ? (wall0.OriginalWall.Wall.Location as LocationCurve).Curve : wall0.Curve);
                 Autodesk.Revit.DB.Line line1 = (Autodesk.Revit.DB.Line)wall1.Curve;
 
                 Autodesk.Revit.DB.Line ln0 = MyGeometry.NewLineUnbound(this.commandData.Application.Application.Create, this.GetPointWithZ(MyGeometry.GetEndPoint(line0, 0), 0), MyGeometry.GetEndPoint(line0, 0) - MyGeometry.GetEndPoint(line0, 1));
@@ -2140,20 +2145,24 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
 
                         wall0.Curve = newLn0;
 
-                        SubTransaction tx = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
-                        tx.Start();
                         try
                         {
-                            WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
-                            WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
-                            (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = ((Autodesk.Revit.DB.Curve)newLn0);
-                            WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
-                            WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                            SubTransaction tx = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
+                            tx.Start();
+                            try
+                            {
+                                WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
+                                WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                                (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = ((Autodesk.Revit.DB.Curve)newLn0);
+                                WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
+                                WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                            }
+                            finally
+                            {
+                                tx.Commit();
+                            }
                         }
-                        finally
-                        {
-                            tx.Commit();
-                        }
+                        catch { }
                     }
                 }
             }
@@ -2401,8 +2410,8 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
                     if (wall1Layers != null)
                     {
                         // The duplicated one-layer type's only layer is rewritten to this layer's
-                        // width, material and function. For a membrane, null is returned, although
-                        // the duplicate has already been created.
+                        // width, material and function. For a membrane, the duplicate is deleted
+                        // again and null is returned.
                         if (currentLayer.Function != MaterialFunctionAssignment.Membrane)
                         {
                             cs1.SetLayerWidth(0, currentLayer.Width);
@@ -2415,6 +2424,7 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
                         }
                         else
                         {
+                            this.document.Delete(wt1.Id);
                             wt1 = null;
                         }
                     }
