@@ -389,9 +389,9 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
                     }
                 }
 
-                // Fewer than four straight segments can never form a rectangle, so nothing is
-                // merged and the method returns false.
-                if (lineCollection.Count >= 4)
+                // Fewer than four straight segments, or any non-line curve, can never form a
+                // rectangle, so nothing is merged and the method returns false.
+                if (lineCollection.Count >= 4 && lineCollection.Count == posssibleCurveArray.Size)
                 {
                     Tallenex.Revit.LorroZo.Common.MyGeometry.ProceedLinesData proceedLinesData = new Tallenex.Revit.LorroZo.Common.MyGeometry.ProceedLinesData(commandRunner.CommandData.Application.Application, lineCollection);
                     List<List<Curve>> curveContinous = proceedLinesData.GetLinesContinuos();
@@ -635,10 +635,14 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
                 EdgeArray curEdgeArray = face.EdgeLoops[0];
                 EdgeArray givenEdgeArray = f.EdgeLoops[0];
 
+                if (curEdgeArray.Size != givenEdgeArray.Size)
+                {
+                    return false;
+                }
+
                 for (int i = 0; i < curEdgeArray.Size; i++)
                 {
-                    // This assumes the given face's first loop has at least as many edges as the
-                    // current one.
+                    // Both first loops have the same number of edges at this point.
                     if (!IsCurvesEqual(curEdgeArray[i].AsCurve(), givenEdgeArray[i].AsCurve()))
                     {
                         return false;
@@ -809,9 +813,9 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
 
                     if (al != null && !al.IsReadOnly)
                     {
-                        // Height is the top offset plus the magnitude of the base offset. For
+                        // Height is the top offset minus the base offset. For
                         // example, top 3.0 and base -0.5 give 3.5.
-                        al.Set(profileZTopOffset + Math.Abs(profileZBaseOffset));
+                        al.Set(profileZTopOffset - profileZBaseOffset);
                     }
 
                 }
