@@ -192,10 +192,22 @@ namespace Tallenex.Revit.LorroZo.Forms
                         // instance's rotation.
                         ElementTransformUtilities.RotateElement(doc, newElement.Id, axis, sei.Rotation, true);
                         ids.Add(newElement.Id.IntegerValue);
+
+                        ElementInfoCS.DeleteElement(doc, sei.Id);
+                        changedElement = newElement;
                     }
 
                     if (hostingBehaviour2 == 0)
+                    {
+                        try
+                        {
+                            trans.Commit();
+                        }
+                        catch
+                        {
+                        }
                         continue;
+                    }
                 }
                 else
                 {
@@ -453,7 +465,7 @@ namespace Tallenex.Revit.LorroZo.Forms
 
                     if (aId != null)
                     {
-                        Element assElem = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, realAssId);
+                        Element assElem = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, aId);
                         FamilySymbol assFs = (FamilySymbol)assElem;
                         FamilySymbol existingFs = FindFamilySymbolInFamily(assFs.Family, insertInfo.Length, insertInfo.Heigth,doc);
 
@@ -518,6 +530,13 @@ namespace Tallenex.Revit.LorroZo.Forms
                     if (hostingBehaviour2 == 0)
                     {
                         ElementInfoCS.DeleteElement(doc, modelLine);
+                        try
+                        {
+                            trans.Commit();
+                        }
+                        catch
+                        {
+                        }
                         continue;
                     }
                 }
@@ -1858,7 +1877,6 @@ namespace Tallenex.Revit.LorroZo.Forms
             else
             {
                 FamilyInstance newElement = doc.Create.NewFamilyInstance(insertInfo.InsertionPoint, newType, insertInfo.Host, insertInfo.Host.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
-                FamilyInstance newElementDummy = doc.Create.NewFamilyInstance(insertInfo.InsertionPoint, newType, insertInfo.Host, insertInfo.Host.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
 
                 LocationPoint lp = newElement.Location as LocationPoint;
 
@@ -2099,8 +2117,9 @@ namespace Tallenex.Revit.LorroZo.Forms
                 {
                     ElementId fsAssemblyId = GetAssemblyId(fs);
 
-                    // A matching window type is expected to carry an assembly link; the lookup
-                    // relies on it.
+                    // A matching window type without an assembly link is passed over.
+                    if (fsAssemblyId == null)
+                        continue;
                     Element fsAssElem = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, fsAssemblyId);
                     FamilySymbol fsAssFs = (FamilySymbol)fsAssElem;
                     Family actualFamily = fsAssFs.Family;
@@ -2154,6 +2173,9 @@ namespace Tallenex.Revit.LorroZo.Forms
                 if (Math.Abs(requiredWidth - width) <= 0.0001 && Math.Abs(requiredHeight - height) <= 0.0001)
                 {
                     ElementId fsAssemblyId = GetAssemblyId(fs);
+
+                    if (fsAssemblyId == null)
+                        continue;
 
                     Element fsAssElem = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, fsAssemblyId);
                     FamilySymbol fsAssFs = (FamilySymbol)fsAssElem;
@@ -2588,6 +2610,11 @@ namespace Tallenex.Revit.LorroZo.Forms
                     te = te1;
                     te2 = te12;
                 }
+
+                if (te == -1)
+                    te = nameLength.Length;
+                if (te2 == -1)
+                    te2 = nameHeigth.Length;
             }
             catch
             {
@@ -4150,6 +4177,7 @@ namespace Tallenex.Revit.LorroZo.Forms
                     else
                     {
                         replaceWindowByAssemblyDimension(assemblyFs.Id);
+                        break;
                     }
                     
                     continue;
