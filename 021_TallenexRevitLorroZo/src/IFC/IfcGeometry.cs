@@ -200,11 +200,9 @@ namespace Tallenex.Revit.LorroZo.IFC
                 // edges is then used instead, provided its length differs from the longest.
                 if ((dfg[0] - dfg[1]) < dfg[1])
                 {
-                    var firstMaxNormal1 = mm.Select(item => new { item, vec = item.GetVector() }).Select(a => new { a, x = MyGeometry.IsCollinearVectors(a.vec, vector, 0.001) })
-                            .GroupBy(a => a.x, a => a.a.item).Select(g => new { a = g, first = g.FirstOrDefault() })
-                            .Select(a => new { a, dd = a.first.GetDistance(3) }).Select(a => new { a, c = a.a.a.Count() })
+                    var firstMaxNormal1 = mm.Select(item => new { item, vec = item.GetVector() }).Select(a => new { a, c = mm.Count(o => MyGeometry.IsCollinearVectors(a.vec, o.GetVector(), 0.001)) })
                             .OrderByDescending(a => a.c)
-                            .Select(a => new { a.a.dd, b = a.a.a.a.Key, a.c, a.a.a.first }).FirstOrDefault();
+                            .Select(a => new { dd = a.a.item.GetDistance(3), first = a.a.item }).FirstOrDefault();
 
                     if ((firstMaxNormal1 != null) && (firstMaxNormal1.dd != dfg[0]))
                     {
@@ -488,12 +486,17 @@ namespace Tallenex.Revit.LorroZo.IFC
 
                     List<XYZ> middlePoints = planes.GetMidlePoints();
 
-                    // A second section length means a distinct height; otherwise the section is
+                    // A second section length means a distinct height; a side equal to the axis
+                    // length is taken from an edge across the axis; otherwise the section is
                     // square and both sizes equal dist0.
                     if (dfg.Count == 2)
                     {
                         var firstMaxNormal1 = mm.Select(item => new { item, dist = item.GetDistance(3) }).Where(a => a.dist == dfg[1]).Select(a => a.item).ToList();
                         dist1 = firstMaxNormal1[0].GetDistance(-1);
+                    }
+                    else if (mm.Any(a => !MyGeometry.IsCollinearVectors(vector, a.GetVector(), 0.001) && a.GetDistance(3) != dfg[0]))
+                    {
+                        dist1 = mm.First(a => !MyGeometry.IsCollinearVectors(vector, a.GetVector(), 0.001) && a.GetDistance(3) != dfg[0]).GetDistance(-1);
                     }
                     else if (dist0 > 0.001)
                     {
