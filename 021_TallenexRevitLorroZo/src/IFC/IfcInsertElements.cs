@@ -333,8 +333,9 @@ namespace Tallenex.Revit.LorroZo.IFC
                             if (fi == null)
                             {
                                 // A picked element that is not a FamilyInstance is skipped, and
-                                // its transaction is started again on the next pass without being
-                                // rolled back first.
+                                // its transaction is rolled back before the next pass starts a
+                                // new one.
+                                transactionCheck.RollBack();
                                 continue;
                             }
                             if (!InsertMepCurve(deleteSelectedElements, fi, category))
