@@ -79,6 +79,7 @@ namespace Tallenex.Revit.LorroZo.InsertElements.ByCategory
 
                 elementBrowser.bidBrowser.cmGrid.Opening += new System.ComponentModel.CancelEventHandler(cmGrid_Opening);
                 Load += new EventHandler(MODIFY2_TEST_Load);
+                Shown += new EventHandler(MODIFY2_TEST_Shown);
 
                 this.buttonAdjustView.Click += new EventHandler(buttonAdjustView_Click);
                 this.buttonCancel.Click += new EventHandler(buttonCancel_Click);
@@ -233,9 +234,11 @@ namespace Tallenex.Revit.LorroZo.InsertElements.ByCategory
             {
                 if (selCategories.Count == 1)
                 {
-                    // The name is taken from the first element of the active selection.
+                    // The name is taken from the first element of the active selection that has a category.
                     foreach (Element e in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (e == null || e.Category == null)
+                            continue;
                         categorySelectedParametersXmlFile = "sp_" + e.Category.Name + ".xml";
                         selectedCategoriesName = e.Category.Name;
                         break;
@@ -465,14 +468,15 @@ namespace Tallenex.Revit.LorroZo.InsertElements.ByCategory
 
             if (FormController == null)
             {
-                // The parameter file for a single category comes from the active Revit selection,
-                // not from elementsDictionary.
+                // The parameter file for a single category comes from the elementsDictionary keys,
+                // not from the active Revit selection.
                 if (selectedCategories.Count == 1)
                 {
-                    foreach (Element e in commandData.Application.ActiveUIDocument.Selection.Elements)
+                    foreach (KeyValuePair<Element, List<Element>> kvp in elementsDictionary)
                     {
-                        categorySelectedParametersXmlFile = "sp_" + e.Category.Name + ".xml";
-                        selectedCategoriesName = e.Category.Name;
+                        if (kvp.Key == null || kvp.Key.Category == null) continue;
+                        categorySelectedParametersXmlFile = "sp_" + kvp.Key.Category.Name + ".xml";
+                        selectedCategoriesName = kvp.Key.Category.Name;
                         break;
                     }
                 }
@@ -856,11 +860,12 @@ namespace Tallenex.Revit.LorroZo.InsertElements.ByCategory
 		
 		private void MODIFY2_TEST_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			locationX = this.Location.X;
-			locationY = this.Location.Y;
+			System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Minimized ? this.RestoreBounds : this.Bounds;
+			locationX = bounds.X;
+			locationY = bounds.Y;
 			
-			height = this.Height;
-			width = this.Width;
+			height = bounds.Height;
+			width = bounds.Width;
 		}
 
         /// <summary>
@@ -985,6 +990,8 @@ namespace Tallenex.Revit.LorroZo.InsertElements.ByCategory
                 {
                     foreach (Element e in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (e == null || e.Category == null)
+                            continue;
                         categorySelectedParametersXmlFile = "sp_" + e.Category.Name + ".xml";
                         selectedCategoriesName = e.Category.Name;
                         break;
