@@ -212,11 +212,13 @@ namespace Tallenex.Revit.LorroZo.InsertElements.ByCategory
             {
                 // With a single category, the parameter file is named after it, for example
                 // "sp_Walls.xml". The name comes from the first element of the current Revit
-                // selection.
+                // selection that has a category.
                 if (categories.Count == 1)
                 {
                     foreach (Element e in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (e == null || e.Category == null)
+                            continue;
                         categorySelectedParametersXmlFile = "sp_" + e.Category.Name + ".xml";
                         selectedCategoriesName = e.Category.Name;
                         break;
@@ -503,12 +505,13 @@ namespace Tallenex.Revit.LorroZo.InsertElements.ByCategory
             {
                 if (categories.Count == 1)
                 {
-                    // The file name is taken from the active Revit selection, not from the
-                    // dictionary keys.
-                    foreach (Element e in commandData.Application.ActiveUIDocument.Selection.Elements)
+                    // The file name is taken from the dictionary keys, not from the active Revit
+                    // selection.
+                    foreach (KeyValuePair<Element, List<Element>> dicValue in elementsDictionary)
                     {
-                        categorySelectedParametersXmlFile = "sp_" + e.Category.Name + ".xml";
-                        selectedCategoriesName = e.Category.Name;
+                        if (dicValue.Key == null || dicValue.Key.Category == null) continue;
+                        categorySelectedParametersXmlFile = "sp_" + dicValue.Key.Category.Name + ".xml";
+                        selectedCategoriesName = dicValue.Key.Category.Name;
                         break;
                     }
                 }
@@ -982,11 +985,12 @@ namespace Tallenex.Revit.LorroZo.InsertElements.ByCategory
         {
             // Position and size are saved on every close path (OK, Cancel, Adjust View and
             // refresh), for use by the next instance.
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Minimized ? this.RestoreBounds : this.Bounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
 
-            height = this.Height;
-            width = this.Width;
+            height = bounds.Height;
+            width = bounds.Width;
         }
 
         /// <summary>
@@ -1116,6 +1120,8 @@ namespace Tallenex.Revit.LorroZo.InsertElements.ByCategory
                 {
                     foreach (Element e in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (e == null || e.Category == null)
+                            continue;
                         categorySelectedParametersXmlFile = "sp_" + e.Category.Name + ".xml";
                         selectedCategoriesName = e.Category.Name;
                         break;
