@@ -98,6 +98,8 @@ namespace Tallenex.Revit.LorroZo.InsertElements.Grouping
             //method to make group subcomponents - a list of virtual elements that change the GroupName parameter
             foreach (var item in insertedElements)
             {
+                if (item.Fi == null)
+                    continue;
                 item.Fi.SetSchemaFieldsSubComponents(groupName, item.XIndex, item.YIndex, Serializer.SerializeXml(gridInfo), spatialElement, binding, extendInfo);
             }
         }
@@ -325,6 +327,10 @@ namespace Tallenex.Revit.LorroZo.InsertElements.Grouping
                 try
                 {
                     grName = RvtGroup.GetGroup(groupElements[0].Fi);
+                    if (grName == RvtGroup.invalidGroup)
+                    {
+                        grName = "";
+                    }
                 }
                 catch (Exception)
                 {
@@ -342,6 +348,10 @@ namespace Tallenex.Revit.LorroZo.InsertElements.Grouping
                 try
                 {
                     grName = RvtGroup.GetGroupID(groupElements[0].Fi);
+                    if (grName == "--INVALID--")
+                    {
+                        grName = Guid.NewGuid().ToString();
+                    }
                 }
                 catch (Exception)
                 {
