@@ -651,8 +651,11 @@ namespace Tallenex.Revit.LorroZo.InsertElements.HiddenGroup
                                     // On a wall, the elevation is reset from the actual first
                                     // placed instance, since the host can shift the requested
                                     // point.
-                                    newVG.RecalculateDiffuserElevation(insertedElements[0].Fi.GetLocationPointPoint());
-                                    gridInfo.Diffuser_Elevation = newVG.Diffuser_Elevation;
+                                    if (insertedElements[0].Fi != null)
+                                    {
+                                        newVG.RecalculateDiffuserElevation(insertedElements[0].Fi.GetLocationPointPoint());
+                                        gridInfo.Diffuser_Elevation = newVG.Diffuser_Elevation;
+                                    }
 
                                     string groupId = Guid.NewGuid().ToString();
                                     RvtGroup.MakeGroupSubcomponents(insertedElements, groupId, gridInfo, spatialElement, null, new LockedGroupExtendInfo());
