@@ -163,13 +163,12 @@ namespace Tallenex.Revit.LorroZo.InsertElements.InsertElements
         {
             try
             {
-                // The flag is raised around the null assignments because clearing DataSource
-                // raises selection-change events on the grids; SetRulesSelection returns early
-                // while it is set, so no rule is recorded for a grid that is being emptied.
+                // The flag is raised around the null assignments and the new binding because
+                // changing DataSource raises selection-change events on the grids; SetRulesSelection
+                // returns early while it is set, so no rule is recorded for a grid being rebound.
                 _setsNull = true;
                 _dataGridViewRules.DataSource = null;
                 _dataGridViewParameters.DataSource = null;
-                _setsNull = false;
 
                 if (dataTable != null)
                 {
@@ -179,11 +178,14 @@ namespace Tallenex.Revit.LorroZo.InsertElements.InsertElements
                     _dataGridViewRules.Columns["Id"].Visible = false;
                     _dataGridViewRules.Columns["RulesConfigurationItem"].Visible = false;
                     _dataGridViewRules.Columns["Name"].HeaderText = Rules_HeaderText;
+                    _setsNull = false;
                     SetRulesSelection();
                 }
+                _setsNull = false;
             }
             catch (Exception exeption)
             {
+                _setsNull = false;
                 DebugUtilities.WriteLine(" SetRules(DataTable dataTable)  ", exeption);
             }
         }
