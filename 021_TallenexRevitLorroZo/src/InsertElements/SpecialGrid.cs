@@ -91,9 +91,9 @@ namespace Tallenex.Revit.LorroZo.InsertElements {
 						}
 					}
 
-					// With fewer than four straight lines nothing is appended, so the output stays
-					// empty and the caller keeps the original boundary.
-					if (listLines.Count >= 4) {
+					// With fewer than four straight lines, or with any non-line curve, nothing is
+					// appended, so the output stays empty and the caller keeps the original boundary.
+					if (listLines.Count >= 4 && listLines.Count == posssibleCurveArray.Size) {
 						MyGeometry.ProceedLinesData proceedLinesData = new MyGeometry.ProceedLinesData(doc.Application, listLines);
 						List<List<Autodesk.Revit.DB.Curve>> listCurves = proceedLinesData.GetLinesContinuos();
 
