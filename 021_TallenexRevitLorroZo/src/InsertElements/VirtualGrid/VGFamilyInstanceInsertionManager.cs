@@ -105,9 +105,9 @@ namespace Tallenex.Revit.LorroZo.InsertElements.VirtualGrid
                         // Binding happens last, after both id sets are persisted.
                         vgm.BindToGroup(groupId);
                     }
-                    catch
+                    catch (Exception ex)
                     {   
-                        
+                        TaskDialog.Show(formCaption, ex.Message);
                     }
 
                     // The temporary floor is removed whether or not placement succeeded, because
@@ -174,9 +174,9 @@ namespace Tallenex.Revit.LorroZo.InsertElements.VirtualGrid
                         persistence.Serialize(false);
                         vgm.BindToGroup(groupId);
                     }
-                    catch
+                    catch (Exception ex)
                     {
-
+                        TaskDialog.Show(caption, ex.Message);
                     }
 
                     // This runs after the catch block for the same reason as in the diffuser path,
