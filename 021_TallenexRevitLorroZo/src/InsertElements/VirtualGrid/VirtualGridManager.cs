@@ -274,7 +274,13 @@ namespace Tallenex.Revit.LorroZo.InsertElements.VirtualGrid
                         if (_gridInfo.Diffuser_Elevation != el)
                         {
                             
-                            point = new XYZ(point.X, point.Y, el);
+                            double levelElev = 0;
+                            try
+                            {
+                                levelElev = ElementInfoCS.GetLevel(_spatialElement).Elevation;
+                            }
+                            catch { }
+                            point = new XYZ(point.X, point.Y, levelElev + el);
                             if (SpatialElementUtilities.IsPointInSpatialElement(_spatialElement, point, false))
                             {
                                 _gridInfo.Diffuser_Elevation = el;
@@ -666,6 +672,10 @@ namespace Tallenex.Revit.LorroZo.InsertElements.VirtualGrid
                                 {
                                     LockedGroupExtendInfo extendedInfo = Serializer.DeserializeXml(extendedInfoString,
                                    typeof(LockedGroupExtendInfo)) as LockedGroupExtendInfo;
+                                    if (extendedInfo != null)
+                                    {
+                                        ExtendedInfo = extendedInfo;
+                                    }
                                 }
                                 catch
                                 {
