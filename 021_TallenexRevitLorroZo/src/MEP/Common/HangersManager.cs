@@ -265,7 +265,7 @@ namespace Tallenex.Revit.LorroZo.MEP.Common
                             continue;
                         }
                         XYZ connectionOrientation = fCon.GetConnectionOrientation();
-                        if (connectionOrientation == null) { proceeding = false; continue; }
+                        if (connectionOrientation == null) { SubTransactionUtilities.RollBack(st); proceeding = false; continue; }
                         var angle = wallVector.AngleOnPlaneTo(connectionOrientation, vectorSource);
                         // For round curves an angle of exactly π is replaced by π/2 during the
                         // first 20 passes, so the rotation goes in two quarter steps; after 20
@@ -587,7 +587,7 @@ namespace Tallenex.Revit.LorroZo.MEP.Common
                 // A bound line of length 3000 times the unit vector is cast from the curve axis to
                 // find the face that the rotated position lies on.
                 var rotatedLine = MyGeometry.NewLineBound(_commandData.Application.Application.Create,
-                    pointOnLocationLine, rotatedVector * 3000);
+                    pointOnLocationLine, pointOnLocationLine + rotatedVector * 3000);
                 List<Face> intFaces = null;
                 var intPoints = MyGeometry.GetIntersections(rotatedLine, mepCurve, ref intFaces);
 
