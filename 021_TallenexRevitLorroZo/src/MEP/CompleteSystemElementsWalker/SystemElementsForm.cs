@@ -900,7 +900,7 @@ namespace Tallenex.Revit.LorroZo.MEP.CompleteSystemElementsWalker
                         _treeRows[currentNode].Add(r);
                     }
                 }
-                else
+                if (currentNode == null)
                 {
                     currentNode = treeViewIn.Nodes.Add(SystemGlobalParameters.treeParentNodeName);
                 }
