@@ -499,12 +499,14 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
                         }
                         break;
                     case StorageType.Double:
+                        if (row.Cells[e.ColumnIndex].Value == DBNull.Value)
+                            return;
                         double value = MyUnit.CovertToAPI((double)row.Cells[e.ColumnIndex].Value,
                             parameter.DisplayUnitType);
                         parameter.Set(value);
                         break;
                     case StorageType.String:
-                        parameter.Set((string)row.Cells[e.ColumnIndex].Value);
+                        parameter.Set(Convert.ToString(row.Cells[e.ColumnIndex].Value));
                         break;
                     default:
                         return;
@@ -659,7 +661,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
                         _treeRows[node].Add(row);
                     }
                 }
-                else
+                if (node == null)
                 {
                     node = treeViewIn.Nodes.Add(SystemGlobalParameters.treeParentNodeName);
                 }
