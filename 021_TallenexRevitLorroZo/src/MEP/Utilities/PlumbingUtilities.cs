@@ -326,12 +326,18 @@ namespace Tallenex.Revit.LorroZo.MEP.Utilities
                             )
                         {
                             f = true;
+                            Connector cTemp = connectors[1];
+                            connectors[1] = connectors[2];
+                            connectors[2] = cTemp;
                         }
                         else if (MyGeometry.IsCollinearLocationCurveCurves(connectors[0].Owner, connectors[3].Owner)
                             && MyGeometry.IsCollinearLocationCurveCurves(connectors[1].Owner, connectors[2].Owner)
                             )
                         {
                             f = true;
+                            Connector cTemp = connectors[1];
+                            connectors[1] = connectors[3];
+                            connectors[3] = cTemp;
                         }
 
                         if (f==true)
