@@ -224,6 +224,12 @@ namespace Tallenex.Revit.LorroZo.MEP.Utilities
             // Creaate FilteredElementCollector.
             FilteredElementCollector? fec = FilteredElementCollectorUtilities.GetFilteredElementCollectorByBoundingBoxXYZ(spatialElement, false);
 
+            // No search area could be built for this spatial element, so nothing is found.
+            if (fec == null)
+            {
+                return elements;
+            }
+
             // Apply provided Element Filter (categories)
             if (searchOnlyForInstance)
             {
