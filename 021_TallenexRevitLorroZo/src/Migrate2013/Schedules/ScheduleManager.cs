@@ -53,7 +53,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.Schedules
                 }
                 resSchedule = ViewSchedule.CreateSchedule(doc, catId, ElementId.InvalidElementId);
             }
-            finally
+            catch
             {
                 if (useTransaction)
                 {
@@ -62,12 +62,12 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.Schedules
                     try { transaction.Commit(); }
                     catch { }
                 }
+                throw;
             }
 
             if (resSchedule != null)
             {
-                // Fields are added after the transaction is committed, so with useTransaction the
-                // caller's own transaction context must allow these edits.
+                // Fields are added and the schedule renamed before the transaction is committed.
                 AddFields2(resSchedule, doc, parametersIds, elAndPar, totalParamIds);
                 bool nameTaken = false;
                 try
@@ -89,6 +89,11 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.Schedules
                 {
                     MessageBoxUtilities.ShowMessage1(Mui.Localization.GetString("globalCaptionScheduleCreated") + " " + resSchedule.Name, MessageBoxIcon.Asterisk);
                 }
+            }
+            if (useTransaction)
+            {
+                try { transaction.Commit(); }
+                catch { }
             }
             return resSchedule;
         }
@@ -215,9 +220,9 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.Schedules
                                 SetHasTotals(schedule, totalParamIds, existingField);
                             }
                             ScheduleField newField = null;
-                            // AddField runs even when the field already exists, so a parameter can
-                            // appear twice; only the new field gets formatting and sorting.
-                            try { newField = schedule.Definition.AddField(sf); }
+                            // AddField runs only when no field exists yet; only the new field gets
+                            // formatting and sorting.
+                            try { if (existingField == null) { newField = schedule.Definition.AddField(sf); } }
                             catch { }
                             if (newField != null)
                             {
