@@ -203,8 +203,8 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
             try
             {
                 // Faces whose origin is closer to endP than to startP are removed, so only the
-                // start half is dimensioned. When t is set the origin is first taken back through
-                // t.Inverse before the distances are compared. Any exception leaves the list
+                // start half is dimensioned. When t is set the origin is first taken into model
+                // space through t before the distances are compared. Any exception leaves the list
                 // partly filtered or unchanged.
                 if (t == null)
                 //          I  S____|______E  I
@@ -213,7 +213,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
                 //If PlanarFace Origin is closer to end point than to start 
                 remainingOuterFaces.RemoveAll(x => x.Origin.DistanceTo(startP) > x.Origin.DistanceTo(endP));
                 else
-                    remainingOuterFaces.RemoveAll(x => t.Inverse.OfPoint(x.Origin).DistanceTo(startP) > t.Inverse.OfPoint(x.Origin).DistanceTo(endP));
+                    remainingOuterFaces.RemoveAll(x => t.OfPoint(x.Origin).DistanceTo(startP) > t.OfPoint(x.Origin).DistanceTo(endP));
             }
             catch
             {
@@ -237,11 +237,11 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
 
                 if (t != null)
                 {
-                    // This pass maps the view direction with t itself rather than t.Inverse, so it
-                    // matches face normals in the opposite direction of mapping from
+                    // This pass maps the view direction with t.Inverse, so it matches face
+                    // normals in the same direction of mapping as
                     // CreateDetailSectionDimension.
-                    searchDirection = t.OfVector(searchDirection);
-                    searchDirectionNegate = t.OfVector(searchDirectionNegate);
+                    searchDirection = t.Inverse.OfVector(searchDirection);
+                    searchDirectionNegate = t.Inverse.OfVector(searchDirectionNegate);
                 }
 
                 List<PlanarFace> allFacesByDirection = allFaces.Where(face => face is PlanarFace)
@@ -318,7 +318,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
                         remainingOuterFaces.RemoveAll(x => x.Origin.DistanceTo(startP) < x.Origin.DistanceTo(endP) &&
                                                            x.EdgeLoops.Size == 1);
                     else
-                        remainingOuterFaces.RemoveAll(x => t.Inverse.OfPoint(x.Origin).DistanceTo(startP) < t.Inverse.OfPoint(x.Origin).DistanceTo(endP) &&
+                        remainingOuterFaces.RemoveAll(x => t.OfPoint(x.Origin).DistanceTo(startP) < t.OfPoint(x.Origin).DistanceTo(endP) &&
                                                            x.EdgeLoops.Size == 1);
 
                     // [0] - is the first and last element
@@ -411,8 +411,8 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
                 if (edges != null)
                 {
                      // The test line passes through the origin. With a transform it passes through
-                     // t applied to the origin along the mapped direction, while the three vectors
-                     // are mapped with t.Inverse.
+                     // t.Inverse applied to the origin along the direction mapped with t.Inverse,
+                     // as are the three vectors.
                      Line line = MyGeometry.CreateLineUnbound(view.Document, XYZ.Zero, findEdgeDirrection);
 
                     XYZ vec = findEdgeDirrection,
@@ -425,7 +425,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
                         vecV = t.Inverse.OfVector(vecV);
                         vecZ = t.Inverse.OfVector(vecZ);
 
-                        line = MyGeometry.CreateLineUnbound(view.Document, t.OfPoint(XYZ.Zero), t.OfVector(findEdgeDirrection));
+                        line = MyGeometry.CreateLineUnbound(view.Document, t.Inverse.OfPoint(XYZ.Zero), t.Inverse.OfVector(findEdgeDirrection));
                     }
 
                     Edge theEdge = GetMostDistantEdge(view.Document, edges, vec, vecV, vecZ, line);
@@ -521,7 +521,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
 
 
                 // [0] - is the first and last element
-                var remainingOuterFaces = allFacesByDirection.GetRange(1, allFacesByDirection.Count - 2);
+                var remainingOuterFaces = allFacesByDirection.GetRange(1, Math.Max(0, allFacesByDirection.Count - 2));
 
                 remainingOuterFaces = remainingOuterFaces.OrderBy(x => x.Origin.DistanceTo(startP)).ToList();
 
@@ -536,7 +536,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
                     tstFace = x => x.Origin.DistanceTo(startP) < x.Origin.DistanceTo(endP) &&
                                    x.EdgeLoops.Size == 1;
                 else
-                    tstFace = x => t.Inverse.OfPoint(x.Origin).DistanceTo(startP) < t.Inverse.OfPoint(x.Origin).DistanceTo(endP) &&
+                    tstFace = x => t.OfPoint(x.Origin).DistanceTo(startP) < t.OfPoint(x.Origin).DistanceTo(endP) &&
                                    x.EdgeLoops.Size == 1;
 
                 remainingOuterFaces.RemoveAll(tstFace);
@@ -996,7 +996,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
 
 
                 // [0] - is the first and last element
-                var remainingOuterFaces = allFacesByDirection.GetRange(1, allFacesByDirection.Count - 2);
+                var remainingOuterFaces = allFacesByDirection.GetRange(1, Math.Max(0, allFacesByDirection.Count - 2));
 
                 remainingOuterFaces = remainingOuterFaces.OrderBy(x => x.Origin.DistanceTo(startP)).ToList();
 
@@ -1282,9 +1282,8 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
                     createdDimensions.Add(newDimSs);
 
 
-                // With a single face GetRange throws and, with no try block here, the exception
-                // reaches the caller.
-                var remainingOuterFaces = allFacesByDirection.GetRange(1, allFacesByDirection.Count - 2); // [0] - is the first and last element
+                // With a single face the remaining range is empty.
+                var remainingOuterFaces = allFacesByDirection.GetRange(1, Math.Max(0, allFacesByDirection.Count - 2)); // [0] - is the first and last element
 
 
                 var castInElements = elements.FindAll(x => x.Category != null && 
@@ -1357,8 +1356,12 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
 
                     if (castInElements.Count > 0)
                     {
+                        XYZ searchDirectionOrg = searchDirection;
+
                         foreach (var castInElement in castInElements)
                         {
+                            searchDirection = searchDirectionOrg;
+
                             if (!castInByEdges)
                             {
                                 // t is passed by ref and overwritten here with the cast-in
@@ -1416,9 +1419,9 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
                             else
                             {
                                 // In edge mode the cast-in element's own transform replaces t, and
-                                // searchDirection is remapped with t each time round the loop. The
-                                // mapping therefore builds up across cast-in elements instead of
-                                // starting again from the caller's value.
+                                // searchDirection is mapped with t for this cast-in element only;
+                                // it is set back to the caller's value at the top of each
+                                // iteration.
                                 List<Autodesk.Revit.DB.Face> allCastedFaces = MyGeometry.GetFacesAll(castInElement, out t);
 
                                 if (t != null)
@@ -1510,8 +1513,12 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
                         }
 
 
+                        XYZ searchDirectionOrg = searchDirection;
+
                         foreach (var castInElement in castInElements)
                         {
+                            searchDirection = searchDirectionOrg;
+
                             // t is overwritten with each cast-in element's transform. This also
                             // affects the caller through ref and decides whether the extra
                             // transformed perpendicular tests below are made.
@@ -1579,10 +1586,9 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Dimensions
 
                                 if (t != null)
                                 {
-                                    // searchDirection is mapped again with t for each cast-in
-                                    // element that reaches here, so the change builds up across
-                                    // later iterations, including the perpendicular tests at the
-                                    // top of the loop.
+                                    // searchDirection is mapped with t for this cast-in element
+                                    // only; it is set back to the caller's value at the top of
+                                    // each iteration.
                                     searchDirection = t.OfVector(searchDirection);
                                 }
 
