@@ -397,25 +397,30 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Forms
                 }
                 try
                 {
-                    // These share one try block. The first Persist that throws skips the ones
-                    // after it, and the exception is swallowed.
-                    _assemblyViewConfig.Persist();
-                    ScheduleConfig.Persist();
-                    TakeOffConfig.Persist();
-                    SheetConfig.Persist();
-                    TagConfig.Persist();
+                    // These share one try block. A config whose tab was never built is null
+                    // and skipped. The first Persist that throws skips the ones after it, the
+                    // error is shown and the dialog stays open.
+                    _assemblyViewConfig?.Persist();
+                    ScheduleConfig?.Persist();
+                    TakeOffConfig?.Persist();
+                    SheetConfig?.Persist();
+                    TagConfig?.Persist();
                 }
-                catch
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message);
+                    return;
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message);
+                return;
             }
 
 
-            // This is reached even when a Persist call threw. Setting DialogResult requires the
-            // window to have been shown with ShowDialog.
+            // This is reached only when every Persist call succeeded. Setting DialogResult
+            // requires the window to have been shown with ShowDialog.
             DialogResult = true;
             Close();
         }
