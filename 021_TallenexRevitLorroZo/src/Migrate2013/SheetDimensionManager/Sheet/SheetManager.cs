@@ -193,7 +193,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Sheet
                                 UV topLeft = GetBoundingBoxTopLeft(location);
                                 UV newTopLeft = GetBoundingBoxTopLeft(existingScheduleOnSheet.get_BoundingBox(newSheet));
                                 UV delta = GetDeltaX(topLeft, newTopLeft) + deltaBetweenTopLefts;
-                                ElementTransformUtilities.MoveElement(existingScheduleOnSheet, XYZ.Zero, false);
+                                ElementTransformUtilities.MoveElement(existingScheduleOnSheet, new XYZ(delta.U, delta.V, 0), false);
                             }
                         }
                     }
