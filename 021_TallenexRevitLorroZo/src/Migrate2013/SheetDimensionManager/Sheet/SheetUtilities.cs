@@ -78,6 +78,8 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Sheet
         public static void CorrectPosition(UV desiredLocation, View placedView, ViewSheet sheet)
         {
             Element viewport = GetViewport(placedView, sheet);
+            if (viewport == null)
+                return;
             CorrectPosition(desiredLocation, viewport, sheet);
         }
 
