@@ -117,7 +117,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.WorkShop
             try
             {
                 FamilySymbol type = Common.ElementInfoCS.GetElement(doc, this.TagTemplateId as ElementId) as FamilySymbol;
-                if (type != null)
+                if (type != null && (AllTemplates == null || AllTemplates.Exists(x => type.Id.Equals(x.ElementID))))
                 {
                     return type;
                 }
