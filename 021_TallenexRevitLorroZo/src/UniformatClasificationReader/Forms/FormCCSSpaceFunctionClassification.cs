@@ -130,20 +130,12 @@ namespace Tallenex.Revit.LorroZo.UniformatClasificationReader.Forms
 
                 XmlReader reader = XmlReader.Create(receiveStream);
                 XDocument doc = XDocument.Load(reader);
-                try
-                {
-                    doc.Save(path);
-                }
-                catch
-                {
-                    path = tempPath;
-                    doc.Save(path);
-                }
+                doc.Save(tempPath);
                 classification = new CunecoCCSSpaceFunctionClassification.CCSSpaceFunctionClassification();
                 try
                 {
                     classification = (CunecoCCSSpaceFunctionClassification.CCSSpaceFunctionClassification)ApplicationData.DeserializeXmlFromPath(
-                        classification.GetType(), path);
+                        classification.GetType(), tempPath);
                 }
                 catch
                 {
@@ -153,6 +145,13 @@ namespace Tallenex.Revit.LorroZo.UniformatClasificationReader.Forms
                 if (classification != null)
                 {
                     gotData = true;
+                    try
+                    {
+                        doc.Save(path);
+                    }
+                    catch
+                    {
+                    }
                 }
             }
             catch (Exception ex)
