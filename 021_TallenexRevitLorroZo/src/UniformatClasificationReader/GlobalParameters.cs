@@ -33,7 +33,7 @@ namespace Tallenex.Revit.LorroZo.UniformatClasificationReader
         /// </summary>
         public static string Column_Category = LabelUtils.GetLabelFor(BuiltInParameter.ELEM_CATEGORY_PARAM);
         public static string Column_Code = Localization.GetString("columnNameCode");
-        public static string Column_Title = LabelUtils.GetLabelFor(BuiltInParameter.UNIFORMAT_CODE);
+        public static string Column_Title = LabelUtils.GetLabelFor(BuiltInParameter.UNIFORMAT_DESCRIPTION);
         public static string All_CategoryName = Localization.GetString("globalCaptionAll");
 
         /// <summary>
