@@ -35,10 +35,9 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         public static double RoundOff(double value, double decimals)
         {
             // Rounds to the nearest multiple of the step. For example, 17 with 5 gives 4*5=20.
-            // Math.Round ties go to even, so 12.5 with 5 gives 2*5=10. The step is truncated to an
-            // int when multiplying, so fractional steps give wrong results, and a step below 1
-            // yields 0.
-            var temp = (int)Math.Round(value / decimals) * (int)decimals;
+            // Math.Round ties go to even, so 12.5 with 5 gives 2*5=10. The step is multiplied as a
+            // double, so fractional steps and steps below 1 are honoured.
+            var temp = (int)Math.Round(value / decimals) * decimals;
             return System.Convert.ToDouble(temp);
         }
 
