@@ -430,7 +430,9 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Controllers
                 DataGridView dgv = sender as DataGridView;
                 if (dgv != null)
                 {
-                    DataGridViewRow row = dgv.CurrentCell.OwningRow;
+                    for (int i = e.RowIndex; i < e.RowIndex + e.RowCount; i++)
+                    {
+                    DataGridViewRow row = dgv.Rows[i];
                     DataGridViewCell guidCell = row.Cells[InterferenceCheckConstants.Guid_FieldName];
                     guidCell.Value = Guid.NewGuid().ToString();
                     row.Cells[InterferenceCheckConstants.Active_FieldName].Value = false;
@@ -438,6 +440,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Controllers
                     RuleParameterSet ruleParameterSet = new RuleParameterSet();
                     ruleParameterSet.RuleParameters = new List<RuleParameter>();
                     row.Cells[InterferenceCheckConstants.RuleParameterSet_FieldName].Value = ruleParameterSet;
+                    }
                 }
             }
             catch (Exception ex)
