@@ -561,8 +561,12 @@ namespace Tallenex.Revit.LorroZo.Utilities.InterferenceCheck
                 XYZ vectorX = MyGeometry.GetVectorOfCurve(curve);
                 // vectorY is perpendicular to both the pipe and global Z, and vectorZ completes a
                 // frame at right angles to the pipe. For a vertical pipe the first cross product
-                // has zero length.
+                // has zero length, so global X is used instead.
                 XYZ vectorY = vectorX.CrossProduct(XYZ.BasisZ);
+                if (vectorY.IsZeroLength())
+                {
+                    vectorY = vectorX.CrossProduct(XYZ.BasisX);
+                }
 
                 XYZ vectorZ = vectorX.CrossProduct(vectorY);
                 double diameter = Tallenex.Revit.LorroZo.Common.ElementInfoCS.GetParameterValueAsDoubleNotNullable(element, Autodesk.Revit.DB.BuiltInParameter.RBS_CURVE_DIAMETER_PARAM);
