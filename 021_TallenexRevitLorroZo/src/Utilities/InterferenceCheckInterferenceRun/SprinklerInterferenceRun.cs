@@ -176,7 +176,8 @@ namespace Tallenex.Revit.LorroZo.Utilities.InterferenceCheckInterferenceRun
                     if (elementSolid == null) continue;
 
                     Autodesk.Revit.DB.ElementIntersectsSolidFilter efilter = new Autodesk.Revit.DB.ElementIntersectsSolidFilter(elementSolid);
-                    IList<Element> elements = fec.WherePasses(efilter).ToElements();
+                    FilteredElementCollector solidFec = new FilteredElementCollector(familyInstance.Document, contentIds).Excluding(exceptedIds);
+                    IList<Element> elements = solidFec.WherePasses(efilter).ToElements();
 
                     if (elements != null && elements.Count > 0)
                     {
@@ -197,6 +198,7 @@ namespace Tallenex.Revit.LorroZo.Utilities.InterferenceCheckInterferenceRun
                         }
                     }
 
+                    solidFec.Dispose();
                     efilter.Dispose();
                     if (elements != null)
                     {
