@@ -250,10 +250,11 @@ namespace Tallenex.Revit.LorroZo.Utilities.InterferenceCheckInterferenceRun
                 {
                     if (elementSolid == null) continue;
 
-                    // One ElementIntersectsSolidFilter per solid. The same collector and its
-                    // exclusions are reused for every pass.
+                    // One ElementIntersectsSolidFilter per solid. Each pass uses a fresh collector
+                    // with the same exclusions.
                     Autodesk.Revit.DB.ElementIntersectsSolidFilter efilter = new Autodesk.Revit.DB.ElementIntersectsSolidFilter(elementSolid);
-                    IList<Element> elements = fec.WherePasses(efilter).ToElements();
+                    FilteredElementCollector solidFec = new FilteredElementCollector(element.Document, contentIds).Excluding(exceptedIds);
+                    IList<Element> elements = solidFec.WherePasses(efilter).ToElements();
 
                     if (elements != null && elements.Count > 0)
                     {
@@ -275,6 +276,7 @@ namespace Tallenex.Revit.LorroZo.Utilities.InterferenceCheckInterferenceRun
                     }
 
                     efilter.Dispose();
+                    solidFec.Dispose();
                     if (elements != null)
                     {
                         elements.Clear();
