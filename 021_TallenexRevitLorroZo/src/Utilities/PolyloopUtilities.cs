@@ -113,6 +113,13 @@ namespace Tallenex.Revit.LorroZo.Utilities
                 }
             }
 
+            // A chain of short edges running across the loop's start joins the first group.
+            if (lookForVertLine && polyloopLines.CombinedLines.Count > 1 && lines[0].Length <= 1)
+            {
+                polyloopLines.CombinedLines[0].PolyloopLines.InsertRange(0, polyloopFreeLines.PolyloopLines);
+                polyloopLines.CombinedLines.Remove(polyloopFreeLines);
+            }
+
             var allCurves = new List<CurveData>();
             for (int i = 0; i < lines.Count; i++)
             {
