@@ -229,7 +229,7 @@ namespace Tallenex.Revit.LorroZo.Utilities
 
         /// <summary>
         /// The instance with no sub-components is already added by the recursive call, so the
-        /// second add here lists it twice.
+        /// second add here is skipped when its id is already listed.
         /// </summary>
         public static List<Element> GetAllLowestLevelSubcomonents(List<FamilyInstance> superComponents)
         {
@@ -241,7 +241,7 @@ namespace Tallenex.Revit.LorroZo.Utilities
 
                     SubComponentsUtilities.GetAllLowestLevelSubcomonents(fi, ref result);
 
-                    if (!SubComponentsUtilities.HasSubComponents(fi))
+                    if (!SubComponentsUtilities.HasSubComponents(fi) && !result.Any(x => x.Id == fi.Id))
                         result.Add(fi);
 
                 }
@@ -266,7 +266,7 @@ namespace Tallenex.Revit.LorroZo.Utilities
                     {
                         SubComponentsUtilities.GetAllLowestLevelSubcomonents(el, ref result);
 
-                        if (!SubComponentsUtilities.HasSubComponents(el))
+                        if (!SubComponentsUtilities.HasSubComponents(el) && !result.Any(x => x.Id == el.Id))
                             result.Add(el);
 
                     }
@@ -353,8 +353,8 @@ namespace Tallenex.Revit.LorroZo.Utilities
 
         /// <summary>
         /// Returns null when the assembly, its document or its member ids are missing. A nested
-        /// member is traced to its topmost parent and replaced by every leaf of that parent, so
-        /// several members in one family tree add the same leaves more than once.
+        /// member is traced to its topmost parent and replaced by every leaf of that parent;
+        /// leaves whose id is already listed are not added again.
         /// </summary>
         public static List<Element> GetAllAssemblyElements(AssemblyInstance assemblyInstance)
         {
@@ -406,7 +406,7 @@ namespace Tallenex.Revit.LorroZo.Utilities
                                             {
                                                 foreach (Element el in lowestLevel)
                                                 {
-                                                    if (el != null)
+                                                    if (el != null && !result.Any(x => x.Id == el.Id))
                                                     {
                                                         result.Add(el);
                                                     }
