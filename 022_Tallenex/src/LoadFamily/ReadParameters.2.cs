@@ -69,7 +69,7 @@ namespace LoadFamily
 					XmlList = null;
 				}
 			}
-			if (famly == null)
+			if (famly == null || famly.OFamily == null)
 			{
 				famly = new Families();
 				famly.OFamily = new List<oFamily>();
@@ -92,7 +92,7 @@ namespace LoadFamily
 				bool addNewRecord = true;
 				// A match only clears addNewRecord and lowers notCreatedCount. The scan keeps
 				// going, so a path listed twice lowers the count twice.
-				if (XmlList != null && XmlList.OFamily.Count > 0)
+				if (XmlList != null && XmlList.OFamily != null && XmlList.OFamily.Count > 0)
 				{
 					foreach (oFamily itow in XmlList.OFamily)
 					{
@@ -110,30 +110,44 @@ namespace LoadFamily
 					// against. Otherwise it is checked after each file is processed.
 					if (Tallenex.Gui.Forms.Progress.WasTerminatedByUser)
 					{
+						_commandData.Application.DialogBoxShowing -= new EventHandler<Autodesk.Revit.UI.Events.DialogBoxShowingEventArgs>(Application_DialogBoxShowing);
+						Tallenex.Gui.Forms.Progress.Hide();
+						try
+						{
+							System.IO.File.Delete(fullPathTemplateToCopy);
+						}
+						catch
+						{
+						}
 						return;
 					}
 				}
 
 				if (addNewRecord)
 				{
-					famly = new Families();
+					Families lastFamly = famly;
+					if (!newXml)
+					{
+						famly = new Families();
+					}
 					try
 					{
-						// The catalogue is reloaded from disk before every new record, so each
-						// save below adds to what was last written.
-						famly = XMLUtils.ApplicationData.DeserializeXml(famly.GetType(), "FamilyParameters.xml") as Families;
+						// Unless a new catalogue was requested, the catalogue is reloaded from disk
+						// before every new record, so each save below adds to what was last written.
+						if (!newXml)
+						{
+							famly = XMLUtils.ApplicationData.DeserializeXml(famly.GetType(), "FamilyParameters.xml") as Families;
+						}
 					}
 					catch (Exception s)
 					{
-						// If the reload fails, j is stepped back and the same file is tried again.
-						// The loop does not move on until the catalogue can be read.
-						j--;
+						// If the reload fails, the catalogue held in memory is used for this file.
+						famly = lastFamly;
 						using (StreamWriter serializationErr = new StreamWriter(logFile, true))
 						{
 							serializationErr.WriteLine("\r\n" + famly.OFamily.Count() + "\r\n" + DateTime.Now.ToString() + "\r\nFinished Reading RFA Files, serialization error\r\n" + s.Message.ToString() + "\r\n");
 							serializationErr.Close();
 						}
-						continue;
 					}
 					if (famly == null)
 					{
@@ -422,6 +436,7 @@ namespace LoadFamily
 								// LoadFamily may raise "Family already exists".
 								// Application_DialogBoxShowing answers that dialog.
 								doc1.LoadFamily(oFamly.oPath, out outFamily);
+								t2.Commit();
 
 								doc2 = doc1.EditFamily(outFamily);
 
@@ -467,7 +482,6 @@ namespace LoadFamily
 									}
 								}
 
-								t2.Commit();
 								doc2.Close(false);
 								doc1.Close(false);
 
@@ -606,13 +620,12 @@ namespace LoadFamily
 						try
 						{
 							// The catalogue is saved after every family so progress survives a
-							// cancel or a crash. If the save fails, j is stepped back and the same
-							// file is processed again.
+							// cancel or a crash. If the save fails, the batch moves on to the next
+							// file.
 							XMLUtils.ApplicationData.SerializeXml(famly, "FamilyParameters.xml");
 						}
 						catch
 						{
-							j--;
 							continue;
 						}
 					}
