@@ -127,6 +127,9 @@ namespace LoadFamily
                         {
                         }
                     }
+					_commandData.Application.DialogBoxShowing -= DialogWindowsManager.Application_DialogBoxShowing;
+					InputOutputUtilities.DeleteFile(GlobalParameters.fullPathTemplateToCopy);
+					try { thumbnailCreator.Dispose(); } catch { }
 					return;
 				}
 
@@ -391,6 +394,7 @@ namespace LoadFamily
 						        // If the load fails, rvtFamily stays null and EditFamily throws,
 						        // which lands in the catch below.
 						        _doc.LoadFamily(famData.oPath, out rvtFamily);
+						        _transaction.Commit();
 						        _tempDoc = _doc.EditFamily(rvtFamily);
 						        
 						        FamilyManager _manager = _tempDoc.FamilyManager;
@@ -444,15 +448,6 @@ namespace LoadFamily
 						                }
 						                
 						                famData.Types.Add(type);
-						            }
-						        }
-						        
-						        // Commit transaction
-						        if (_transaction != null)
-						        {
-						            if (_transaction.GetStatus() == TransactionStatus.Started)
-						            {
-						                _transaction.Commit();
 						            }
 						        }
 						        
@@ -637,7 +632,7 @@ namespace LoadFamily
 					            }
 					            catch
 					            {
-					                i -= 1;
+					                count += mod;
 					                continue;
 					            }
 					        }
