@@ -272,7 +272,7 @@ namespace LoadFamily.XMLDataClases
                                          ParameterUnits = p.Attribute( "ParameterUnits" ) != null ? p.Attribute( "ParameterUnits" ).Value : "",
                                          ParameterGroup = p.Attribute( "ParameterGroup" ) != null ? p.Attribute( "ParameterGroup" ).Value : "",
                                          ParameterType = p.Attribute( "ParameterType" ) != null ? p.Attribute( "ParameterType" ).Value : "",
-                                         ParameterApiValue = p.Attribute( "ParameterApiValue" ) != null ? double.Parse( p.Attribute( "ParameterApiValue" ).Value ) : 0.0,
+                                         ParameterApiValue = p.Attribute( "ParameterApiValue" ) != null ? double.Parse( p.Attribute( "ParameterApiValue" ).Value, System.Globalization.CultureInfo.InvariantCulture ) : 0.0,
                                          ParameterIsInstance = p.Attribute( "ParameterIsInstance" ) != null ? bool.Parse( p.Attribute( "ParameterIsInstance" ).Value ) : false,
                                          ParameterIsDouble = p.Attribute( "ParameterIsDouble" ) != null ? bool.Parse( p.Attribute( "ParameterIsDouble" ).Value ) : false,
                                          DisplayUnitTypeParameter = p.Attribute( "DisplayUnitTypeParameter" ) != null ? Enum.IsDefined( typeof( DisplayUnitType ), p.Attribute( "DisplayUnitTypeParameter" ).Value ) ? ( DisplayUnitType ) Enum.Parse( typeof( DisplayUnitType ), p.Attribute( "DisplayUnitTypeParameter" ).Value ) : DisplayUnitType.DUT_UNDEFINED : DisplayUnitType.DUT_UNDEFINED,
