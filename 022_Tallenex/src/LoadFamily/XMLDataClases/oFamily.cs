@@ -455,7 +455,15 @@ namespace LoadFamily.XMLDataClases
             {
                 if (family != null)
                 {
-                    CompareFamilyCategory(family);
+                    if (CompareFamilyCategory(family))
+                    {
+                        differenceFound = true;
+
+                        if (comparisionResult == null)
+                        {
+                            comparisionResult = new FamilyComparisionResult();
+                        }
+                    }
 
                     if (family.Symbols != null && otypes != null)
                     {
