@@ -122,9 +122,8 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
                                     folderConfIndex++;
                                 }
                                 _parentNode = null;
-                                // The whole subtree under tn is searched, matching both text and
-                                // tag. The last match in post-order wins, and that is tn itself
-                                // when tn matches.
+                                // Only the direct children of tn are searched, matching both text
+                                // and tag. The last matching child wins.
                                 SearchForNode(dataFromFamily, _cofiguration.TreeConfigurationFields[j].MlCode, tn);
                                 if (_parentNode != null)
                                     findedTn = _parentNode;
@@ -208,10 +207,9 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
         {
             foreach (TreeNode treenode in node.Nodes)
             {
-                SearchForNode(value, mlCode, treenode);
+                if (value != null && value.Equals(treenode.Text) && mlCode.Equals(treenode.Tag))
+                    _parentNode = treenode;
             }
-            if (value != null && value.Equals(node.Text) && mlCode.Equals(node.Tag))
-                _parentNode = node;
         }
 
         /// <summary>
