@@ -548,7 +548,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
                         string originalFilePath = familiesForSalesDictionary.filePath;
                         bool copied = false;
                         CopyFile(familiesForSalesDictionary.fileName, familiesForSalesDictionary.filePath, familiesForSalesDictionary.copy, ref originalFilePath, ref copied);
-                        if (familiesForSalesDictionary.copy && File.Exists(originalFilePath))
+                        if (File.Exists(originalFilePath))
                         {
                             Upload(ftpLink, ftpCgUser, ftpCGPass, originalFilePath, familiesForSalesDictionary.fileName);
                             if ((familiesForSalesDictionary.copy && copied) && File.Exists(originalFilePath))
@@ -875,12 +875,12 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
                     }
                     family.WEBID = pair.Value["url"].ToString();
                     double price = 0.0;
-                    string priceText = pair.Value["price"].ToString();
+                    string priceText = (string)pair.Value["price"] ?? string.Empty;
                     if (CultureInfo.CurrentCulture.NumberFormat.NumberGroupSeparator == ",")
                     {
                         priceText = priceText.Replace(",", "");
                     }
-                    if (double.TryParse(priceText, out price))
+                    if (double.TryParse(priceText, NumberStyles.Any, CultureInfo.InvariantCulture, out price))
                     {
                         price = Math.Round(price, 0);
                     }
