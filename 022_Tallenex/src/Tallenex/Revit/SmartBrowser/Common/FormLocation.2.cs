@@ -20,23 +20,23 @@ namespace Tallenex.Revit.SmartBrowser.Common
             Point pointUpper = CalcUpperCornerFromCenterPoint(Control.MousePosition, form.Size);
             var scr = Screen.FromPoint(Control.MousePosition);
 
-            if (pointUpper.X < 0)
+            if (pointUpper.X < scr.WorkingArea.Left)
             {
-                pointUpper = new Point(0, pointUpper.Y);
+                pointUpper = new Point(scr.WorkingArea.Left, pointUpper.Y);
             }
-            else if (pointUpper.X + form.Width > scr.WorkingArea.Width)
+            else if (pointUpper.X + form.Width > scr.WorkingArea.Right)
             {
                 Rectangle x = scr.WorkingArea;
-                pointUpper = new Point(x.Width - form.Width, pointUpper.Y);
+                pointUpper = new Point(x.Right - form.Width, pointUpper.Y);
             }
 
-            if (pointUpper.Y < 0)
+            if (pointUpper.Y < scr.WorkingArea.Top)
             {
-                pointUpper = new Point(pointUpper.X, 0);
+                pointUpper = new Point(pointUpper.X, scr.WorkingArea.Top);
             }
-            else if (pointUpper.Y + form.Height > scr.WorkingArea.Height)
+            else if (pointUpper.Y + form.Height > scr.WorkingArea.Bottom)
             {
-                pointUpper = new Point(pointUpper.X, scr.WorkingArea.Height - form.Height);
+                pointUpper = new Point(pointUpper.X, scr.WorkingArea.Bottom - form.Height);
             }
 
             form.Location = pointUpper;
