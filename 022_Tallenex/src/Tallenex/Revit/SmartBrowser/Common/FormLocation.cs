@@ -24,7 +24,7 @@ namespace Tallenex.Revit.SmartBrowser.Common
             }
             else if (location.X + form.Width > workArea.Right)
             {
-                location = new Point(workArea.Right - form.Width, location.Y);
+                location = new Point(System.Math.Max(workArea.Left, workArea.Right - form.Width), location.Y);
             }
 
             if (location.Y < workArea.Top)
@@ -33,7 +33,7 @@ namespace Tallenex.Revit.SmartBrowser.Common
             }
             else if (location.Y + form.Height > workArea.Bottom)
             {
-                location = new Point(location.X, workArea.Bottom - form.Height);
+                location = new Point(location.X, System.Math.Max(workArea.Top, workArea.Bottom - form.Height));
             }
 
             form.Location = location;
