@@ -359,7 +359,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
             // Only a double-quoted literal is accepted. Inside the quotes a backslash may only
             // escape a backslash or a quote. For the inner text a\"b the result is true. For a"b,
             // a\n or a trailing a\ the result is false. The literal "" is accepted.
-            if (formula.StartsWith("\"") && formula.EndsWith("\""))
+            if (formula.Length > 1 && formula.StartsWith("\"") && formula.EndsWith("\""))
             {
                 string formulaCheck = formula.Substring(1);
                 formulaCheck = formulaCheck.Substring(0, formulaCheck.Length - 1);
@@ -2146,7 +2146,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
             // value.Equals(node.Text) is true only for a string value with exactly the same,
             // case-sensitive text. mlCode.Equals(node.Tag) needs a string Tag, so a node with no
             // tag, such as the root, never matches.
-            if (value.Equals(node.Text) && mlCode.Equals(node.Tag))
+            if (object.Equals(value, node.Text) && mlCode.Equals(node.Tag))
             {
                 if (mlCode.StartsWith("mlFolder"))
                 {
