@@ -46,7 +46,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
             {
                 // Any failure while reading or casting the value falls back to an empty caption,
                 // which paints the download style.
-                cellValue = (string)FormattedValue;
+                cellValue = (string)formattedValue;
             }
             catch
             {
@@ -89,14 +89,14 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                 }
             }
 
-            // A caption is drawn only for real rows (RowIndex of 0 or more) and only for string
+            // A caption is drawn only for real rows (rowIndex of 0 or more) and only for string
             // values. The grid's font and white text are used, not cellStyle.
-            if (RowIndex >= 0)
+            if (rowIndex >= 0)
             {
-                if (FormattedValue is string)
+                if (formattedValue is string)
                 {
                     
-                    TextRenderer.DrawText(graphics, (string)FormattedValue, DataGridView.Font, buttonArea, Color.White);
+                    TextRenderer.DrawText(graphics, (string)formattedValue, DataGridView.Font, buttonArea, Color.White);
                 }
             }
         }
