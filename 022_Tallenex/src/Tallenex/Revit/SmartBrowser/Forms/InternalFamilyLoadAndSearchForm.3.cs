@@ -278,6 +278,9 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                         {
                             _commandData.Application.ActiveUIDocument.PromptForFamilyInstancePlacement(selectedFamilySymbol);
                         }
+                        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                        {
+                        }
                         catch
                         {
                             //then wanted element is not placebable by mouse from UI
