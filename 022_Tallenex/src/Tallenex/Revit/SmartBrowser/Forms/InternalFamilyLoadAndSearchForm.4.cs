@@ -36,7 +36,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
             Utilities.DWFViewerFormShutDown();
             // Only a form whose name and caption both match is closed, so other open forms are
             // left alone.
-            foreach (System.Windows.Forms.Form existingForm in System.Windows.Forms.Application.OpenForms)
+            foreach (System.Windows.Forms.Form existingForm in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
             {
                 if(existingForm.Name.Equals("FamilyLoadAndSearchForm") 
                     && existingForm.Text.Equals("3D dwf viewer"))
