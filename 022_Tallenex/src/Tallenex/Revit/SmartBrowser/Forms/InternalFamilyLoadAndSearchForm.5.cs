@@ -46,8 +46,8 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                 else
                 {
                     // With no saved jobs there is nothing to pick, so a new job is started
-                    // instead. It always uses the listed families rather than the selection.
-                    return this.InvokeModifyFamilies(false);
+                    // instead. It uses the same families source as requested by the caller.
+                    return this.InvokeModifyFamilies(fromSelection);
                 }
 
                 List<oFamily> selectedFamilies = new List<oFamily>();
