@@ -344,7 +344,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
         /// </summary>
         private void buttonLoadType_Click(object sender, EventArgs e)
         {
-            if (this.selectedFamily != null && !String.IsNullOrEmpty(this.selectedFamily.oPath) && (!String.IsNullOrEmpty(this.comboBoxType.SelectedItem.ToString())))
+            if (this.selectedFamily != null && !String.IsNullOrEmpty(this.selectedFamily.oPath) && this.comboBoxType.SelectedItem != null && (!String.IsNullOrEmpty(this.comboBoxType.SelectedItem.ToString())))
             {
                 Des.Transaction myTrans = new Des.Transaction(_commandData.Application.ActiveUIDocument.Document);
                 myTrans.Start("load type");
@@ -635,21 +635,17 @@ namespace Tallenex.Revit.SmartBrowser.Forms
         }
 
         /// <summary>
-        /// Searches the whole subtree, node included, not only its direct children. Children are
-        /// visited before the node itself, and each match overwrites _parentNode, so when several
-        /// nodes match, the last one visited wins. Equals is called on value, so value must not be
-        /// null. The root, whose Tag is null, never matches.
+        /// Searches only the direct children of node. Each match overwrites _parentNode, so when
+        /// several children match, the last one visited wins. A null value never matches.
         /// </summary>
         private void SearchForNode(object value, string mlCode, TreeNode node)
         {
             foreach (TreeNode nodeChild in node.Nodes)
             {
-                SearchForNode(value, mlCode, nodeChild);
-            }
-
-            if (value.Equals(node.Text) && mlCode.Equals(node.Tag))
-            {
-                _parentNode = node;
+                if (value != null && value.Equals(nodeChild.Text) && mlCode.Equals(nodeChild.Tag))
+                {
+                    _parentNode = nodeChild;
+                }
             }
         }
 
@@ -1456,6 +1452,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
             this.comboBoxType.Name = "comboBoxType";
             this.comboBoxType.Size = new System.Drawing.Size(564, 21);
             this.comboBoxType.TabIndex = 15;
+            this.comboBoxType.SelectedIndexChanged += new System.EventHandler(this.comboBoxType_SelectedIndexChanged);
             // 
             // labelType
             // 
