@@ -16,9 +16,10 @@ using Xunit;
 namespace Tallenex.SmartBrowser.Tests
 {
     /// <summary>
-    /// The family browser's jobs through its own controls and handlers. Its Load waits for the
-    /// external viewer's window handle, which Mono never gives, so the form is created but not
-    /// shown: the steps Load takes but the wait are taken here, then its Shown handler runs.
+    /// The family browser's jobs through its own controls and handlers. Its Load asks for the
+    /// external viewer's window handle, which Mono never gives, and waits some seconds for it, so
+    /// the form is created but not shown: the steps Load takes but the wait are taken here, then
+    /// its Shown handler runs.
     /// </summary>
     public class BrowserTests : IDisposable
     {

@@ -304,17 +304,15 @@ namespace Tallenex.Revit.SmartBrowser.Forms
             this.hWnd = 0;
 
             object handle;
-            // Repeats until a non-zero handle comes back; a null result leaves hWnd at 0 and polls
-            // again, so Load does not go on until the viewer started in the constructor reports a
-            // handle.
-            do
+            // Asks once for the handle of the viewer started in the constructor; a null result
+            // leaves hWnd at 0 and Load goes on without it.
             {
                 handle = DwfxExternalFormManager.GetStartedProcessWithProceseCountCheckLoopHWND(5000);
                 if (handle != null)
                 {
                     this.hWnd = (int)handle;
                 }
-            } while (this.hWnd == 0);
+            }
 
             // Hides the viewer window found above, so it only has a handle and is never shown on
             // screen.
