@@ -181,11 +181,13 @@ namespace Tallenex.Revit.SmartBrowser
                     {
                         if (!sortedList[i].oPathPng.Contains("www") && !sortedList[i].oPathPng.Contains("http://"))
                         {
-                            tempList.Add(new ListViewItem(sortedList[i].oFamilyName, sortedList[i].oFamilyName));
+                            tempList.Add(new ListViewItem(new string[] { sortedList[i].oFamilyName, sortedList[i].oVersion, " ", " ", " ", " " }, sortedList[i].oFamilyName));
                         }
                         else
                         {
-                            tempList.Add(new ListViewItem(sortedList[i].oFamilyName, sortedList[i].WEBID));
+                            tempList.Add(new ListViewItem(new string[] { sortedList[i].oFamilyName, sortedList[i].oVersion,
+                                Convert.ToDouble(sortedList[i].oPrice) < 0.001 ? "Free" : sortedList[i].oPrice.ToString() + "$",
+                                sortedList[i].oAdditionalDesc, sortedList[i].oUserName, sortedList[i].oManufacturer }, sortedList[i].WEBID));
                         }
                     }
 
