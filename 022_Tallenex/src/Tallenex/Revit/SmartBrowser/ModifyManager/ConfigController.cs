@@ -241,7 +241,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
 				_buttonDelete.Enabled = false; 
 				#endregion
 
-				tablePanel.Controls.Add(_tableLayoutPanelController, row, column);
+				tablePanel.Controls.Add(_tableLayoutPanelController, column, row);
 			}
 
 
@@ -593,6 +593,12 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
 				{
 					string fullPath;
 					string saveFileName;
+					GetFiles(configurationName, out fullPath, out saveFileName);
+					if (!String.Equals(configurationName, configurationNameOld, StringComparison.OrdinalIgnoreCase) && System.IO.File.Exists(fullPath))
+					{
+						Tallenex.Revit.LE.Extentions.Utilities.Utilities.ShowText(Localization.GetString("messageConfiguration001", configurationName));
+						return;
+					}
 					// The old pair is deleted and the current working files are saved under the
 					// new name. The renamed entry therefore holds the current browser setup, not
 					// the old file contents.
