@@ -406,7 +406,12 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                }
             }
          }
-         catch { }
+         catch (Exception ex)
+         {
+            Saving = false;
+            MessageBox.Show(ex.Message, CurrentComponent.Component.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            return;
+         }
          Close();
       }
 
