@@ -686,7 +686,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
             }
 
             
-            _visibleColumns = new List<string>(_selectedParametersInfoList.Select(x => x.Name));            
+            _visibleColumns = _selectedParametersInfoList != null ? new List<string>(_selectedParametersInfoList.Select(x => x.Name)) : new List<string>();
             AddSpecialColumns();
             base.Init(_commandData, _dataTable, _visibleColumns,_controler);
             if (ConfigurationController!=null && ConfigurationController.SortFilterController!=null)
@@ -704,7 +704,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
             _selectedParametersInfoList = LoadSelectedParameters();
 
 
-            _visibleColumns = new List<string>(_selectedParametersInfoList.Select(x => x.Name));
+            _visibleColumns = _selectedParametersInfoList != null ? new List<string>(_selectedParametersInfoList.Select(x => x.Name)) : new List<string>();
             AddSpecialColumns();
             if (ConfigurationController != null && ConfigurationController.SortFilterController != null)
             {
