@@ -323,11 +323,10 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                                 {
                                                     if (type2.Parameters != null)
                                                     {
-                                                        // Parameters are matched by the column name of the
-                                                        // first selected cell, across every type of the
-                                                        // family.
+                                                        // Parameters are matched by the name of the chosen
+                                                        // parameter, across every type of the family.
                                                         IEnumerable<ParameterData> enumerable2 = from p in type2.Parameters
-                                                                                                 where p.ParameterName.Equals(this.dataGridView.SelectedCells[0].OwningColumn.Name)
+                                                                                                 where p.ParameterName.Equals(str2)
                                                                                                  select p;
                                                         if (((enumerable2 != null) && (enumerable2.Count<ParameterData>() > 0)) && (enumerable2 != null))
                                                         {
