@@ -158,7 +158,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                         {
                             // Only families where not every type is selected are marked here.
                             // Fully selected families are never given DeleteType in this handler.
-                            if (typesForDelete.Value.Count != deleteFamilies[typesForDelete.Key].Types.Count && !containsAllTypes)
+                            if (typesForDelete.Value.Count != deleteFamilies[typesForDelete.Key].Types.Count)
                             {
                                 //for delete just types
                                 var selectedFamily = UserFamilies.OFamily.Where(
