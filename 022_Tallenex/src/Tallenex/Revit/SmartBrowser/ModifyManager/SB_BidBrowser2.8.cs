@@ -401,7 +401,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
 
                 RefiledResult result = (RefiledResult)e.Result;
 
-                if (UserFamilies.OFamily != null)
+                if (UserFamilies.OFamily != null && !ReferenceEquals(UserFamilies.OFamily, result.families))
                 {
                     UserFamilies.OFamily.Clear();
                 }
