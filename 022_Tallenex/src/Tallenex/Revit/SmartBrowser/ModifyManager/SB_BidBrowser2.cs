@@ -143,8 +143,8 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
         #endregion
 
         /// <summary>
-        /// Only string-typed columns are checked. The parameter is looked up through the first
-        /// selected cell's row and column, and the typed text is passed to ValidateValue. Setting
+        /// Only string-typed columns are checked. The parameter is looked up through the validated
+        /// cell's row and column, and the typed text is passed to ValidateValue. Setting
         /// Cancel keeps the cell in edit mode until the text passes.
         /// </summary>
         public void dataGridView_CellValidating(object sender, DataGridViewCellValidatingEventArgs e)
@@ -156,12 +156,12 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                 {
                     // The hidden FamilyTypeInfo column holds the per-row type data, and this cast
                     // depends on it.
-                    var familytypeinfo = (FamilyTypeInfo)dataGridView.SelectedCells[0].OwningRow.Cells[ModifyGlobalConstants.column_AGACurrentFamilyTypeInfo].Value;
+                    var familytypeinfo = (FamilyTypeInfo)dataGridView.Rows[e.RowIndex].Cells[ModifyGlobalConstants.column_AGACurrentFamilyTypeInfo].Value;
                     var typeParamsCurrentList = familytypeinfo.typeParamsCurrent;
 
                     // Columns are matched to parameters by name. If two parameters share a name,
                     // the first one found is used.
-                    var filteredList = typeParamsCurrentList.Where(p => p.ParameterName.Equals(dataGridView.SelectedCells[0].OwningColumn.Name));
+                    var filteredList = typeParamsCurrentList.Where(p => p.ParameterName.Equals(dataGridView.Columns[e.ColumnIndex].Name));
                     
                     if (filteredList != null && filteredList.Count() > 0)
                     {
@@ -198,12 +198,13 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
             }
             #region This part is needed for writing changed data to file
             // One edit to several selected cells raises CellValueChanged once per cell. A count of
-            // zero starts a new batch, and the selection size at that moment becomes the batch
+            // zero starts a new batch, and the selection size at that moment (or one for an edit
+            // typed into the current cell) becomes the batch
             // length. For example, pasting into 3 selected cells gives cellCount 3, and the log is
             // written when i reaches 3.
             if (cellCount == 0)
             {
-                cellCount = dataGridView.SelectedCells.Count;
+                cellCount = dataGridView.IsCurrentCellInEditMode ? 1 : dataGridView.SelectedCells.Count;
                 i = 0;
             }
             #endregion
@@ -607,6 +608,10 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                         foreach (var row in selectedRows)
                         {
                             var FTInfo = (FamilyTypeInfo)row.Cells[ModifyGlobalConstants.column_AGACurrentFamilyTypeInfo].Value;
+                            if (FTInfo == null || FTInfo.typeParamsCurrent == null)
+                            {
+                                continue;
+                            }
                             foreach (var c in selectedColumns)
                             {
                                 var typeParamsCurrentList = FTInfo.typeParamsCurrent;
