@@ -408,7 +408,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                 if (_fileNamePath == null)
                     _fileNamePath = new Dictionary<string, string>();
                 foreach (string folder in directories)
-                    _fileNamePath.Add(Path.GetFileNameWithoutExtension(folder), folder);
+                    _fileNamePath[Path.GetFileNameWithoutExtension(folder)] = folder;
             }
         }
         #endregion Combo box behavior
