@@ -176,6 +176,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
 					{
 						if (!XmlInformationDataFill(ref xmlInformation))
 						{
+							UIApp.DialogBoxShowing -= DialogWindowsManager.Application_DialogBoxShowing;
 							return false;
 						}
 					}
