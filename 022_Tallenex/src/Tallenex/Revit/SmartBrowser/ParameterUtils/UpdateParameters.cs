@@ -340,6 +340,10 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                                     try
                                     {
                                         Family rfaDocFamily = null;
+                                        if (!System.IO.File.Exists(ReadParameters.fullPathTemplateToCopy))
+                                        {
+                                            System.IO.File.Copy(ReadParameters.rfaTemplatePath, ReadParameters.fullPathTemplateToCopy, true);
+                                        }
                                         rfaDoc = commandData.Application.Application.OpenDocumentFile(ReadParameters.fullPathTemplateToCopy);
 
 
@@ -359,6 +363,7 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                                         // already exists" dialog is answered by the
                                         // DialogBoxShowing handler.
                                         rfaDoc.LoadFamily(newFamily.oPath, out rfaDocFamily);
+                                        t2.Commit();
 
                                         rfaDocFamilyEdit = rfaDoc.EditFamily(rfaDocFamily);
 
@@ -422,7 +427,6 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                                                 }
                                             }
 
-                                            t2.Commit();
                                             rfaDocFamilyEdit.Close(false);
                                             rfaDoc.Close(false);
 
