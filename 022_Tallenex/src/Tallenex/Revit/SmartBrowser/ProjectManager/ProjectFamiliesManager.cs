@@ -248,9 +248,9 @@ namespace Tallenex.Revit.SmartBrowser.ProjectManager
 
                         Family family = null;
 
-                        // && binds before ||, so overwrite options are used when the user answered
-                        // Yes, or whenever overwriteParameterValues is set.
-                        if (showOverwriteQuestion && messageBoxResult == DialogResult.Yes || overwriteParameterValues)
+                        // Overwrite options are used when the user answered Yes, or, when no
+                        // question was asked, when overwriteParameterValues is set.
+                        if (showOverwriteQuestion ? messageBoxResult == DialogResult.Yes : overwriteParameterValues)
                         {
                             this.commandData.Application.ActiveUIDocument.Document.LoadFamily(filePath, new SBFamilyLoadOptionsOvewrite(), out family);
                         }
