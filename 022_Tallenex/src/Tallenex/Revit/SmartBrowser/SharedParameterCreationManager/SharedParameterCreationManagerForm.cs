@@ -562,6 +562,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
             : this(commandData)
         {
             menuStrip.Visible = false;
+            this.dataTable = dataTable;
             bidBrowser.Init(commandData, dataTable, controler);
             this.columnInfo = columnInfo;
             InitParameters(dataTable);
@@ -1243,6 +1244,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
                 categorySet.Insert(cat);
             }
             var selectedRows = new List<DataRow>();
+            string originalSharedParametersFile = commandData.Application.ActiveUIDocument.Document.Application.SharedParametersFilename;
             Dictionary<string, Dictionary<string, Dictionary<string, SharedParameters.Definition>>> sharedParameters = new Dictionary<string, Dictionary<string, Dictionary<string, SharedParameters.Definition>>>();
 
             foreach (DataRow dataRow in dataTable.Rows)
@@ -1312,7 +1314,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
             }
             if(sharedParameters != null && sharedParameters.Count > 0)
             {
-                string saveCurrentSharedParametersFile = commandData.Application.ActiveUIDocument.Document.Application.SharedParametersFilename;
+                string saveCurrentSharedParametersFile = originalSharedParametersFile;
                 string allParameterToCreate = string.Empty;
                 string sharedParametersExist = string.Empty;
                 foreach(var filePath in sharedParameters)
@@ -1352,6 +1354,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
             }
             else
             {
+                commandData.Application.ActiveUIDocument.Document.Application.SharedParametersFilename = originalSharedParametersFile;
                 return false;
             }
         }
@@ -1367,6 +1370,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
             int createdParameters = 0;
             FamilyManager fdManager = commandData.Application.ActiveUIDocument.Document.FamilyManager;
             List<DataRow> selectedRows = new List<DataRow>();
+            string originalSharedParametersFile = commandData.Application.ActiveUIDocument.Document.Application.SharedParametersFilename;
             foreach (DataRow dataRow in dataTable.Rows)
             {
                 try
@@ -1470,6 +1474,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
             }
             // The selection is remembered before the summary, so Cancel on the summary still keeps
             // it for the next run.
+            commandData.Application.ActiveUIDocument.Document.Application.SharedParametersFilename = originalSharedParametersFile;
             SaveSelectedRowsForCreation(selectedRows);
             if (MessageBox.Show(string.Format(Tallenex.Mui.Localization.GetString("messageCreatedParameters"), i, createdParameters), CurrentPackage.Package.DisplayName, MessageBoxButtons.OKCancel, MessageBoxIcon.Information) == DialogResult.OK)
                 return true;
