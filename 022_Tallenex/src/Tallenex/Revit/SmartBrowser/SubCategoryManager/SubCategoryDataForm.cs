@@ -338,6 +338,7 @@ namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
             menuStrip.Visible = false;
             bidBrowser.Init(commandData, dataTable, controler);
             this.columnInfo = columnInfo;
+            this.dataTable = dataTable;
             InitParameters(dataTable);
         }
 
@@ -1117,6 +1118,7 @@ namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
                                                                 ElementId mID = Material.Create(commandData.Application.ActiveUIDocument.Document, material.Trim());
                                                                 c2.Material = ElementInfoCS.GetElement(commandData.Application.ActiveUIDocument.Document, mID) as Material;
                                                                 subTransaction.Commit();
+                                                                listMaterials[material.Trim().ToLower()] = ElementInfoCS.GetElement(commandData.Application.ActiveUIDocument.Document, mID) as Material;
                                                                 foreach (Material m in materials)
                                                                 {
                                                                     if (m != null && !string.IsNullOrEmpty(m.Name) && !listMaterials.ContainsKey(m.Name.ToLower()))
