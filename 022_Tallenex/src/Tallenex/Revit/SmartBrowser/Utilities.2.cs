@@ -41,9 +41,13 @@ namespace Tallenex.Revit.SmartBrowser
         public static System.Drawing.Image GetImage(string filePath)
         {
             System.IO.Stream s = System.IO.File.Open(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-            System.Drawing.Image image = System.Drawing.Image.FromStream(s);
-            // Image.FromStream needs the stream kept open for the image's lifetime, and closing it
-            // here can make later use of the image fail.
+            System.Drawing.Image image;
+            using (System.Drawing.Image loaded = System.Drawing.Image.FromStream(s))
+            {
+                image = new System.Drawing.Bitmap(loaded);
+            }
+            // Image.FromStream needs the stream kept open for the image's lifetime, so the image
+            // is copied into an independent bitmap before the stream is closed.
             s.Close();
 
             return image;
