@@ -61,9 +61,9 @@ namespace Tallenex.Revit.SmartBrowser.XMLDataClases
         {
             try
             {
-                // Nothing is written for a null or empty list, and the stored file then keeps
+                // Nothing is written for a null argument or null list, and the stored file then keeps
                 // whatever it held before.
-                if (savedJobs != null && savedJobs.SavedJobs != null && savedJobs.SavedJobs.Count > 0)
+                if (savedJobs != null && savedJobs.SavedJobs != null)
                 {
                     ApplicationData.SerializeXml(savedJobs, ModifyGlobalConstants.File_SavedJobs);
                 }
