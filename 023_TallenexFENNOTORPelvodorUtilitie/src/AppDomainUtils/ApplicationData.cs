@@ -263,12 +263,13 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
             string fullFolder = Folder;
             if (!Directory.Exists(fullFolder))
             {
-                // The subfolders are taken from FileName, not from Folder, and are created beneath
-                // Folder. When FileName has no backslash, this creates a directory named after the
-                // file itself.
+                // Folder is created first. The subfolders are taken from FileName, not from Folder,
+                // and are created beneath Folder. The last part of FileName is the file itself and
+                // is not created as a directory.
                 string[] subfolders = FileName.Split('\\');
                 string myDynFolderPath = Folder;
-                for (int i = 0; i <= subfolders.Length - 1; i++)
+                Directory.CreateDirectory(myDynFolderPath);
+                for (int i = 0; i < subfolders.Length - 1; i++)
                 {
                     myDynFolderPath = myDynFolderPath + "\\" + subfolders[i];
                     if (!Directory.Exists(myDynFolderPath))
@@ -278,8 +279,7 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
                 }
             }
 
-            // Folder is not created by the loop above, because the loop starts inside Folder. The
-            // returned path can therefore point into a folder that still does not exist.
+            // Folder is created above when it was missing, before the loop starts inside it.
             string FilenameToReturn = fullFolder + "\\" + FileName;
 
             if (File.Exists(FilenameToReturn))
