@@ -293,8 +293,8 @@ namespace Tallenex.MELVOTOR.Revit.Core.Services
 
         /// <summary>
         /// Same as GetImportData but without progress or cancellation, and each element uses its
-        /// own action from the delta. Delete entries still need the element to exist, since its
-        /// category is read.
+        /// own action from the delta. A Delete entry whose element no longer exists gets a record
+        /// with only its UniqueId and action, and adds no category.
         /// </summary>
         public ModelSyncDto GetSyncData(Dictionary<string, SyncAction> delta)
         {
@@ -307,6 +307,11 @@ namespace Tallenex.MELVOTOR.Revit.Core.Services
             {
                 var element = document.GetElement(keys[i]);
                 var action = delta[keys[i]];
+                if (element == null && action == SyncAction.Delete)
+                {
+                    elements[i] = new ElementDto() { UniqueId = keys[i], Action = action };
+                    continue;
+                }
                 elements[i] = GetElementDto(element, action);
                 
                 
