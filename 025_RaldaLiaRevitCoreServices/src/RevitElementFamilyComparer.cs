@@ -5,19 +5,25 @@ using Autodesk.Revit.DB;
 namespace Tallenex.MELVOTOR.Revit.Core.Services
 {
     /// <summary>
-    /// Equality compares the family parameter objects by reference, while the hash comes from the
-    /// element id.
+    /// Equality compares the element ids held by the family parameters, and the hash comes from that
+    /// same family id.
     /// </summary>
     public class RevitElementFamilyComparer:IEqualityComparer<Element>
     {
         public bool Equals(Element x, Element y)
         {
-            return x.get_Parameter(BuiltInParameter.ELEM_FAMILY_PARAM) == y.get_Parameter(BuiltInParameter.ELEM_FAMILY_PARAM);
+            return FamilyId(x).Equals(FamilyId(y));
         }
 
         public int GetHashCode(Element obj)
         {
-            return obj.Id.IntOrLong().GetHashCode();
+            return FamilyId(obj).IntOrLong().GetHashCode();
+        }
+
+        private static ElementId FamilyId(Element element)
+        {
+            Parameter parameter = element.get_Parameter(BuiltInParameter.ELEM_FAMILY_PARAM);
+            return parameter?.AsElementId() ?? ElementId.InvalidElementId;
         }
     }
 }
