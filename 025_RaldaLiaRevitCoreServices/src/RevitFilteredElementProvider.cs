@@ -73,6 +73,8 @@ namespace Tallenex.MELVOTOR.Revit.Core.Services
             .Where(x => x.IsChecked)
             .Select(x => (BuiltInCategory)x.InternalId)
             .ToArray();
+            if (categories.Length == 0)
+                return Array.Empty<string>();
 
             var elementFilter = GetBaseFilter(categories);
             // Returns UniqueId strings, which stay stable across sessions, unlike integer ids.
