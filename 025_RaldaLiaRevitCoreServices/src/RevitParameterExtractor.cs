@@ -50,16 +50,18 @@ namespace RaldaLia.Revit.Core.Services
 
 
             // Keeps only the first element per category, so a parameter present only on later
-            // elements of the same category is never read. A guid that resolves to no element
-            // yields null and fails on the Category access.
+            // elements of the same category is never read. A guid that resolves to no element,
+            // or an element without a category, is skipped.
             var elements = guids.Select(guid => doc.GetElement(guid)).
+                Where(x => x?.Category != null).
                 DistinctByExt(x => x.Category.Id.IntOrLong());
 
             foreach (var element in elements)
             {
                 // Type headers are read before instance headers for each element.
                 var elementType = doc.GetElement(element.GetTypeId());
-                ExtractParamHeaders(elementType, ParamLocation.Type, cash);
+                if (elementType != null)
+                    ExtractParamHeaders(elementType, ParamLocation.Type, cash);
                 ExtractParamHeaders(element, ParamLocation.Instance, cash);
             }
 
