@@ -1806,6 +1806,10 @@ namespace Tallenex.FENNOTOR.ElementUtils
 
                     if (quantityNumber == 1)
                     {
+                        if (optimalBeam == null)
+                        {
+                            continue;
+                        }
                         FamilyInstance beam = _CreateBeam(uiApp, wall, optimalBeam);
                         // The host opening's id is stored on the beam when the family has a
                         // "HostID" parameter. Beams from families without it are placed without
@@ -1829,6 +1833,10 @@ namespace Tallenex.FENNOTOR.ElementUtils
                         // case.
                         if (optimalBeamSet[1] == null)
                         {
+                            if (optimalBeamSet[0] == null)
+                            {
+                                continue;
+                            }
                             FamilyInstance beam = _CreateBeam(uiApp, wall, optimalBeamSet[0]);
                             long hostId = wall.Id.IntOrLong();
                             Parameter paramHostID = ParameterUtilsAc.GetParameter(beam, "HostID");
@@ -1901,13 +1909,13 @@ namespace Tallenex.FENNOTOR.ElementUtils
                             }
                             else if (set1beamsWidth < set2beamsWidth)
                             {
-                                _MoveBeam(uiApp, wall, beam1, wallWidth / 2 + set1beamsWidth / 2);
-                                _MoveBeam(uiApp, wall, beam2, wallWidth / 2 - set2beamsWidth / 2);
+                                _MoveBeam(uiApp, wall, beam1, set2beamsWidth / 2);
+                                _MoveBeam(uiApp, wall, beam2, -set1beamsWidth / 2);
                             }
                             else if (set1beamsWidth > set2beamsWidth)
                             {
-                                _MoveBeam(uiApp, wall, beam1, (wallWidth / 2 - set1beamsWidth / 2) - dist);
-                                _MoveBeam(uiApp, wall, beam2, (wallWidth / 2 + set2beamsWidth / 2) - dist);
+                                _MoveBeam(uiApp, wall, beam1, set2beamsWidth / 2);
+                                _MoveBeam(uiApp, wall, beam2, -set1beamsWidth / 2);
                             }
                         }
                     }
@@ -1924,6 +1932,10 @@ namespace Tallenex.FENNOTOR.ElementUtils
                         if (wall.WallType.Kind == WallKind.Curtain)
                         {
                             optimalCurtainBeam = FindCurtainOptimalBeam(uiApp, wall, allFamilies, SortOptimization);
+                            if (optimalCurtainBeam == null)
+                            {
+                                continue;
+                            }
                             FamilyInstance beam = CreateCurtainBeam(uiApp, wall, optimalCurtainBeam);
                             RotateCurtainBeam(uiApp, wall, beam);
                         }
@@ -2207,10 +2219,13 @@ namespace Tallenex.FENNOTOR.ElementUtils
                                     double symWidth1 = ParameterUtilsAc.GetParameter(list.ElementAt(j), "b").AsDouble();
                                     // Every ordered pair is tried, including a symbol paired with
                                     // itself. The summed width is kept when its gap is not larger
-                                    // than the smallest absolute gap seen so far. A negative gap,
-                                    // meaning the pair is wider than the layer, also passes this
-                                    // test.
+                                    // than the smallest absolute gap seen so far. A pair wider
+                                    // than the layer, with a negative gap, is skipped.
                                     double raz = wallWidth - symWidth - symWidth1;
+                                    if (raz < 0)
+                                    {
+                                        continue;
+                                    }
                                     setAllowedRazWidthAbs.Add(Math.Abs(raz));
                                     if (setAllowedRazWidthAbs.Min() >= raz)
                                     {
