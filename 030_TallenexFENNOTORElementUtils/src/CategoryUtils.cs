@@ -195,8 +195,12 @@ namespace Tallenex.FENNOTOR.ElementUtils
             foreach (int categoryId in categoryIdFilter)
             {
                 // Each int is cast unchecked. If the document lacks a category, _category is null
-                // and reading Name throws.
+                // and that id is skipped.
                 _category = categories.get_Item((BuiltInCategory)categoryId);
+                if (_category == null)
+                {
+                    continue;
+                }
                 // Produces a comma-separated list in input order. For example, two ids whose names
                 // are "Walls" and "Doors" give "Walls, Doors", and an empty filter gives an empty
                 // string.
@@ -673,7 +677,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                                     if (categoryid != (int)BuiltInCategory.INVALID)
                                     {
                                         Category cat = CollectorUtils.GetCategory(doc, categoryid);
-                                        if (cat != null)
+                                        if (cat != null && !candidateCategories.ContainsKey(cat.Name))
                                         {
                                             candidateCategories.Add(cat.Name, cat);
                                         }
