@@ -177,7 +177,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                 var paramT2 = ParameterUtilsAc.GetParameter(symbol, BuiltInParameter.CASEWORK_WIDTH);
                 if (DoubleUtilities.IsDoublesEqual(param2?.AsDouble() ?? 0, 0))
                 {
-                    unitSymbol = MyUnit.GetLenghtUnitsSymbol(paramT2.GetUnitTypeId());
+                    if (paramT2 != null) unitSymbol = MyUnit.GetLenghtUnitsSymbol(paramT2.GetUnitTypeId());
                     stringWidth = paramT2?.AsValueString() ?? "0";
                     stringHeight = ParameterUtilsAc.GetParameter(symbol, BuiltInParameter.CASEWORK_HEIGHT)?.AsValueString() ?? "0";
                 }
