@@ -18,7 +18,7 @@ namespace Tallenex.FENNOTOR.ElementUtils.ExtensibleStorageUtils
                 {
                     foreach (var schema in list)
                     {
-                        if (schema != null)
+                        if (schema != null && schema.ReadAccessGranted())
                         {
                             var ent = element.GetEntity(schema);                            
                             if (ent != null && ent.IsValid())

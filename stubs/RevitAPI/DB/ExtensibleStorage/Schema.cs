@@ -34,6 +34,10 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         /// <summary>The schema of the guid, null when none was made.</summary>
         public static Schema Lookup(Guid guid) => registered.TryGetValue(guid, out Schema schema) ? schema : null;
 
+        /// <summary>Access levels restrict nothing here, as the builder says: every schema can be
+        /// read.</summary>
+        public bool ReadAccessGranted() => true;
+
         public Field GetField(string fieldName) => fields.TryGetValue(fieldName, out Field field) ? field : null;
     }
 }
