@@ -107,9 +107,9 @@ namespace Tallenex.FENNOTOR.ElementUtils.GridUtils
             GridPlane offset = null;
             try
             {
-                // Throws when GridPoint or GridsPlane is null, which the catch turns into a null
+                // Throws when GridsPlane is null, which the catch turns into a null
                 // result.
-                XYZ newGridPoint = GridPoint + dir * dist;
+                XYZ newGridPoint = (GridPoint ?? GridsPlane.Origin) + dir * dist;
                 Plane offsetPlane = newGridPoint.NewPlane(GridsPlane.Normal);
                 // The curve is offset by the same distance, but toward its own normal rather than
                 // along dir.
