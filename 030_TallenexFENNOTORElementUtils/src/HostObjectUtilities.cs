@@ -332,9 +332,9 @@ namespace Tallenex.FENNOTOR.ElementUtils
                 return 0.0;
             }
             else if (host is Wall) {
-                // There is no try and no null check on the compound structure, so a wall type
-                // without one throws out of this method.
-                foreach (var item in (host as Wall).WallType.GetCompoundStructure().GetLayers()) {
+                // A wall type without a compound structure, such as a curtain wall, adds no
+                // layer width.
+                foreach (var item in (host as Wall).WallType?.GetCompoundStructure()?.GetLayers() ?? new List<CompoundStructureLayer>()) {
                     if (item != null) {
                         thickness += item.Width;
                     }
