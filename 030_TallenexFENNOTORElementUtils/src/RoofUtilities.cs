@@ -268,7 +268,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                 var t2 = Transform.CreateRotationAtPoint(t1.Inverse.OfVector(leftToRightDir).Normalize(), angle2, XYZ.Zero);
                 if (!t2.Inverse.OfVector(t1bottomToTopDir).Normalize().IsVectorsEqual(XYZ.BasisZ, tolerance))
                 {
-                    t2 = Transform.CreateRotationAtPoint(leftToRightDir, -angle2, XYZ.Zero);
+                    t2 = Transform.CreateRotationAtPoint(t1.Inverse.OfVector(leftToRightDir).Normalize(), -angle2, XYZ.Zero);
                 }
                 // The two rotations are combined. Any exception gives the identity transform.
                 t2 = t1.Multiply(t2);
