@@ -650,13 +650,11 @@ public class SelectionFilter
                                 result = true;
                             }
 
-                            // When an additional check is supplied, its result replaces the
-                            // instance check. With chekForInstance true and a check supplied, a
-                            // non-family-instance element can still pass if the check returns
-                            // true.
+                            // When an additional check is supplied, it must pass as well as the
+                            // instance check.
                             if (AdditionalElementCheck != null)
                             {
-                                result = AdditionalElementCheck(element);
+                                result = result && AdditionalElementCheck(element);
                             }
 
                             return result;
