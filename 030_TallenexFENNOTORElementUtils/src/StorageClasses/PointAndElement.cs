@@ -243,10 +243,10 @@ namespace Tallenex.FENNOTOR.ElementUtils.StorageClasses
                             GeometryElement gElement = Geometry.GeometryObjectUtils.GetSymbolGeometryElementFromGeometryInstance(oInstanceGeoObjA, ref t);
                             Curve localCurve = null;
 
-                            // Bound curves are rebuilt from their two endpoints as a line, so a
-                            // bound arc is intersected as its chord.
+                            // Bound curves are transformed whole, so arcs and splines keep their
+                            // shape in symbol space.
                             if (oCurve.IsBound)
-                                localCurve = Geometry.LineUtils.NewLineBound(t.Inverse.OfPoint(Geometry.CurveUtils.GetEndPoint(oCurve, 0)), t.Inverse.OfPoint(Geometry.CurveUtils.GetEndPoint(oCurve, 1)));
+                                localCurve = oCurve.CreateTransformed(t.Inverse);
                             else
                                 localCurve = Geometry.LineUtils.NewLineUnbound(t.Inverse.OfPoint(oCurve.Evaluate(0, false)), t.Inverse.OfVector((oCurve as Line).Direction));
 
