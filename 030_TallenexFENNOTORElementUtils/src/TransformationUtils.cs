@@ -198,8 +198,8 @@ namespace Tallenex.FENNOTOR.ElementUtils
                     var crossVecOfTrusses = VectorUtils.GetFamilyInstanceCrossProduct(familyInstance);
                     var angleBetweenTwoVectors = fiHandOrientationVector
                         .AngleOnPlaneTo(familyInstance.HandOrientation, crossVecOfTrusses);
-                    // Example: target 1.57 and a current angle of 0.57 rotates by 1.0.
-                    var toRotateAngle = angle - angleBetweenTwoVectors;
+                    // Example: target 1.57 and a current angle of 0.57 rotates by -1.0 about the reversed normal.
+                    var toRotateAngle = angleBetweenTwoVectors - angle;
                     try
                     {
                         if (Math.Abs(toRotateAngle) > 0.001)
@@ -264,7 +264,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
             return null;
         }
         /// <summary>
-        /// With moveToLast the vector positions the last copy (ArrayAnchorMember.Second) and copies
+        /// With moveToLast the vector positions the last copy (ArrayAnchorMember.Last) and copies
         /// are spread between; otherwise the vector is the spacing between neighbours (First). Ids
         /// that cannot be resolved are dropped, so the result may hold fewer elements than created.
         /// </summary>
@@ -273,7 +273,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
             var toReturn = new List<Element>();
             var ids = new List<ElementId>();
             if (moveToLast == true)
-                ids = LinearArray.ArrayElementWithoutAssociation(document, view, element.Id, number, moveVector, ArrayAnchorMember.Second).ToList();
+                ids = LinearArray.ArrayElementWithoutAssociation(document, view, element.Id, number, moveVector, ArrayAnchorMember.Last).ToList();
             else
                 ids = LinearArray.ArrayElementWithoutAssociation(document, view, element.Id, number, moveVector, ArrayAnchorMember.First).ToList();
             foreach (var id in ids)
@@ -300,7 +300,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
             {
                 if (moveToLast == true)
                     arrayedIds = LinearArray.ArrayElementsWithoutAssociation(document, view, ids,
-                        number, moveVector, ArrayAnchorMember.Second).ToList();
+                        number, moveVector, ArrayAnchorMember.Last).ToList();
                 else
                     arrayedIds = LinearArray.ArrayElementsWithoutAssociation(document, view, ids,
                         number, moveVector, ArrayAnchorMember.First).ToList();
