@@ -232,9 +232,9 @@ namespace Tallenex.FENNOTOR.ElementUtils.TypeCatalogUtilities
         {
             try
             {
-                // The catalog goes next to the family file with the same name; Replace changes
-                // every ".rfa" in the path, not only the extension.
-                string outTxtFileName = FamilyDoc.PathName.Replace(".rfa", ".txt");
+                // The catalog goes next to the family file with the same name; only the
+                // extension is changed.
+                string outTxtFileName = System.IO.Path.ChangeExtension(FamilyDoc.PathName, ".txt");
 
                 // An existing file that cannot be made writable stops the export with false.
                 if (outTxtFileName.FileExists() && !outTxtFileName.RemoveReadOnlyAtribute())
