@@ -226,10 +226,10 @@ namespace Tallenex.FENNOTOR.ElementUtils {
 
 			if (curve is Line) {
 				var line = curve as Line;
-				// The start point moves along the direction and the end point moves against it.
-				// With a 10 ft line this gives p1 at +1000 and p2 at 10-1000 along the line.
-				var p1 = CurveUtils.GetEndPoint(line, 0) + line.Direction.Multiply(dst);
-				var p2 = CurveUtils.GetEndPoint(line, 1) + line.Direction.Negate().Multiply(dend);
+				// The start point moves against the direction and the end point moves along it.
+				// With a 10 ft line this gives p1 at -1000 and p2 at 10+1000 along the line.
+				var p1 = CurveUtils.GetEndPoint(line, 0) + line.Direction.Negate().Multiply(dst);
+				var p2 = CurveUtils.GetEndPoint(line, 1) + line.Direction.Multiply(dend);
 				return LineUtils.NewLineBound(p1, p2);
 			}
 			return curve;
