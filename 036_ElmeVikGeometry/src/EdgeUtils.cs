@@ -608,7 +608,12 @@ namespace ElmeVik.Geometry
                         {
                             Curve c = ed.AsCurve();
 
-                            XYZ vecC = c.GetVectorOfCurve()
+                            XYZ vecOfC = c.GetVectorOfCurve();
+                            if (vecOfC == null)
+                            {
+                                continue;
+                            }
+                            XYZ vecC = vecOfC
                                     .CrossProduct(crossWith);
 
                             XYZ xyzMiddleOfC = c.GetMiddlePointOfCurve();
