@@ -225,12 +225,13 @@ namespace RaldaLia.ModelExporter.HardCore.UserInterface
                 }
                 else
                 {
-                    // On an existing preset the fields are copied onto the selected entry instead
+                    // On an existing preset the fields are copied onto the stored entry instead
                     // of replacing it, so its place and grouping in the view stay the same.
-                    SelectedInfoTagModel.Columns = ActiveColumns.ToArray();
-                    SelectedInfoTagModel.Title = EditingInfoTag.Title;
-                    SelectedInfoTagModel.Category = EditingInfoTag.Category;
-                    SelectedInfoTagModel.Description = EditingInfoTag.Description;
+                    var storedInfoTag = Infotags.Coll.First(x => Equals(x, EditingInfoTag));
+                    storedInfoTag.Columns = ActiveColumns.ToArray();
+                    storedInfoTag.Title = EditingInfoTag.Title;
+                    storedInfoTag.Category = EditingInfoTag.Category;
+                    storedInfoTag.Description = EditingInfoTag.Description;
                 }
                 //This line is needed to force SelectedItem to update (don't know why this is needed, but without it, the output isn't updated with new columns)
                 InfotagView.CommitEdit();
