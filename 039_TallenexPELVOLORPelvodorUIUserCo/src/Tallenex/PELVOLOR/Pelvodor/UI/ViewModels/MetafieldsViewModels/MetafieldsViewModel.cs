@@ -135,6 +135,10 @@ namespace Tallenex.PELVOLOR.Pelvodor.UI.ViewModels.MetafieldsViewModels
                 // Runs after the entries are created, because binding walks the current entries.
                 BindActiveConfig(_currentConfig);
             }
+            else
+            {
+                _currentConfig = null;
+            }
             CollectionIsEmpty = MetafieldItems.Count == 0;
         }
 
