@@ -102,6 +102,7 @@ namespace Tallenex.FENNOTOR.InfiniSync.Core
                     win = new ParameterMapView();
                 }
 
+                var table = selectedTable;
                 var map = getCurrentMap(mapBehaviour, model);
 
                 win.SizeToContent = SizeToContent.Width;
@@ -129,9 +130,9 @@ namespace Tallenex.FENNOTOR.InfiniSync.Core
                 }, "AddNewDefinition");
                 vm.Save = new GenericCommand(p1 =>
                 {
-                    // This uses the table selected at save time, not the one selected when the
-                    // window opened.
-                    mapBehaviour.UpdateCategory(mapping.MappingCollection, selectedTable, model);
+                    // This uses the table selected when the window opened, not the one selected at
+                    // save time.
+                    mapBehaviour.UpdateCategory(mapping.MappingCollection, table, model);
                     win.Close();
                 }, "Save");
 
@@ -229,8 +230,10 @@ namespace Tallenex.FENNOTOR.InfiniSync.Core
 
         private ClassMappingDto getCurrentMap(IMappingBehaviour mapBehaviour, ClassModel model)
         {
-            // Classes are matched by code, and the first match wins. The result is null when the
-            // class has no saved mapping.
+            // Classes are matched by code, and the first match wins. The result is null when no
+            // map is loaded or the class has no saved mapping.
+            if (mapBehaviour.GetMap() == null)
+                return null;
             var map = getSelectedTableMap(mapBehaviour).ClassMappings.FirstOrDefault(x => x.ClassCode == model.Dto.Code);
             return map;
         }
