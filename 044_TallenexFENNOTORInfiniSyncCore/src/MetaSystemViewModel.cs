@@ -47,7 +47,9 @@ namespace Tallenex.FENNOTOR.InfiniSync.Core
                 OnPropertyChanged(nameof(SelectedTable));
                 // Classes is rebuilt from the table's flat class list after SelectedTable is
                 // announced. SelectedClass is not cleared here.
-                Classes = new System.Collections.ObjectModel.ObservableCollection<ClassModel>(SelectedTable.FlatClasses);
+                Classes = SelectedTable == null
+                    ? new System.Collections.ObjectModel.ObservableCollection<ClassModel>()
+                    : new System.Collections.ObjectModel.ObservableCollection<ClassModel>(SelectedTable.FlatClasses);
             }
         }
 
