@@ -352,6 +352,8 @@ public class SystemsViewModel : ChangingModel
                             ImportType = "elements",
                             Project = state.Project.Id,
                         };
+                        try
+                        {
                         Console.WriteLine(state.SyncApi.Import(name));
                         var classification = state.SyncApi.Import(
                             QueryFactory.ClassifyElements(
@@ -379,6 +381,13 @@ public class SystemsViewModel : ChangingModel
                         SelectedSystem.ProductID = x["IDP_Product_ID"].Value;
                         SelectedSystem.ProductName = x["IDN_Product_Name"].Value;
                         SelectedSystem.IsoCategory = x["ICI_Class_Code"].Value;
+                        }
+                        catch
+                        {
+                            MessageBox.Show(
+                                Localization.GetString("messageUpdateFailed", "Update Failed")
+                            );
+                        }
 
                         view.Close();
                     },
@@ -406,8 +415,10 @@ public class SystemsViewModel : ChangingModel
                     if (!String.IsNullOrWhiteSpace(SelectedSystem.Id))
                     {
                         var ids = await selector.GetSelectedAsync();
-                        // The add is refused only when every picked id lies on the ancestor chain.
-                        if (ids.Select(x => ancesters.Contains(x)).Aggregate((b, b1) => b && b1))
+                        if (!ids.Any())
+                            return;
+                        // The add is refused when any picked id lies on the ancestor chain.
+                        if (ids.Any(x => ancesters.Contains(x)))
                         {
                             MessageBox.Show(
                                 Localization.GetString(
@@ -419,7 +430,7 @@ public class SystemsViewModel : ChangingModel
                         }
                         // Picked ids that already sit anywhere in the loaded tree are reported as
                         // duplicates, with their current parent.
-                        var dups = findElements(SystemModels, ids);
+                        var dups = findElements(SystemModels, ids).ToArray();
                         if (dups.Any())
                         {
                             var dupsString = string.Join(
