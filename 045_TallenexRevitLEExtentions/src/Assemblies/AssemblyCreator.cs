@@ -151,6 +151,7 @@ namespace Tallenex.Revit.LE.Extentions.Assemblies
                         t.Start();
 
                         var x = 1;
+                        var typeCount = new FilteredElementCollector(doc).OfClass(typeof(ElementType)).GetElementCount() + 1;
 
 
                         foreach (var createdPair in createdAssemblies)
@@ -158,7 +159,7 @@ namespace Tallenex.Revit.LE.Extentions.Assemblies
                             var nameRedundant = createdPair.Value;
                             // n starts at 1 because x is fixed at 1; each failed rename retries
                             // with the stored name plus n, for example "Wall" then "Wall1",
-                            // "Wall2", until a set succeeds.
+                            // "Wall2", until a set succeeds or more suffixes than types were tried.
                             for (var n = (x <= 1) ? 1 : x; ; n++)
                             {
                                 try
@@ -182,6 +183,11 @@ namespace Tallenex.Revit.LE.Extentions.Assemblies
                                         var cat = createdPair.Key.Category;
                                     }
                                     catch (Exception exv)
+                                    {
+                                        break;
+                                    }
+
+                                    if (n > typeCount)
                                     {
                                         break;
                                     }
@@ -574,9 +580,10 @@ namespace Tallenex.Revit.LE.Extentions.Assemblies
                                                 }
                                                 catch (Exception exv)
                                                 {
-                                                    // Breaking here leaves the loop over name lists with
-                                                    // t still started; the outer catch and finally then
-                                                    // run.
+                                                    // Breaking here leaves the loop over name lists after
+                                                    // closing t and tg; the outer finally then runs.
+                                                    t.RollBack();
+                                                    tg.RollBack();
                                                     break; ;
                                                 }
 
@@ -589,6 +596,8 @@ namespace Tallenex.Revit.LE.Extentions.Assemblies
                                                     if (!result)
                                                     {
                                                         windowCloseAction = true;
+                                                        t.RollBack();
+                                                        tg.RollBack();
                                                         break;
                                                     }
                                                 }
@@ -615,6 +624,10 @@ namespace Tallenex.Revit.LE.Extentions.Assemblies
                             }
                             catch (Exception e)
                             {
+                                if (t.GetStatus() == TransactionStatus.Started)
+                                    t.RollBack();
+                                if (tg.GetStatus() == TransactionStatus.Started)
+                                    tg.RollBack();
                                 continue;
                             }
                         }
