@@ -411,10 +411,11 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
                         ElementInfoControlerAQ1 elementInfoControler =
                             controler as ElementInfoControlerAQ1;
                         // Only an ElementInfoControlerAQ1 can delete its file, so any other
-                        // controller stops retrying and grouping goes on with the fields it
-                        // already returned.
+                        // controller stops retrying and grouping goes on with those returned
+                        // fields that are still columns of the table.
                         if (elementInfoControler == null)
                         {
+                            parSortBy = parSortBy.Where(x => dtAllElements.Columns.Contains(x)).ToArray();
                             break;
                         }
                         else
@@ -429,8 +430,13 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
             }
             // One row per distinct combination of the sort fields; these rows are the groups shown
             // in the grid. parSortBy comes from the last GetFilterSelectedFields call, and if
-            // every retry failed the method has already returned.
-            DataTable dtGroups = dtAllElements.DefaultView.ToTable(true, parSortBy);
+            // every retry failed the method has already returned. With no grouping fields the
+            // controller returns no list, and one group holds every row.
+            if (parSortBy == null)
+                parSortBy = new string[0];
+            DataTable dtGroups = parSortBy.Length > 0 ? dtAllElements.DefaultView.ToTable(true, parSortBy) : new DataTable();
+            if (parSortBy.Length == 0)
+                dtGroups.Rows.Add(dtGroups.NewRow());
 
             dtGroups.TableName = "Groups";
 
@@ -464,9 +470,9 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
                 foreach (string key in parSortBy)
                     filterEqualitySelected = filterEqualitySelected + " AND " + DataSetUtilities.GetString4RowFilter(key, rowG[key]);
                 // Each key adds " AND " plus one condition, so the first five characters are
-                // removed; parSortBy must be non-empty, or Substring(5) on the empty string
-                // throws.
-                filterEqualitySelected = filterEqualitySelected.Substring(5);
+                // removed; with no keys the filter stays empty and the group holds every row.
+                if (filterEqualitySelected.Length > 0)
+                    filterEqualitySelected = filterEqualitySelected.Substring(5);
                 dtView = new DataView(dtAllElements, filterEqualitySelected, "", DataViewRowState.CurrentRows);
                 rowG["res_Quantity"] = dtView.Count;
                 // When a parameter is marked "Total", its values in the group are summed, and
