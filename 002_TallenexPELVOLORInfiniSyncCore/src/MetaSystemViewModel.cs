@@ -45,8 +45,10 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core
                 _selectedTable = value;
                 OnPropertyChanged();
                 // Uses FlatClasses, so nested classes at every level are offered, not only the
-                // bottom ones; raised after the table change, and a null table throws here.
-                Classes = new ObservableCollection<ClassModel>(SelectedTable.FlatClasses);
+                // bottom ones; raised after the table change, and a null table gives no classes.
+                Classes = SelectedTable == null
+                    ? new ObservableCollection<ClassModel>()
+                    : new ObservableCollection<ClassModel>(SelectedTable.FlatClasses);
             }
         }
 
