@@ -12,6 +12,7 @@ using Tallenex.PELVOLOR.DorroTra.SyncApi.DTO.Mappings;
 using Tallenex.PELVOLOR.InfiniSync.Core;
 using Tallenex.PELVOLOR.InfiniSync.Core.Models;
 using Tallenex.PELVOLOR.InfiniSync.Core.Systems;
+using Tallenex.PELVOLOR.InfiniSync.Core.Utils;
 using Tallenex.PELVOLOR.InfiniSync.Core.ViewModels;
 using Xunit;
 
@@ -86,6 +87,25 @@ namespace Tallenex.InfiniSync.Tests
                 Assert.Equal(("Revit", "10", "Construction Elements"), (map.Platform, table.SystemTableId, table.SystemTableName));
                 ParameterMappingDto parameter = table.ClassMappings.Single(c => c.ClassCode == "EL.10.20").ParameterMapping.Single();
                 Assert.Equal(("IFR_Fire_Rating", "Fire Rating"), (parameter.Key, parameter.Parameter));
+            }
+        }
+
+        [Fact]
+        public void ClassMapping_BeforeAnyMappingFileIsLoaded_OpensTheEditorOnTheCloudDefinitions()
+        {
+            using (var host = new Host())
+            {
+                ClassificationViewModel vm = host.Connected(FireRating);
+                ClassMappingViewModel mapping = null;
+                Window.Showing = w => mapping = (ClassMappingViewModel)w.DataContext;
+                vm.SyncAll.Execute(null);
+                ParameterMapViewModel map = null;
+                Window.Showing = w => map = (ParameterMapViewModel)w.DataContext;
+
+                mapping.ShowMapping.Execute(host.Class("EL.10.20"));
+                MappingModel row = map.Map.MappingCollection.Single();
+                Assert.Equal("Fire Rating", row.Definition.Name);
+                Assert.Null(row.SelectedParameter);
             }
         }
 
@@ -213,6 +233,20 @@ namespace Tallenex.InfiniSync.Tests
             }
         }
     
+        [Fact]
+        public void MappingFile_Saves_KeepTheBackupsOfAnotherFileWhoseNameBeginsTheSame()
+        {
+            using (var host = new Host())
+            {
+                string other = Path.Combine(host.Folder, "Revit-main_hall_2.001.json");
+                File.WriteAllText(other, "{\"platform\":\"Revit\",\"system_table_mapping\":[]}");
+                var repo = new MappingRollingVersionFileRepo<ProjectMappingDto>(host.MappingFile, new NewtonsoftJsonSerializer(), 1);
+                for (int i = 0; i < 3; i++)
+                    repo.Save(new ProjectMappingDto { Platform = "Revit", SystemTableMapping = new List<SystemTableMappingDto>() });
+                Assert.True(File.Exists(other));
+            }
+        }
+
         [Fact]
         public void Systems_LoadAsATreeOfTheType_ElementsAreTakenOutOrMovedUnderAnotherSystem()
         {

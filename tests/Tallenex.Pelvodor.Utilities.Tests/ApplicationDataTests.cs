@@ -82,5 +82,15 @@ namespace Tallenex.Pelvodor.Utilities.Tests
             Assert.Equal(first, GetFileName("Sub\\a.xml", FileExistsAction.Delete));
             Assert.False(File.Exists(first));
         }
+
+        [Fact]
+        public void FileNameInAFolderNotYetThere_CanBeWritten()
+        {
+            string folder = Path.Combine(root, "New");
+            string file = GetFileNameInFolder("a.xml", folder, FileExistsAction.None);
+
+            File.WriteAllText(file, "x");
+            Assert.Equal("x", File.ReadAllText(Path.Combine(folder, "a.xml")));
+        }
     }
 }
