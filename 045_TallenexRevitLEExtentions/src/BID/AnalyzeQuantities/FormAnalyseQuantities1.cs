@@ -218,7 +218,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
         {
            
             // The progress window stays up while the data loads. It is hidden before the modal
-            // dialog opens, except on the early Cancel return.
+            // dialog opens, and on the early Cancel return.
             Gui.Forms.Progress.Show("Processing Data", true);
             Gui.Forms.Progress.ProgressMargue();
 
@@ -234,10 +234,12 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
                 elementBrowser.controler = (ElementInfoControler)controller;
             }
 
-            // If loading fails, the method returns Cancel without showing the dialog, and the
-            // progress window is left open.
+            // If loading fails, the method hides the progress window and returns Cancel without
+            // showing the dialog.
             if (!elementBrowser.Init(_commandData, allDocuments, elements, selectedElements))
             {
+                if (Gui.Forms.Progress.IsShown)
+                    Gui.Forms.Progress.Hide();
                 return DialogResult.Cancel;
             }
 

@@ -100,24 +100,28 @@ namespace Tallenex.Revit.LE.Extentions.BID.ReplaceType
                         Progress.Show(Localization.GetString("globalCaptionProceedingData"), true);
                         foreach (FamilyInstance familyInstance in famInstances)
                         {
-                            // The first instance that rejects the chosen type stops the loop and
-                            // returns Cancelled, but instances already changed keep their new
-                            // type.
-                            if (familyInstance.IsValidType(catBrowserForm.SelectedElementId))
+                            // Every instance is checked before any type is changed; the first
+                            // instance that rejects the chosen type returns Cancelled.
+                            if (!familyInstance.IsValidType(catBrowserForm.SelectedElementId))
                             {
-                                familyInstance.ChangeTypeId(catBrowserForm.SelectedElementId);
-                            }
-                            else
-                            {
+                                if (Progress.IsShown)
+                                    Progress.Hide();
                                 MessageBoxUtilities.ShowMessage("messageFamilyInstanceCantHaveTypeAssigned", MessageBoxIcon.Warning);
                                 return Result.Cancelled;
                             }
                         }
+                        foreach (FamilyInstance familyInstance in famInstances)
+                            familyInstance.ChangeTypeId(catBrowserForm.SelectedElementId);
                         if (Progress.IsShown)
                             Progress.Hide();
                     }
                 }
-                catch { }
+                catch
+                {
+                    if (Progress.IsShown)
+                        Progress.Hide();
+                    return Result.Failed;
+                }
                 return Result.Succeeded;
             }
             return Result.Cancelled;

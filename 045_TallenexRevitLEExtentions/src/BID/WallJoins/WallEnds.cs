@@ -305,6 +305,8 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
                 foreach (IdWallEndType idwe in wallEnds[endType].JoinsTo)
                 {
                     Wall wall = idwe.GetWall(commandData.Application.ActiveUIDocument.Document);
+                    if (wall == null)
+                        continue;
                     LocationCurve lc = MyGeometry.GetLocationCurve(wall);
 
                     Curve infiniteLine = WallUtilities.LengthenCurve(lc.Curve, commandData.Application.ActiveUIDocument.Document);

@@ -21,6 +21,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
         private const Int16 _defaultGapDistanceToUndefinedInFeets = 0;
         private ExternalCommandData _commandData;
         private List<Wall> _selectedWalls;
+        private Boolean _useTypeConfig;
 
         public static String wallTypesXmlFileName = "WallTypesJoinsConfiguration.xml";
         private WallTypesXmlInformation _wallTypesConfig;
@@ -125,6 +126,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
             // eigene variaablen setzen
             _commandData = commandData;
             _selectedWalls = selectedWalls;
+            _useTypeConfig = useTypeConfig;
 
             List<WallsToConnectJoin> wallsToShort = new List<WallsToConnectJoin>();
             #region sort WallsToConnectJoin existents
@@ -333,6 +335,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
 
                 // Count == 1 means the wall appears in the selection. Walls from the selection are
                 // shortened, and partners outside it are lengthened to meet them.
+                double configuredGapDistanceInFeet = gapDistanceInFeet;
                 Boolean wall0IsInRange = (_selectedWalls.FindAll(delegate(Wall x)
                                                                      {
                                                                          return x.Id == wtc.Wall0.Id;
@@ -344,8 +347,8 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
 
                 if (wall0IsInRange)
                 {
-                    // This reassigns the shared gap variable. A type gap found for Wall0 then
-                    // becomes the default passed to the Wall1 lookup below.
+                    // This reassigns the shared gap variable; the Wall1 lookup below takes the
+                    // configured gap as its default, not Wall0's type gap.
                     if (useTypeConfig)
                     {
                         gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.Wall0, gapDistanceInFeet);
@@ -397,7 +400,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
                 {
                     if (useTypeConfig)
                     {
-                        gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.Wall1, gapDistanceInFeet);
+                        gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.Wall1, configuredGapDistanceInFeet);
                     }
                     if (wall1Selected)
                     {
@@ -482,12 +485,12 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
         /// <summary>
         /// Handles a T meeting. Only the joining wall (TTypeJoiner) is shortened, to the near face
         /// of the wall it meets plus the gap. The wall it meets keeps its geometry and gets a
-        /// marker record only. The type's gap is always applied here, whatever useTypeConfig was
-        /// set to.
+        /// marker record only. The type's gap is applied only when useTypeConfig was set.
         /// </summary>
         private void ProceedTJT(WallsToConnectJoin wtc, Double gapDistanceInFeet)
         {
-            gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.TTypeJoiner, gapDistanceInFeet);
+            if (_useTypeConfig)
+                gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.TTypeJoiner, gapDistanceInFeet);
 
             Boolean wallIsAllowedToUnjoin = IsUnjoinAllowedFromTypesConfig(wtc.TTypeJoiner);
             if (!wallIsAllowedToUnjoin)
@@ -1170,10 +1173,14 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
 
         /// <summary>
         /// This is the T-meeting handler for single-end clicks. Unlike ProceedTJT, it does not
-        /// check the type's unjoin permission and does not disallow joins before editing the curve.
+        /// disallow joins before editing the curve.
         /// </summary>
         private void ProceedTJT2(WallsToConnectJoin wtc, Double gapDistanceInFeet)
         {
+            if (!IsUnjoinAllowedFromTypesConfig(wtc.TTypeJoiner))
+            {
+                return;
+            }
             gapDistanceInFeet = GetGapDistanceFromTypesConfig(wtc.TTypeJoiner, gapDistanceInFeet);
             LocationCurve lc = MyGeometry.GetLocationCurve(wtc.TTypeJoiner);
             Plane p0;

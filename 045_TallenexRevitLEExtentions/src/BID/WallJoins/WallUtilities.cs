@@ -247,8 +247,8 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
             if (curve is Line)
             {
                 Line line = (curve as Line);
-                XYZ newPoint1 = MyGeometry.GetEndPoint(line,0) + (line.Direction * lengthenFromStart);
-                XYZ newPoint2 = MyGeometry.GetEndPoint(line,1) + (line.Direction.Negate() * lengthenFromEnd);
+                XYZ newPoint1 = MyGeometry.GetEndPoint(line,0) + (line.Direction.Negate() * lengthenFromStart);
+                XYZ newPoint2 = MyGeometry.GetEndPoint(line,1) + (line.Direction * lengthenFromEnd);
 
                 Line newLine = MyGeometry.NewLineBound(doc.Application.Create, newPoint1, newPoint2);
                 return newLine;

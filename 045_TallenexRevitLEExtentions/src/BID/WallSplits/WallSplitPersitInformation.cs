@@ -108,7 +108,9 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallSplits
             if (existingEndPoint != null)
             {
                Wall splittedWall = WallUtilities.GetWall(this.WallEndsSplits[endType].SplittedWallAfterGapUID, doc);
-                LocationCurve wall2LC = MyGeometry.GetLocationCurve(splittedWall);
+                LocationCurve wall2LC = splittedWall != null ? MyGeometry.GetLocationCurve(splittedWall) : null;
+                if (wall2LC == null)
+                    return -1;
                 Curve lengthenedCurve = WallUtilities.LengthenCurve(wall2LC.Curve, doc);
 
                 XYZ pointProjected = MyGeometry.GetPointProjected(lengthenedCurve, existingEndPoint);

@@ -231,7 +231,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
                     dr[SpatialElementNumber_FieldName] = se.Number;
 
                     RuleParameterSet rps = dr[_rss_Object_FieldName] as RuleParameterSet;
-                    double offset = rps.GetValueDouble("Offset", 0);
+                    double offset = rps != null ? rps.GetValueDouble("Offset", 0) : 0;
                     // Offsets within 0.001 are treated as zero to skip the vector work. The offset
                     // moves the target point toward or away from the room along the vector the
                     // helper returns.

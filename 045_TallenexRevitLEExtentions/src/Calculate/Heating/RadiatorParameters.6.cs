@@ -112,9 +112,8 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 
                     FoundRadiatorsData foundRadiatorsData = GetAdditionalHeatingElements(space, ref spaceRelatedRadiator, false);
 
-                    // This call is made before the null check below, so that check never guards
-                    // it.
-                    foundRadiatorsData.CheckBehavior(family);
+                    if (foundRadiatorsData != null)
+                        foundRadiatorsData.CheckBehavior(family);
 
                     if (foundRadiatorsData != null)
                     {

@@ -175,13 +175,17 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating {
 
                                         List<string> doors = new List<string>();
                                         // The nearby window is written to storage even when
-                                        // SetAction1 rejects it for being in another room, and it
-                                        // does not set found, so the search goes on to the next
-                                        // linked document.
+                                        // SetAction1 rejects it for being in another room; a
+                                        // window SetAction1 linked sets found and ends the search.
                                         this._radiatorParameters.InsertedRadiatorDataPersistenceData.AddInsertedRadiatorData(ref data, familyInstance, windowReal, true);
 
                                         if (data != null) {
                                             this._radiatorParameters.InsertedRadiatorDataPersistenceData.CorrectRadiatorsPositions(data, ref doors);
+                                        }
+
+                                        if (foundRadiator.WindowsUid != null) {
+                                            found = true;
+                                            break;
                                         }
 
                                     }

@@ -109,7 +109,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 
         /// <summary>
         /// When the element is a FamilyInstance with a Symbol, the Symbol's Power Calculated and
-        /// Flow parameters replace the instance ones.
+        /// Flow parameters are used where the instance has none.
         /// </summary>
         private void RetrieveParameters()
         {
@@ -117,14 +117,14 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
             {
                 powerCalculatedP = radiatorElement.get_Parameter(PowerCalculated_ParameterName);
                 /// 2013-11-08 za vec iscrtane - postojece
-                if (radiatorInstance != null)
+                if (powerCalculatedP == null && radiatorInstance != null)
                     if (radiatorInstance != null)
                         if (radiatorInstance.Symbol != null)
                             powerCalculatedP = radiatorInstance.Symbol.get_Parameter(PowerCalculated_ParameterName);
 
                 flowP = radiatorElement.get_Parameter(Flow_ParameterName);
                 /// 2013-11-08 za vec iscrtane - postojece
-                if (radiatorInstance != null)
+                if (flowP == null && radiatorInstance != null)
                     if (radiatorInstance != null)
                         if (radiatorInstance.Symbol != null)
                             flowP = radiatorInstance.Symbol.get_Parameter(Flow_ParameterName);
