@@ -104,5 +104,25 @@ namespace Tallenex.Extentions.Step2.Tests
 
             Assert.Equal(new[] { "First 2", "Ground 2" }, groups);
         }
+
+        [Fact]
+        public void QuantitiesMakeOneGroupWhenNoSavedGroupingFieldIsAColumn()
+        {
+            NewInstance(_chairA, XYZ.Zero);
+            NewInstance(_desk, new XYZ(4, 0, 0));
+            FamilyInstance selected = NewInstance(_chairB, new XYZ(8, 0, 0));
+            UiDoc.Selection.SetElementIds(new[] { selected.Id });
+            Revit.LE.Extentions.Utilities.ApplicationData.SerializeXml(new Revit.LE.Extentions.Common.Controls.DataSerializations.ElementFilterSelected { Fields = new System.Collections.Generic.List<string> { "Gone" }, Groups = new System.Collections.Generic.List<string> { "Common" } }, "grouping_Default.xml");
+            object[] quantities = null;
+
+            using (new Windows(Answer<FormAnalyseQuantities1>(f =>
+            {
+                quantities = f.elementBrowser._dataTable.Rows.Cast<System.Data.DataRow>().Select(r => r["res_Quantity"]).ToArray();
+                Windows.AllControls(f).OfType<Button>().Single(b => b.Name == "buttonCancel").PerformClick();
+            })))
+                new AnalyseQuantities1().Proceed(CommandData);
+
+            Assert.Equal(new object[] { 3 }, quantities);
+        }
     }
 }
