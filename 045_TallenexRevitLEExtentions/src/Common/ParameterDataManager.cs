@@ -33,6 +33,8 @@ namespace Tallenex.Revit.LE.Extentions.Common
 
     public void ShowToolTips()
     {
+      if (_toolTipsData == null)
+        return;
       // The two flag values and two widths line up with the first two columns of the view: 100 and
       // 300 wide.
       new FormShowData(_toolTipsData.DefaultView, "Tool Tips", DataGridViewSelectionMode.FullRowSelect, new[]

@@ -150,6 +150,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
             catch (Exception e)
             {
                 DebugUtilities.WriteLine(" Serialize()  ", e);
+                throw;
             }
         }
 

@@ -70,7 +70,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     var selectedElementId = new ElementId(tryCatchRes);
                     Element currentElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document,
                                                                      selectedElementId);
-                    if (prop != null)
+                    if (prop != null && currentElement != null && currentElement.get_Parameter(prop) != null)
                     {
                         Parameter param = currentElement.get_Parameter(prop);
 
@@ -169,6 +169,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             transNewAssembly.Start();
             // res never changes here, so count starts at 1 again for every assembly.
             var res = 1;
+            var typeCount = new FilteredElementCollector(_commandData.Application.ActiveUIDocument.Document).OfClass(typeof(ElementType)).GetElementCount() + 1;
             foreach (var keyValuePair in assemblyWithName)
             {
                 String name = keyValuePair.Value;
@@ -179,7 +180,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 }
                 // When the setter throws, for example because the type name is already in use, the
                 // original value gets an increasing suffix: "Wall A" fails, then "Wall A1", then
-                // "Wall A2". The suffix replaces the earlier one rather than piling up.
+                // "Wall A2", until more suffixes than types were tried. The suffix replaces the
+                // earlier one rather than piling up.
                 while (true)
                 {
                     try
@@ -191,6 +193,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     catch (Exception er)
                     {
                         DebugUtilities.WriteLine(er);
+                        if (count > typeCount)
+                            break;
                         name = keyValuePair.Value + count.ToString();
                         count++;
                         continue;
@@ -215,9 +219,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         private Definition FindHostElementsParameters(
             List<ElementInfoCS> elementsForAssemblies)
         {
-            // The list must not be empty, because First() throws on an empty list. A null or
-            // non-numeric HostID returns null, and the caller then creates nothing.
-            if (elementsForAssemblies.First().HostID != null)
+            // An empty list, or a null, null-host or non-numeric first element, returns null, and
+            // the caller then creates nothing.
+            if (elementsForAssemblies.FirstOrDefault() != null && elementsForAssemblies.First().HostID != null)
             {
                 int tryCatchRes;
                 bool success = Int32.TryParse(elementsForAssemblies.First().HostID, out tryCatchRes);
@@ -325,7 +329,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     Element currentElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document,
                                                                      selectedElementId);
                     
-                    if (prop != null)
+                    if (prop != null && currentElement != null && currentElement.get_Parameter(prop) != null)
                     {
                         Parameter param = currentElement.get_Parameter(prop);
                         
@@ -415,6 +419,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             transNewAssembly.Start();
             var res = 1;
+            var typeCount = new FilteredElementCollector(_commandData.Application.ActiveUIDocument.Document).OfClass(typeof(ElementType)).GetElementCount() + 1;
             foreach (var keyValuePair in assemblyWithName)
             {
                 String name = keyValuePair.Value;
@@ -436,6 +441,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     catch (Exception er)
                     {
                         DebugUtilities.WriteLine(er);
+                        if (count > typeCount)
+                            break;
                         name = keyValuePair.Value + count.ToString();
                         count++;
                         continue;

@@ -106,8 +106,14 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             // This appends to the caller's list, so the caller sees the added names and a second
             // call adds them again.
             defaultVisibleParametersCutOpening.AddRange(selectedParameters);
-            // _dataTable is not built in this method. Whatever table is current is passed,
-            // together with the active document only.
+            // _dataTable is rebuilt here from the passed elements before it is given to the grid.
+            this._dataTable = elementsToArHelper.BuildTable(elements, this.hiddenColumns, ref this.allParameters, ref this.commonParameters, allDocuments, false, true, ref this.groupingParameters);
+
+            if (this._dataTable == null)
+            {
+                return false;
+            }
+
             this.bidBrowser.InitCutOpening(commandData, this._dataTable, defaultVisibleParametersCutOpening, this.controler,
                                            commandData.Application.ActiveUIDocument.Document);
 

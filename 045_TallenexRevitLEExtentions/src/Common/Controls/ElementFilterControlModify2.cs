@@ -486,7 +486,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 		{
 			foreach (var item in filter.Fields)
 			{
-				if (item.GroupCollection.Any(x => x == groupName) && item.Name != "Level" && item.Name != "Document")
+				if (item.GroupCollection.Any(x => x == groupName) && item.Name != "Level" && item.Name != "Document" && !ContainsField(item.Name))
 				{
 					ListViewItem _item = new ListViewItem();
 					string captionField = item.Name;
@@ -947,15 +947,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
 							foreach (var fieldSearch in _filter.Fields)
 							{
-								if (fieldSearch.GroupCollection.Any(x => x == "Selected Parameters"))
+								if ((item.Tag as string) == fieldSearch.Name)
 								{
-									isShared = true;
-									break;
-								}
-									else
-								if (item.Text == fieldSearch.Name)
-								{
-									isShared = false;
+									isShared = fieldSearch.GroupCollection.Any(x => x == "Selected Parameters");
 									break;
 								}
 							}
@@ -1116,7 +1110,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 			_item.Tag = field.Name;
 			_item.Checked = itemChecked;
 
-			// Duplicates are checked against the display text, while ContainsField compares Tags.
+			// Duplicates are checked against the Tag, as in ContainsField.
 			if (!ListViewItemsConains(_item.Tag as string))
 				listViewFields.Items.Add(_item);
 		}
@@ -1125,7 +1119,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 		{
 
 			foreach (ListViewItem listViewItem in listViewFields.Items)
-				if (listViewItem.Text == value)
+				if ((listViewItem.Tag as string) == value)
 					return true;
 
 			return false;

@@ -376,9 +376,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             if (this.FormController == null)
             {
-                // With exactly one category, the first selected element names the parameter file,
-                // e.g. category "Walls" gives "sp_Walls.xml".
-                if (categories.Count == 1)
+                // With no file passed and exactly one category, the first selected element names the
+                // parameter file, e.g. category "Walls" gives "sp_Walls.xml".
+                if (String.IsNullOrEmpty(categorySelectedParametersXmlFile) && categories.Count == 1)
                 {
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
@@ -389,10 +389,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         break;
                     }
                 }
-                else
+                else if (String.IsNullOrEmpty(categorySelectedParametersXmlFile))
                 {
                     // Several categories, or none, fall back to the shared default file and an
-                    // empty caption suffix, replacing any file name the caller passed.
+                    // empty caption suffix, when the caller passed no file name.
                     categorySelectedParametersXmlFile = "sp_Default.xml";
                     selectedCategoriesName = "";
                 }
@@ -581,7 +581,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             if (this.FormController == null)
             {
-                if (categories.Count == 1)
+                if (String.IsNullOrEmpty(categorySelectedParametersXmlFile) && categories.Count == 1)
                 {
                     // The file name comes from the active selection, not from the dictionary, so a
                     // single category in the dictionary with an empty selection leaves the file
@@ -754,7 +754,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             if (this.FormController == null)
             {
-                if (categories.Count == 1)
+                if (String.IsNullOrEmpty(categorySelectedParametersXmlFile) && categories.Count == 1)
                 {
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
@@ -1306,10 +1306,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         {
             // Saved on every close, including Cancel and Adjust View, so the next instance opens
             // where this one was.
-            locationX = this.Location.X;
-            locationY = this.Location.Y;
-            height = this.Height;
-            width = this.Width;
+            System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Minimized ? this.RestoreBounds : this.Bounds;
+            locationX = bounds.X;
+            locationY = bounds.Y;
+            height = bounds.Height;
+            width = bounds.Width;
             try
             {
                 splitterDistance = this.elementBrowser.bidBrowser.splitContainer1.SplitterDistance;
@@ -1434,7 +1435,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             if (this.FormController == null)
             {
-                if (categories.Count == 1)
+                if (String.IsNullOrEmpty(categorySelectedParametersXmlFile) && categories.Count == 1)
                 {
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
@@ -1443,7 +1444,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         break;
                     }
                 }
-                else
+                else if (String.IsNullOrEmpty(categorySelectedParametersXmlFile))
                 {
                     categorySelectedParametersXmlFile = "sp_Default.xml";
                     selectedCategoriesName = "";

@@ -116,6 +116,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SwingDirection
                     }
                     if (category != null)
                     {
+                        elements.Add(element);
                         parameterName = InstaceTextParametersGetter.GetTextParameter(doc, category, "BID", null, 0, 0);
                         return true;
                     }

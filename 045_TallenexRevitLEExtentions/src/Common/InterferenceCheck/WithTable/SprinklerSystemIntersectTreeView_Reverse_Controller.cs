@@ -83,10 +83,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
                         {
                             TreeNode tn = null;
                             TreeViewTag tnt = null;
-                            // Rows without element info fall back to a node labelled by the unique
-                            // ID alone.
+                            // Rows without element info, or whose element is gone, fall back to a
+                            // node labelled by the unique ID alone.
                             ElementInfoCS eInfos = drElementInfo["AGAElementHid"] as ElementInfoCS;
-                            if (eInfos != null) //create insance nodes of the relatives
+                            if (eInfos != null && eInfos.Element != null) //create insance nodes of the relatives
                             {
                                 string families = "";
                                 string types = "";

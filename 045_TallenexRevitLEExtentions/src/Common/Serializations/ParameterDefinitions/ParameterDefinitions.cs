@@ -89,9 +89,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Serializations.ParameterDefinition
             var pd = new ParameterDefinitions(commandData, libraryLocation, builtInParametersFileName, sharedParametersFileName);
             pd.InitFolders(libraryLocation, builtInParametersFileName, sharedParametersFileName);
             pd.InitCommandData(commandData);
-            // Returns null when the XML cannot be read, so the pd2 calls below would then throw a
-            // NullReferenceException to the caller.
+            // Returns null when the XML cannot be read, and null is then returned to the caller.
             ParameterDefinitions pd2 = pd.DeserializeXml();
+            if (pd2 == null)
+                return null;
             pd2.InitFolders(libraryLocation, builtInParametersFileName, sharedParametersFileName);
             pd2.InitCommandData(commandData);
             return pd2;

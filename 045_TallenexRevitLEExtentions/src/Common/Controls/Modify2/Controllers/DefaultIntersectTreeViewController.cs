@@ -58,11 +58,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 						TreeNode cNode = null;
                         TreeViewTag list = null;
 
-                        // Rows without an element info object fall back to their unique id as the
-                        // label.
+                        // Rows without an element info object, or whose element is gone, fall back to
+                        // their unique id as the label.
                         ElementInfoCS hosted = dr["AGAElementHid"] as ElementInfoCS;
 
-                        if (hosted != null)
+                        if (hosted != null && hosted.Element != null)
                         {
                             string family       = "";
                             string type         = "";
@@ -91,6 +91,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 				}
 			}
 
+            bidBrowser.treeView.EndUpdate();
             root.Expand();
 			
             // A single top-level group is expanded too, saving the user a click.

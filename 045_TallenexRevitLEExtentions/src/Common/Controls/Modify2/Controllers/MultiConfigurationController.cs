@@ -187,9 +187,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
             string dirGrouping = Path.Combine(dirNorm, GlobalConstantsMEP.SystemGroupingPrefix + configName + ".xml");
             string pathParameters = ApplicationData.GetFileName(dirParameter, ApplicationData.FileExistsAction.None);
             string pathGrouping = ApplicationData.GetFileName(dirGrouping, ApplicationData.FileExistsAction.None);
-            // The live settings files are deleted before the copy, so File.Copy can write them; if
-            // the grouping file of the pair is missing, the parameter file has already been
-            // replaced.
+            if (!File.Exists(pathParameters) || !File.Exists(pathGrouping))
+            {
+              return;
+            }
+            // The live settings files are deleted before the copy, so File.Copy can write them;
+            // a pair with a missing file is not loaded, so nothing is replaced.
             string selectedParametersPath = ApplicationData.GetFileName(this.selectedParametersFileName, ApplicationData.FileExistsAction.Delete);
             string groupingPath = ApplicationData.GetFileName(this.groupingFileName, ApplicationData.FileExistsAction.Delete);
             File.Copy(pathParameters, selectedParametersPath);

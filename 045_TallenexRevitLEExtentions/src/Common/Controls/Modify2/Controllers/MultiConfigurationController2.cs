@@ -313,7 +313,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
                 // A caller-supplied combo box is left at its default selection.
                 if (comboBox == null)
                 {
+                    bool wasLoaded = IsLoaded;
+                    IsLoaded = false;
                     this.SetSavedConfigurationItem();
+                    IsLoaded = wasLoaded;
                 }
 
             }
@@ -917,6 +920,13 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
                     {
                         string oldDispSavedListFileFullName = null;
                         string oldDispGroupingFullFileName = null;
+                        GetFiles(newConfigurationName, out oldDispSavedListFileFullName, out oldDispGroupingFullFileName);
+                        if (!string.Equals(newConfigurationName, oldConfigurationName, StringComparison.OrdinalIgnoreCase) &&
+                            File.Exists(oldDispSavedListFileFullName))
+                        {
+                            Utilities.Utilities.ShowText(Localization.GetString("messageConfiguration001", newConfigurationName));
+                            return;
+                        }
                         GetFiles(oldConfigurationName, out oldDispSavedListFileFullName, out oldDispGroupingFullFileName);
 
                         InputOutputUtilities.DeleteFile(oldDispSavedListFileFullName);

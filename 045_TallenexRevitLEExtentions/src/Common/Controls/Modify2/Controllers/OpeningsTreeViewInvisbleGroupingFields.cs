@@ -177,7 +177,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
                     parent = parent.Nodes.Add("New Opening");
                     var tag = new TreeViewTag("new", Guid.NewGuid().ToString(), "New Opening");
                     var drAditionalInfo = this.bidBrowser.GetAditionalInfoDataRowUniqueID(this.bidBrowser.AdditionalInfo, dr[this.bidBrowser.UNIQUEID].ToString());
-                    tag.OpeningInf = drAditionalInfo["OpeningInfo"] as OpeningInfo;
+                    tag.OpeningInf = drAditionalInfo != null ? drAditionalInfo["OpeningInfo"] as OpeningInfo : null;
                     parent.Tag = tag;
                 }
 

@@ -176,6 +176,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.Modif
                 {
                     string xmlFileName = null;
                     string groupFileName = null;
+                    GetFiles(getResult, out xmlFileName, out groupFileName);
+                    if (!string.Equals(getResult, oldFileName, StringComparison.OrdinalIgnoreCase) && File.Exists(xmlFileName))
+                    {
+                        Utilities.Utilities.ShowText(Localization.GetString("messageConfiguration001", getResult));
+                        return;
+                    }
                     // The old pair is resolved from oldFileName before GetFiles is called again
                     // for the new name, which reuses the same variables.
                     GetFiles(oldFileName, out xmlFileName, out groupFileName);
