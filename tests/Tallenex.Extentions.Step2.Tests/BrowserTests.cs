@@ -379,5 +379,36 @@ namespace Tallenex.Extentions.Step2.Tests
 
             Assert.Equal(("EI60", "EI60"), (a.LookupParameter("FireRating").AsString(), b.LookupParameter("FireRating").AsString()));
         }
+
+        [Fact]
+        public void TheDataReaderKeepsARowWhoseNumberCellIsEmpty()
+        {
+            string file = Path.Combine(Root, "counts.txt");
+            File.WriteAllLines(file, new[] { "Type##other,Count##Number", "A,2.5", "B," });
+
+            System.Data.DataTable table = new DataReaderData(file).ToDataTable(Doc);
+
+            Assert.Equal(new object[] { 2.5, DBNull.Value }, table.Rows.Cast<System.Data.DataRow>().Select(r => r["Count"]).ToArray());
+        }
+
+        [Fact]
+        public void TheDataReaderSavesNumbersWithAPointUnderACommaCulture()
+        {
+            string file = Path.Combine(Root, "counts.txt");
+            File.WriteAllLines(file, new[] { "Type##other,Count##Number", "A,2.5" });
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                DataReaderData data = new DataReaderData(file);
+                data.SaveToFile(data.ToDataTable(Doc), file);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal("A,2.5", File.ReadAllLines(file).Last());
+        }
     }
 }
