@@ -97,6 +97,13 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 				flag = true;
 			}
 
+			// A chain of short lines running across the loop's start joins the first group.
+			if (flag && polyloopCombinedLinesArray.CombinedLines.Count > 1 && lines[0].Length <= 1.0)
+			{
+				polyloopCombinedLinesArray.CombinedLines[0].PolyloopLines.InsertRange(0, polyloopCombinedLine.PolyloopLines);
+				polyloopCombinedLinesArray.CombinedLines.Remove(polyloopCombinedLine);
+			}
+
 			List<CurveData> list = new List<CurveData>();
 			for (int j = 0; j < lines.Count; j++)
 			{

@@ -175,8 +175,8 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 				foreach (FamilyInstance superComponent in superComponents)
 				{
 					GetAllLowestLevelSubcomonents(superComponent, ref result);
-					// Added by reference without an id check, unlike the other additions.
-					if (!HasSubComponents(superComponent))
+					// Skipped when the recursive call already listed its id.
+					if (!HasSubComponents(superComponent) && !result.Any(x => x.Id == superComponent.Id))
 						result.Add(superComponent);
 				}
 			}
@@ -269,8 +269,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 							members.Add(member);
 					}
 				}
-				// Sub-members from different members are not checked against each other, so a part
-				// reached through two members appears twice.
+				// A part reached through two members of the same family tree is listed once.
 				if (members != null && members.Count > 0)
 				{
 					elementList = new List<Element>();
@@ -297,7 +296,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 										{
 											foreach (Element e in subMembers)
 											{
-												if (e != null)
+												if (e != null && !elementList.Any(x => x.Id == e.Id))
 													elementList.Add(e);
 											}
 										}

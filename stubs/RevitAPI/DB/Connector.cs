@@ -58,6 +58,8 @@ namespace Autodesk.Revit.DB
         public double Height { get; set; }
         public MEPSystem MEPSystem { get; set; }
         public bool IsConnected => AllRefs.Size > 0;
+        /// <summary>The manager of the owner's connectors.</summary>
+        public ConnectorManager ConnectorManager => (Owner as MEPCurve)?.ConnectorManager ?? (Owner as FamilyInstance)?.MEPModel?.ConnectorManager;
 
         public void ConnectTo(Connector connector)
         {

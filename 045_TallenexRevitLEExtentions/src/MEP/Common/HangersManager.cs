@@ -281,6 +281,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
 
                         if (hangerLocation == null)
                         {
+                            SubTransactionUtilities.RollBack(subTransaction);
                             break;
                         }
 
@@ -642,7 +643,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                     // replacement.
                     Line l22 = MyGeometry.NewLineBound(_commandData.Application.Application.Create,
                                           pointOnLocationLine,
-                                          direct * 3000);
+                                          pointOnLocationLine + direct * 3000);
                     List<Face> faces2 = null;
                     var pp = l22.GetIntersections(mepCurve, ref faces2);
 

@@ -167,10 +167,10 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                         Parameter diameterParameter = fi.get_Parameter( SystemGlobalParameters.NominalDiameter_ParameterName );
                         if ( radiusParameter != null && diameterParameter != null )
                         {
-                            // Ratio of nominal diameter to centre radius, times ten and truncated.
-                            // For example, diameter 0.5 and radius 1 give 5, so the coefficient is
+                            // Ratio of centre radius to nominal diameter, times ten and truncated.
+                            // For example, radius 0.5 and diameter 1 give 5, so the coefficient is
                             // 1.
-                            int radiusDiutstance = ( int ) ( ( diameterParameter.AsDouble() / radiusParameter.AsDouble() ) * 10 );
+                            int radiusDiutstance = ( int ) ( ( radiusParameter.AsDouble() / diameterParameter.AsDouble() ) * 10 );
 
                             if ( radiusDiutstance <= 7 )
                             {
@@ -601,12 +601,15 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                 }
                                 if ( actualConnector != null )
                                 {
-                                    // The recursion starts from the neighbour's connector, so its
-                                    // owner becomes the element whose parameters are read next.
-                                    value = GetVelocityFromAnyNearestElementToInConnector( c1 );
-                                    if ( value > 0.001 )
+                                    // The recursion starts from each of the neighbour's connectors, so
+                                    // its owner becomes the element whose parameters are read next.
+                                    foreach ( Connector c2 in c1.ConnectorManager.Connectors )
                                     {
-                                        return value;
+                                        value = GetVelocityFromAnyNearestElementToInConnector( c2 );
+                                        if ( value > 0.001 )
+                                        {
+                                            return value;
+                                        }
                                     }
                                 }
                             }
@@ -718,9 +721,9 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
             {
                 pd = 1;
             }
-            // te.Velocity is used here as stored, without the unit conversion that the other
-            // calculators apply.
-            te.PressureDrop = ( pd * Math.Pow( te.Velocity, 2 ) / ( 2 * g ) );
+            // te.Velocity is converted in the same way as in the other calculators.
+            double speed = MyUnit.CovertFromAPI( DisplayUnitType.DUT_METERS_PER_SECOND, te.Velocity );
+            te.PressureDrop = MyUnit.CovertToAPI( pd * Math.Pow( speed, 2 ) / ( 2 * g ) * 9807, DisplayUnitType.DUT_PASCALS );
         }
 
         #endregion

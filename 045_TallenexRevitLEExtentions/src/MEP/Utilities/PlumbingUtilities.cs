@@ -284,10 +284,16 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Utilities
                         else if (MyGeometry.IsCollinearLocationCurveCurves(connectors[0].Owner, connectors[2].Owner) && MyGeometry.IsCollinearLocationCurveCurves(connectors[1].Owner, connectors[3].Owner))
                         {
                             isInCrossOrder = true;
+                            Connector cTemp = connectors[1];
+                            connectors[1] = connectors[2];
+                            connectors[2] = cTemp;
                         }
                         else if (MyGeometry.IsCollinearLocationCurveCurves(connectors[0].Owner, connectors[3].Owner) && MyGeometry.IsCollinearLocationCurveCurves(connectors[1].Owner, connectors[2].Owner))
                         {
                             isInCrossOrder = true;
+                            Connector cTemp = connectors[1];
+                            connectors[1] = connectors[3];
+                            connectors[3] = cTemp;
                         }
 
                         if (isInCrossOrder)

@@ -116,9 +116,10 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Utilities
 
             string spatialElementUniqueId = spatialElement.UniqueId;
 
-            // Unlike the overloads above, the collector is used without a null check, so a null
-            // result here throws.
+            // As in the overloads above, no collector means nothing is found.
             FilteredElementCollector familyinstances = FilteredElementCollectorUtilities.GetFilteredElementCollectorByBoundingBoxXYZ(spatialElement, false);
+            if (familyinstances == null)
+                return foundElements;
 
             if (searchOnlyForInstance)
                 familyinstances.OfClass(typeof(FamilyInstance)).WhereElementIsNotElementType().WherePasses(filter);

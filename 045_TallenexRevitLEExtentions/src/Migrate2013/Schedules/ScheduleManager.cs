@@ -256,8 +256,8 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.Schedules
                         if (theseField != null)
                         {
                             // A field already in the schedule only gets its filter and totals
-                            // refreshed; AddField is still attempted below and any failure there
-                            // is ignored.
+                            // refreshed; AddField is attempted below only when there is none, and
+                            // any failure there is ignored.
                             ScheduleField existingField = ScheduleUtilities.GetExistingScheduleField(schedule, theseField);
                             if (existingField != null)
                             {
@@ -270,7 +270,8 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.Schedules
 
                             try
                             {
-                                field = schedule.Definition.AddField(theseField);
+                                if (existingField == null)
+                                    field = schedule.Definition.AddField(theseField);
                             }
                             catch { }
                             if (field != null)

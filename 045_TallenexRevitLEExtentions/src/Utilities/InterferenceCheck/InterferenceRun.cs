@@ -648,6 +648,10 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck
                 Autodesk.Revit.DB.XYZ vec=  Tallenex.Revit.LE.Extentions.Common.MyGeometry.GetVectorOfCurve(curve);
 
                 Autodesk.Revit.DB.XYZ faceOrientation = vec.CrossProduct(XYZ.BasisZ);
+                if (faceOrientation.IsZeroLength())
+                {
+                    faceOrientation = vec.CrossProduct(XYZ.BasisX);
+                }
                 Autodesk.Revit.DB.XYZ HandleOrientation = vec.CrossProduct(faceOrientation);
 
 

@@ -201,7 +201,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRu
                                 }
                                 excludeElementIds.Add(fi.Id);
                                 collectorPipes.Excluding(excludeElementIds);
-                                // The excluded collector is reused for each solid. Matches from
+                                // Each solid gets a fresh collector with the same exclusions. Matches from
                                 // several solids are merged, and varHashSet stops the same element
                                 // being added twice in this call.
                                 foreach (Solid s in solids)
@@ -209,7 +209,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRu
                                     if (s != null)
                                     {
                                         var filter = new ElementIntersectsSolidFilter(s);
-                                        IList<Element> intersected = collectorPipes.WherePasses(filter).ToElements();
+                                        IList<Element> intersected = new FilteredElementCollector(fi.Document, collector).Excluding(excludeElementIds).WherePasses(filter).ToElements();
                                         if (intersected != null && intersected.Count > 0)
                                         {
                                             if (intersectingElements == null)

@@ -382,8 +382,8 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRu
 
                                 exclusionIds.Add(element.Id);
 
-                                // Exclusions are set once on the shared collector and apply to
-                                // every solid filter in the loop.
+                                // Each solid filter in the loop runs on a fresh collector with
+                                // these exclusions.
                                 collector.Excluding(exclusionIds);
 
 
@@ -395,7 +395,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRu
 
                                         ElementIntersectsSolidFilter eleSolidFilter = new ElementIntersectsSolidFilter(proximitySolid);
 
-                                        IList<Element> intersectedElements = collector
+                                        IList<Element> intersectedElements = new FilteredElementCollector(element.Document, elementIds).Excluding(exclusionIds)
                                             .WherePasses(eleSolidFilter)
                                             .ToElements();
 

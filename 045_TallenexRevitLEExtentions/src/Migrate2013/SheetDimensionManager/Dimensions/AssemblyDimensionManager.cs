@@ -283,10 +283,9 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
                 XYZ searchDirectionNegate = searchDirection.Negate();
                 if (t != null)
                 {
-                    // Here the direction is mapped with the forward transform, whereas the other
-                    // routines use the inverse.
-                    searchDirection = t.OfVector(searchDirection);
-                    searchDirectionNegate = t.OfVector(searchDirectionNegate);
+                    // Here the direction is mapped with the inverse, as in the other routines.
+                    searchDirection = t.Inverse.OfVector(searchDirection);
+                    searchDirectionNegate = t.Inverse.OfVector(searchDirectionNegate);
                 }
                 System.Collections.Generic.List<PlanarFace> allFacesByDirection =
                     allFaces.Where(face => face is PlanarFace).Select(face => new { face, plannarFace = face as PlanarFace }).Where(
@@ -450,14 +449,13 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
 
                     if (t != null)
                     {
-                        // The comparison directions are mapped into geometry space, while the
-                        // probe line uses the forward transform. Both sides must match the space
-                        // that GetMostDistantEdge projects into.
+                        // The comparison directions and the probe line are all mapped into
+                        // geometry space, the space that GetMostDistantEdge projects into.
                         crsWith = t.Inverse.OfVector(crsWith);
                         crsWithCrs = t.Inverse.OfVector(crsWithCrs);
                         crsWithCrsBase = t.Inverse.OfVector(crsWithCrsBase);
-                        tstDimLine = MyGeometry.CreateLineUnbound(view.Document, t.OfPoint(XYZ.Zero),
-                                                                  t.OfVector(findEdgeDirrection));
+                        tstDimLine = MyGeometry.CreateLineUnbound(view.Document, t.Inverse.OfPoint(XYZ.Zero),
+                                                                  t.Inverse.OfVector(findEdgeDirrection));
                     }
                     Edge mostDistantEdge = GetMostDistantEdge(view.Document, edges, crsWith, crsWithCrs, crsWithCrsBase,
                                                               tstDimLine);
@@ -539,7 +537,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
                 if (dimWidth != null)
                     createdDimensions.Add(dimWidth);
 
-                System.Collections.Generic.List<PlanarFace> faces2Cast = allFacesByDirection.GetRange(1, allFacesByDirection.Count - 2).
+                System.Collections.Generic.List<PlanarFace> faces2Cast = allFacesByDirection.GetRange(1, Math.Max(0, allFacesByDirection.Count - 2)).
                     OrderBy(x => x.Origin.DistanceTo(floorStart)).ToList();
                 faces2Cast.RemoveAll(x =>
                    x.Origin.DistanceTo(floorStart) < x.Origin.DistanceTo(floorEnd) && x.EdgeLoops.Size == 1);
@@ -917,7 +915,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
                     createdDimensions.Add(dimWidth);
 
 
-                System.Collections.Generic.List<PlanarFace> faces2Cast = allFacesByDirection.GetRange(1, allFacesByDirection.Count - 2).
+                System.Collections.Generic.List<PlanarFace> faces2Cast = allFacesByDirection.GetRange(1, Math.Max(0, allFacesByDirection.Count - 2)).
                     OrderBy(x => x.Origin.DistanceTo(floorStart)).ToList();
 
                 List<Element> els = elements.FindAll(x => x.Category != null &&
@@ -1159,7 +1157,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
 
                 // Only the inner faces are passed here. CastInDimensionWidth adds the two extremes
                 // from ra itself.
-                List<PlanarFace> faces2Cast = allFacesByDirection.GetRange(1, allFacesByDirection.Count - 2);
+                List<PlanarFace> faces2Cast = allFacesByDirection.GetRange(1, Math.Max(0, allFacesByDirection.Count - 2));
                 List<Element> els = elements.FindAll(x => x.Category != null &&
                                                           x.Category.Id.IntegerValue ==
                                                           (int) BuiltInCategory.OST_StructuralFraming &&
@@ -1217,8 +1215,10 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
                     castInElements.RemoveAll(x=> MyGeometry.GetLocationPointPoint(x).DistanceTo(startP) > MyGeometry.GetLocationPointPoint(x).DistanceTo(endP));
                     if (castInElements.Count > 0)
                     {
+                        XYZ searchDirectionOrg = searchDirection;
                         foreach (Element castInElement in castInElements)
                         {
+                            searchDirection = searchDirectionOrg;
                             if (!castInByEdges)
                             {
                                 // Planar mode: the member's face farthest from its location point
@@ -1278,8 +1278,8 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
                                 List<Face> faces = MyGeometry.GetFacesAll(castInElement, out t);
                                 if (t != null)
                                 {
-                                    // searchDirection is reassigned here and stays transformed for
-                                    // later members in the loop.
+                                    // searchDirection is mapped here for this member only; it is
+                                    // set back to the caller's value at the top of the loop.
                                     searchDirection = t.OfVector(searchDirection);
                                 }
                                 XYZ searchDirectionNegate = searchDirection.Negate();
@@ -1358,8 +1358,10 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
                             ral.Append(ra[1]);
                         }
 
+                        XYZ searchDirectionOrg = searchDirection;
                         foreach (Element castInElement in castInElements)
                         {
+                            searchDirection = searchDirectionOrg;
                             List<Line> lines = MyGeometry.GetLinesAll(castInElement, out t);
 
                             Line line_2 = null;

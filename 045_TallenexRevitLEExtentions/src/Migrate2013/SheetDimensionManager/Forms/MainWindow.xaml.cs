@@ -473,22 +473,31 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Forms
                     this.MegaDimensionConfig.Persist(this._doc);
                 }
 
-                // One try wraps all five saves. If one throws, for example because
-                // CreateAssemblyViewsTab never ran and its configs are null, the saves after it
-                // are skipped. The dialog still closes with DialogResult true.
+                // One try wraps all five saves. A config is null when CreateAssemblyViewsTab never
+                // ran, and is skipped. If one throws, the saves after it are skipped, the error is
+                // shown and the dialog stays open.
                 try
                 {
-                    this._assemblyViewConfig.Persist();
-                    this.ScheduleConfig.Persist();
-                    this.TakeOffConfig.Persist();
-                    this.SheetConfig.Persist();
-                    this.TagConfig.Persist();
+                    this._assemblyViewConfig?.Persist();
+                    this.ScheduleConfig?.Persist();
+                    this.TakeOffConfig?.Persist();
+                    this.SheetConfig?.Persist();
+                    this.TagConfig?.Persist();
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
             }
-            catch { }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+                return;
+            }
 
-            // DialogResult can be set only on a window opened with ShowDialog.
+            // Reached only when every save succeeded. DialogResult can be set only on a window
+            // opened with ShowDialog.
             DialogResult = true;
             this.Close();
         }

@@ -280,7 +280,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Sheet
                                 var diff = GetDeltaX( templateScheduleTopLeft, neededScheduleTopLeft ) +
                                            deltaBetweenTopLefts;
 
-                                neededScheduleView.MoveElement( XYZ.Zero, assemblyViews: false );
+                                neededScheduleView.MoveElement( new XYZ( diff.U, diff.V, 0 ), assemblyViews: false );
                             }
                         }
                     }

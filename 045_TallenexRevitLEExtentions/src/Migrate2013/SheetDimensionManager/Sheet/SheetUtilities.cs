@@ -82,6 +82,8 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Sheet
         public static void CorrectPosition(UV desiredLocation, View placedView, ViewSheet sheet)
         {
             Element vp = SheetUtilities.GetViewport(placedView, sheet);
+            if (vp == null)
+                return;
             SheetUtilities.CorrectPosition(desiredLocation, vp, sheet);
         }
 

@@ -173,7 +173,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.WorkSho
 				// Lookup by ID comes first. IDs can differ in another document, so the stored name
 				// is tried next.
 				FamilySymbol retVal = ElementInfoCS.GetElement(doc, this.TagTemplateId) as FamilySymbol;
-				if (retVal != null)
+				if (retVal != null && (AllTemplates == null || AllTemplates.Exists(x => retVal.Id.Equals(x.ElementID))))
 				{
 					return retVal;
 				}
