@@ -82,8 +82,8 @@ namespace Tallenex.Extentions.Step4.Tests
 
             Assert.Equal(DialogResult.OK, result);
             // The pipes' drops as the host gives them; the elbow's from its radius and diameter
-            // (diameter / radius 0.5: coefficient 1), 1 v² / 2g metres of water column, 9807 Pa each.
-            double elbowDrop = Math.Round(1 * 2 * 2 / (2 * 9.8) * 9807, 3);
+            // (radius / diameter 2: coefficient 0.2), 0.2 v² / 2g metres of water column, 9807 Pa each.
+            double elbowDrop = Math.Round(0.2 * 2 * 2 / (2 * 9.8) * 9807, 3);
             Assert.Equal(new[] { first.Category.Name + ": PD=120;  LPD=" + Math.Round(elbowDrop + 45, 3), elbow.Category.Name + ": PD=" + elbowDrop + ";  LPD=45", second.Category.Name + ": PD=45;  LPD=0" }, shown.Select(t => t.Substring(0, t.IndexOf("; NPF"))));
         }
     }

@@ -101,6 +101,13 @@ namespace Tallenex.Extentions.Tests
         }
 
         [Fact]
+        public void RoundOffGoesToTheNearestMultipleOfAFractionalStep()
+        {
+            Assert.Equal(2.5, DoubleUtilities.RoundOff(2.6, 0.5), 9);
+            Assert.Equal(0.75, DoubleUtilities.RoundOff(0.8, 0.25), 9);
+        }
+
+        [Fact]
         public void SettingsGoToTheConfiguredFoldersRegistryAndSharedParameterFile()
         {
             ConfigAppDomain.InitAppDomain("ENU", "Vendor", "Tool", "http://help.example/", "The Tool");
