@@ -297,5 +297,32 @@ namespace Tallenex.SmartBrowser.Step2.Tests
             Assert.Equal(ActionStatus.DeleteType, types.Single(t => t.TypeName == deleted).TypeStatus.action);
             Assert.NotEqual(ActionStatus.DeleteType, types.Single(t => t.TypeName != deleted).TypeStatus?.action);
         }
+
+        [Fact]
+        public void ATypeOfAnotherFamilySelectedWithAWholeFamilyIsMarkedDeletedInTheJob()
+        {
+            Families library = Families.OpenFamiliesLibraryFromPath(Path.Combine(Root, _name + ".xml"));
+            library.OFamily.Add(new oFamily { oFamilyName = "Table", oCategory = "Generic Models", oPath = Write("lib/Table.rfa", "family"),
+                Types = new[] { "Round", "Square" }.Select(t => new oType { TypeName = t, Parameters = new List<ParameterData> { new ParameterData { ParameterName = "Width", ParameterValue = "10" } } }).ToList() });
+            ApplicationData.SerializeXmlWithPath(library, Path.Combine(Root, _name + ".xml"));
+            Modify(form =>
+            {
+                DataGridView grid = form.bidBrowser.dataGridView;
+                grid.ClearSelection();
+                foreach (DataGridViewRow row in grid.Rows)
+                {
+                    FamilyTypeInfo info = (FamilyTypeInfo)row.Cells[ModifyGlobalConstants.column_AGACurrentFamilyTypeInfo].Value;
+                    row.Cells["Width"].Selected = info.familyName == "Chair" || info.typeName == "Round";
+                }
+                form.bidBrowser.cmGrid.Items.Find("menuItemDeleteType", true)[0].PerformClick();
+                CloseSaving(form);
+            });
+            Assert.Contains(Seen, s => s.Contains("All types of the family Chair are selected."));
+
+            List<oType> types = null;
+            Modify(form => { types = form.UserFamilies.OFamily.Single(f => f.oFamilyName == "Table").Types; form.Close(); });
+            Assert.Equal(ActionStatus.DeleteType, types.Single(t => t.TypeName == "Round").TypeStatus?.action);
+            Assert.NotEqual(ActionStatus.DeleteType, types.Single(t => t.TypeName == "Square").TypeStatus?.action);
+        }
     }
 }
