@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using Panel = System.Windows.Forms.Panel;
@@ -81,7 +82,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                 }
 
                 //remove visible elements from _hiddenelements
-                foreach (Element e in _hiddenElements)
+                foreach (Element e in _hiddenElements.Cast<Element>().ToList())
                 {
                     // Elements that stayed visible after the hide are dropped from the set, so
                     // only elements that were really hidden are unhidden later.
@@ -92,7 +93,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                 }
 
                 //remove visible elements from _isolatedelements
-                foreach (Element e in elementsToIsolate)
+                foreach (Element e in elementsToIsolate.Cast<Element>().ToList())
                 {
                     if (e != null && !e.IsHidden(view))
                     {
