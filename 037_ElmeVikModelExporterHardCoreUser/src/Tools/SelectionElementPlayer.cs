@@ -101,8 +101,9 @@ namespace RaldaLia.ModelExporter.HardCore.UserInterface.Tools
         }
 
         /// <summary>
-        /// pos is 1-based and the index is set one before it because the first tick increments
-        /// first; pos 3 gives index 2 and selects the third element, pos 0 starts from the first.
+        /// pos is the 0-based index playback starts at, and the index is set one before it because
+        /// the first tick increments first; pos 3 gives index 2, so the fourth element is selected,
+        /// and pos 0 starts from the first.
         /// If pos-1 is out of range or is the last index, playback restarts from the first element.
         /// An empty list does nothing.
         /// </summary>

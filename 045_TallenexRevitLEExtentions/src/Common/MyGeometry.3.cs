@@ -630,7 +630,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         /// <summary>
         /// Rotates the instance about its location point so that the angle from the curve's
         /// horizontal direction to HandOrientation becomes angle, in radians. With a target of pi/2
-        /// and a current angle of pi/6, it turns by pi/3.
+        /// and a current angle of pi/6, it turns by -pi/3 about the reversed normal.
         /// </summary>
         public static void RotateFamilyInstanceAlongLocationLineAndHandOrientation(ExternalCommandData commandData, Curve curve, 
             FamilyInstance familyInstance, double angle)
@@ -651,9 +651,9 @@ namespace Tallenex.Revit.LE.Extentions.Common
                     XYZ vectorHorisontal = GetVectorOfCurve(lineHorisontal);
                     XYZ vectorHorisontalNorm = GetFamilyInstanceCrossProduct(familyInstance);
                     double angleX = vectorHorisontal.AngleOnPlaneTo(familyInstance.HandOrientation, vectorHorisontalNorm);
-                    // The rotation is relative: only the difference between target and current
-                    // angle is applied.
-                    double angleRotate = angle - angleX;
+                    // The rotation is relative. A turn about the reversed normal lowers angleX by
+                    // the turn, so current minus target is applied.
+                    double angleRotate = angleX - angle;
 
                     try
                     {

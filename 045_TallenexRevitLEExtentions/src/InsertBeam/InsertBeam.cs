@@ -65,6 +65,10 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
 
                         if (elementQuantity == 1)
                         {
+                            if (familyType == null)
+                            {
+                                continue;
+                            }
                             FamilyInstance newBeam = CreateBeam._CreateBeam(commandData, farmingElement, familyType);
                             int HostId = farmingElement.Id.IntegerValue;
                             // The beam's "HostID" parameter records the opening's element id, when
@@ -85,6 +89,10 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
                             // alone, placed centred like the single case.
                             if (familySets[1] == null)
                             {
+                                if (familySets[0] == null)
+                                {
+                                    continue;
+                                }
                                 FamilyInstance newBeam = CreateBeam._CreateBeam(commandData, farmingElement, familySets[0]);
                                 int HostId = farmingElement.Id.IntegerValue;
                                 Parameter host = newBeam.get_Parameter("HostID");
@@ -157,19 +165,17 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
                                 }
                                 else if (widthFamY1 < widthFamY2)
                                 {
-                                    // Unequal widths are offset from half the structural layer
-                                    // width. Example: wall 1.0, b1 = 0.3, b2 = 0.5 gives offsets
-                                    // 0.65 and 0.25.
-                                    MoveBeam._MoveBeam(commandData, farmingElement, newBeam, wallWidth / 2 + widthFamY1 / 2);
-                                    MoveBeam._MoveBeam(commandData, farmingElement, newBeam2, wallWidth / 2 - widthFamY2 / 2);
+                                    // Unequal widths also touch, with the pair centred on the
+                                    // layer. Example: b1 = 0.3, b2 = 0.5 gives offsets 0.25 and
+                                    // -0.15.
+                                    MoveBeam._MoveBeam(commandData, farmingElement, newBeam, widthFamY2 / 2);
+                                    MoveBeam._MoveBeam(commandData, farmingElement, newBeam2, -widthFamY1 / 2);
                                 }
                                 else if (widthFamY1 > widthFamY2)
                                 {
-                                    // The narrower second beam is shifted further by the width the
-                                    // two beams leave unused. Example: wall 1.0, b1 = 0.5, b2 =
-                                    // 0.3, remainder 0.2 gives offsets -0.05 and 0.45.
-                                    MoveBeam._MoveBeam(commandData, farmingElement, newBeam, wallWidth / 2 - widthFamY1 / 2 - beamWidthRemainder);
-                                    MoveBeam._MoveBeam(commandData, farmingElement, newBeam2, wallWidth / 2 + widthFamY2 / 2 - beamWidthRemainder);
+                                    // Example: b1 = 0.5, b2 = 0.3 gives offsets 0.15 and -0.25.
+                                    MoveBeam._MoveBeam(commandData, farmingElement, newBeam, widthFamY2 / 2);
+                                    MoveBeam._MoveBeam(commandData, farmingElement, newBeam2, -widthFamY1 / 2);
                                 }
                             }
                         }
@@ -187,6 +193,10 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
                     if (wall.WallType.Kind == WallKind.Curtain)
                     {
                         familyType = FindOptimalBeam.FindCurtainOptimalBeam(commandData, wall, familySymbol, SortOptimization);
+                        if (familyType == null)
+                        {
+                            continue;
+                        }
 
                         FamilyInstance newBeam = CreateBeam.CreateCurtainBeam(commandData, wall, familyType);
                         RotateBeam.RotateCurtainBeam(commandData, wall, newBeam);
