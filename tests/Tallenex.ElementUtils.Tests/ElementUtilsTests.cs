@@ -109,6 +109,14 @@ namespace Tallenex.ElementUtils.Tests
         }
 
         [Fact]
+        public void LengthenCurve_MovesBothEndsOutwards()
+        {
+            Curve longer = WallUtilities.LengthenCurve(L(0, 0, 0, 10, 0, 0), m.Doc);
+            Near(new XYZ(-1000, 0, 0), longer.GetEndPoint(0));
+            Near(new XYZ(1010, 0, 0), longer.GetEndPoint(1));
+        }
+
+        [Fact]
         public void AllowWallJoinAtEnd_ChangesNoJoinForTheStart()
         {
             Wall wall = Wall();

@@ -66,6 +66,23 @@ namespace Tallenex.Extentions.Step2.Tests
             Assert.True(((LocationPoint)beam.Location).Point.IsAlmostEqualTo(new XYZ(5, 0, 3 + 2 + 0.7)));
         }
 
+        [Fact]
+        public void NoBeamIsPlacedOverAWindowWhenNoTypeIsLongEnough()
+        {
+            Level level = new Level(Doc, "Level 0", 0);
+            Wall wall = NewWall(NewWallType("Brick", (0.6, MaterialFunctionAssignment.Structure)), level, XYZ.Zero, new XYZ(20, 0, 0));
+            FamilySymbol windowType = NewSymbol("Window", "3x2", BuiltInCategory.OST_Windows);
+            new Parameter(windowType, "Width", 3.0, null, BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH, System.Guid.Empty, false);
+            new Parameter(windowType, "Height", 2.0, null, BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT, System.Guid.Empty, false);
+            FamilyInstance window = new FamilyInstance(Doc, "Window", BuiltInCategory.OST_Windows) { Host = wall, LevelId = level.Id, Location = new LocationPoint(new XYZ(5, 0, 3)) };
+            window.ChangeTypeId(windowType.Id);
+            FamilySymbol shortBeam = Lintel(new Family(Doc, "Lintel", BuiltInCategory.OST_StructuralFraming), "L3", 3);
+
+            new Revit.LE.Extentions.InsertBeam.InsertBeam().Insert(CommandData, new HashSet<Element> { window }, new HashSet<FamilySymbol> { shortBeam }, "1", "L", false);
+
+            Assert.DoesNotContain(new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>(), f => f.StructuralType == StructuralType.Beam);
+        }
+
         private static FamilySymbol Lintel(Family family, string name, double length)
         {
             FamilySymbol symbol = new FamilySymbol(family, name);

@@ -120,6 +120,19 @@ namespace Tallenex.RevitCore.Tests
         }
 
         [Fact]
+        public void SyncData_ForAnElementDeletedFromTheModel_IsARecordOfItsGuid()
+        {
+            Sample s = new Sample();
+            var delta = new Dictionary<string, SyncAction> { { "deleted element", SyncAction.Delete }, { s.Door.UniqueId, SyncAction.Create } };
+
+            ModelSyncDto sync = new RevitDtoExtractor(s.Doc, s.Exe).GetSyncData(delta);
+
+            Assert.Equal(new[] { "deleted element", s.Door.UniqueId }, sync.Elements.Select(e => e.UniqueId));
+            Assert.Equal(SyncAction.Delete, sync.Elements[0].Action);
+            Assert.Equal(new[] { "OST_Doors" }, sync.Categories.Select(c => c.BuildInName));
+        }
+
+        [Fact]
         public void Selector_SelectsElementsByGuid_OnceEach()
         {
             Sample s = new Sample();
