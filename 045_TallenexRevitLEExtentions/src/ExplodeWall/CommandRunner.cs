@@ -1712,35 +1712,39 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
                     {
                         wall0.WasConnected = true;
                         wall0.Curve = lineFinal;
-                        SubTransaction st = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
-                        st.Start();
                         try
                         {
-                            WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
-                            WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
-                            (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = lineFinal;
-                            WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
-                            WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                            SubTransaction st = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
+                            st.Start();
+                            try
+                            {
+                                WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
+                                WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                                (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = lineFinal;
+                                WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
+                                WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                            }
+                            finally
+                            {
+                                st.Commit();
+                            }
                         }
-                        finally
-                        {
-                            st.Commit();
-                        }
+                        catch { }
                     }
                 }
             }
         }
         /// <summary>
-        /// Version used after creation for junctions with one kept single-layer wall. The start
-        /// line is read from the original wall's location, not from the planned curve, because that
-        /// wall still exists and is the one being extended.
+        /// Version used after creation for junctions with one kept single-layer wall. For that kept
+        /// wall, the start line is read from the original wall's location, not from the planned
+        /// curve, because that wall still exists and is the one being extended.
         /// </summary>
         private void ConnectWallTType2(NewWallInformation wall0, NewWallInformation wall1, XYZ originalPoint)
         {
             // Make wall0 and wall1 connected
             if (wall0.IsLine && wall1.IsLine)
             {
-                Line line0 = (wall0.OriginalWall.Wall.Location as LocationCurve).Curve as Line;
+                Line line0 = (wall0.OriginalWall.OneLayerWall ? (wall0.OriginalWall.Wall.Location as LocationCurve).Curve : wall0.Curve) as Line;
                 Line line1 = wall1.Curve as Line;
                 Line unbound00 = MyGeometry.NewLineUnbound(commandData.Application.Application.Create,
                     GetPointWithZ(MyGeometry.GetEndPoint(line0, 0)), MyGeometry.GetEndPoint(line0, 0) - MyGeometry.GetEndPoint(line0, 1));
@@ -1925,20 +1929,24 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
                         wall0.WasConnected = true;
                         wall0.Curve = lineFinal;
 
-                        SubTransaction st = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
-                        st.Start();
                         try
                         {
-                            WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
-                            WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
-                            (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = lineFinal;
-                            WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
-                            WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                            SubTransaction st = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
+                            st.Start();
+                            try
+                            {
+                                WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
+                                WallUtils.DisallowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                                (wall0.OriginalWall.Wall.Location as LocationCurve).Curve = lineFinal;
+                                WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 0);
+                                WallUtils.AllowWallJoinAtEnd(wall0.OriginalWall.Wall, 1);
+                            }
+                            finally
+                            {
+                                st.Commit();
+                            }
                         }
-                        finally
-                        {
-                            st.Commit();
-                        }
+                        catch { }
                     }
                 }
             }
@@ -2152,7 +2160,7 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
             }
 
             // Writes the layer's properties into layer 0 of the duplicate. Membranes are not
-            // turned into walls, and that duplicate is not cached.
+            // turned into walls, and that duplicate is deleted again.
             st.Start();
 
             if (newWallType != null)
@@ -2172,7 +2180,10 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
                             wallTypes.Add(newWallTypeName, newWallType);
                         }
                         else
+                        {
+                            document.Delete(newWallType.Id);
                             newWallType = null;
+                        }
                     }
 
                 }

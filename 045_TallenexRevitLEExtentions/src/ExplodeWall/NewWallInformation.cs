@@ -277,7 +277,7 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
         }
         /// <summary>
         /// Returns true only when the continuous line groups collapse into exactly four segments.
-        /// Arcs are dropped, and fewer than four lines always gives false.
+        /// Any arc, or fewer than four lines, always gives false.
         /// </summary>
         private bool IsCurveArrayRectangleAndJoinSegments(ref Autodesk.Revit.DB.CurveArray posssibleCurveArray, CommandRunner commandRunner, out Autodesk.Revit.DB.CurveArray rectangularCurveArr)
         {
@@ -309,7 +309,7 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
                 }
 
 
-                if (listLines.Count >= 4)
+                if (listLines.Count >= 4 && listLines.Count == posssibleCurveArray.Size)
                 {
                     Common.MyGeometry.ProceedLinesData pld = new Tallenex.Revit.LE.Extentions.Common.MyGeometry.ProceedLinesData(commandRunner.CommandData.Application.Application, listLines);
                     List<List<Autodesk.Revit.DB.Curve>> inGroups = pld.GetLinesContinuos();
@@ -681,9 +681,9 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
                     Autodesk.Revit.DB.Parameter bp3 = fi.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.WALL_USER_HEIGHT_PARAM);
                     if (bp3 != null)
                     {
-                        // The height is computed as the top offset plus the absolute value of the
-                        // base offset. For example, 8.5 and -0.5 give 9.0.
-                        if (!bp3.IsReadOnly) { bp3.Set(profileZTopOffset + Math.Abs(profileZBaseOffset)); }
+                        // The height is computed as the top offset minus the base offset. For
+                        // example, 8.5 and -0.5 give 9.0.
+                        if (!bp3.IsReadOnly) { bp3.Set(profileZTopOffset - profileZBaseOffset); }
                     }
                 }
                 catch { }

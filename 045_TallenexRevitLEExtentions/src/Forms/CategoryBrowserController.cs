@@ -180,8 +180,8 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 				FamilyHostingBehavior hostBehavior = (FamilyHostingBehavior)ElementInfoCS.GetParameterValue(((FamilyInstance)element).Symbol.Family,
 																	BuiltInParameter.FAMILY_HOSTING_BEHAVIOR);
 				// When hosting behaviour differs, a change of type id is not attempted. If the new
-				// type is unhosted, a fresh instance is created at the old point. The old element
-				// is not deleted here.
+				// type is unhosted, a fresh instance is created at the old point and the old element
+				// is deleted.
 				if (hostBehavior != familyHostingBehavior)
 				{
 					if (familyHostingBehavior == FamilyHostingBehavior.None)
@@ -208,10 +208,21 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 						Line axis = MyGeometry.NewLineBound(doc.Application.Create, startPoint, endPoint);
 						ElementTransformUtilities.RotateElement(doc, newVarFi.Id, axis, insertInfo.Rotation, true);
 						familyIds.Add(newVarFi.Id.IntegerValue);
+
+						ElementInfoCS.DeleteElement(doc, insertInfo.Id);
+						element = newVarFi;
 					}
-					// An unhosted original skips the assembly check below. The transaction is then
-					// left uncommitted when the loop moves on.
-					if (hostBehavior == FamilyHostingBehavior.None) continue;
+					// An unhosted original skips the assembly check below. The transaction is
+					// committed before the loop moves on.
+					if (hostBehavior == FamilyHostingBehavior.None)
+					{
+						try {
+							tr.Commit();
+						}
+
+						catch { }
+						continue;
+					}
 				}
 				else
 				{
@@ -458,7 +469,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 					ElementId adrId = GetAssemblyId(newWindowType);
 					if (adrId != null) //if it has assembly
 					{
-						Element realAssElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, assemblyId);
+						Element realAssElement = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, adrId);
 						FamilySymbol realAssSymbol = (FamilySymbol)realAssElement;
 						Family newAssemblyFamily = realAssSymbol.Family;
 						FamilySymbol assemblyType = FindFamilySymbolInFamily(newAssemblyFamily, insertInfo.Length, insertInfo.Heigth, doc);
@@ -524,6 +535,13 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 					if (hostingBehavior1 == FamilyHostingBehavior.None)
 					{
 						ElementInfoCS.DeleteElement(doc, tempLine);
+						try
+						{
+							tr.Commit();
+						}
+
+						catch
+						{ }
 						continue;
 					}
 				}
@@ -1926,8 +1944,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 		/// <summary>
 		/// Returns a type of the required size whose linked assembly belongs to the same family as
 		/// assemblyId. The linked assembly must either have that same size or be zero-sized, which
-		/// counts as a wildcard. Every same-sized type is expected to carry an assembly id, because
-		/// the id is cast to FamilySymbol without a null check.
+		/// counts as a wildcard. A same-sized type without an assembly id is passed over.
 		/// </summary>
 		FamilySymbol FindFamilySymbolInFamilyHavingAssemblyNew(Family windowFamily, ElementId assemblyId, Double requiredWidth, Double requiredHeight)
 		{
@@ -1946,6 +1963,8 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 				if (Math.Abs(requiredWidth - width) <= 0.0001 && Math.Abs(requiredHeight - height) <= 0.0001)
 				{
 					var ad = GetAssemblyId(fsym); //get the assembly id parameter 
+					if (ad == null)
+						continue;
 					Element wd = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, ad); //get element of id in the window family
 					FamilySymbol fs = (FamilySymbol)wd;
 					Family f = fs.Family;
@@ -1992,6 +2011,8 @@ namespace Tallenex.Revit.LE.Extentions.Forms
                 if (Math.Abs(requiredWidth - width) <= 0.0001 && Math.Abs(requiredHeight - height) <= 0.0001)
                 {
                     var ad = GetAssemblyId(fsym); //get the assembly id parameter 
+                    if (ad == null)
+                        continue;
                     Element wd = ElementInfoCS.GetElement(_commandData.Application.ActiveUIDocument.Document, ad); //get element of id in the window family
                     FamilySymbol fs = (FamilySymbol)wd;
                     Family f = fs.Family;
@@ -2373,8 +2394,8 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 				int len1 = nameLength.LastIndexOf(',');
 				int len22 = nameHeigth.LastIndexOf(',');
 				// The dot position decides for both strings: when the width has no dot, comma
-				// positions are used for both. A value without any decimal mark gives -1, and
-				// Substring then throws.
+				// positions are used for both. A value without any decimal mark gives -1 and is
+				// then kept whole.
 				if (idx11 == -1)
 				{
 					lenght1 = len1;
@@ -2385,6 +2406,11 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 					lenght1 = idx11;
 					len2 = idx2;
 				}
+
+				if (lenght1 == -1)
+					lenght1 = nameLength.Length;
+				if (len2 == -1)
+					len2 = nameHeigth.Length;
 			}
 			catch
 			{
@@ -3663,7 +3689,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 		/// <summary>
 		/// Windows whose assembly is read-only are resized to that assembly through
 		/// replaceWindowByAssemblyDimension, which processes the whole stored selection, not only
-		/// this window.
+		/// this window, so the loop stops there.
 		/// </summary>
 		public void FixSelectedWindowsAssemblys(List<int> selectedWindowsIds)
 		{
@@ -3689,7 +3715,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 					{
                         replaceWindowByAssemblyDimension(selectedFS.Id); //this replaces the assembly with an assembly with good dimension
 
-						continue;
+						break;
 					}
 					Double width = 0;
 					Double height = 0;

@@ -168,25 +168,19 @@ namespace Tallenex.Revit.LE.Extentions.IFC
                     var vector = (cylPair.Point1 - cylPair.Point0).Normalize();
                     // When the longest length is less than twice the shorter one, the longest edge
                     // may not be the axis. For example, lengths 1.0 and 0.6 give 0.4 < 0.6. The
-                    // edges are then grouped by whether they are collinear with that guess, and
-                    // the largest group decides.
+                    // direction shared by the most collinear edges then decides.
                     if (ifcCyl.distances[0] - ifcCyl.distances[1] < ifcCyl.distances[1])
                     {
                         var newcylPair = points.Select(x => new { item = x, vect = x.GetVector() }).Select(
-                            x => new { x.item, b = x.vect.IsCollinearVectors(vector, 0.001) }).GroupBy(g => g.b, g => g.item).Select(
-                                g => new { g, first = g.FirstOrDefault() }).Select(
-                                x => new { x.g, x.first, firstDist = x.first.GetDistance(3) }).Select(
-                                x => new { x.g, x.first, x.firstDist, count = x.g.Count() }).OrderByDescending(x => x.count)
+                            x => new { x.item, count = points.Count(o => x.vect.IsCollinearVectors(o.GetVector(), 0.001)) }).OrderByDescending(x => x.count)
                             .Select(
                                 x =>
                                 new
                                 {
-                                    x.firstDist,
-                                    key = x.g.Key,
-                                    x.count,
-                                    x.first
+                                    firstDist = x.item.GetDistance(3),
+                                    first = x.item
                                 }).FirstOrDefault();
-                        // The axis is only switched when the first edge of the largest group has a
+                        // The axis is only switched when an edge of that direction has a
                         // different length from the current guess.
                         if (newcylPair != null && newcylPair.firstDist != ifcCyl.distances[0])
                         {
@@ -476,8 +470,9 @@ namespace Tallenex.Revit.LE.Extentions.IFC
                         }
                     }
                     List<XYZ> midlePoints = ifcAll.planeData.GetMidlePoints();
-                    // Two remaining lengths means width and height differ. One remaining length
-                    // means a square, so the single size is copied into both.
+                    // Two remaining lengths means width and height differ. With one remaining
+                    // length, a side equal to the axis length is taken from an edge across the
+                    // axis; otherwise it means a square, so the single size is copied into both.
                     if (distances.Count == 2)
                     {
                         po =
@@ -485,6 +480,10 @@ namespace Tallenex.Revit.LE.Extentions.IFC
                                 .Where(a => a.dist == distances[1]).Select(a => a.item)
                                 .ToList();
                         lp1 = po[0].GetDistance(-1);
+                    }
+                    else if (ifcAll.points.Any(a => !vector.IsCollinearVectors(a.GetVector(), 0.001) && a.GetDistance(3) != distances[0]))
+                    {
+                        lp1 = ifcAll.points.First(a => !vector.IsCollinearVectors(a.GetVector(), 0.001) && a.GetDistance(3) != distances[0]).GetDistance(-1);
                     }
                     else
                     {

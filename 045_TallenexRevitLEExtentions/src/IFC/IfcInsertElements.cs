@@ -331,11 +331,12 @@ namespace Tallenex.Revit.LE.Extentions.IFC
                                 return Result.Succeeded;
                             }
                             // Picks that are not family instances are ignored and the prompt
-                            // repeats. Note that the transaction opened for that pass is left open
-                            // when continuing.
+                            // repeats. The transaction opened for that pass is rolled back before
+                            // continuing.
                             FamilyInstance familyInstance = elTemp as FamilyInstance;
                             if (familyInstance == null)
                             {
+                                transactionSelect.RollBack();
                                 continue;
                             }
 

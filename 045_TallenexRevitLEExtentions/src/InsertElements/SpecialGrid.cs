@@ -94,8 +94,8 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements
 
         /// <summary>
         /// Joins consecutive collinear lines of each continuous chain and writes the result to
-        /// rectangularCurveArr. Returns true only when exactly four segments remain. Non-line
-        /// curves are dropped, so arcs never reach the output.
+        /// rectangularCurveArr. Returns true only when exactly four segments remain. With any
+        /// non-line curve nothing is joined, so the output stays empty.
         /// </summary>
         private static bool IsCurveArrayRectangleAndJoinSegments(ref CurveArray posssibleCurveArray, Document doc,
             out CurveArray rectangularCurveArr)
@@ -127,7 +127,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements
                         }
                     }
 
-                    if (ccs.Count >= 4)
+                    if (ccs.Count >= 4 && ccs.Count == posssibleCurveArray.Size)
                     {
                         var flrPrL = new MyGeometry.ProceedLinesData(doc.Application, ccs);
                         var continuosLinesAsListOfList = flrPrL.GetLinesContinuos();

@@ -76,6 +76,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
                 elementBrowser.bidBrowser.cmGrid.Opening += cmGrid_Opening;
 
                 Load += MODIFY2_TEST_Load;
+                Shown += MODIFY2_TEST_Shown;
                 buttonAdjustView.Click += buttonAdjustView_Click;
                 buttonCancel.Click += buttonCancel_Click;
                 buttonOK.Click += buttonOK_Click;
@@ -256,10 +257,12 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
                 // any file the caller passed.
                 if (includeCategories.Count == 1)
                 {
-                    // Only the first selected element is read, which is enough because every
-                    // element here shares the one category.
+                    // Only the first selected element with a category is read, which is enough
+                    // because every such element here shares the one category.
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (element == null || element.Category == null)
+                            continue;
                         parameterXmlFile = "sp_" + element.Category.Name + ".xml";
                         selectedCategoriesName = element.Category.Name;
                         break;
@@ -565,12 +568,13 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
             {
                 if (includeCategories.Count == 1)
                 {
-                    // This still reads the active selection, not the dictionary, so with an empty
-                    // selection the file and name stay as they were.
-                    foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
+                    // The file and name are taken from the dictionary keys, not from the active
+                    // selection.
+                    foreach (KeyValuePair<Element, List<Element>> pair in elementsDictionary)
                     {
-                        parameterXmlFile = "sp_" + element.Category.Name + ".xml";
-                        selectedCategoriesName = element.Category.Name;
+                        if (pair.Key == null || pair.Key.Category == null) continue;
+                        parameterXmlFile = "sp_" + pair.Key.Category.Name + ".xml";
+                        selectedCategoriesName = pair.Key.Category.Name;
                         break;
                     }
                 }
@@ -1233,6 +1237,8 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
                 {
                     foreach (Element element in commandData.Application.ActiveUIDocument.Selection.Elements)
                     {
+                        if (element == null || element.Category == null)
+                            continue;
                         parameterXmlFile = "sp_" + element.Category.Name + ".xml";
                         selectedCategoriesName = element.Category.Name;
                         break;

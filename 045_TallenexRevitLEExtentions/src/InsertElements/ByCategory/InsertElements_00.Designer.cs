@@ -142,7 +142,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
 			this.ClientSize = new System.Drawing.Size(855, 466);
 			this.Controls.Add(this.splitContainerMain);
 			this.Controls.Add(this.tableLayoutPanel1);
-			this.Controls.Add(this.elementBrowser);
+			this.splitContainerMain.Panel1.Controls.Add(this.elementBrowser);
 			this.Name = "MODIFY2_TEST";
 			this.ShowIcon = false;
 			this.SizeGripStyle = System.Windows.Forms.SizeGripStyle.Show;

@@ -214,10 +214,12 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
       {
         if (categories.Count == 1)
         {
-          // Only the first selected element is read; with one category all of them share the same
-          // category name.
+          // Only the first selected element with a category is read; with one category all of them
+          // share the same category name.
           foreach (Element item in commandData.Application.ActiveUIDocument.Selection.Elements)
           {
+            if (item == null || item.Category == null)
+              continue;
             CategorySelectedParameterXmlFile2 = "sp_" + item.Category.Name + ".xml";
             selectedCategoriesName = item.Category.Name;
             break;
@@ -463,14 +465,15 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
       }
       if (FormController == null)
       {
-        // The category name here comes from the current Revit selection, not from the dictionary,
-        // so the name may differ from the elements being shown.
+        // The category name here comes from the dictionary keys, not from the current Revit
+        // selection.
         if (categories.Count == 1)
         {
-          foreach (Element item in commandData.Application.ActiveUIDocument.Selection.Elements)
+          foreach (var item in elementsDictionary)
           {
-            CategorySelectedParameterXmlFile2 = "sp_" + item.Category.Name + ".xml";
-            this.selectedCategoriesName = item.Category.Name;
+            if (item.Key == null || item.Key.Category == null) continue;
+            CategorySelectedParameterXmlFile2 = "sp_" + item.Key.Category.Name + ".xml";
+            this.selectedCategoriesName = item.Key.Category.Name;
             break;
           }
 
@@ -873,11 +876,12 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
     private void MODIFY2_TEST_FormClosing(object sender, FormClosingEventArgs e)
     {
       // Saved on every close, including Cancel and Adjust View. When the form is minimised the
-      // coordinates saved are whatever Windows reports for the minimised state.
-      locationX = this.Location.X;
-      locationY = this.Location.Y;
-      height = this.Height;
-      width = this.Width;
+      // bounds it had before minimising are saved.
+      System.Drawing.Rectangle bounds = this.WindowState == FormWindowState.Minimized ? this.RestoreBounds : this.Bounds;
+      locationX = bounds.X;
+      locationY = bounds.Y;
+      height = bounds.Height;
+      width = bounds.Width;
     }
 
     private void buttonCancel_Click(object sender, EventArgs e)
@@ -999,6 +1003,8 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
         {
           foreach (Element item in commandData.Application.ActiveUIDocument.Selection.Elements)
           {
+            if (item == null || item.Category == null)
+              continue;
             CategorySelectedParameterXmlFile2 = "sp_" + item.Category.Name + ".xml";
             selectedCategoriesName = item.Category.Name;
             break;

@@ -93,6 +93,8 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.Grouping
         {
             foreach (var item in insertedElements)
             {
+                if (item.Fi == null)
+                    continue;
                 VGridSchema.SetSchemaFieldsSubComponents(item.Fi, groupName, item.XIndex, item.YIndex, Serializer.SerializeXml(gridInfo), spatialElement, binding, extendInfo);
             }
         }
@@ -271,8 +273,8 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.Grouping
                 UpdateGroupParametersXY(fi, groupElements);
             }
 
-            // Stays empty if the group name cannot be read, in which case MakeGroupXY makes up a
-            // new GUID name.
+            // Stays empty if the group name cannot be read or is the no-group value, in which
+            // case MakeGroupXY makes up a new GUID name.
             string groupName = "";
             if (!ungroupElements && createHiddenGroup)
             {
@@ -283,6 +285,10 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.Grouping
                     // Indexing [0] throws on an empty group; the empty catch keeps the method
                     // going with an empty name.
                     groupName = GetGroup(groupElements[0].Fi);
+                    if (groupName == RvtGroup.invalidGroup)
+                    {
+                        groupName = "";
+                    }
                 }
                 catch { }
                 // Stores the name, grid indices and a room-or-space binding on every member, so
@@ -297,8 +303,12 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.Grouping
                 try
                 {
                     // This reads the Virtual Grid GroupID rather than the grouping-schema name,
-                    // and it replaces the name read above.
+                    // and it replaces the name read above. The no-group value gets a new GUID.
                     groupName = RvtGroup.GetGroupID(groupElements[0].Fi);
+                    if (groupName == "--INVALID--")
+                    {
+                        groupName = Guid.NewGuid().ToString();
+                    }
                 }
                 catch { }
 

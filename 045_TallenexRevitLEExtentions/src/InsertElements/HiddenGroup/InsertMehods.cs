@@ -781,8 +781,11 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.HiddenGroup
                                 {
                                     // The elevation is recomputed from where the first instance
                                     // actually landed, which can differ from the planned origin.
-                                    _vGrid.RecalculateDiffuserElevation(MyGeometry.GetLocationPointPoint(_insertedElement[0].Fi));
-                                    _vgInfo.Diffuser_Elevation = _vGrid.Diffuser_Elevation;
+                                    if (_insertedElement[0].Fi != null)
+                                    {
+                                        _vGrid.RecalculateDiffuserElevation(MyGeometry.GetLocationPointPoint(_insertedElement[0].Fi));
+                                        _vgInfo.Diffuser_Elevation = _vGrid.Diffuser_Elevation;
+                                    }
 
 
                                     Guid _guid = Guid.NewGuid();

@@ -85,12 +85,11 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.InsertElements
         {
             try
             {
-                // Setting DataSource to null fires selection events on the rule grid; the flag
-                // makes SetRulesSelection ignore them.
+                // Setting DataSource to null or to the new table fires selection events on the
+                // rule grid; the flag makes SetRulesSelection ignore them.
                 _setsNull = true;
                 _dataGridViewRules.DataSource = null;
                 _dataGridViewParameters.DataSource = null;
-                _setsNull = false;
 
                 if (dataTable != null)
                 {
@@ -107,13 +106,15 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.InsertElements
 
                     // Runs after binding so the current component's stored rule, or the first
                     // rule, is selected in the fresh grid.
+                    _setsNull = false;
                     SetRulesSelection();
                 }
-
+                _setsNull = false;
                 
             }
             catch (Exception e)
             {
+                _setsNull = false;
                 DebugUtilities.WriteLine(" SetRules(DataTable dataTable)  ", e);
             }
         }
@@ -122,8 +123,9 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.InsertElements
         {
             try
             {
-                // SetRules clears the grid data sources inside a guarded block so the selection
-                // events they raise do not record or restore a rule for a half-cleared grid.
+                // SetRules clears and rebinds the grid data sources inside a guarded block so the
+                // selection events they raise do not record or restore a rule for a grid being
+                // rebound.
                 if (_setsNull) { return; }
 
                 DataGridViewCell cell = _dataGridViewSelectedComponents.CurrentCell;

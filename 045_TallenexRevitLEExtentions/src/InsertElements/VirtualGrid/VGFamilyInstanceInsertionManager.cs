@@ -86,7 +86,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
                     vGridMangaer.BindToGroup(newGroupID);
                     
                 }
-                catch { }
+                catch (Exception ex) { TaskDialog.Show(formCaption, ex.Message); }
                 // Runs whether or not the placement block threw, so the temporary host floor is
                 // removed on both success and failure; without it the floor would stay in the
                 // model.
@@ -135,7 +135,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
                 projInfoPersustence.Serialize(false);
                 vGridMangaer.BindToGroup(newGroupID);
             }
-            catch { }             
+            catch (Exception ex) { TaskDialog.Show(caption, ex.Message); }             
             if(floorTmp !=null)
                 floorTmp.DeleteElement();
         }

@@ -303,7 +303,15 @@ public class VirtualGridManager : IVirtualGridManager
                     val = vgSubComponent.get_Parameter("Diffuser_Elevation").AsDouble();
                     if (_gridInfo.Diffuser_Elevation != val)
                     {
-                        oldP = new DB.XYZ(oldP.X, oldP.Y, val);
+                        double levelElev = 0;
+                        try
+                        {
+                            levelElev = ElementInfoCS.GetLevel(_spatialElement).Elevation;
+                        }
+                        catch
+                        {
+                        }
+                        oldP = new DB.XYZ(oldP.X, oldP.Y, levelElev + val);
                         // A new elevation is accepted only when the element at that height stays
                         // inside the space.
                         bool pointinSpatial = SpatialElementUtilities.IsPointInSpatialElement(_spatialElement, oldP, false);
@@ -753,6 +761,10 @@ public class VirtualGridManager : IVirtualGridManager
                             try
                             {
                                 var eSubClass = Serializer.DeserializeXml(extendInfo, typeof(LockedGroupExtendInfo)) as LockedGroupExtendInfo;
+                                if (eSubClass != null)
+                                {
+                                    ExtendedInfo = eSubClass;
+                                }
                             }
                             catch
                             {
