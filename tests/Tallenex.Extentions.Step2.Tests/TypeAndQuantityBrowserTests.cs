@@ -68,6 +68,49 @@ namespace Tallenex.Extentions.Step2.Tests
         }
 
         [Fact]
+        public void AWindowReplacedByAnUnhostedTypeIsPlacedFreeWhereItStoodAndTheOldOneIsRemoved()
+        {
+            Level level = new Level(Doc, "Level 0", 0);
+            Wall wall = NewWall(NewWallType("Generic", (0.5, MaterialFunctionAssignment.Structure)), level, XYZ.Zero, new XYZ(10, 0, 0));
+            FamilySymbol hosted = NewSymbol("Window", "W", BuiltInCategory.OST_Windows), free = NewSymbol("Free window", "F", BuiltInCategory.OST_Windows);
+            new Parameter(hosted.Family, "Host", (int)FamilyHostingBehavior.Wall, null, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR, Guid.Empty, false);
+            new Parameter(free.Family, "Host", (int)FamilyHostingBehavior.None, null, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR, Guid.Empty, false);
+            FamilyInstance window = NewInstance(hosted, new XYZ(5, 0, 3));
+            window.Host = wall;
+            CategoryBrowserController controller = new CategoryBrowserController();
+
+            using (Form form = new Form())
+            {
+                controller.Initialize(CommandData, null, new System.Collections.Generic.List<int> { window.Id.IntegerValue }, form);
+                controller.replaceWithWindowNewDimension(free.Id);
+            }
+
+            FamilyInstance placed = new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
+            Assert.Equal(free.Id, placed.GetTypeId());
+            Assert.True(((LocationPoint)placed.Location).Point.IsAlmostEqualTo(new XYZ(5, 0, 3)));
+        }
+
+        [Fact]
+        public void AnAssemblyTypeIsNamedAfterAWindowWhoseSizesShowNoDecimals()
+        {
+            FamilySymbol window = NewSymbol("Window", "W", BuiltInCategory.OST_Windows), frame = NewSymbol("Frame", "2x1", BuiltInCategory.OST_Windows);
+            foreach (FamilySymbol type in new[] { window, frame })
+            {
+                new Parameter(type, "Width", type == window ? 3.0 : 2.0, null, BuiltInParameter.GENERIC_WIDTH, Guid.Empty, false);
+                new Parameter(type, "Height", type == window ? 2.0 : 1.0, null, BuiltInParameter.GENERIC_HEIGHT, Guid.Empty, false);
+            }
+
+            using (Transaction t = new Transaction(Doc, "Assembly"))
+            {
+                t.Start();
+                CategoryBrowserController.CreateNewAssembly(window, frame, Doc);
+                t.Commit();
+            }
+
+            Assert.Contains("3x2", new FilteredElementCollector(Doc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().Where(f => f.Family.Id == frame.Family.Id).Select(f => f.Name));
+        }
+
+        [Fact]
         public void TheFamilyBrowserOffersTheTypesOfTheSelectedElementsCategories()
         {
             UiDoc.Selection.SetElementIds(new[] { NewInstance(_chairA, XYZ.Zero).Id });
