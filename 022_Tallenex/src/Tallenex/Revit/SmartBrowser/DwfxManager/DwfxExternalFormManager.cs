@@ -55,8 +55,9 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
         }
 
         /// <summary>
-        /// Sleeps threadSleepTime ms, then checks repeatedly with no delay. It returns the boxed
-        /// handle only once a viewer window exists, or null on an exception.
+        /// Sleeps threadSleepTime ms, then checks repeatedly with no delay for up to another
+        /// threadSleepTime ms. It returns the boxed handle once a viewer window exists, or null
+        /// when none comes in that time or on an exception.
         /// </summary>
         public static object GetStartedProcessWithProceseCountCheckLoopHWND(int threadSleepTime)
         {
@@ -64,8 +65,13 @@ namespace Tallenex.Revit.SmartBrowser.DwfxManager
             {
                 System.Threading.Thread.Sleep(threadSleepTime);
                 Process[] explorerProcess;
+                DateTime giveUpTime = DateTime.Now.AddMilliseconds(threadSleepTime);
                 while (true)
                 {
+                    if (DateTime.Now > giveUpTime)
+                    {
+                        return null;
+                    }
                     explorerProcess = Process.GetProcessesByName("Tallenex.Revit.SmartBrowserDwfxViewer");
                     if (explorerProcess.Count() > 0)
                     {

@@ -851,7 +851,8 @@ namespace Tallenex.Revit.SmartBrowser.Forms
 
                     // Placement starts only after the transaction is closed and disposed. It runs
                     // both for a newly loaded symbol and for one found in the project. If
-                    // placement throws, the user gets a message instead of the placement prompt.
+                    // placement throws, other than by the user cancelling it, the user gets a
+                    // message instead of the placement prompt.
                     if (selectedFamilySymbol != null &&
                         _commandData != null &&
                         _commandData.Application != null &&
@@ -860,6 +861,9 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                         try
                         {
                             _commandData.Application.ActiveUIDocument.PromptForFamilyInstancePlacement(selectedFamilySymbol);
+                        }
+                        catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+                        {
                         }
                         catch
                         {
