@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using LoadFamily;
 using LoadFamily.XMLDataClases;
+using Tallenex.Revit.SmartBrowser.CgTraderWeb;
 using Xunit;
 
 namespace Tallenex.SmartBrowser.Tests
@@ -51,6 +55,51 @@ namespace Tallenex.SmartBrowser.Tests
             oFamily door = Search("Parameter Name", "equals", "Width", "is greater than", "0,95").Single();
             Assert.Equal(new[] { "1000 x 2100" }, door.Types.Select(t => t.TypeName));
             Assert.Null(Search("Parameter Name", "equals", "Material", "is greater than", "1"));
+        }
+
+        /// <summary>Runs read under a culture whose decimal mark is a comma and whose group mark is a dot.</summary>
+        private static T UnderGermanCulture<T>(Func<T> read)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                return read();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void AWebPriceIsReadAsWrittenUnderACommaCulture()
+        {
+            Families web = UnderGermanCulture(() =>
+            {
+                Families families = null;
+                Functions.FillFamiliesFromJsonString(ref families, "{\"1\": {\"url\": \"chair\", \"price\": \"15.40\"}, \"2\": {\"url\": \"desk\", \"price\": 7.6}}");
+                return families;
+            });
+            Assert.Equal(new object[] { 15.0, 8.0 }, web.OFamily.Select(f => f.oPrice));
+        }
+
+        [Fact]
+        public void ALibraryReadByItsElementsKeepsTheApiValueUnderACommaCulture()
+        {
+            string xml = Path.Combine(Path.GetTempPath(), "sb-search-" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(xml, "<Families><Family><FolderName /><ParentFolderName /><RootFolder /><FamilyName>Single Door</FamilyName><Category /><HostType /><DateModified />" +
+                "<Path /><PNGPath /><DWFXPath /><UnitType /><AdditionalDesc /><Version /><Manufacturer /><OmniclassTitle />" +
+                "<oType><Name>900 x 2100</Name><Parameters ParameterName=\"Width\" ParameterApiValue=\"0.9\" /></oType></Family></Families>");
+            try
+            {
+                Families library = UnderGermanCulture(() => Families.ParseXMLByXDocumentAndLinque(xml));
+                Assert.Equal(0.9, library.OFamily.Single().Types.Single().Parameters.Single().ParameterApiValue);
+            }
+            finally
+            {
+                File.Delete(xml);
+            }
         }
     }
 }
