@@ -195,7 +195,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
 							if (isWidthSort)
 							{
 								// Pairs are ordered and include a type paired with itself, so one
-								// type can fill both slots.
+								// type can fill both slots. A pair wider than the layer is skipped.
 								for (int i = 0; i < list.Count<FamilySymbol>(); i++)
 								{
 									Parameter firstWidthParameter = list.ElementAt(i).get_Parameter("b");
@@ -205,6 +205,10 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
 										Parameter secondWidthParameter = list.ElementAt(j).get_Parameter("b");
 										double secondWidth = secondWidthParameter.AsDouble();
 										double widthDiff = structureWidth - firstWidth - secondWidth;
+										if (widthDiff < 0)
+										{
+											continue;
+										}
 										widthDiffs.Add(Math.Abs(widthDiff));
 										bool isClosest = widthDiffs.Min<double>() >= widthDiff;
 										if (isClosest)
