@@ -243,33 +243,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 var Line = NewLineUnbound(Wall.Document.Application.Create,
                     new XYZ(oInsertionPoint.X, oInsertionPoint.Y, oInsertionPoint.Z), vector);
                 List<Face> list = new List<Face>();
-                List<XYZ> list2 = new List<XYZ>();
-                Options opt = Wall.Document.Application.Create.NewGeometryOptions();
-                opt.ComputeReferences = true;
-                GeometryElement geometryElem = Wall.get_Geometry(opt);
-                if (geometryElem != null)
-                {
-                    foreach (GeometryObject geometryObj in geometryElem)
-                    {
-                        var solid = geometryObj as Solid;
-                        if (solid == null || solid.Faces == null)
-                        {
-                            continue;
-                        }
-                        foreach (Face face in solid.Faces)
-                        {
-                            IntersectionResultArray results;
-                            if (face.Intersect(Line, out results) == SetComparisonResult.Overlap && results != null)
-                            {
-                                foreach (IntersectionResult ir in results)
-                                {
-                                    list2.Add(ir.XYZPoint);
-                                    list.Add(face);
-                                }
-                            }
-                        }
-                    }
-                }
+                List<XYZ> list2 = GetIntersections(Line, Wall, ref list);
                 // This is double.MaxValue, so the first candidate distance always becomes the
                 // current minimum.
                 double num = 1.7976931348623157E+308;
