@@ -95,7 +95,12 @@ namespace Tallenex.Revit.LE.Extentions.BID.FamilyBrowser
 					}
 				}
 				catch
-				{ }
+				{
+					if (currentTransaction != null && currentTransaction.GetStatus() == TransactionStatus.Committed)
+					{
+						currentTransaction.Start();
+					}
+				}
 			}
 		}
 	}
