@@ -205,9 +205,8 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Areas
 
                     if (f.ExitCode == FormExitCodes.RefreshData)
                     {
-                        // RefreshData reads _formRuleParameterSetSet, which this method never
-                        // assigns.
-                        locationP = _formRuleParameterSetSet.Location;
+                        // RefreshData keeps the location of the dialog that just closed.
+                        locationP = f.Location;
                         _formRuleParameterSetSet = null;
                     }
                     else
