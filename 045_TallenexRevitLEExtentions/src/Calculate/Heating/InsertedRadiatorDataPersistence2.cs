@@ -44,6 +44,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
                     if (!irdp._dataTable.Columns.Contains(_rss_FieldName))
                     {
                         irdp._dataTable.Columns.Add(_rss_FieldName);
+                        irdp.InitExtendetData();
                     }
                     else
                     {
