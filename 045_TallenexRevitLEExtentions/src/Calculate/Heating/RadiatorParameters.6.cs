@@ -164,7 +164,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
                         {
                             for (int i = 0; i < roomsByNumber2.Count(); i++)
                             {
-                                if (roomsByNumber2[i].elementInfo.Element.UniqueId == item.WindowsUid && item.Action == RadiatorAction.IncludeInPowerCalculation)
+                                if (roomsByNumber2[i].elementInfo.Element.UniqueId == item.WindowsUid && item.Action == RadiatorAction.IncludeInPowerCalculation && !indexForRemove.Contains(i))
                                 {
                                     indexForRemove.Add(i);
                                 }
