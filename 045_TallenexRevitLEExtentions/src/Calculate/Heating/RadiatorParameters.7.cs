@@ -166,9 +166,11 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
                                     allTakedWindowsInRoom.RemoveAt(taIndex);
                                 }// end of remov windows
                             }
-                            // This divisor for the equal split counts the remaining windows, not
-                            // the radiators in goodPoms.
+                            // This divisor for the equal split counts the remaining windows, or
+                            // the radiators in goodPoms when no window remains.
                             allPomsInRoomCount = allTakedWindowsInRoom.Count();
+                            if (allPomsInRoomCount == 0)
+                                allPomsInRoomCount = goodPoms.Count();
                             //Width Factors
                             double widthSumTotaly = 0;
                             int testingCount = -1;
