@@ -460,6 +460,12 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Polygons
             int next_index = (index + 1) % m_NumPoints;
             double dx = Points[next_index].X - Points[index].X;
             double dy = Points[next_index].Y - Points[index].Y;
+            double edgeLength = Math.Sqrt(dx * dx + dy * dy);
+            if (edgeLength > 0)
+            {
+                dx /= edgeLength;
+                dy /= edgeLength;
+            }
 
             //aca Find the control points for all rotations.
 
@@ -510,9 +516,9 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Polygons
 
             // Find the rectangle's corners.
             m_CurrentRectangle = new Autodesk.Revit.DB.XYZ[4];
-            // Each corner joins two consecutive support lines. These are perpendicular, so
-            // FindIntersection's denominator is -(dx²+dy²). Only an edge shorter than about 0.0316
-            // drops it under 0.001, and that corner is then left unset.
+            // Each corner joins two consecutive support lines. These are perpendicular and the
+            // direction has unit length, so FindIntersection's denominator is -1 for any edge of
+            // non-zero length.
             FindIntersection(x0, y0, x0 + pt1_dx, y0 + pt1_dy,
                 x1, y1, x1 + pt2_dx, y1 + pt2_dy,
                 ref m_CurrentRectangle[0]);
