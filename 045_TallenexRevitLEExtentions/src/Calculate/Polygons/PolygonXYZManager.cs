@@ -89,8 +89,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Polygons
                     points.Add(MyGeometry.GetEndPoint(segment.Curve, 1));
 
                     // An arc's endpoints alone would cut off its bulge, so its midpoint is added;
-                    // the midpoint is shifted by the absolute curve vector, always toward positive
-                    // X, Y and Z.
+                    // further points on the arc itself follow the curve more closely.
                     if (segment.Curve.IsCyclic && segment.Curve is Arc)
                     {
                         var arc = segment.Curve as Arc;
@@ -100,12 +99,9 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Polygons
                             // the arc, whatever the arc's length.
                             var point = arc.Evaluate(0.5, true);
                             points.Add(point);
-                            var vector = MyGeometry.GetVectorOfCurve(arc);
-                            vector = new XYZ(Math.Abs(vector.X), Math.Abs(vector.Y), Math.Abs(vector.Z));
-                            // For example, with a vector of (-0.6, 0.8, 0), a midpoint at (2, 3,
-                            // 0) gives an extra point at (2.6, 3.8, 0).
-                            point = point + (vector * 1.0);
-                            points.Add(point);
+                            // Quarter points lie on the arc, so they never fall outside the boundary.
+                            points.Add(arc.Evaluate(0.25, true));
+                            points.Add(arc.Evaluate(0.75, true));
                         }
                     }
                 }
