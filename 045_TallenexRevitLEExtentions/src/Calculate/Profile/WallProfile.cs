@@ -178,9 +178,9 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Profile
                             {
                                 XYZ temp = wall.Orientation * distanceToCoreLineMiddle;
                                 Curve ct = MyGeometry.GetLocationCurveCurve(wall);
-                                // The location line is shifted along Orientation, so the result
-                                // has the same length and direction.
-                                var c = MyGeometry.NewLineBound(wall.Document.Application.Create, MyGeometry.GetEndPoint(ct, 0) + temp, MyGeometry.GetEndPoint(ct, 1) + temp);
+                                // A straight location line is shifted along Orientation; an arc is
+                                // offset radially, keeping its centre.
+                                var c = OffsetCoreCurve(wall, ct, temp);
                                 width = l.Width;
                                 // True only when that core layer's function is Structure.
                                 isCoreStructure = l.Function == MaterialFunctionAssignment.Structure;
@@ -224,7 +224,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Profile
                             {
                                 XYZ temp = wall.Orientation * distanceToCoreLineMiddle;
                                 Curve ct = MyGeometry.GetLocationCurveCurve(wall);
-                                var c = MyGeometry.NewLineBound(wall.Document.Application.Create, MyGeometry.GetEndPoint(ct, 0) + temp, MyGeometry.GetEndPoint(ct, 1) + temp);
+                                var c = OffsetCoreCurve(wall, ct, temp);
                                 width = l.Width;
                                 return c;
                             }
@@ -237,6 +237,22 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Profile
             {
             }
             return null;
+        }
+
+        private static Curve OffsetCoreCurve(Wall wall, Curve ct, XYZ temp)
+        {
+            Arc arc = ct as Arc;
+            if (arc == null)
+            {
+                return MyGeometry.NewLineBound(wall.Document.Application.Create, MyGeometry.GetEndPoint(ct, 0) + temp, MyGeometry.GetEndPoint(ct, 1) + temp);
+            }
+            XYZ p0 = MyGeometry.GetEndPoint(arc, 0);
+            XYZ p1 = MyGeometry.GetEndPoint(arc, 1);
+            XYZ mid = arc.Evaluate(0.5, true);
+            double r = temp.DotProduct((mid - arc.Center).Normalize());
+            return Arc.Create(p0 + (p0 - arc.Center).Normalize() * r,
+                p1 + (p1 - arc.Center).Normalize() * r,
+                mid + (mid - arc.Center).Normalize() * r);
         }
 
     }
