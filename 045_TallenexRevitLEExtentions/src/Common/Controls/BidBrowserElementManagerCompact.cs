@@ -311,7 +311,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         // status line below runs.
                         _checkBoxDynamicSectionBox.Checked = false;
                     }
-                    _dynamicSectionBoxStatus = true;
+                    _dynamicSectionBoxStatus = _dynamicSectionBox.cantCreate != true;
                 }
                 else
                 {
@@ -441,23 +441,23 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 }
 
                 // Keeps only elements that actually ended up hidden.
-                foreach (Autodesk.Revit.DB.Element ele in _hiddenElements)
+                foreach (Autodesk.Revit.DB.Element ele in _hiddenElements.Cast<Element>().ToList())
                 {
                     if (!ele.IsHidden(view))
                     {
                         _hiddenElements.Erase(ele);
                     }
                 }
-                foreach (Element ele in elementsToIsolate)
+                foreach (Element ele in elementsToIsolate.Cast<Element>().ToList())
                 {
                     if (ele != null && !ele.IsHidden(view))
                     {
                         elementsToIsolate.Erase(ele);
                     }
                 }
+                trans.Commit();
             }
 
-            trans.Commit();
             _document.Regenerate();
             _uidoc.RefreshActiveView();
         }
