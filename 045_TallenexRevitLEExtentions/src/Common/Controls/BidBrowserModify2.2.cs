@@ -599,7 +599,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
                 try
                 {
-                    foreach (DataGridViewRow r in this.dataGridView.Rows)
+                    foreach (DataGridViewRow r in this.dataGridView.Rows.Cast<DataGridViewRow>().ToList())
                     {
                         // This set is recreated for every grid row and holds at most that one row.
                         // A bound grid throws when a row is removed directly, and any such failure
