@@ -757,15 +757,15 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             string viewAery = ""; // Для майбутнього!!!
 
             // An empty selection also lands here, because IsSelectedCellsOnSameRow returns true
-            // for it. This branch collects the element of every grid row, not only the selected
-            // one.
+            // for it. This branch collects the element of the selected row only.
             if (dataGridView.SelectedRows.Count == 1 ||
                 dataGridView.SelectedCells.Count == 1 ||
                 IsSelectedCellsOnSameRow(dataGridView.SelectedCells))  // Виділений лише один рядок
             {
                 List<ElementInfoCS> elementInfos = new List<ElementInfoCS>();
 
-                foreach (DataGridViewRow row in dataGridView.Rows)
+                foreach (DataGridViewRow row in dataGridView.SelectedCells
+                    .Cast<DataGridViewCell>().Select(c => c.OwningRow).Distinct())
                 {
                     // A value in "AGAElementHid" that is not an ElementInfoCS is added as null.
                     elementInfos.Add(row.Cells["AGAElementHid"].Value as ElementInfoCS);
