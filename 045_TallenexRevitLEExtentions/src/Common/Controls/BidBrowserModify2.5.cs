@@ -547,6 +547,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
                     foreach (KeyValuePair<int, Dictionary<Element, List<Element>>> catKeyValuePair in keyValuePair.Value)
                     {
+                        bool categoryContainsValues = false;
+
                         // The category id is used as a BuiltInCategory value to look up the
                         // display name. A null result leaves the category out.
                         Category cat = catetories[(BuiltInCategory)catKeyValuePair.Key];
@@ -570,6 +572,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                     // This is set before the row lookup, so an entry with no table
                                     // row still marks its category and space as non-empty.
                                     containsValues = true;
+                                    categoryContainsValues = true;
 
                                     DataRow dataRow = GetDataRowByElementId(elementKeyValuePair.Key.Id.IntegerValue);
 
@@ -633,11 +636,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                             }
                         }
 
-                        // containsValues belongs to the space and is never reset per category.
-                        // After the first category with a qualifying entry, every later category
-                        // node is attached, even an empty one, and the space node below is
-                        // attached only if some entry qualified.
-                        if (containsValues)
+                        // categoryContainsValues belongs to this category, so only a category node
+                        // with a qualifying entry is attached. containsValues belongs to the space,
+                        // and the space node below is attached only if some entry qualified.
+                        if (categoryContainsValues)
                         {
                             treeNodeSpaceElement.Nodes.Add(treeNodeCategoryItem);
                         }
