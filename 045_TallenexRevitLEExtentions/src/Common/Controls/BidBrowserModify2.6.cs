@@ -557,7 +557,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         {
             foreach( DataRow drRel in ElementRelations.Rows )
             {
-                if( UniqueId == drRel[ UNIQUEID ].ToString( ) )
+                if( UniqueId == drRel[ "ElementID" ].ToString( ) )
                 {
                     return ( from row in dt.AsEnumerable( )
                              where drRel[ "JoinsToElementID" ].ToString( ) == row.Field <string>( UNIQUEID )
