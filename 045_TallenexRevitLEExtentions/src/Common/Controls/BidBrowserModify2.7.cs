@@ -382,6 +382,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             {
                 // Handle eventual errors with a transaction
                 Autodesk.Revit.DB.Transaction transaction = null;
+                List<KeyValuePair<DataRow, DataRow>> deletedRows = new List<KeyValuePair<DataRow, DataRow>>();
                 try
                 {
                     System.Windows.Forms.Form frm = this.FindForm();
@@ -465,6 +466,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         // the indexer throw, and the catch below rolls back the whole deletion.
                         DataRow _oldRow = this._newOldRows[list[i]];
                         this._newOldRows.Remove(list[i]);
+                        deletedRows.Add(new KeyValuePair<DataRow, DataRow>(list[i], _oldRow));
                         // Delete marks an added row as detached and an unchanged row as Deleted.
                         // The row stays in its table until AcceptChanges, so filters and counts
                         // may still see it.
@@ -520,6 +522,13 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     // Undo the changes on any error
                     TransactionUtilities.RollBack(transaction);
                     Tallenex.Gui.Forms.Progress.Hide();
+                    foreach (KeyValuePair<DataRow, DataRow> pair in deletedRows)
+                    {
+                        pair.Value.RejectChanges();
+                        pair.Key.RejectChanges();
+                        this._newOldRows[pair.Key] = pair.Value;
+                    }
+                    MessageBox.Show(ex.Message);
                     if (AfterDelete != null)
                     {
                         this.AfterDelete(sender, e);
