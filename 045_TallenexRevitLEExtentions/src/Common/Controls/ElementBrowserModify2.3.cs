@@ -573,6 +573,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             AddSpecialColumns();
 
             // store the categories names, if there's more than one type of category selected
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);
