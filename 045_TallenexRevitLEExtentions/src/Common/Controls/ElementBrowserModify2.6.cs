@@ -297,7 +297,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         Parameter parameter = element.get_Parameter(name);
                         if (parameter != null)
                         {
-                            // Any failure in Set is swallowed, and nothing reports it to the user.
+                            // Any failure in Set is reported to the user in a message box.
                             try
                             {
                                 if (!(row.Cells[e.ColumnIndex].Value is DBNull))
@@ -354,8 +354,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                     }
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                MessageBox.Show(ex.Message, name, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                             }
                         }
                     }
