@@ -163,7 +163,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 // name, so they get a string column.
                 foreach (ParameterInfo pi in elementBrowser.allParameters.Values)
                 {
-                    if (elementBrowser.selectedParameters.Contains(pi.Name))
+                    if (elementBrowser.selectedParameters.Contains(pi.Name) && !newData.Columns.Contains(pi.Name))
                     {
                         switch (pi.StorageType)
                         {
