@@ -457,13 +457,15 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 
                     foreach (DataGridViewCell cell in dataGridView.SelectedCells)
                     {
-                        // The row's hidden element cell is expected to hold an ElementInfoCS.
-                        ElementInfoCS ei = cell.OwningRow.Cells[GlobalConstantsBid.AGAElementHid_ParameterName].Value as ElementInfoCS;
+                        // The row's hidden element cell may hold either an ElementInfoCS or an Element.
+                        object hidValue = cell.OwningRow.Cells[GlobalConstantsBid.AGAElementHid_ParameterName].Value;
+                        ElementInfoCS ei = hidValue as ElementInfoCS;
+                        Element hidElement = ei != null ? ei.Element : hidValue as Element;
 
                         bool typeParameter = false;
 
                         //find parameter and set it's value
-                        Parameter parameter = ElementInfoCS.GetParameter_InstanceOrType(ei.Element, cell.OwningColumn.Name, ref typeParameter);
+                        Parameter parameter = ElementInfoCS.GetParameter_InstanceOrType(hidElement, cell.OwningColumn.Name, ref typeParameter);
 
                         // Type parameters are written to the model only when writable and stored
                         // as String or Double. Only this path sets refreshNeeded.
