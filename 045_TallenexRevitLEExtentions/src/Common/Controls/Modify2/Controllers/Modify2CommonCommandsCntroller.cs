@@ -188,14 +188,18 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
                                             foreach (LinkedDocumentInformation linkedDocumentInformationEPR in linkedDocumentInformationEPRs)
                                             {
                                                 // Entries with no link instance, such as the host
-                                                // entry added above, get no transform and no
-                                                // insertion here.
-                                                if (linkedDocumentInformationEPR != null && linkedDocumentInformationEPR.instance != null)
+                                                // entry added above, get no transform and are
+                                                // inserted at the untransformed point.
+                                                if (linkedDocumentInformationEPR != null && linkedDocumentInformationEPR.instance == null)
+                                                {
+                                                    fi = _commandData.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(kvp.Value, familySymbol, kvp.Key, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
+                                                }
+                                                else if (linkedDocumentInformationEPR != null && linkedDocumentInformationEPR.instance != null)
                                                 {
                                                     try
                                                     {
                                                         //get transform of linked revitdocument
-                                                        originalCenterPoint = linkedDocumentInformationEPR.instance.GetTransform().OfPoint(originalCenterPoint);
+                                                        originalCenterPoint = linkedDocumentInformationEPR.instance.GetTransform().OfPoint(kvp.Value);
                                                         // A failure for one link instance is swallowed so
                                                         // the remaining instances are still tried. fi keeps
                                                         // only the last instance created, so the counter
@@ -696,8 +700,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
             {
                 if (_elementBrowser.bidBrowser.dataGridView.SelectedRows.Count == 1 || _elementBrowser.bidBrowser.dataGridView.SelectedCells.Count == 1 || DataGridViewUtilities.IsSelectedCellsOnSameRow(_elementBrowser.bidBrowser.dataGridView.SelectedCells))
                 {
-                    foreach (DataGridViewRow dataGridViewRow in _elementBrowser.bidBrowser.dataGridView.Rows)
+                    foreach (DataGridViewCell selectedCell in _elementBrowser.bidBrowser.dataGridView.SelectedCells)
                     {
+                        DataGridViewRow dataGridViewRow = selectedCell.OwningRow;
                         if (!DocumentManager.IsActiveUIDocument(commandData.Application, ((ElementInfoCS)dataGridViewRow.Cells["AGAElementHid"].Value).Element.Document))
                         {
                             return false;
