@@ -90,8 +90,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.Modif
             UpdaterRegistry.RegisterUpdater(updater, true);
 
             List<ElementId> categoryIds = new List<ElementId>();
-            // Only categories with a non-null Category and Id become triggers; an empty set gives
-            // a filter that matches nothing.
+            // Only categories with a non-null Category and Id become triggers; an empty set leaves
+            // the updater unregistered.
             Dictionary<string, Category> categories = ModifyElementsCategories.ChooseCategory(_commandData);
             foreach (KeyValuePair<string, Category> pair in categories)
             {
@@ -101,6 +101,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers.Modif
                 }
             }
 
+            if (categoryIds.Count == 0)
+            {
+                UpdaterRegistry.UnregisterUpdater(updater.GetUpdaterId());
+                return;
+            }
             ElementFilter filter = new ElementMulticategoryFilter(categoryIds, false);
             UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, filter, Element.GetChangeTypeElementAddition());
             UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), _document, filter, Element.GetChangeTypeElementDeletion());
