@@ -105,6 +105,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
         {
           return;
         }
+        try
+        {
         // Files go under MC/<category>/ with a parameter prefix and a grouping prefix around the
         // same name, so each name maps to a pair of files.
         string dirNorm = Path.Combine(_multiConfigurationFolder, names[0]);
@@ -118,6 +120,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
         string groupingPath = ApplicationData.GetFileName(this.groupingFileName, ApplicationData.FileExistsAction.None);
         File.Copy(selectedParametersPath, pathParameters);
         File.Copy(groupingPath, pathGrouping);
+        }
+        catch (Exception ex)
+        {
+          DebugUtilities.WriteLine(" SaveFile()  ", ex);
+        }
       }
     }
 
