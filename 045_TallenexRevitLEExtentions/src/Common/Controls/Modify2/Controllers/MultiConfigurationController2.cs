@@ -383,8 +383,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
                 {
                     return null;
                 }
-                _folder = System.IO.Path.Combine(_multiConfigurationFolder, folder);
-                string fullPathFolder = ApplicationData.GetFileName(_folder, ApplicationData.FileExistsAction.None);
+                string configurationFolder = System.IO.Path.Combine(_multiConfigurationFolder, folder);
+                if (category == null)
+                {
+                    _folder = configurationFolder;
+                }
+                string fullPathFolder = ApplicationData.GetFileName(configurationFolder, ApplicationData.FileExistsAction.None);
                 string[] files = null;
                 // A missing folder leaves files null, and the table still holds the placeholder
                 // and default rows.
