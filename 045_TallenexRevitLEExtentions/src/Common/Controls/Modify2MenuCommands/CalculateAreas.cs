@@ -132,6 +132,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
                     {
                         if (elements.Count == 0)
                         {
+                            elements.Add(element);
                             needReadOnly = true;
                         }
 
