@@ -107,6 +107,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
                     element = ElementInfoCS.GetElement(doc, (int)
                         dg.Rows[dg.SelectedCells[0].RowIndex].Cells["Id"].Value);
                     if (element.Category != null) category = element.Category;
+                    elements.Add(element);
 
                     if (category != null)
                     {
