@@ -120,8 +120,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
 
                     newZone.Name = newZoneName;
 
-                    // The list gains the zone only when no zone with that name exists yet.
-                    if (!zones.Any(x => x.Name==newZoneName))
+                    // The list gains the zone only when that zone is not listed yet.
+                    if (!zones.Any(x => x.Id.IntegerValue == newZone.Id.IntegerValue))
                     {
                         zones.Add(newZone);
                     }
