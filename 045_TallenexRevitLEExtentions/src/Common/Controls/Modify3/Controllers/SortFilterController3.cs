@@ -56,7 +56,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3.Controllers
                 SetRowFilter(node, ref fields);
                 if (fields.Count > 0)
                 {
-                    string str = DataSetUtilities.GetKeyValueList4RowFilter(fields);
+                    var str = DataSetUtilities.GetKeyValueList4RowFilter(fields);
                     // The filter string is built from all collected node tags, nearest node first.
                     bidBrowserSort.RowFilter = str;
                     if (clearSelect)
