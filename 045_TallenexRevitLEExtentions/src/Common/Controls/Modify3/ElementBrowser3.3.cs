@@ -38,9 +38,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
                 return;
 
             // The hidden column "AGAElementHid" carries the ElementInfoCS that ties a grid row to
-            // its model element. Every row is expected to have it.
+            // its model element. Every row except the blank new row is expected to have it.
             var elementInfo = (ElementInfoCS)(row.Cells["AGAElementHid"].Value);
-            if (elementInfo.ReadOnly)
+            if (elementInfo == null || elementInfo.ReadOnly)
             {
                 return;
             }
@@ -124,7 +124,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
                 return;
 
             var elementInfo = (ElementInfoCS)(row.Cells["AGAElementHid"].Value);
-            if (elementInfo.ReadOnly)
+            if (elementInfo == null || elementInfo.ReadOnly)
             {
                 return;
             }
@@ -315,8 +315,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
                     foreach (DataGridViewRow act2row in copyFromhere)
                     {
                         row = (GetBoundRow(act2row)["AGAElementHid"] as ElementInfoCS).Element;
-                        selectedParameter = ElementInfoCS.GetParameter(row,
+                        var targetParameter = ElementInfoCS.GetParameter(row,
                             selectedParameter.Definition.Name);
+                        if (targetParameter == null)
+                            continue;
+                        selectedParameter = targetParameter;
                         // A text target receives the displayed cell text of the source column, and
                         // DBNull becomes an empty string. Other targets copy the raw stored value
                         // of the same-named source parameter on that element, by its storage type.
