@@ -157,6 +157,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
                                     var myParameter = element.GetParameter(myParameterName);
 
                                     {
+                                        if (myParameter != null)
                                         {
 
 
