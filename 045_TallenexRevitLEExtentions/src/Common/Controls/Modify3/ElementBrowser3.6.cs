@@ -52,6 +52,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
             // creating SpaceSet for new zone
             Autodesk.Revit.DB.Mechanical.SpaceSet spSet = new Autodesk.Revit.DB.Mechanical.SpaceSet();
 
+            // Each space taken out of a zone, with the zone it was in before.
+            List<KeyValuePair<Autodesk.Revit.DB.Mechanical.Space, Zone>> removedSpaces = new List<KeyValuePair<Autodesk.Revit.DB.Mechanical.Space, Zone>>();
+
             #region SET OR RE-SET
 
             // Rows without the AGAElementHid column, with DBNull there, or holding a non-Space
@@ -92,7 +95,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
                         {
                             zonesToDelete.Add(SPACE.Zone);
                         }
+                        Zone oldZone = SPACE.Zone;
                         SPACE.Zone.RemoveSpaces(removeSPSet);
+                        removedSpaces.Add(new KeyValuePair<Autodesk.Revit.DB.Mechanical.Space, Zone>(SPACE, oldZone));
                     }
                     catch
                     {
@@ -103,7 +108,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
             #endregion SET OR RE-SET
 
             // Spaces have already been taken out of their old zones here. If this add throws, they
-            // stay removed, no zone is deleted, the grid is not updated, and false is returned.
+            // are put back into their old zones, no zone is deleted, the grid is not updated, and
+            // false is returned.
             try
             {
                 // add space to new zone
@@ -112,6 +118,19 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
             catch (Autodesk.Revit.Exceptions.InvalidOperationException invalidOperationException)
             {
                 Tallenex.Revit.LE.Extentions.Utilities.DebugUtilities.WriteLine(invalidOperationException);
+                foreach (var removed in removedSpaces)
+                {
+                    try
+                    {
+                        Autodesk.Revit.DB.Mechanical.SpaceSet restoreSet = new Autodesk.Revit.DB.Mechanical.SpaceSet();
+                        restoreSet.Insert(removed.Key);
+                        removed.Value.AddSpaces(restoreSet);
+                    }
+                    catch
+                    {
+                        // the space stays where it is
+                    }
+                }
                 return false;
             }
 
@@ -123,9 +142,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
                     && (z.Spaces.Size == 0)
                     && (!z.IsDefaultZone))
                 {
-                    // Single needs exactly one cached zone with this id, and throws for none or
-                    // several. Zones leaves out default zones, which matches the check above.
-                    Zone zoneToDelete = Zones.Where(zz => zz.Id == z.Id).Single();
+                    // FirstOrDefault gives null when no cached zone has this id, and Remove then
+                    // does nothing. Zones leaves out default zones, which matches the check above.
+                    Zone zoneToDelete = Zones.Where(zz => zz.Id == z.Id).FirstOrDefault();
                     // The cache entry is removed before the element is deleted, so the menu no
                     // longer offers this zone.
                     Zones.Remove(zoneToDelete);
