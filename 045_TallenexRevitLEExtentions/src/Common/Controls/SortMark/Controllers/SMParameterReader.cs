@@ -281,14 +281,14 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
                                 {
                                     string num = "";
                                     bool wasNumber = false;
-                                    // Scans from the end and keeps the last run of digits and '-'
-                                    // characters. Example: "Level 03" gives "03", which parses to
+                                    // Scans from the end and keeps the last run of digits, with any
+                                    // '-' characters before them. Example: "Level 03" gives "03", which parses to
                                     // 3. A name with no digits gives an empty string, the parse
                                     // fails and the result is null.
                                     for (int index = levelName.Length - 1; index >= 0; index--)
                                     {
                                         char ch = levelName[index];
-                                        if (char.IsNumber(ch) || ch == '-')
+                                        if (char.IsNumber(ch) || (ch == '-' && wasNumber))
                                         {
                                             num  = ch + num;
                                             wasNumber = true;
