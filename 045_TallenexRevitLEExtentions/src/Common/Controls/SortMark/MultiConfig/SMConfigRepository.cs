@@ -168,14 +168,15 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.MultiConfig
                 if (itemFrom != null) {
                     itemFrom.Item.ConfigurationName = newName;
 
-                    try {
-                        // The old file is removed before the new one is written; if the save then
-                        // fails, the configuration exists only in memory.
-                        itemFrom.FileInformation.Delete();
-                    }catch { }
-
                     var fileName = GetFullPath(itemFrom.Item.GetConfigurationFileName());
                     itemFrom.Item.Save(fileName);
+
+                    try {
+                        // The old file is removed only after the new one has been written.
+                        if (!string.Equals(itemFrom.FileInformation.FullName, Path.GetFullPath(fileName), StringComparison.OrdinalIgnoreCase)) {
+                            itemFrom.FileInformation.Delete();
+                        }
+                    }catch { }
                 }
             }catch { }
         }
