@@ -391,6 +391,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SwingDirection
             catch
             {
                 TransactionUtilities.RollBack(transaction);
+                FormProgressThread.Finish();
+                return false;
             }
 
             FormProgressThread.Finish();
