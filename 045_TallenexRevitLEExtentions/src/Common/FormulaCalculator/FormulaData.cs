@@ -120,7 +120,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.FormulaCalculator
                         List<List<object>> rows = new List<List<object>>();
                         // Each normative item becomes a variable name with a one-value row; a
                         // repeated name makes Dictionary.Add throw and stops the loop.
-                        foreach (var v in data.NormativeData.NormativeDataItems)
+                        foreach (var v in (data.NormativeData != null && data.NormativeData.NormativeDataItems != null) ? data.NormativeData.NormativeDataItems : new List<NormativeDataItem>())
                         {
                             dictionaryVariables.Add(v.Name, null);
                             List<object> ov = new List<object>();
