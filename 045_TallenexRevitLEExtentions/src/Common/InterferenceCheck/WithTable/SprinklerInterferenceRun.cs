@@ -223,8 +223,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
                                 catch
                                 { }
 
-                                // The collector is reused across solids; each WherePasses narrows
-                                // this same collector.
+                                // Each solid is tested against a fresh collector over the same
+                                // candidate ids and exclusions.
                                 var spaces = new FilteredElementCollector(fi.Document, elementIds);
 
                                 List<ElementId> excludedElementIds = new List<ElementId>();
@@ -246,7 +246,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
                                     {
                                         ElementIntersectsSolidFilter intersectsSolidFilter = new ElementIntersectsSolidFilter(solid);
 
-                                        IList<Element> spacesList = spaces.WherePasses(intersectsSolidFilter).ToElements();
+                                        IList<Element> spacesList = new FilteredElementCollector(fi.Document, elementIds).Excluding(excludedElementIds).WherePasses(intersectsSolidFilter).ToElements();
 
                                         if ((spacesList != null) && (spacesList.Count > 0))
                                         {
