@@ -44,9 +44,8 @@ namespace Tallenex.Revit.LE.Extentions.Common
         private static List<Dictionary<string, object>> Read(string fileContents, List<string> requiredColumns = null)
         {
             List<Dictionary<string, object>> retval = new List<Dictionary<string, object>>();
-            // Lines split only on CRLF; with LF-only endings the whole file is one line, so
-            // lines[1] does not exist and the type lookup throws.
-            string[] lines = fileContents.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+            // Lines split on CRLF or on LF alone.
+            string[] lines = fileContents.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 
             // Read header
             List<string> columnNames = ReadLineToHeader(lines[0]);
@@ -67,7 +66,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 }
             }
             // And set the types
-            Dictionary<string, string> columnTypes = ReadLineToTypes(lines[1], columnNames);
+            Dictionary<string, string> columnTypes = ReadLineToTypes(lines.Length > 1 ? lines[1] : string.Empty, columnNames);
             if (columnTypes == null)
             {
                 return null;
