@@ -85,7 +85,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                              select new
                              {
                                  evr = item,
-                                 nextPoint = (item.evp.evq.dist0 < item.dist) ?
+                                 nextPoint = (item.evp.evq.dist0 <= item.dist) ?
                                  GetEndPoint(item.evp.evq.item.Line, 1) : GetEndPoint(item.evp.evq.item.Line, 0)
                              };
 
