@@ -724,7 +724,8 @@ namespace Tallenex.Revit.LE.Extentions.Common
             Ay'  =  Ay*cos(ang) + Ax*sin(ang)
             Az'  =  Az*/ 
             
-            Autodesk.Revit.DB.XYZ v3 = new Autodesk.Revit.DB.XYZ(v2.X,v2.Y, vector.Z);
+            double xyLength = Math.Sqrt(vector.X * vector.X + vector.Y * vector.Y);
+            Autodesk.Revit.DB.XYZ v3 = new Autodesk.Revit.DB.XYZ(v2.X * xyLength, v2.Y * xyLength, vector.Z);
 
             return (Autodesk.Revit.DB.XYZ)v3.Normalize();
         }
