@@ -314,13 +314,13 @@ namespace Tallenex.Revit.LE.Extentions.Common
 
             // When the second line of a chain fails to connect, the scan restarts at the last line
             // and walks the list backward to extend the chain from its other side. A reversed pass
-            // that reaches index 0 ends the scan.
+            // that reaches the first line of its loop ends the scan.
             for (int iLine = iStart; iLine < iCount; iLine= iLine+iStep)
             {
 
                 if (bReversed)
                 {
-                    if(iLine==0)
+                    if(iLine==iStart-1)
                         break;
                 }
 
@@ -373,6 +373,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                                 bReversed = true;
                                 iReverseCounter = iReverseCounter - 1;
                                 iStep = -1;
+                                iStart = iLine;
                                 iLine = iCount - 1;
                                 bRestartLine = true;
                                 // Breaking out makes the while loop rerun with iLine already set
@@ -384,15 +385,24 @@ namespace Tallenex.Revit.LE.Extentions.Common
                             CurveLoop newCurveLoop = CurveLoop.Create(liCurve);
                             liCurveLoop.Add(newCurveLoop);
 
-                            // Closing a loop returns the scan to forward order, continuing from
-                            // the current iLine rather than from the start of the list.
-                            bReversed = false;
-                            iReverseCounter = 0;
+                            // Closing a loop returns the scan to forward order. After a reversed
+                            // pass it resumes at the line where the forward pass stopped and ends
+                            // at the line that broke the reversed pass.
                             iStep = 1;
 
 
                             xyzLast = null;
                             liCurve = new List<Curve>();
+                            if (bReversed)
+                            {
+                                bReversed = false;
+                                iReverseCounter = -1;
+                                iCount = iLine + 1;
+                                iLine = iStart;
+                                bRestartLine = true;
+                                break;
+                            }
+                            iReverseCounter = 0;
 
                             i--;
                             continue;
