@@ -133,15 +133,15 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 ptsCrude.Add(curve2P0);
                 ptsCrude.Add(curve2P1);
 
-                // The nearest point is the common point itself. The result runs from it to the
-                // endpoint farthest from it.
+                // The nearest point is the common point itself. The result runs between the
+                // endpoint farthest from it and the endpoint farthest from that one.
                 var ptsSorted = ptsCrude.Select(p => new { point = p, distance = (p - commonPoint).GetLength() })
                   .OrderBy(i => i.distance)
                   .Select(i => new { point = i.point, distance = i.distance })
                   .ToList();
 
-                XYZ firstPoint = ptsSorted[0].point;
                 XYZ lastPoint = ptsSorted[ptsSorted.Count - 1].point;
+                XYZ firstPoint = GetMostDistantPoint(ptsCrude, lastPoint);
                 Line newLine = NewLineBound(application.Create, firstPoint, lastPoint);
 
                 // The result is returned only if all four original endpoints lie within 0.001 of
