@@ -318,9 +318,9 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 var ps = new List<XYZ>();
                 IntersectionResultArray arrResult = null;
                 var results = oFace.Intersect(oCurve, out arrResult);
-                // Points are read only when the result is Superset; any other comparison result
+                // Points are read only when the result is Overlap; any other comparison result
                 // returns an empty list, not null.
-                if (results == SetComparisonResult.Superset)
+                if (results == SetComparisonResult.Overlap)
                 {
                     foreach (var result in arrResult)
                     {
