@@ -710,7 +710,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
 				{
 					List<Solid> solids = MyGeometry.GetSolids(element);
 					List<Solid> list = new List<Solid>();
-					foreach (Solid solid in solids)
+					foreach (Solid solid in solids ?? new List<Solid>())
 					{
 						try
 						{
