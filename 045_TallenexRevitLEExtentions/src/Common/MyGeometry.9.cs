@@ -210,7 +210,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 XYZ p22 = GetEndPoint(oLine, 1);
                 double dz = 0;
                 double BeamH = ElementInfoCS.GetBeamH(beam);
-                Autodesk.Revit.DB.Parameter pPlacementRefLevel = beam.get_Parameter(BuiltInParameter.STRUCTURAL_BEAM_END0_ELEVATION);
+                Autodesk.Revit.DB.Parameter pPlacementRefLevel = beam.get_Parameter(BuiltInParameter.Z_JUSTIFICATION);
                 int placementRefLevel = pPlacementRefLevel.AsInteger();
                 switch (placementRefLevel)
                 {
