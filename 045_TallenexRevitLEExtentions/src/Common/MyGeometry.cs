@@ -230,7 +230,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 vUnChanged = new XYZ(1, 0, 0);
             }
 
-            var vUp = vStart.CrossProduct(vUnChanged).Normalize();
+            var vUp = curve is Arc ? ((Arc)curve).Normal : vStart.CrossProduct(vUnChanged).Normalize();
             var oPlane = objCreationApplication.NewPlane(vUp, GetEndPoint(curve, 0));
             var oSketchPlane = objCreationDocument.NewSketchPlane(oPlane);
             NewLine(
