@@ -21,6 +21,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
         public static FamilyInstance InsertOpening(Document currentDocument, List<LinkedDocumentInformation> LinkedDocumentInformationData, FamilySymbol openingFs, Forms.NewTypeNaming ntn, ref string lastSymbol, OpeningsProjectInfoPersistence openingsPersistance, Element linkedWindow, ref OpeningInfo openingInfo)
         {
             FamilyInstance openingFi = null;
+            OpeningInfo callerOpeningInfo = openingInfo;
             // One outer transaction covers all walls. Each insertion runs in its own
             // sub-transaction inside it, so the whole batch commits together.
             Transaction tr = new Transaction(currentDocument, "Insert Opening");
@@ -71,7 +72,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
 
                             //collect walls from current doc that intersect that bbox
                             var walls = new FilteredElementCollector(currentDocument);
-                            IList<Wall> wallsCollected = walls.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType().WherePasses(bboxFilter).Cast<Wall>().ToList();
+                            IList<Wall> wallsCollected = walls.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType().WherePasses(bboxFilter).OfType<Wall>().ToList();
 
                             //collect windows from current doc that intersect that bbox
                             var generics = new FilteredElementCollector(currentDocument);
@@ -143,6 +144,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                                                 {
                                                     SubTransaction subTransInsertOpening = new SubTransaction(currentDocument);
                                                     subTransInsertOpening.Start();
+                                                    FamilyInstance previousFi = openingFi;
                                                     try
                                                     {
                                                         // If creation fails, the empty catch leaves
@@ -165,7 +167,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                                                     // creation threw.
                                                     subTransInsertOpening.Commit();
 
-                                                    if (openingFi != null)
+                                                    if (openingFi != null && openingFi != previousFi)
                                                     {
                                                         //transform curve + flipping
                                                         try
@@ -206,10 +208,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                                                         catch
                                                         { }
 
-                                                        // The old record is removed before the new one is
-                                                        // stored. Storage is keyed by the new instance's
+                                                        // The caller's old record is removed before the
+                                                        // first new one is stored; records of earlier walls
+                                                        // stay. Storage is keyed by the new instance's
                                                         // UniqueId.
-                                                        openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                                        if (object.ReferenceEquals(openingInfo, callerOpeningInfo))
+                                                            openingsPersistance.RemoveOpeningInfo(openingInfo);
                                                         // Links the opening to the source window, the link
                                                         // instance, and the host wall. The fields must match
                                                         // what the search compares.
