@@ -266,9 +266,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                         if (openingInfo != null)
                         {
                             // The comparison ignores case on both sides. An opening whose
-                            // linkedInstancesUID is null throws inside the outer try, which stops
-                            // the scan and returns only what was collected so far.
-                            if (LinkedDocumentInformationData.Any(x => x != null && x.instance != null && x.instance.UniqueId.ToUpper() == openingInfo.linkedInstancesUID.ToUpper()))
+                            // linkedInstancesUID is null is skipped and the scan goes on.
+                            if (openingInfo.linkedInstancesUID != null && LinkedDocumentInformationData.Any(x => x != null && x.instance != null && x.instance.UniqueId.ToUpper() == openingInfo.linkedInstancesUID.ToUpper()))
                             {
                                 openingInfos.Add(openingInfo);
                             }
@@ -312,7 +311,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                         {
                             // Opening info is kept when its source element UID matches,
                             // case-insensitively, the UID of any element given.
-                            if (elements.Any(x => x!=null && x.UniqueId.ToUpper() == openingInfo.formOpeningFromUID.ToUpper()))
+                            if (openingInfo.formOpeningFromUID != null && elements.Any(x => x!=null && x.UniqueId.ToUpper() == openingInfo.formOpeningFromUID.ToUpper()))
                             {
                                 openingInfos.Add(openingInfo);
                             }
