@@ -8,8 +8,8 @@ using Tallenex.Revit.LE.Extentions.Common.Forms;
 namespace Tallenex.Revit.LE.Extentions.Common
 {
     /// <summary>
-    /// Static log store for the session: one DataTable whose column layout is fixed by whichever
-    /// WriteLine overload runs first after Init or Dispose.
+    /// Static log store for the session: one DataTable whose element columns are added by the
+    /// WriteLine overloads as they are first used after Init or Dispose.
     /// </summary>
     public static class Logger
     {
@@ -26,8 +26,8 @@ namespace Tallenex.Revit.LE.Extentions.Common
         static public string ColumnName_ElementObject { get { return columnName_ElementObject; } }
 
         /// <summary>
-        /// Creates a table with only the text column, so later calls to the element overloads find
-        /// data non-null and never add their element column.
+        /// Creates a table with only the text column; the element overloads add their element
+        /// column when they first need it.
         /// </summary>
         static public void Init()
         {
@@ -99,9 +99,8 @@ namespace Tallenex.Revit.LE.Extentions.Common
         }
 
         /// <summary>
-        /// Only adds the ElementArray column when it creates the table. If the table already exists
-        /// without that column, Rows.Add gets two values for one column, throws, and the row is
-        /// lost, logged only to debug output.
+        /// Adds the ElementArray column when the table does not have it yet, then fills the row by
+        /// column name.
         /// </summary>
         static public void WriteLine( string text, Autodesk.Revit.DB.Element[] elements)
         {
@@ -113,7 +112,14 @@ namespace Tallenex.Revit.LE.Extentions.Common
                     data.Columns.Add(columnName_LogData);
                     data.Columns.Add(columnName_ElementArray,typeof(Autodesk.Revit.DB.Element[]));
                 }
-                data.Rows.Add(new object[] { text, elements });
+                if (!data.Columns.Contains(columnName_ElementArray))
+                {
+                    data.Columns.Add(columnName_ElementArray, typeof(Autodesk.Revit.DB.Element[]));
+                }
+                DataRow row = data.NewRow();
+                row[columnName_LogData] = text;
+                row[columnName_ElementArray] = (object)elements ?? DBNull.Value;
+                data.Rows.Add(row);
             }
             catch (Exception e)
             {
@@ -135,7 +141,14 @@ namespace Tallenex.Revit.LE.Extentions.Common
                     data.Columns.Add(columnName_LogData);
                     data.Columns.Add(columnName_ElementList, typeof(List<Autodesk.Revit.DB.Element>)); 
                 }
-                data.Rows.Add(new object[] { text, elements });
+                if (!data.Columns.Contains(columnName_ElementList))
+                {
+                    data.Columns.Add(columnName_ElementList, typeof(List<Autodesk.Revit.DB.Element>));
+                }
+                DataRow row = data.NewRow();
+                row[columnName_LogData] = text;
+                row[columnName_ElementList] = (object)elements ?? DBNull.Value;
+                data.Rows.Add(row);
             }
             catch (Exception e)
             {
@@ -156,7 +169,14 @@ namespace Tallenex.Revit.LE.Extentions.Common
                     data.Columns.Add(columnName_LogData);
                     data.Columns.Add(columnName_ElementObject, typeof(Autodesk.Revit.DB.Element)); 
                 }
-                data.Rows.Add(new object[] { text, element });
+                if (!data.Columns.Contains(columnName_ElementObject))
+                {
+                    data.Columns.Add(columnName_ElementObject, typeof(Autodesk.Revit.DB.Element));
+                }
+                DataRow row = data.NewRow();
+                row[columnName_LogData] = text;
+                row[columnName_ElementObject] = (object)element ?? DBNull.Value;
+                data.Rows.Add(row);
             }
             catch (Exception e)
             {
