@@ -377,7 +377,7 @@ namespace Tallenex.Revit.LE.Extentions.DrawDataTable
                                 }
                                 // Empty or whitespace-only cells get no text note in the first
                                 // column, not even in the header.
-                                if (!String.IsNullOrEmpty(data[textVertRowIndex][k]) && data[textVertRowIndex][k].Trim() != "")
+                                if (!String.IsNullOrEmpty(data[j == 0 ? 0 : textVertRowIndex][k]) && data[j == 0 ? 0 : textVertRowIndex][k].Trim() != "")
                                 {
                                     TextNote text = null;
 
@@ -541,20 +541,26 @@ namespace Tallenex.Revit.LE.Extentions.DrawDataTable
 
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                try
+                {
+                    FormProgressThread.Finish();
+                }
+                catch { }
                 // Задание-2951-Начало
 
                try
                {
-                    // Any failure while drawing rolls back only the transaction this method
-                    // opened. The exception is then swallowed and no error is shown.
+                    // Any failure while drawing rolls back the transaction this method opened.
+                    // The error is then shown.
                     if (MODELESS_TRANS != null)
                         MODELESS_TRANS.RollBack();
                 }
                 catch { }
 
                 // Задание-2951-Конец
+                MessageBox.Show(ex.Message, ConfigAppDomain.GetComponentName(), MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
 
 
