@@ -259,8 +259,8 @@ namespace Tallenex.Revit.LE.Extentions.ElementsFilter
         #endregion
 
         /// <summary>
-        /// CategoryId is not copied, so a clone keeps int.MinValue and can hash differently from
-        /// the source even when Equals returns true.
+        /// CategoryId is copied along with the other values, so a clone hashes the same as the
+        /// source.
         /// </summary>
         public ElementFilterInfo Clone()
         {
@@ -283,6 +283,7 @@ namespace Tallenex.Revit.LE.Extentions.ElementsFilter
             info.Document = this.Document;
 
             info.HostCategoryId = this.HostCategoryId;
+            info.CategoryId = this.CategoryId;
             info.Mark = this.Mark;
             info.SystemType = this.SystemType;
             info.SystemName = this.SystemName;
@@ -318,16 +319,16 @@ namespace Tallenex.Revit.LE.Extentions.ElementsFilter
         }
 
         /// <summary>
-        /// hash code for string RowFilter + for CategoryId
+        /// hash code for string RowFilter + for HostCategoryId
         /// </summary>
         /// <returns>RowFilter hashcode</returns>
         public override int GetHashCode()
         {
             // The hash combines the filter text built with no table, so every filled string
-            // property counts, plus CategoryId. Example: filter "Level = 'L1'" with CategoryId 5
-            // hashes the text "Level = 'L1'5".
+            // property counts, plus HostCategoryId. Example: filter "Level = 'L1'" with
+            // HostCategoryId 5 hashes the text "Level = 'L1'5".
             string rowFilter = this.GetRowFilter();
-            int s = this.CategoryId;
+            int s = this.HostCategoryId;
             return ( rowFilter + s.ToString()).GetHashCode();
         }
 
