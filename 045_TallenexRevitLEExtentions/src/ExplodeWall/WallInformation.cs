@@ -222,8 +222,9 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
         {
             FilteredElementCollector collector = new FilteredElementCollector(commandRunner.Document);
 
-            // The box is taken in the active view, so it depends on what that view shows.
-            BoundingBoxXYZ boxXYZ = wall.get_BoundingBox(commandRunner.Document.ActiveView);
+            // The box is taken in the active view, or from the model when that view does not show
+            // the wall.
+            BoundingBoxXYZ boxXYZ = wall.get_BoundingBox(commandRunner.Document.ActiveView) ?? wall.get_BoundingBox(null);
             Outline outline = new Outline(boxXYZ.Min, boxXYZ.Max);
             BoundingBoxIntersectsFilter bBoxFilter = new BoundingBoxIntersectsFilter(outline);
 
