@@ -921,11 +921,11 @@ namespace Tallenex.Revit.LE.Extentions.GravityPoint
                                             density = density / 0.01 * 1;
                                         }
 
-                                        // s.Volume is in the API's internal units, not cubic
-                                        // metres, so massKG is only comparable between solids.
+                                        // s.Volume is in the API's internal units, so it is
+                                        // converted to cubic metres to match the density.
                                         // Because every solid is scaled the same way, the weighted
                                         // centroid is unaffected.
-                                        massKG = density * s.Volume;
+                                        massKG = density * MyUnit.CovertFromAPI(DisplayUnitType.DUT_CUBIC_METERS, s.Volume);
 
                                         entireElementMassKG = entireElementMassKG + massKG;
 

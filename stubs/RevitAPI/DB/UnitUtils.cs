@@ -32,7 +32,7 @@ namespace Autodesk.Revit.DB
             displayUnit == DisplayUnitType.DUT_METERS ? 0.3048 : displayUnit == DisplayUnitType.DUT_CENTIMETERS ? 30.48
             : displayUnit == DisplayUnitType.DUT_MILLIMETERS ? 304.8 : displayUnit == DisplayUnitType.DUT_DECIMAL_INCHES || displayUnit == DisplayUnitType.DUT_FRACTIONAL_INCHES ? 12
             : displayUnit == DisplayUnitType.DUT_SQUARE_METERS || displayUnit == DisplayUnitType.DUT_WATTS ? 0.09290304 : displayUnit == DisplayUnitType.DUT_METERS_PER_SECOND ? 0.3048
-            : displayUnit == DisplayUnitType.DUT_PASCALS ? 1 / 0.3048 : displayUnit == DisplayUnitType.DUT_LITERS_PER_SECOND ? 28.316846592
+            : displayUnit == DisplayUnitType.DUT_CUBIC_METERS ? 0.028316846592 : displayUnit == DisplayUnitType.DUT_PASCALS ? 1 / 0.3048 : displayUnit == DisplayUnitType.DUT_LITERS_PER_SECOND ? 28.316846592
             : displayUnit == DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER ? 35.31466672 : displayUnit == DisplayUnitType.DUT_DEGREES_AND_MINUTES ? 180 / System.Math.PI : 1;
 
         private static double Factor(ForgeTypeId unitTypeId) => perInternalUnit.TryGetValue(unitTypeId, out double factor) ? factor : 1;
