@@ -95,13 +95,13 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
 				{
 					// With "W", width closeness is tested first and uses <=, so a later type of
 					// equal width can still win on length.
-					bool isCloserWidth = Math.Abs(widthDiff) <= minWidthDiff;
+					bool isCloserWidth = spare >= 0.0 && Math.Abs(widthDiff) <= minWidthDiff;
 					if (isCloserWidth)
 					{
-						minWidthDiff = Math.Abs(widthDiff);
-						bool isBetterLength = spare >= 0.0 && spare < minSpare;
+						bool isBetterLength = Math.Abs(widthDiff) < minWidthDiff || spare < minSpare;
 						if (isBetterLength)
 						{
+							minWidthDiff = Math.Abs(widthDiff);
 							minSpare = spare;
 							result = elementType;
 						}
@@ -112,14 +112,14 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
 					bool isLengthSort = SortOptimization == "L";
 					if (isLengthSort)
 					{
-						// With "L", only types that lower the spare are considered for width.
-						bool isBetterLength = spare >= 0.0 && spare < minSpare;
+						// With "L", only types that do not raise the spare are considered for width.
+						bool isBetterLength = spare >= 0.0 && spare <= minSpare;
 						if (isBetterLength)
 						{
-							minSpare = spare;
-							bool isCloserWidth = Math.Abs(widthDiff) <= minWidthDiff;
+							bool isCloserWidth = spare < minSpare || Math.Abs(widthDiff) <= minWidthDiff;
 							if (isCloserWidth)
 							{
+								minSpare = spare;
 								minWidthDiff = Math.Abs(widthDiff);
 								result = elementType;
 							}
@@ -210,7 +210,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
 											continue;
 										}
 										widthDiffs.Add(Math.Abs(widthDiff));
-										bool isClosest = widthDiffs.Min<double>() >= widthDiff;
+										bool isClosest = widthDiffs.Min<double>() >= Math.Abs(widthDiff);
 										if (isClosest)
 										{
 											bestPairWidth = firstWidth + secondWidth;
@@ -310,6 +310,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
 											bool isBetter = spare >= 0.0 && spare < minSpare;
 											if (isBetter)
 											{
+												minSpare = spare;
 												first = list.ElementAt(i);
 												second = list.ElementAt(j);
 												result[0] = first;
