@@ -46,9 +46,10 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
         {
             LocationPoint lpBeam = beam.Location as LocationPoint;
             LocationCurve curtainLP = curtainWall.Location as LocationCurve;
-            // Assumes a straight location line; any other curve gives a null line here.
+            // A straight location line gives a Line here; any other curve uses its parametric middle.
             Line curtainLine = curtainLP.Curve as Line;
-            XYZ curverMiddle = MyGeometry._GetLineMiddle(curtainLine);
+            XYZ curverMiddle = curtainLine != null ? MyGeometry._GetLineMiddle(curtainLine)
+                : curtainLP.Curve.Evaluate(0.5, true);
             double angle = 0;
             if (curtainWall.Orientation.X > 0)
             {
