@@ -110,13 +110,13 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory.Rules
                 List<SpatialElement> foundSE = null;
 
                 // Probes one wall width along the wall orientation on both sides. With rooms on
-                // both sides the instance is flipped; if the probe fails for any other reason,
+                // both sides the instance is flipped; if no room is found on either side,
                 // nothing is placed.
                 if (!HaveSingleSpatialElementOnLocationPoint(oWindows, hostWall.Orientation.Normalize(), hostWall.Width, ref foundSE))
                 {
                     if (foundSE.Count == 2)
                     { shouldFlip = true; }
-                    else
+                    else if (foundSE.Count == 0)
                         return;
                 }
 
