@@ -73,6 +73,9 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements
             if (groupIds != null)
             {
                 List<FamilyInstance> toBeReturned = new List<FamilyInstance>();
+                // Ids and document are read before any member is deleted.
+                List<int?> memberIds = vgGroupElements.Select(x => x?.Id.IntegerValue).ToList();
+                Document doc = vgGroupElements.Count > 0 ? vgGroupElements[0]?.Document : null;
                 foreach (FamilyInstance fi in vgGroupElements)
                 {
                     if (fi != null)
@@ -96,13 +99,13 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements
                     // Document is needed for the delete.
                     for (int i = groupIds.Count - 1; i >= 0; i--)
                     {
-                        if (!vgGroupElements.Any(x => x?.Id.IntegerValue == groupIds[i]))
+                        if (!memberIds.Any(x => x == groupIds[i]))
                         {
                             ElementId eid = new ElementId(groupIds[i]);
                             // Skips -1 and leaves it in the list.
                             if (eid.IntegerValue != -1)
                             {
-                                ElementInfoCS.DeleteElement(vgGroupElements[0].Document, eid);
+                                ElementInfoCS.DeleteElement(doc, eid);
                                 groupIds.RemoveAt(i);
                             }
                         }
