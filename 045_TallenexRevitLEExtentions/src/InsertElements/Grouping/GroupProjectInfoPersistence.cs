@@ -113,6 +113,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.Grouping
             else if (dataView.Count == 1)
             {
                 dataView[0][_groupIds_FieldName] = groupElementIds;
+                dataView[0][_groupReferencePlaneId_FieldName] = referencePlaneId;
             }
         }
 
