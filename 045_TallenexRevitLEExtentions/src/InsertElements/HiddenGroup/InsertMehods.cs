@@ -290,9 +290,11 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.HiddenGroup
         public static Floor CreteTmpFloor(SpatialElement spatialElement, double elevation)
         {
             Floor tempFloor = null;
+            bool _transactionOpen = false;
             try
             {
                 GlobalTransaction.StartTransaction();//Elements must be created inside a transaction.
+                _transactionOpen = true;
                 tempFloor = SpecialGrid.CreateFloors(spatialElement, elevation);
                 // The floor is hidden only when the active view can hide it and it is not hidden
                 // already.
@@ -304,10 +306,23 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.HiddenGroup
                     _view.HideElements(_elList);
                 }
 
+                _transactionOpen = false;
                 GlobalTransaction.CommitTransaction();
             }
-            catch
+            catch (Exception _ex)
             {
+                Tallenex.Revit.LE.Extentions.Utilities.DebugUtilities.WriteLine(_ex);
+                if (_transactionOpen)
+                {
+                    try
+                    {
+                        GlobalTransaction.CommitTransaction();
+                    }
+                    catch (Exception _commitEx)
+                    {
+                        Tallenex.Revit.LE.Extentions.Utilities.DebugUtilities.WriteLine(_commitEx);
+                    }
+                }
             }
             return tempFloor;
         }
