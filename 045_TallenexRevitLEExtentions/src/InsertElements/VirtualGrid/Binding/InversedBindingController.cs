@@ -103,10 +103,12 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Binding
             {
 
                 List<FamilyInstance> result = new List<FamilyInstance>() ;
+                Document doc = null;
                 foreach ( FamilyInstance fi in vgGroupElements)
                 {
                     if ( fi != null)
                     {
+                        if (doc == null) doc = fi.Document;
                         if (   groupIds.Any( x => x ==  fi.Id.IntegerValue))
                         {
                             result.Add(fi);
@@ -128,13 +130,13 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Binding
                         // An id stored in project info but not found among the grid's elements is
                         // deleted from the document and dropped from groupIds, which is the
                         // caller's list and is changed in place.
-                        if (! vgGroupElements.Any(x => x != null && x.Id.IntegerValue == groupIds[i]))
+                        if (! result.Any(x => x != null && x.Id.IntegerValue == groupIds[i]))
                         {
                             ElementId eId = new ElementId(groupIds[i]);
                             // Skips -1, the invalid element id, so no delete is attempted for it.
                             if (eId.IntegerValue != -1)
                             {
-                                ElementInfoCS.DeleteElement(vgGroupElements[0].Document, eId);
+                                ElementInfoCS.DeleteElement(doc, eId);
                                 groupIds.RemoveAt(i); 
                             }
 
