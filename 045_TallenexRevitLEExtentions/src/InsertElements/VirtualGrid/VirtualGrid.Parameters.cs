@@ -34,18 +34,16 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
         /// <param name="parameters">Список сохранённых данных</param>
         public static void RestoreParameters(FamilyInstance fi, List<ParameterInformation> parameters)
         {
-            // The try wraps the whole loop, so the first parameter that fails to restore silently
-            // stops the rest from being applied; the values already set stay applied.
-            try
+            // Each parameter is restored on its own, so one failure does not stop the rest.
+            foreach (ParameterInformation pi in parameters)
             {
-                foreach (ParameterInformation pi in parameters)
+                try
                 {
                     pi.RestoreParameter(fi);
                 }
-            }
-            catch
-            {
-
+                catch
+                {
+                }
             }
         }
     }
