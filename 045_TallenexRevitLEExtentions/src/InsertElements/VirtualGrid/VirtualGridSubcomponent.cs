@@ -80,6 +80,8 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
                 string uid = spatialElement.UniqueId;
 
                 var boundsCombined = spatialElement.get_BoundingBox(null);
+                if (boundsCombined == null)
+                    continue;
 
                 var roomOutline = new Outline(boundsCombined.Min, boundsCombined.Max);
                 if (roomOutline == null)
@@ -148,6 +150,8 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
                 string uid = spatialElement.UniqueId;
 
                 var boundsCombined = spatialElement.get_BoundingBox(null);
+                if (boundsCombined == null)
+                    continue;
 
                 var roomOutline = new Outline(boundsCombined.Min, boundsCombined.Max);
                 if (roomOutline == null)
