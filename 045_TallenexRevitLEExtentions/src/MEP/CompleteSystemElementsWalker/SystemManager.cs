@@ -290,7 +290,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                                 // Children reached at the split point hang directly
                                                 // under the invisible node, not under either half of
                                                 // the pipe.
-                                                invisiblePointT.AddChild(ste);
+                                                invisiblePointT.AddChild(invisiblePointT1 ?? ste);
                                             }
                                         }
                                     }
@@ -388,14 +388,14 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                                     {
                                                         var pipeTap = new SystemTreeElement(e.Element);
                                                         n.AddChild(pipeTap);
-                                                        pipeTap.AddChild(ste);
+                                                        pipeTap.AddChild(invisiblePointT1 ?? ste);
                                                     }
                                                     else
                                                     {
                                                         //add instance as branching elem
                                                         var pipeTap = new SystemTreeElement(e.Element);
                                                         branchInvisiblePoint.AddChild(pipeTap);
-                                                        pipeTap.AddChild(ste);
+                                                        pipeTap.AddChild(invisiblePointT1 ?? ste);
                                                     }
 
                                                 }
@@ -461,7 +461,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                                             ste, visited, elements, false,
                                                             ref invisiblePointT1, checkSystemClasification,d))
                                                 {
-                                                    invisiblePoint.AddChild(ste);
+                                                    invisiblePoint.AddChild(invisiblePointT1 ?? ste);
                                                 }
                                             }
                                         }
@@ -548,14 +548,14 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                                     {
                                                         var pipeTap = new SystemTreeElement(e.Element);
                                                         n.AddChild(pipeTap);
-                                                        pipeTap.AddChild(ste);
+                                                        pipeTap.AddChild(invisiblePointT1 ?? ste);
                                                     }
                                                     else
                                                     {
                                                         //add instance as branching elem
                                                         var pipeTap = new SystemTreeElement(e.Element);
                                                         branchInvisiblePoint.AddChild(pipeTap);
-                                                        pipeTap.AddChild(ste);
+                                                        pipeTap.AddChild(invisiblePointT1 ?? ste);
                                                     }
                                                 }
                                             }
@@ -620,7 +620,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                                             ste, visited, elements, false,
                                                             ref invisiblePointT1, checkSystemClasification, d))
                                                 {
-                                                    invisiblePoint.AddChild(ste);
+                                                    invisiblePoint.AddChild(invisiblePointT1 ?? ste);
                                                 }
                                             }
                                         }
@@ -720,14 +720,14 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                                             {
                                                                 SystemTreeElement pipeTap = new SystemTreeElement(e.Element);
                                                                 n.AddChild(pipeTap);
-                                                                pipeTap.AddChild(ste);
+                                                                pipeTap.AddChild(invisiblePointT1 ?? ste);
                                                             }
                                                             else
                                                             {
                                                                 //add instance as branching elem
                                                                 var pipeTap = new SystemTreeElement(e.Element);
                                                                 branchInvisiblePoint.AddChild(pipeTap);
-                                                                pipeTap.AddChild(ste);
+                                                                pipeTap.AddChild(invisiblePointT1 ?? ste);
                                                             }
 
                                                         }
