@@ -102,7 +102,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                 if (parameter != null)
                 {
 
-                    parameter.Set(1);
+                    parameter.Set(value ? 1 : 0);
                 }
             }
         }
