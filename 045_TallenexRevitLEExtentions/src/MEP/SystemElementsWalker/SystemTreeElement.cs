@@ -58,14 +58,14 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
 
         public bool Balanced
         {
-            // The setter ignores the value it is given and always writes 1.
+            // The setter writes 1 for true and 0 for false.
             set
             {
 
                 Parameter parameter = e.get_Parameter(SystemGlobalParameters.Balanced_ParameterName);
                 if (parameter != null)
                 {
-                    parameter.Set(1);
+                    parameter.Set(value ? 1 : 0);
                 }
             }
             get
