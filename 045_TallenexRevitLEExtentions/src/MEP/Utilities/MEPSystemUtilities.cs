@@ -165,7 +165,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Utilities
                 if (element2Move == null)
                     return;
                 List<MEPSystem> currentSystems = new List<MEPSystem>();
-                foreach (Connector conn in element2Move.MEPSystem.ConnectorManager.Connectors)
+                foreach (Connector conn in element2Move.ConnectorManager.Connectors)
                 {
                     currentSystems.Add(conn.MEPSystem);
                 }
@@ -203,7 +203,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Utilities
                 {
                     mepSystem.Remove(willBeRemoved.GetElementIds());
                 }
-                mepSystem.Add(element2Move.MEPSystem.ConnectorManager.Connectors);
+                mepSystem.Add(element2Move.ConnectorManager.Connectors);
             }
             catch (Exception ex)
             {
@@ -1600,11 +1600,12 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Utilities
         /// </summary>
         public static FamilyInstance NewTakeoffFitting(Connector connector, Pipe pipe)
         {
+            PipeType pipeType = null;
+            Pipe pipeConn = null;
             try
             {
 
-                PipeType pipeType = null;
-                Pipe pipeConn = connector.Owner as Pipe;
+                pipeConn = connector.Owner as Pipe;
                 if (pipeConn != null)
                 {
                     JunctionType junctionType = MEPCurveUtilities.GetPreferredJunctionType(pipeConn.PipeType);
@@ -1642,6 +1643,18 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Utilities
             catch (Exception ex)
             {
                 DebugUtilities.WriteLine(" aaaa  ", ex);
+                if (pipeType != null && pipeConn != null)
+                {
+                    try
+                    {
+                        pipeConn.PipeType = pipeType;
+                        ElementTransformUtilities.MoveElement(pipeConn, XYZ.Zero, false);
+                    }
+                    catch (Exception ex1)
+                    {
+                        DebugUtilities.WriteLine(" aaaa  ", ex1);
+                    }
+                }
             }
             return null;
         }
