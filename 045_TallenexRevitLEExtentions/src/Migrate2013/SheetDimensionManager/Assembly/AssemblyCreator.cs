@@ -213,6 +213,9 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Assembl
                                         else
                                         {
                                             transGroup.RollBack();
+                                            createdAssemblies.RemoveAt(createdAssemblies.Count - 1);
+                                            createdInstances.RemoveAt(createdInstances.Count - 1);
+                                            instance = createdInstances.LastOrDefault();
                                         }
                                     }
                                 }
