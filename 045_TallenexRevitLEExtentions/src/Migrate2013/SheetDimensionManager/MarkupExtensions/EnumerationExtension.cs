@@ -46,7 +46,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.MarkupE
 
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
-            var enumValues = Enum.GetValues(EnumType);
+            var enumValues = Enum.GetValues(Nullable.GetUnderlyingType(EnumType) ?? EnumType);
 
             return (
               from object enumValue in enumValues
@@ -60,7 +60,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.MarkupE
         private string GetDescription(object enumValue)
         {
             // A field without a DescriptionAttribute falls back to its identifier.
-            var descriptionAttribute = EnumType
+            var descriptionAttribute = (Nullable.GetUnderlyingType(EnumType) ?? EnumType)
               .GetField(enumValue.ToString())
               .GetCustomAttributes(typeof(DescriptionAttribute), false)
               .FirstOrDefault() as DescriptionAttribute;
