@@ -68,6 +68,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.WorkSho
 				if (value != null)
 				{
 					SheetTemplateID = value.IntegerValue;
+					if (value.Equals(ElementId.InvalidElementId)) { SheetNumber = ""; }
 					UpdateTypeInfo(_doc);
 				}
 			}
