@@ -101,7 +101,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             else
             {
                 if (value is double || value is int || value is bool)
-                    return "[" + field + "]= " + SqlEncode(value.ToString());
+                    return "[" + field + "]= " + SqlEncode(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
             }
 
             return "";
@@ -380,8 +380,8 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 
         /// <summary>
         /// Copies only the columns both tables share, then adds the new row to dtTo and deletes the
-        /// source row. Errors in either step are ignored, so the row may be copied but not deleted,
-        /// or deleted without being added.
+        /// source row. If adding fails the source row is left in place; an error in deleting is
+        /// ignored, so the row may be copied but not deleted.
         /// </summary>
         public static void MoveDataRow(ref  DataRow oDataRow, ref DataTable dtTo)
         {
@@ -401,7 +401,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             {
                 dtTo.Rows.Add(drTo);
             }
-            catch { }
+            catch { return; }
             try
             {
                 oDataRow.Delete();
