@@ -119,11 +119,12 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         public static FamilySymbol CreateNewType(FamilySymbol fs, double widthAPI, double heigthAPI, IDimensionManager dimensionManager)
         {
             FamilySymbol result = null;
+            SubTransaction subTrans = null;
             try
             {
                 if (fs != null)
                 {
-                    SubTransaction subTrans = new SubTransaction(fs.Document);
+                    subTrans = new SubTransaction(fs.Document);
                     subTrans.Start();
                     string defaultName = FormatDefaultName(fs, widthAPI, heigthAPI, dimensionManager);
                     if (IsFamilyTypeNameValid(defaultName, fs.Family))
@@ -161,6 +162,17 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             }
             catch
             {
+                try
+                {
+                    if (subTrans != null && subTrans.GetStatus() == TransactionStatus.Started)
+                    {
+                        subTrans.RollBack();
+                        result = null;
+                    }
+                }
+                catch
+                {
+                }
             }
             return result;
         }
