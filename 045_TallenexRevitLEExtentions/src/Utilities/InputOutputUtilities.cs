@@ -35,16 +35,15 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         }
 
         /// <summary>
-        /// The destination is deleted first because File.Copy without overwrite fails on an
-        /// existing file, and a failed copy is only logged.
+        /// An existing destination is overwritten only when the copy succeeds, and a failed copy
+        /// is only logged.
         /// </summary>
         public static void CopyFile(string sourceFileName, string destFileName)
         {
             try
             {
 
-                DeleteFile(destFileName);
-                System.IO.File.Copy(sourceFileName, destFileName);
+                System.IO.File.Copy(sourceFileName, destFileName, true);
             }
             catch (System.Exception ex)
             {
