@@ -766,6 +766,10 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             {
                 spaceElementsDictionary = new Dictionary<int, List<ElementId>>();
             }
+            if (elementSpaceDictionary == null)
+            {
+                return;
+            }
             foreach (var kv in elementSpaceDictionary)
             {
                 if (spaceElementsDictionary.ContainsKey(kv.Value) == false)
@@ -911,7 +915,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                 if (createTransaction == true)
                 {
                     t = new Transaction(_commandData.Application.ActiveUIDocument.Document);
-                    // The transaction is only started here.
+                    // The transaction is started here and committed after the modal form closes.
                     t.Start(Localization.GetString("commandInterferenceCheck"));
                 }
                 modifyForm = new Tallenex.Revit.LE.Extentions.Common.Controls.MODIFY2_TEST(true);
@@ -962,6 +966,14 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                 }
                 modifyForm.elementBrowser.bidBrowser.initTransaction4Modless = true;
                 modifyForm.ShowDialog(_commandData, _elementIntersectionDictionary, elementSpaceDictionary, InterferenceRunManager, "InterferenceCheck_SelectedParameters.xml");
+                if (t != null)
+                {
+                    if (t.GetStatus() == TransactionStatus.Started)
+                    {
+                        t.Commit();
+                    }
+                    t.Dispose();
+                }
                 // Set after the modal call returns, so the next Idling event reopens the form
                 // modeless.
                 CanShowForm = true;
