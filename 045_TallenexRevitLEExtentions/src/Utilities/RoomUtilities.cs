@@ -288,10 +288,10 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         public static double CalculateRoomHeigth(Room oRoom)
         {
             // -1 marks a null room. Example: upper level 10, limit offset 2, level 0, base offset
-            // 1 gives 10 + 2 - 0 + 1 = 13; the base offset is added.
+            // 1 gives 10 + 2 - 0 - 1 = 11; the base offset is subtracted.
             double roomHeight = -1;
             if (oRoom != null)
-                roomHeight = oRoom.UpperLimit.Elevation + oRoom.LimitOffset - oRoom.Level.Elevation + oRoom.BaseOffset;
+                roomHeight = oRoom.UpperLimit.Elevation + oRoom.LimitOffset - oRoom.Level.Elevation - oRoom.BaseOffset;
             return roomHeight;
         }
 
