@@ -98,7 +98,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                 string paramName = definition.Name;
                 if (paramDefs.ContainsKey(paramName))
                 {
-                    if (binding is InstanceBinding)
+                    if (binding is InstanceBinding && existingCategories.ContainsKey(paramName))
                     {
                         InstanceBinding iBinding = (InstanceBinding)binding;
                         foreach (Category c in iBinding.Categories)
@@ -109,7 +109,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                         existingInstanceBindings[paramName][existingInstanceBindings[paramName].Count] = iBinding;
                         existingInstanceDefinitions[paramName][existingInstanceDefinitions[paramName].Count] = definition;
                     }
-                    else if (binding is TypeBinding)
+                    else if (binding is TypeBinding && existingCategories2.ContainsKey(paramName))
                     {
                         TypeBinding tBinding = (TypeBinding)binding;
                         foreach (Category c in tBinding.Categories)
