@@ -360,7 +360,10 @@ public class VirtualGridManager : IVirtualGridManager
                 }
 
                 // Reapplies the info so the grid reflects the values just read.
-                _vGrid.SetInfo(_gridInfo);
+                if (_vGrid != null)
+                {
+                    _vGrid.SetInfo(_gridInfo);
+                }
             }
 
         }
@@ -676,9 +679,8 @@ public class VirtualGridManager : IVirtualGridManager
             var entity = _vgSubComponent.GetEntity(_schema);
             if (entity.IsValid())
             {
-                // This local shadows the field, so the manager's _vGridID is left unchanged on
-                // this path.
-                var _vGridID = entity.Get<string>("GroupID");
+                // The manager's _vGridID is updated to the group of this element.
+                _vGridID = entity.Get<string>("GroupID");
 
                 string gridInfoXml = entity.Get<string>(_schema.GetField("GridInfo"));
 
@@ -960,7 +962,7 @@ public class VirtualGridManager : IVirtualGridManager
             // element.
             for (int i = groupIds.Count - 1; i >= 0; i--)
             {
-                if (!vgGroupElements.Any(x => x != null && x.Id.IntegerValue == groupIds[i]))
+                if (!validElements.Any(x => x != null && x.Id.IntegerValue == groupIds[i]))
                 {
                     DB.ElementId id = new DB.ElementId(groupIds[i]);
                     if (id.IntegerValue != -1)
