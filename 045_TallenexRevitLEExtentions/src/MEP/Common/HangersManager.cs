@@ -796,7 +796,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                 {
                     Line l1 = MyGeometry.NewLineBound(_commandData.Application.Application.Create,
                                      pointOnLocationLine,
-                                     fi.FacingOrientation * 3000);
+                                     pointOnLocationLine + fi.FacingOrientation * 3000);
 
                     double dimH = mepCurve.GetParameterValueAsDoubleNotNullable(
                         BuiltInParameter.RBS_CURVE_HEIGHT_PARAM);
