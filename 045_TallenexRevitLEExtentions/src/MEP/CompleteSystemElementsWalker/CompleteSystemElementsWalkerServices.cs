@@ -134,13 +134,13 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                     return false;
             }
 
-            // Any assigned value, even false, writes the "true" integer, so this setter can mark a
-            // node balanced but never clear it; a missing parameter is silently ignored.
+            // True writes the "true" integer and false writes 0; a missing parameter is silently
+            // ignored.
             set
             {
                 Parameter p = e.get_Parameter(BalancingGlobalParameters.Balanced_ParameterName);
                 if (p != null)
-                    p.Set(BalancingGlobalParameters.Balanced_ParameterTrue);
+                    p.Set(value ? BalancingGlobalParameters.Balanced_ParameterTrue : 0);
             }
         }
 

@@ -94,8 +94,8 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
         }
 
         /// <summary>
-        /// Backed by the element's balanced parameter, where 1 means balanced. The setter always
-        /// writes 1 whatever value is given, and must run inside an open transaction.
+        /// Backed by the element's balanced parameter, where 1 means balanced. The setter writes 1
+        /// for true and 0 for false, and must run inside an open transaction.
         /// </summary>
         public bool Balanced
         {
@@ -113,7 +113,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
                 Parameter p = e.get_Parameter(BalancingGlobalParameters.Balanced_ParameterName);
                 if (p != null)
                 {
-                    p.Set(1);
+                    p.Set(value ? 1 : 0);
                 }
             }
         }
