@@ -860,6 +860,8 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
         private void CreateDetailSectionDimensionsWidth(
             ViewSection view, System.Collections.Generic.List<Autodesk.Revit.DB.Element> elements, Element element, WorkShop.FrameDimensionConfigItem dci)
         {
+            try
+            {
             System.Collections.Generic.List<Dimension> createdDimensions = new System.Collections.Generic.List<Dimension>();
 
             Transform t = null;
@@ -975,6 +977,10 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
             if (createdDimensions.Count > 0)
             {
                 ShiftDimensionsInPlace(createdDimensions, dci, tstPointFromEdge, view);
+            }
+            }
+            catch
+            {
             }
         }
 
