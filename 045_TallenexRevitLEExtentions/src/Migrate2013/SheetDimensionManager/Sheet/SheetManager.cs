@@ -74,11 +74,6 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Sheet
                         }
 
 
-                        // Layout runs first; each view's scale and detail level are set from its
-                        // template counterpart after it has been placed.
-                        CreateUpdateViewsOnSheet( assembly, assViews, templateSheet, targetSheet, templateSheetViews,
-                            detailTopDeltaY );
-
                         var sheetingViews = new List<View>();
                         if (templateSheetViews != null)
                         {
@@ -102,6 +97,11 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Sheet
                                 }
                             }
                         }
+
+                        // Layout runs last; each view's scale and detail level are set from its
+                        // template counterpart before it is placed.
+                        CreateUpdateViewsOnSheet( assembly, assViews, templateSheet, targetSheet, templateSheetViews,
+                            detailTopDeltaY );
                     }
                 }
             }
@@ -378,7 +378,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Sheet
                     // one column with it. The -999 sentinel means the top view was never placed,
                     // and the template X is kept.
                     if (useTopViewLeftCornerX && topX != -999)
-                        prevViewDelta = new UV( topX, prevViewDelta.V );
+                        prevViewDelta = new UV( topX - deltaBetweenTopLefts.U, prevViewDelta.V );
 
                     // The offset gap between the top view and this view, divided by this view's
                     // scale. Example: top offset 0.5, this view 0.2, scale 50 gives (0.5 - 0.2) /
@@ -417,7 +417,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Sheet
                 // Same rule as for a newly added view: align to the top view's left X only when a
                 // push is asked for and the top view was placed.
                 if (useTopViewLeftCornerX && topX != -999)
-                    prevSheetViewDelta = new UV( topX, prevSheetViewDelta.V );
+                    prevSheetViewDelta = new UV( topX - deltaBetweenTopLefts.U, prevSheetViewDelta.V );
 
                 // Same scaled offset gap as for a new view. An existing viewport is realigned
                 // exactly as if it had just been added, so rerunning gives the same layout.
