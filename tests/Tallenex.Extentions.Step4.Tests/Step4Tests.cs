@@ -370,5 +370,38 @@ namespace Tallenex.Extentions.Step4.Tests
             Assert.Null(OpeningWinodwsSharedFile.InsertOpening(Doc, documents, openingType, new NewTypeNaming("Opening", "-", "1"), ref lastSymbol, persistence, window, ref info));
             Assert.Single(new FilteredElementCollector(Doc).OfCategory(BuiltInCategory.OST_Windows).WhereElementIsNotElementType());
         }
+
+        [Fact]
+        public void TappedPipeReachedAtTheSplitPointOfAnotherTappedPipeKeepsItsHalvesInTheTree()
+        {
+            Autodesk.Revit.DB.Plumbing.PipeType pipeType = new Autodesk.Revit.DB.Plumbing.PipeType(Doc, "Steel");
+            Element Pipe(XYZ start, XYZ end)
+            {
+                Autodesk.Revit.DB.Plumbing.Pipe pipe = Autodesk.Revit.DB.Plumbing.Pipe.Create(Doc, ElementId.InvalidElementId, pipeType.Id, ElementId.InvalidElementId, start, end);
+                new Parameter(pipe, "System Classification", "Hydronic Supply", null, BuiltInParameter.RBS_SYSTEM_CLASSIFICATION_PARAM, Guid.Empty, true);
+                return pipe;
+            }
+            // The first pipe runs into a tap in the middle of the second; the tap opposite it leads
+            // into the middle of the third, which runs on to both its ends.
+            Element first = Pipe(XYZ.Zero, new XYZ(10, 0, 0)), second = Pipe(new XYZ(10, -5, 0), new XYZ(10, 5, 0)), third = Pipe(new XYZ(10, 0, -5), new XYZ(10, 0, 5));
+            Connect(first, XYZ.Zero, FlowDirectionType.In);
+            Connector firstOut = Connect(first, new XYZ(10, 0, 0), FlowDirectionType.Out);
+            Connect(second, new XYZ(10, 0, 0), FlowDirectionType.In, firstOut);
+            Connector secondTap = Connect(second, new XYZ(10, 0, 0), FlowDirectionType.Out);
+            Connect(second, new XYZ(10, 5, 0), FlowDirectionType.Out);
+            Connect(third, new XYZ(10, 0, 0), FlowDirectionType.In, secondTap);
+            Connect(third, new XYZ(10, 0, -5), FlowDirectionType.Out);
+            Connect(third, new XYZ(10, 0, 5), FlowDirectionType.Out);
+
+            Walker.SystemTreeElement tree = new SystemManager(CommandData).BuildLineTree(first, Walker.TreeWalkDirection.Direction.Supply, true, false);
+
+            // The third pipe hangs under the second's split point as its own split point, with its
+            // halves, not as a bare pipe without them.
+            Walker.SystemTreeElement split = tree.Childs.Single();
+            Assert.Null(split.Element);
+            Assert.DoesNotContain(split.Childs, n => n.Element != null && n.Element.Id == third.Id);
+            Walker.SystemTreeElement thirdSplit = split.Childs.Single(n => n.Element == null);
+            Assert.Contains(thirdSplit.Childs, n => n.Element != null && n.Element.Id == third.Id);
+        }
     }
 }
