@@ -2609,6 +2609,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 						{
 							selectedWindowElement.ChangeTypeId(otherWindowSymbol.Id);
 							SetAssemblyParameter(otherWindowSymbol, _selectedAssemblyId);
+							SetAssemblyParameter(selectedWindowElement, _selectedAssemblyId);
 						}
 						catch (System.Exception ex)
 						{
