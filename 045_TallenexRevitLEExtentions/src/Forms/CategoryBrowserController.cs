@@ -3850,8 +3850,8 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 			return name;
 		}
         /// <summary>
-        /// Same as the overload above, but the first free-name check uses windowFamily while the
-        /// numbered retries check elementFs.Family.
+        /// Same as the overload above, but the free-name checks, including the numbered retries,
+        /// use windowFamily.
         /// </summary>
         public static string FormatDefaultName(FamilySymbol elementFs, Element el, Family windowFamily, Document doc)
         {
@@ -3900,7 +3900,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
                 int i = 1;
                 string tname = name;
                 tname = tname + " " + i;
-                while (!FamilySymbolUtilities.IsFamilyTypeNameValid(tname, elementFs.Family))
+                while (!FamilySymbolUtilities.IsFamilyTypeNameValid(tname, windowFamily))
                 {
                     tname = name;
                     i = i + 1;
