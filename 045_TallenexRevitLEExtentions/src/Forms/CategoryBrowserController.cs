@@ -2920,6 +2920,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 					try {
 						selectedWindowElement.ChangeTypeId(otherWindowSymbol.Id);
 						SetAssemblyParameter(otherWindowSymbol, _selectedAssemblyId);
+						SetAssemblyParameter(selectedWindowElement, _selectedAssemblyId);
 					} catch (System.Exception ex)
 					{
                         DebugUtilities.WriteLine(ex);
@@ -3050,6 +3051,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 					{
 						selectedWindowElement.ChangeTypeId(otherWindowSymbol.Id);
 						SetAssemblyParameter(otherWindowSymbol, _selectedAssemblyId);      
+						SetAssemblyParameter(selectedWindowElement, _selectedAssemblyId);
 					}
                     catch (System.Exception ex)
                     {
