@@ -55,12 +55,12 @@ namespace Tallenex.Revit.LE.Extentions.InsertBeam
 
             // retrieve location line
             LocationCurve curveLoc = curtainWall.Location as LocationCurve;
-            // The cast yields null for arc walls, so only straight walls are handled.
+            // The cast yields null for arc walls, which use the curve's parametric middle.
             Line lineLoc = curveLoc.Curve as Line;
 
 
             // set beam firstPoint at absolute value ((_end0_X + _end1_X)/2,(_end0_Y + _end1_Y)/2, (_endpoint0.Z + _endpoint0.Z)/2) )
-            XYZ firstPoint = MyGeometry._GetLineMiddle(lineLoc);
+            XYZ firstPoint = lineLoc != null ? MyGeometry._GetLineMiddle(lineLoc) : curveLoc.Curve.Evaluate(0.5, true);
 
             firstPoint = new XYZ(firstPoint.X, firstPoint.Y, firstPoint.Z + height + Util.GetBeamH(optimalCurtainBeam) + offset - curtainWall.Level.Elevation);
 
