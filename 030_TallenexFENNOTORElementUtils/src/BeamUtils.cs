@@ -2125,19 +2125,18 @@ namespace Tallenex.FENNOTOR.ElementUtils
                 // This is the mismatch between the first structural layer's thickness and the beam
                 // width "b". When the host has no structural layer, wallWidth stays 0.
                 double allowedRazW = wallWidth - symWidth;
-                // In "W" mode the width mismatch is tested first, and the length check only
-                // confirms the choice. A closer width that is too short updates deltaW but picks
-                // nothing, which blocks later equal-or-worse widths. The "L" mode reverses the two
-                // tests. Any other mode string returns null.
+                // In "W" mode only symbols long enough count; the width mismatch decides first,
+                // and the length surplus breaks ties. The "L" mode reverses the two tests. Any
+                // other mode string returns null.
                 if (SortOptimization == "W")
                 {
                     // Using <= lets a later symbol with an equally good width replace an earlier
                     // one when its length surplus is smaller.
-                    if (Math.Abs(allowedRazW) <= deltaW)
+                    if (allowedRaz >= 0 && Math.Abs(allowedRazW) <= deltaW)
                     {
-                        deltaW = Math.Abs(allowedRazW);
-                        if (allowedRaz >= 0 && allowedRaz < deltaL)
+                        if (Math.Abs(allowedRazW) < deltaW || allowedRaz < deltaL)
                         {
+                            deltaW = Math.Abs(allowedRazW);
                             deltaL = allowedRaz;
                             optimalBeam = symbol;
                         }
@@ -2145,11 +2144,11 @@ namespace Tallenex.FENNOTOR.ElementUtils
                 }
                 else if (SortOptimization == "L")
                 {
-                    if (allowedRaz >= 0 && allowedRaz < deltaL)
+                    if (allowedRaz >= 0 && allowedRaz <= deltaL)
                     {
-                        deltaL = allowedRaz;
-                        if (Math.Abs(allowedRazW) <= deltaW)
+                        if (allowedRaz < deltaL || Math.Abs(allowedRazW) <= deltaW)
                         {
+                            deltaL = allowedRaz;
                             deltaW = Math.Abs(allowedRazW);
                             optimalBeam = symbol;
                         }
@@ -2293,11 +2292,11 @@ namespace Tallenex.FENNOTOR.ElementUtils
                                     if ((symWidth + symWidth1 == optWidth) && (symLength == symLength1) && (minSupport1 == minSupport) && (symDeep == symDeep1))
                                     {
                                         double dlina = symLength - Width - 2 * minSupport1;
-                                        // deltaL is never lowered in this loop, so every
-                                        // qualifying pair passes. The last such pair in list order
-                                        // is the one kept.
+                                        // deltaL is lowered on each pick, so the pair with
+                                        // the smallest surplus is kept.
                                         if (dlina >= 0 && dlina < deltaL)
                                         {
+                                            deltaL = dlina;
                                             optimalBeam1 = list.ElementAt(i);
                                             optimalBeam2 = list.ElementAt(j);
                                             optimalBeamSet[0] = optimalBeam1;
