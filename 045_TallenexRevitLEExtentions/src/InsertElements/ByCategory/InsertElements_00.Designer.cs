@@ -140,8 +140,8 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.ClientSize = new System.Drawing.Size(855, 466);
-			this.Controls.Add(this.splitContainerMain);
 			this.Controls.Add(this.tableLayoutPanel1);
+			this.Controls.Add(this.splitContainerMain);
 			this.splitContainerMain.Panel1.Controls.Add(this.elementBrowser);
 			this.Name = "MODIFY2_TEST";
 			this.ShowIcon = false;
