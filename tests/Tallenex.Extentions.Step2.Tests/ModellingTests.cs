@@ -152,5 +152,46 @@ namespace Tallenex.Extentions.Step2.Tests
                 loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
             return GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, max.Z - min.Z);
         }
+
+        [Fact]
+        public void AWidthSortedBeamIsStillPlacedWhenTheBestWidthTypeIsTooShort()
+        {
+            Level level = new Level(Doc, "Level 0", 0);
+            Wall wall = NewWall(NewWallType("Brick", (0.6, MaterialFunctionAssignment.Structure)), level, XYZ.Zero, new XYZ(20, 0, 0));
+            FamilySymbol windowType = NewSymbol("Window", "3x2", BuiltInCategory.OST_Windows);
+            new Parameter(windowType, "Width", 3.0, null, BuiltInParameter.STRUCTURAL_SECTION_COMMON_WIDTH, System.Guid.Empty, false);
+            new Parameter(windowType, "Height", 2.0, null, BuiltInParameter.STRUCTURAL_SECTION_COMMON_HEIGHT, System.Guid.Empty, false);
+            FamilyInstance window = new FamilyInstance(Doc, "Window", BuiltInCategory.OST_Windows) { Host = wall, LevelId = level.Id, Location = new LocationPoint(new XYZ(5, 0, 3)) };
+            window.ChangeTypeId(windowType.Id);
+            Family lintels = new Family(Doc, "Lintel", BuiltInCategory.OST_StructuralFraming);
+            FamilySymbol exactButShort = Lintel(lintels, "L3", 3);
+            FamilySymbol narrow = new FamilySymbol(lintels, "L6 narrow");
+            new Parameter(narrow, "Length", 6.0);
+            new Parameter(narrow, "MinSupport", 0.5);
+            new Parameter(narrow, "b", 0.4);
+            new Parameter(narrow, "d", 0.7);
+
+            new Revit.LE.Extentions.InsertBeam.InsertBeam().Insert(CommandData, new HashSet<Element> { window }, new HashSet<FamilySymbol> { exactButShort }, "1", "W", false);
+
+            Assert.Equal(new[] { narrow.Id }, new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(f => f.StructuralType == StructuralType.Beam).Select(f => f.Symbol.Id));
+        }
+
+        [Fact]
+        public void TheMassOfAnElementIsItsVolumeInCubicMetresTimesTheDensity()
+        {
+            Material concrete = new Material(Doc, "Concrete");
+            PropertySetElement asset = new PropertySetElement(Doc, "Concrete");
+            new Parameter(asset, "Density", 2400 / 35.31466672, null, BuiltInParameter.STRUCTURAL_ASSET_PARAM_DENSITY, System.Guid.Empty, false);
+            concrete.StructuralAssetId = asset.Id;
+            Solid block = Block(XYZ.Zero, new XYZ(2, 1, 1));
+            block.SetMaterial(concrete.Id);
+            FamilyInstance column = new FamilyInstance(Doc, "Column", BuiltInCategory.OST_GenericModel);
+            column.SetGeometry(block);
+
+            double mass = new GravityPointManager(CommandData, "Gravity", false, Root).CalculateMassForElement(column, false);
+
+            // 2 cubic feet are 0.0566337 cubic metres.
+            Assert.Equal(2400 * 0.0566337, mass, 1);
+        }
     }
 }
