@@ -134,9 +134,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             // with one, for that category only.
             if (CheckForScheduleColumns && elementBrowser.SelectedCategories != null)
             {
-                // SelectedCategories is not checked for being empty, so First() throws when the
-                // count is zero.
-                if (elementBrowser.SelectedCategories.Count > 1)
+                // An empty list is read without a category filter, like several categories.
+                if (elementBrowser.SelectedCategories.Count != 1)
                     elementBrowser._schedulableFields = Tallenex.Revit.LE.Extentions.Migrate2013.Schedules.ScheduleManager.GetCategorySchedulableFields(commandData.Application.ActiveUIDocument.Document, ElementId.InvalidElementId);
                 else
                     elementBrowser._schedulableFields = Tallenex.Revit.LE.Extentions.Migrate2013.Schedules.ScheduleManager.GetCategorySchedulableFields(commandData.Application.ActiveUIDocument.Document, elementBrowser.SelectedCategories.First().Id);
@@ -197,7 +196,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             }
             if (CheckForScheduleColumns && elementBrowser.SelectedCategories != null)
             {
-                if (elementBrowser.SelectedCategories.Count > 1)
+                if (elementBrowser.SelectedCategories.Count != 1)
                     elementBrowser._schedulableFields = Tallenex.Revit.LE.Extentions.Migrate2013.Schedules.ScheduleManager.GetCategorySchedulableFields(commandData.Application.ActiveUIDocument.Document, ElementId.InvalidElementId);
                 else
                     elementBrowser._schedulableFields = Tallenex.Revit.LE.Extentions.Migrate2013.Schedules.ScheduleManager.GetCategorySchedulableFields(commandData.Application.ActiveUIDocument.Document, elementBrowser.SelectedCategories.First().Id);
