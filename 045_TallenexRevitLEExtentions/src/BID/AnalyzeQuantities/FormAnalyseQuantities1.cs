@@ -268,10 +268,9 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
             {
                 if (this.elementBrowser.SelectedCategories != null)
                 {
-                    // With more than one category, the schedulable fields are asked for with
-                    // InvalidElementId. Exactly one category uses that category's id. An empty but
-                    // non-null set would throw at First().
-                    if (this.elementBrowser.SelectedCategories.Count > 1)
+                    // With more than one category, or none, the schedulable fields are asked for
+                    // with InvalidElementId. Exactly one category uses that category's id.
+                    if (this.elementBrowser.SelectedCategories.Count != 1)
                     {
                         this.elementBrowser._schedulableFields = ScheduleManager.GetCategorySchedulableFields(_commandData.Application.ActiveUIDocument.Document, ElementId.InvalidElementId);
                     }
