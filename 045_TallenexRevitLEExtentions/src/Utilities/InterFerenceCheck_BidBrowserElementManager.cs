@@ -246,8 +246,8 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                     if (_checkBoxDynamicSectionBox.Checked)
                     {
                         _dynamicSectionBox = new Common.Controls.BidBrowserDynamicSectionBoxCreator(_uidoc);
-                        // If the section box cannot be created the checkbox is cleared, but the
-                        // status below is still set to true.
+                        // If the section box cannot be created the checkbox is cleared, and the
+                        // status below is set to false.
                         if (_dynamicSectionBox.cantCreate)
                         {
                             _checkBoxDynamicSectionBox.Checked = false;
@@ -265,7 +265,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                         catch { }
 
 
-                        _dynamicSectionBoxStatus = true;
+                        _dynamicSectionBoxStatus = !_dynamicSectionBox.cantCreate;
                     }
                     else
                     {
