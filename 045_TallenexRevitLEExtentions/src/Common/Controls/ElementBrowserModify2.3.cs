@@ -304,6 +304,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             }
 
             // store the categories names, if there's more than one type of category selected
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);
@@ -774,6 +775,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
 
 
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);
@@ -874,6 +876,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
 
 
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);

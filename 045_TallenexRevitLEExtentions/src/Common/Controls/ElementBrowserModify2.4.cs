@@ -610,10 +610,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             AddSpecialColumns();
 
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
-                // CategoryNames is never cleared here, so categories from earlier calls remain and
-                // affect the single-versus-multiple decision.
                 CategoryNames.Add(elements[i].Category);
             }
             // With exactly one category, its name becomes a " - " suffix. With none, CategoryName
@@ -669,6 +668,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             AddSpecialColumns();
 
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);

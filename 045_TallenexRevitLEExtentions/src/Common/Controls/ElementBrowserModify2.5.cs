@@ -53,6 +53,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             }
             this.AddSpecialColumns();
 
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);

@@ -593,6 +593,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             AddSpecialColumns();
 
+            CategoryNames.Clear();
             for (int i = 0; i < elements.Count; i++)
             {
                 CategoryNames.Add(elements[i].Category);
