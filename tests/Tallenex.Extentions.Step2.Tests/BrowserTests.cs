@@ -410,5 +410,33 @@ namespace Tallenex.Extentions.Step2.Tests
 
             Assert.Equal("A,2.5", File.ReadAllLines(file).Last());
         }
+
+        [Fact]
+        public void CreateAssemblyOnOneRowAssemblesOnlyThatRowsWindowWithItsWall()
+        {
+            Wall a = SelectedWall(0, "W1", ""), b = SelectedWall(5, "W2", "");
+            FamilySymbol type = NewSymbol("Window", "W", BuiltInCategory.OST_Windows);
+            FamilyInstance[] windows = { Window(type, a), Window(type, b) };
+            foreach (FamilyInstance window in windows)
+                new Parameter(window, "Host Id", window.Host.Id, null, BuiltInParameter.HOST_ID_PARAM, Guid.Empty, true);
+            UiDoc.Selection.SetElementIds(windows.Select(w => w.Id).ToList());
+
+            Browse(browser =>
+            {
+                SelectCells(browser, "Mark", 0);
+                // The rows' host fields, as the filter's Host group loads them.
+                foreach (DataGridViewRow row in browser.bidBrowser.dataGridView.Rows)
+                    ((Tallenex.Revit.LE.Extentions.Common.ElementInfoCS)row.Cells["AGAElementHid"].Value).InitializeGroups(null, Tallenex.Revit.LE.Extentions.Common.ElementInfoCS.ElementFieldGroups.Host);
+                browser.bidBrowser.menuItemCreateAssembly_Click(null, EventArgs.Empty);
+            }, Answer<SelectParameterListForm2>(form =>
+            {
+                form.listParameters.SelectedItem = "Mark";
+                form.buttonOK.PerformClick();
+            }));
+
+            AssemblyInstance assembly = new FilteredElementCollector(Doc).OfClass(typeof(AssemblyInstance)).Cast<AssemblyInstance>().Single();
+            Assert.Equal(2, assembly.GetMemberIds().Count);
+            Assert.Single(windows, w => assembly.GetMemberIds().Contains(w.Id));
+        }
     }
 }
