@@ -94,15 +94,15 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 // Regeneration runs before the commit so that the active view shows the new value.
                 DocumentManager.RegenerateWithRefreshActiveView(commandData.Application.ActiveUIDocument);
 
-                // Commit and rollback happen only when this method started the transaction. Any
-                // exception from a set call is swallowed, so a rejected value is neither reported
-                // nor applied.
+                // Commit and rollback happen only when this method started the transaction. A
+                // rejected value is not applied and is reported to the user in a message box.
                 if (transaction != null) Tallenex.Revit.LE.Extentions.Utilities.TransactionUtilities.Commit(transaction);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 if (transaction != null)
                     Tallenex.Revit.LE.Extentions.Utilities.TransactionUtilities.RollBack(transaction);
+                MessageBox.Show(ex.Message, s, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
         }
 
