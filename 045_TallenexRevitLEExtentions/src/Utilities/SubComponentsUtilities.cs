@@ -164,8 +164,8 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 		}
 
 		/// <summary>
-		/// A super component with no sub-components is added again after the call, because the
-		/// single-instance overload already adds it in that case, so it can appear twice.
+		/// A super component with no sub-components is added after the call only when the
+		/// single-instance overload has not already added it, so it appears once.
 		/// </summary>
 		public static List<Element> GetAllLowestLevelSubcomonents(List<FamilyInstance> superComponents)
 		{
