@@ -233,5 +233,16 @@ namespace Tallenex.Extentions.Tests
             Assert.Equal(new[] { "WizardForm: ", "MessageBoxForm: Licence retrieved." }, shown);
             Assert.True(((GeneralLicense)LicenceFiles.DeserializeLicenceFromPath(typeof(GeneralLicense), licenceFile, host + share)).UserLicenses[0].Taken);
         }
+
+        [Fact]
+        public void CopyFileKeepsTheDestinationWhenTheSourceIsMissing()
+        {
+            string dest = Path.Combine(Root, "dest.xml");
+            File.WriteAllText(dest, "kept");
+
+            InputOutputUtilities.CopyFile(Path.Combine(Root, "missing.xml"), dest);
+
+            Assert.Equal("kept", File.ReadAllText(dest));
+        }
     }
 }
