@@ -438,5 +438,26 @@ namespace Tallenex.Extentions.Step2.Tests
             Assert.Equal(2, assembly.GetMemberIds().Count);
             Assert.Single(windows, w => assembly.GetMemberIds().Contains(w.Id));
         }
+
+        [Fact]
+        public void ARowFilterOnANumberFindsItsRowUnderACommaCulture()
+        {
+            System.Data.DataTable table = new System.Data.DataTable();
+            table.Columns.Add("Count", typeof(double));
+            table.Rows.Add(2.5);
+            table.Rows.Add(3.0);
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                System.Data.DataRow[] found = table.Select(Tallenex.Revit.LE.Extentions.Utilities.DataSetUtilities.GetString4RowFilter("Count", 2.5));
+
+                Assert.Equal(new object[] { 2.5 }, found.Select(r => r["Count"]).ToArray());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
     }
 }
