@@ -244,5 +244,15 @@ namespace Tallenex.Extentions.Tests
 
             Assert.Equal("kept", File.ReadAllText(dest));
         }
+
+        [Fact]
+        public void RoomHeightSubtractsTheBaseOffset()
+        {
+            Document doc = new Document(new Autodesk.Revit.ApplicationServices.Application(), Path.Combine(Root, "Model.rvt"));
+            Level level = new Level(doc, "Level 1", 0);
+            Autodesk.Revit.DB.Architecture.Room room = new Autodesk.Revit.DB.Architecture.Room(doc, "Office") { LevelId = level.Id, UpperLimit = new Level(doc, "Level 2", 10), LimitOffset = 2, BaseOffset = 1 };
+
+            Assert.Equal(11, RoomUtilities.CalculateRoomHeigth(room), 9);
+        }
     }
 }
