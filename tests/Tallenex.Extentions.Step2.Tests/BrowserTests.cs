@@ -459,5 +459,21 @@ namespace Tallenex.Extentions.Step2.Tests
                 System.Threading.Thread.CurrentThread.CurrentCulture = culture;
             }
         }
+
+        [Fact]
+        public void MovingARowThatTheTargetRefusesKeepsItInTheSource()
+        {
+            System.Data.DataTable from = new System.Data.DataTable("Normal");
+            from.Columns.Add("Name", typeof(string));
+            System.Data.DataRow row = from.Rows.Add("A");
+            System.Data.DataTable to = from.Clone();
+            to.TableName = "Selected";
+            to.PrimaryKey = new[] { to.Columns["Name"] };
+            to.Rows.Add("A");
+
+            Tallenex.Revit.LE.Extentions.Utilities.DataSetUtilities.MoveDataRow(ref row, ref to);
+
+            Assert.Equal(new object[] { "A" }, from.Rows.Cast<System.Data.DataRow>().Select(r => r["Name"]).ToArray());
+        }
     }
 }
