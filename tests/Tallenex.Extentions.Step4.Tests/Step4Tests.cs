@@ -403,5 +403,24 @@ namespace Tallenex.Extentions.Step4.Tests
             Walker.SystemTreeElement thirdSplit = split.Childs.Single(n => n.Element == null);
             Assert.Contains(thirdSplit.Childs, n => n.Element != null && n.Element.Id == third.Id);
         }
+
+        [Fact]
+        public void TheCoreLineOfACurvedWallIsAnArcAboutTheWallsCentre()
+        {
+            WallType wallType = new WallType(Doc, "Plastered brick");
+            wallType.SetCompoundStructure(new CompoundStructure(new[]
+            {
+                new CompoundStructureLayer { Width = 0.2, Function = MaterialFunctionAssignment.Finish1 },
+                new CompoundStructureLayer { Width = 0.2, Function = MaterialFunctionAssignment.Structure },
+            }));
+            Wall wall = new Wall(Doc, "Wall") { Location = new LocationCurve(Arc.Create(new XYZ(10, 0, 0), new XYZ(-10, 0, 0), new XYZ(0, 10, 0))) };
+            wall.ChangeTypeId(wallType.Id);
+
+            Curve core = Tallenex.Revit.LE.Extentions.Calculate.Profile.WallProfile.GetCoreLayerCurve(wall);
+
+            // The core's middle lies 0.1 outside the location line, on the same centre.
+            Assert.True(core.Evaluate(0.5, true).IsAlmostEqualTo(new XYZ(0, 10.1, 0), 1e-9));
+            Assert.True(core.GetEndPoint(0).IsAlmostEqualTo(new XYZ(10.1, 0, 0), 1e-9));
+        }
     }
 }
