@@ -84,10 +84,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
 
           if (category != null)
           {
-            // No element was collected when the cell's element lacks that parameter, and then a
-            // text parameter of the category is looked up instead.
+            // No element was collected when the cell's element lacks that parameter; it is kept
+            // all the same, and a text parameter of the category is looked up instead.
             if (elements.Count == 0)
             {
+              elements.Add(oElement);
               chooseNewParameter = true;
             }
 

@@ -80,8 +80,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
                     if (category != null)
                     {
                         // An empty list means the column is not a parameter of this element, so
-                        // the full list is used instead.
-                        if (elements.Count == 0) showAllMode = true;
+                        // the element is kept and the full list is used instead.
+                        if (elements.Count == 0)
+                        {
+                            elements.Add(element);
+                            showAllMode = true;
+                        }
 
                         if (showAllMode)
                         {

@@ -112,10 +112,13 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
                     }
                     if (category != null)
                     {
-                        // No usable parameter was found on the element, so the "BID" parameter of
-                        // the category is used.
+                        // No usable parameter was found on the element, so the element is kept
+                        // and the "BID" parameter of the category is used.
                         if (elements.Count == 0)
+                        {
+                            elements.Add(elem);
                             setParameterNameAsBid = true;
+                        }
 
                         if (setParameterNameAsBid)
                         {
