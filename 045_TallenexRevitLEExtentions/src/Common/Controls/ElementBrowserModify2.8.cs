@@ -414,10 +414,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
             foreach( Autodesk.Revit.DB.Mechanical.Zone z in from zz in zones
                                                             select zz ) {
                 // Only zones this move left with no spaces are deleted, and never the default
-                // zone. The cached entry is found by name among the non-default zones before the
+                // zone. The cached entry is found by id among the non-default zones before the
                 // element itself is deleted.
                 if( z != null && z.Spaces.Size == 0 && z.IsDefaultZone == false ) {
-                    Autodesk.Revit.DB.Mechanical.Zone zoneToRemove = Zones.Where(zoneN => zoneN.IsDefaultZone == false && zoneN.Name == z.Name).Single();
+                    Autodesk.Revit.DB.Mechanical.Zone zoneToRemove = Zones.Where(zoneN => zoneN.IsDefaultZone == false && zoneN.Id.IntegerValue == z.Id.IntegerValue).Single();
                     Zones.Remove(zoneToRemove);
                     ElementInfoCS.DeleteElement(this.commandData.Application.ActiveUIDocument.Document , z);
                 }
@@ -502,9 +502,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
                     Autodesk.Revit.DB.Phase phase = ElementInfoCS.GetElement(commandData.Application.ActiveUIDocument.Document , levelId) as Autodesk.Revit.DB.Phase;
                     Autodesk.Revit.DB.Mechanical.Zone zone = commandData.Application.ActiveUIDocument.Document.Create.NewZone(space.Level , phase);
                     zone.Name = newZoneName;
-                    // The new zone is created and used in every case. It is cached only if no
-                    // non-default zone in the cache already has this name.
-                    if( !this.Zones.Any(zz => !zz.IsDefaultZone && zz.Name == newZoneName) ) {
+                    // The new zone is created and used in every case. It is cached only if the
+                    // cache does not hold it yet.
+                    if( !this.Zones.Any(zz => !zz.IsDefaultZone && zz.Id.IntegerValue == zone.Id.IntegerValue) ) {
                         this.Zones.Add(zone);
                     }
                     bool result = this.ChangeSpaceZone(zone);
