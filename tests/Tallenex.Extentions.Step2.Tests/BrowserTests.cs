@@ -475,5 +475,25 @@ namespace Tallenex.Extentions.Step2.Tests
 
             Assert.Equal(new object[] { "A" }, from.Rows.Cast<System.Data.DataRow>().Select(r => r["Name"]).ToArray());
         }
+
+        [Fact]
+        public void TheGridsGravityPointIsInsertedForAnElementOfTheOpenDocument()
+        {
+            Solid block = ModellingTests.Block(XYZ.Zero, new XYZ(2, 2, 2));
+            FamilyInstance column = new FamilyInstance(Doc, "Column", BuiltInCategory.OST_GenericModel) { LevelId = _level.Id };
+            column.SetGeometry(block);
+            new Parameter(column, "Mark", "C1", null, BuiltInParameter.ALL_MODEL_MARK, Guid.Empty, false);
+            FamilySymbol marker = NewSymbol("M_Gravity_Center", "std", BuiltInCategory.OST_GenericModel);
+            UiDoc.Selection.SetElementIds(new[] { column.Id });
+
+            Browse(browser =>
+            {
+                SelectCells(browser, "Mark", 0);
+                MenuItem(browser, "menuItemInsertGravityPoint").PerformClick();
+            }, Answer<CategoryBrowserForm>(f => { f.listViewTypes.Items.Cast<ListViewItem>().Single(i => i.Text.EndsWith("std")).Selected = true; f.buttonOk.PerformClick(); }));
+
+            FamilyInstance point = new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(f => f.Symbol == marker);
+            Assert.True(((LocationPoint)point.Location).Point.IsAlmostEqualTo(new XYZ(1, 1, 1)));
+        }
     }
 }
