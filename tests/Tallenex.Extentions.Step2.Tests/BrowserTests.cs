@@ -495,5 +495,40 @@ namespace Tallenex.Extentions.Step2.Tests
             FamilyInstance point = new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(f => f.Symbol == marker);
             Assert.True(((LocationPoint)point.Location).Point.IsAlmostEqualTo(new XYZ(1, 1, 1)));
         }
+
+        [Fact]
+        public void SetZoneListsANewZoneNamedLikeAnotherZone()
+        {
+            Phase phase = new Phase(Doc, "New Construction");
+            Zone east = new Zone(Doc, "East"), old = new Zone(Doc, "Old");
+            Space[] spaces = { NewSpace("1", phase), NewSpace("2", phase) };
+            SpaceSet first = new SpaceSet(), second = new SpaceSet();
+            first.Insert(spaces[0]);
+            second.Insert(spaces[1]);
+            east.AddSpaces(first);
+            old.AddSpaces(second);
+            UiDoc.Selection.SetElementIds(spaces.Select(s => s.Id).ToList());
+            string[] listed = null;
+
+            Browse(browser =>
+            {
+                SelectCells(browser, "Mark", Array.IndexOf(Column(browser, "Mark"), "2"));
+                browser.menuItemSetZone_Click(null, EventArgs.Empty);
+                listed = browser.Zones.Select(z => z.Name).ToArray();
+            }, f => Answer<FormListSelector>(form =>
+            {
+                form.listItems.SelectedIndex = form.listItems.Items.Count - 1;
+                form.buttonOK.PerformClick();
+            })(f) || Answer<FormGetValue>(form =>
+            {
+                form.tbValue.Text = "East";
+                form.buttonOK.PerformClick();
+            })(f));
+
+            Assert.NotSame(east, spaces[1].Zone);
+            Assert.Equal("East", spaces[1].Zone?.Name);
+            Assert.Null(Doc.GetElement(old.Id));
+            Assert.Equal(new[] { "East", "East" }, listed);
+        }
     }
 }
