@@ -666,6 +666,7 @@ namespace Tallenex.Revit.LE.Extentions.GravityPoint
                 List<LinkedDocumentInformation> linkedDocumentInformation = DocumentManager.GetLinkedDocumentEPP(_allDocumentInformationData, e);
                 if (linkedDocumentInformation != null && linkedDocumentInformation.Count > 0)
                 {
+                    XYZ untransformed = centroid;
                     foreach (LinkedDocumentInformation epp in linkedDocumentInformation)
                     {
                         if (epp != null)
@@ -675,7 +676,7 @@ namespace Tallenex.Revit.LE.Extentions.GravityPoint
                                 // linked document instance exists
                                 try
                                 {
-                                    centroid = epp.instance.GetTransform().OfPoint(centroid);
+                                    centroid = epp.instance.GetTransform().OfPoint(untransformed);
                                 }
                                 catch
                                 {
