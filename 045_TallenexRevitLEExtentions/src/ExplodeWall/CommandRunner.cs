@@ -44,8 +44,8 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
 
         /// <summary>
         /// Runs the whole split with no localized captions. Step order matters: read every wall's
-        /// geometry and joins first, then plan the new curves, then trim the corners, then delete
-        /// the originals, then create the new walls, and finally build the T-junctions. The joins
+        /// geometry and joins first, then plan the new curves, then trim the corners and the
+        /// T-junctions, then delete the originals, and finally create the new walls. The joins
         /// and the trimming read the original walls, so they must run before those walls are
         /// deleted. The caller must already have a transaction open, because only SubTransactions
         /// are started here.
@@ -267,6 +267,130 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
                 }
             }
 
+            // T-junctions are trimmed before the originals are deleted. Every edit inside runs in
+            // one SubTransaction that is committed even if an exception escapes.
+            SubTransaction connectTransaction = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
+            connectTransaction.Start();
+            try
+            {
+                foreach (WallsToConnect wallsToConnect in list0)
+                {
+                    if (wallsToConnect.WallConenctionType == WallConnectionType.TType)
+                    {
+                        List<NewWallInformation> listNWI = dictNewWallInformation[wallsToConnect.Wall0Id];
+                        List<NewWallInformation> listNWI2 = dictNewWallInformation[wallsToConnect.Wall1Id];
+
+                        try
+                        {
+                            // Skips pairs where both walls were single-layer and therefore kept
+                            // unchanged. The catch lets an empty layer list fall through to the
+                            // code below.
+                            if (listNWI[0].OriginalWall.OneLayerWall && listNWI2[0].OriginalWall.OneLayerWall)
+                                continue;
+                        }
+                        catch
+                        {
+                        }
+
+                        ClearWasConnected(listNWI);
+                        ClearWasConnected(listNWI2);
+
+                        // Creating copies
+                        listNWI = listNWI.ToList();
+                        listNWI2 = listNWI2.ToList();
+
+                        // connectorId is the wall whose end meets the other wall's side. Only that
+                        // wall's layers are trimmed. The through wall is left as it is.
+                        if (wallsToConnect.connectorId == wallsToConnect.Wall0Id)
+                        {
+                            NewWallInformation w1 = null;
+                            double minDistance = double.MaxValue;
+                            XYZ originWall0, originNwi, intersectPoint = null;
+                            foreach (NewWallInformation nwi in listNWI2)
+                            {
+                                // Both end points of the connector's first layer are dropped to
+                                // the candidate layer's elevation, so distances are measured in
+                                // plan.
+                                originWall0 = MyGeometry.GetEndPoint(listNWI[0].Curve, 0);
+                                originWall0 = new XYZ(originWall0.X, originWall0.Y, MyGeometry.GetEndPoint(nwi.Curve, 0).Z);
+                                originNwi = MyGeometry.GetEndPoint(listNWI[0].Curve, 1);
+                                originNwi = new XYZ(originNwi.X, originNwi.Y, MyGeometry.GetEndPoint(nwi.Curve, 0).Z);
+
+                                XYZ pointOnWall = null;
+                                // Of the connector's two ends, the one farther from the candidate
+                                // layer is used. The through layer with the smallest such distance
+                                // is taken as the one nearest the connector.
+                                if (nwi.Curve.Distance(originWall0) > nwi.Curve.Distance(originNwi))
+                                    pointOnWall = originWall0;
+                                else
+                                    pointOnWall = originNwi;
+
+                                if (nwi.Curve.Distance(pointOnWall) < minDistance)
+                                {
+                                    minDistance = nwi.Curve.Distance(pointOnWall);
+                                    w1 = nwi;
+                                    // For an arc connector, the point is switched to the opposite
+                                    // end before it is projected.
+                                    if (listNWI[0].IsArc)
+                                    {
+                                        if (pointOnWall.IsAlmostEqualTo(originWall0))
+                                            pointOnWall = originNwi;
+                                        else if (pointOnWall.IsAlmostEqualTo(originNwi))
+                                            pointOnWall = originWall0;
+                                    }
+                                    intersectPoint = MyGeometry.GetPointProjected(w1.Curve, pointOnWall);
+                                }
+                            }
+
+                            // Every layer of the connector wall is trimmed to that same
+                            // through-wall layer, so all layers stop on the same face.
+                            for (int i = 0; i < listNWI.Count; ++i)
+                            {
+                                NewWallInformation w0 = listNWI[i];
+                                ConnectWallTType(w0, w1, intersectPoint);
+                            }
+                        }
+                        else if (wallsToConnect.connectorId == wallsToConnect.Wall1Id)
+                        {
+
+                            NewWallInformation w0 = null;
+                            double minDistance = double.MaxValue;
+                            XYZ originWall0, originNwi, intersectPoint = null;
+                            foreach (NewWallInformation nwi in listNWI)
+                            {
+                                originWall0 = MyGeometry.GetEndPoint(listNWI2[0].Curve, 0);
+                                originWall0 = new XYZ(originWall0.X, originWall0.Y, MyGeometry.GetEndPoint(nwi.Curve, 0).Z);
+                                originNwi = MyGeometry.GetEndPoint(listNWI2[0].Curve, 1);
+                                originNwi = new XYZ(originNwi.X, originNwi.Y, MyGeometry.GetEndPoint(nwi.Curve, 0).Z);
+
+                                XYZ pointOnWall = null;
+                                if (nwi.Curve.Distance(originWall0) > nwi.Curve.Distance(originNwi))
+                                    pointOnWall = originWall0;
+                                else
+                                    pointOnWall = originNwi;
+
+                                if (nwi.Curve.Distance(pointOnWall) < minDistance)
+                                {
+                                    minDistance = nwi.Curve.Distance(pointOnWall);
+                                    w0 = nwi;
+                                    intersectPoint = MyGeometry.GetPointProjected(w0.Curve, pointOnWall);
+                                }
+                            }
+
+                            for (int i = 0; i < listNWI2.Count; ++i)
+                            {
+                                NewWallInformation w1 = listNWI2[i];
+                                ConnectWallTType(w1, w0, intersectPoint);
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                connectTransaction.Commit();
+            }
+
             FormProgressThread.ProgressStatus("Deleting walls");
             FormProgressThread.ProgressInit(list.Count);
             int j2 = 0;
@@ -418,130 +542,6 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
 
                 FormProgressThread.ProgressNext();
                 FormProgressThread.ProgressComment("Creating wall " + ++j3 + " out of " + dictNewWallInformation.Values.Count);
-            }
-
-            // T-junctions are built after all new walls exist. Every edit inside runs in one
-            // SubTransaction that is committed even if an exception escapes.
-            SubTransaction connectTransaction = new SubTransaction(commandData.Application.ActiveUIDocument.Document);
-            connectTransaction.Start();
-            try
-            {
-                foreach (WallsToConnect wallsToConnect in list0)
-                {
-                    if (wallsToConnect.WallConenctionType == WallConnectionType.TType)
-                    {
-                        List<NewWallInformation> listNWI = dictNewWallInformation[wallsToConnect.Wall0Id];
-                        List<NewWallInformation> listNWI2 = dictNewWallInformation[wallsToConnect.Wall1Id];
-
-                        try
-                        {
-                            // Skips pairs where both walls were single-layer and therefore kept
-                            // unchanged. The catch lets an empty layer list fall through to the
-                            // code below.
-                            if (listNWI[0].OriginalWall.OneLayerWall && listNWI2[0].OriginalWall.OneLayerWall)
-                                continue;
-                        }
-                        catch
-                        {
-                        }
-
-                        ClearWasConnected(listNWI);
-                        ClearWasConnected(listNWI2);
-
-                        // Creating copies
-                        listNWI = listNWI.ToList();
-                        listNWI2 = listNWI2.ToList();
-
-                        // connectorId is the wall whose end meets the other wall's side. Only that
-                        // wall's layers are trimmed. The through wall is left as it is.
-                        if (wallsToConnect.connectorId == wallsToConnect.Wall0Id)
-                        {
-                            NewWallInformation w1 = null;
-                            double minDistance = double.MaxValue;
-                            XYZ originWall0, originNwi, intersectPoint = null;
-                            foreach (NewWallInformation nwi in listNWI2)
-                            {
-                                // Both end points of the connector's first layer are dropped to
-                                // the candidate layer's elevation, so distances are measured in
-                                // plan.
-                                originWall0 = MyGeometry.GetEndPoint(listNWI[0].Curve, 0);
-                                originWall0 = new XYZ(originWall0.X, originWall0.Y, MyGeometry.GetEndPoint(nwi.Curve, 0).Z);
-                                originNwi = MyGeometry.GetEndPoint(listNWI[0].Curve, 1);
-                                originNwi = new XYZ(originNwi.X, originNwi.Y, MyGeometry.GetEndPoint(nwi.Curve, 0).Z);
-
-                                XYZ pointOnWall = null;
-                                // Of the connector's two ends, the one farther from the candidate
-                                // layer is used. The through layer with the smallest such distance
-                                // is taken as the one nearest the connector.
-                                if (nwi.Curve.Distance(originWall0) > nwi.Curve.Distance(originNwi))
-                                    pointOnWall = originWall0;
-                                else
-                                    pointOnWall = originNwi;
-
-                                if (nwi.Curve.Distance(pointOnWall) < minDistance)
-                                {
-                                    minDistance = nwi.Curve.Distance(pointOnWall);
-                                    w1 = nwi;
-                                    // For an arc connector, the point is switched to the opposite
-                                    // end before it is projected.
-                                    if (listNWI[0].IsArc)
-                                    {
-                                        if (pointOnWall.IsAlmostEqualTo(originWall0))
-                                            pointOnWall = originNwi;
-                                        else if (pointOnWall.IsAlmostEqualTo(originNwi))
-                                            pointOnWall = originWall0;
-                                    }
-                                    intersectPoint = MyGeometry.GetPointProjected(w1.Curve, pointOnWall);
-                                }
-                            }
-
-                            // Every layer of the connector wall is trimmed to that same
-                            // through-wall layer, so all layers stop on the same face.
-                            for (int i = 0; i < listNWI.Count; ++i)
-                            {
-                                NewWallInformation w0 = listNWI[i];
-                                ConnectWallTType(w0, w1, intersectPoint);
-                            }
-                        }
-                        else if (wallsToConnect.connectorId == wallsToConnect.Wall1Id)
-                        {
-
-                            NewWallInformation w0 = null;
-                            double minDistance = double.MaxValue;
-                            XYZ originWall0, originNwi, intersectPoint = null;
-                            foreach (NewWallInformation nwi in listNWI)
-                            {
-                                originWall0 = MyGeometry.GetEndPoint(listNWI2[0].Curve, 0);
-                                originWall0 = new XYZ(originWall0.X, originWall0.Y, MyGeometry.GetEndPoint(nwi.Curve, 0).Z);
-                                originNwi = MyGeometry.GetEndPoint(listNWI2[0].Curve, 1);
-                                originNwi = new XYZ(originNwi.X, originNwi.Y, MyGeometry.GetEndPoint(nwi.Curve, 0).Z);
-
-                                XYZ pointOnWall = null;
-                                if (nwi.Curve.Distance(originWall0) > nwi.Curve.Distance(originNwi))
-                                    pointOnWall = originWall0;
-                                else
-                                    pointOnWall = originNwi;
-
-                                if (nwi.Curve.Distance(pointOnWall) < minDistance)
-                                {
-                                    minDistance = nwi.Curve.Distance(pointOnWall);
-                                    w0 = nwi;
-                                    intersectPoint = MyGeometry.GetPointProjected(w0.Curve, pointOnWall);
-                                }
-                            }
-
-                            for (int i = 0; i < listNWI2.Count; ++i)
-                            {
-                                NewWallInformation w1 = listNWI2[i];
-                                ConnectWallTType(w1, w0, intersectPoint);
-                            }
-                        }
-                    }
-                }
-            }
-            finally
-            {
-                connectTransaction.Commit();
             }
 
             FormProgressThread.Finish();
