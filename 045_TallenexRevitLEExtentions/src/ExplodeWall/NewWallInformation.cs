@@ -215,10 +215,11 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
             }
             catch (Exception)
             {
-                // On any failure the profile may be empty or partial; the Z offsets computed below
-                // would then come out as MaxValue or MinValue.
+                // On any failure the changes are rolled back and the error is passed on, since an
+                // empty or partial profile cannot give valid Z offsets.
                 subTransaction.RollBack();
                 commandRunner.CommandData.Application.ActiveUIDocument.Document.Regenerate();
+                throw;
             }
             Autodesk.Revit.DB.CurveArray smallerProfile_possibly = new Autodesk.Revit.DB.CurveArray();
 
