@@ -255,7 +255,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
 
                         //collect walls from current doc that intersect that bbox
                         var walls = new FilteredElementCollector(currentDocument);
-                        IList<Wall> wallsCollected = walls.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType().WherePasses(bboxFilter).Cast<Wall>().ToList();
+                        IList<Wall> wallsCollected = walls.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType().WherePasses(bboxFilter).OfType<Wall>().ToList();
                         // This branch filters walls with the local-window rule rather than the
                         // linked-window rule.
                         wallsCollected = CommonOpening.GetValidWallsForLocalWindow(wallsCollected, linkedWindow);
@@ -313,6 +313,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                                             {
                                                 SubTransaction subTransInsertOpening = new SubTransaction(currentDocument);
                                                 subTransInsertOpening.Start();
+                                                FamilyInstance previousFi = openingFi;
                                                 try
                                                 {
                                                     openingFi = currentDocument.Create.NewFamilyInstance(xyzLocation, fs, wall, wall.Level, Autodesk.Revit.DB.Structure.StructuralType.NonStructural);
@@ -328,7 +329,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                                                 { }
                                                 subTransInsertOpening.Commit();
 
-                                                if (openingFi != null)
+                                                if (openingFi != null && openingFi != previousFi)
                                                 {
                                                     //transform curve + flipping
                                                     try
@@ -356,7 +357,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                                                     catch
                                                     { }
 
-                                                    openingsPersistance.RemoveOpeningInfo(openingInfo);
+                                                    if (object.ReferenceEquals(openingInfo, callerOpeningInfo))
+                                                        openingsPersistance.RemoveOpeningInfo(openingInfo);
                                                     // "-1" marks that there is no link instance, because
                                                     // the window is local.
                                                     openingInfo = new OpeningInfo(openingFi.UniqueId, linkedWindow.UniqueId, "-1", wall.UniqueId, openingInfo.newOpeningUID, openingFi.Id.IntegerValue, true);
@@ -436,7 +438,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
 
                                 //collect walls from current doc that intersect that bbox
                                 var walls = new FilteredElementCollector(currentDocument);
-                                IList<Wall> wallsCollected = walls.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType().WherePasses(bboxFilter).Cast<Wall>().ToList();
+                                IList<Wall> wallsCollected = walls.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType().WherePasses(bboxFilter).OfType<Wall>().ToList();
 
                                 wallsCollected = CommonOpening.GetValidWallsForLinkedWindow(wallsCollected, linkedDocumentInformation.instance, linkedWindow);
 
@@ -541,7 +543,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
 
                             //collect walls from current doc that intersect that bbox
                             var walls = new FilteredElementCollector(currentDocument);
-                            IList<Wall> wallsCollected = walls.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType().WherePasses(bboxFilter).Cast<Wall>().ToList();
+                            IList<Wall> wallsCollected = walls.OfCategory(BuiltInCategory.OST_Walls).WhereElementIsNotElementType().WherePasses(bboxFilter).OfType<Wall>().ToList();
                             wallsCollected = CommonOpening.GetValidWallsForLocalWindow(wallsCollected, linkedWindow);
 
                             //collect windows from current doc that intersect that bbox
