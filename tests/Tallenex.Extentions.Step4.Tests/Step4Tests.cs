@@ -422,5 +422,41 @@ namespace Tallenex.Extentions.Step4.Tests
             Assert.True(core.Evaluate(0.5, true).IsAlmostEqualTo(new XYZ(0, 10.1, 0), 1e-9));
             Assert.True(core.GetEndPoint(0).IsAlmostEqualTo(new XYZ(10.1, 0, 0), 1e-9));
         }
+        [Fact]
+        public void AWindowInTwoWallsGetsAnOpeningInEachAndBothAreRecorded()
+        {
+            Document linked = new Document(Doc.Application, Path.Combine(Root, "Architecture.rvt"));
+            FamilyInstance window = new FamilyInstance(linked, "Window", BuiltInCategory.OST_Windows) { Location = new LocationPoint(new XYZ(5, 0, 3)) };
+            window.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(4, -0.2, 2), Max = new XYZ(6, 0.2, 4) });
+            new Parameter(window, "Width", 2.0, null, BuiltInParameter.FAMILY_WIDTH_PARAM, Guid.Empty, false);
+            new Parameter(window, "Height", 1.5, null, BuiltInParameter.FAMILY_HEIGHT_PARAM, Guid.Empty, false);
+            RevitLinkInstance link = new RevitLinkInstance(Doc, linked);
+            link.SetTransform(Transform.CreateTranslation(new XYZ(100, 50, 0)));
+
+            Level level = new Level(Doc, "Level 1", 0);
+            WallType wallType = new WallType(Doc, "Generic 300");
+            wallType.SetCompoundStructure(new CompoundStructure(new[] { new CompoundStructureLayer { Width = 1, Function = MaterialFunctionAssignment.Structure } }));
+            List<Wall> walls = new List<Wall>();
+            for (int i = 0; i < 2; i++)
+            {
+                Wall wall = new Wall(Doc, "Wall") { LevelId = level.Id, Location = new LocationCurve(Line.CreateBound(new XYZ(100, 50, 0), new XYZ(120, 50, 0))) };
+                wall.ChangeTypeId(wallType.Id);
+                wall.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(100, 49.5, 0), Max = new XYZ(120, 50.5, 10) });
+                walls.Add(wall);
+            }
+            FamilySymbol openingType = new FamilySymbol(new Family(Doc, "Wall Opening", BuiltInCategory.OST_Windows), "Opening");
+            new Parameter(openingType, "Width", 1.0, null, BuiltInParameter.FAMILY_WIDTH_PARAM, Guid.Empty, false);
+            new Parameter(openingType, "Height", 1.0, null, BuiltInParameter.FAMILY_HEIGHT_PARAM, Guid.Empty, false);
+
+            string lastSymbol = null;
+            OpeningInfo info = new OpeningInfo();
+            OpeningWinodwsSharedFile.InsertOpening(Doc, DocumentManager.GetAllDocumentsInformation(Doc), openingType, new NewTypeNaming("Opening", "-", "1"), ref lastSymbol,
+                OpeningsProjectInfoPersistence.Init(Doc, true), window, ref info);
+
+            // Each wall has its opening, and the record of the first is not removed by the second.
+            List<FamilyInstance> openings = new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Where(f => f.Symbol.Family.Name == "Wall Opening").ToList();
+            Assert.Equal(walls.Select(w => w.Id.IntegerValue), openings.Select(o => o.Host.Id.IntegerValue).OrderBy(id => id));
+            Assert.Equal(openings.Select(o => o.UniqueId).OrderBy(u => u), OpeningsProjectInfoPersistence.Init(Doc, true).GetAllOpeningInfo().Select(o => o.openingUID).OrderBy(u => u));
+        }
     }
 }
