@@ -254,5 +254,13 @@ namespace Tallenex.Extentions.Tests
 
             Assert.Equal(11, RoomUtilities.CalculateRoomHeigth(room), 9);
         }
+
+        [Fact]
+        public void TwoCollinearLinesMeetingEndToEndAreMergedIntoOneSpanningBoth()
+        {
+            Line merged = MyGeometry.GetLineConsolidated(new Autodesk.Revit.ApplicationServices.Application(), Line.CreateBound(XYZ.Zero, new XYZ(4, 0, 0)), Line.CreateBound(new XYZ(4, 0, 0), new XYZ(10, 0, 0)));
+            Assert.NotNull(merged);
+            Assert.Equal(10.0, merged.Length, 9);
+        }
     }
 }
