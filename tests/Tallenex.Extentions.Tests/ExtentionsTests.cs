@@ -262,5 +262,19 @@ namespace Tallenex.Extentions.Tests
             Assert.NotNull(merged);
             Assert.Equal(10.0, merged.Length, 9);
         }
+
+        [Fact]
+        public void ACurveCrossingAFaceGivesTheCrossingPoint()
+        {
+            CurveLoop loop = new CurveLoop();
+            XYZ[] corners = { XYZ.Zero, new XYZ(2, 0, 0), new XYZ(2, 2, 0), new XYZ(0, 2, 0) };
+            for (int i = 0; i < 4; i++)
+                loop.Append(Line.CreateBound(corners[i], corners[(i + 1) % 4]));
+            Solid box = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { loop }, XYZ.BasisZ, 2);
+            Face bottom = box.Faces.Cast<Face>().Single(f => f is PlanarFace && ((PlanarFace)f).Normal.IsAlmostEqualTo(XYZ.BasisZ.Negate()));
+
+            List<XYZ> points = MyGeometry.GetIntersections(Line.CreateBound(new XYZ(1, 1, -1), new XYZ(1, 1, 3)), bottom);
+            Assert.True(points.Single().IsAlmostEqualTo(new XYZ(1, 1, 0)));
+        }
     }
 }
