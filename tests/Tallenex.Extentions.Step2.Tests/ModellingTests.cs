@@ -193,5 +193,36 @@ namespace Tallenex.Extentions.Step2.Tests
             // 2 cubic feet are 0.0566337 cubic metres.
             Assert.Equal(2400 * 0.0566337, mass, 1);
         }
+
+        [Fact]
+        public void TheLayersOfAWallEndingAtTheSideOfAnotherAreTrimmedWhenBothAreExploded()
+        {
+            Level level = new Level(Doc, "Level 0", 0);
+            NewWallType("Block", (1.0, MaterialFunctionAssignment.Structure));
+            WallType brick = new WallType(Doc, "Brick");
+            ElementId plaster = new Material(Doc, "Plaster").Id, stone = new Material(Doc, "Stone").Id;
+            brick.SetCompoundStructure(new CompoundStructure(new[] { new CompoundStructureLayer(0.1, MaterialFunctionAssignment.Finish1, plaster), new CompoundStructureLayer(0.6, MaterialFunctionAssignment.Structure, stone), new CompoundStructureLayer(0.1, MaterialFunctionAssignment.Finish2, plaster) }));
+            new Parameter(brick, "Type Name", "Brick", null, BuiltInParameter.SYMBOL_NAME_PARAM, System.Guid.Empty, false);
+            Wall through = NewWall(brick, level, XYZ.Zero, new XYZ(10, 0, 0));
+            Wall connector = NewWall(brick, level, new XYZ(5, 0, 0), new XYZ(5, 10, 0));
+            foreach (Wall wall in new[] { through, connector })
+            {
+                new Parameter(wall, "Unconnected Height", 9.0, null, BuiltInParameter.WALL_USER_HEIGHT_PARAM, System.Guid.Empty, false);
+                new Parameter(wall, "Top Constraint", ElementId.InvalidElementId, null, BuiltInParameter.WALL_HEIGHT_TYPE, System.Guid.Empty, false);
+            }
+
+            using (Transaction t = new Transaction(Doc, "Explode"))
+            {
+                t.Start();
+                new Revit.LE.Extentions.ExplodeWall.CommandRunner(CommandData).Explode(new List<Element> { through, connector });
+                t.Commit();
+            }
+
+            // The connector's layers stop on the through wall's layer on their side, not on its centre line.
+            IEnumerable<Curve> connectorLayers = new FilteredElementCollector(Doc).OfClass(typeof(Wall)).Cast<Wall>()
+                .Select(w => ((LocationCurve)w.Location).Curve).Where(c => System.Math.Abs(c.GetEndPoint(0).X - c.GetEndPoint(1).X) < 1e-9);
+            Assert.Equal(new[] { (4.65, 0.35), (5.0, 0.35), (5.35, 0.35) },
+                connectorLayers.Select(c => (System.Math.Round(c.GetEndPoint(0).X, 6), System.Math.Round(System.Math.Min(c.GetEndPoint(0).Y, c.GetEndPoint(1).Y), 6))).OrderBy(p => p.Item1));
+        }
     }
 }
