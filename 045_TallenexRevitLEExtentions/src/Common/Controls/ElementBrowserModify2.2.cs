@@ -356,6 +356,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                         foreach (var eToDerive in elements)
                                         {
                                             derivationApplicationParameter = ElementInfoCS.GetParameter(eToDerive, selectedParameterName);
+                                            if (derivationApplicationParameter == null)
+                                            {
+                                                i++;
+                                                continue;
+                                            }
 
                                             // The generic setter runs first, then the switch
                                             // writes again by storage type. For numeric and string
