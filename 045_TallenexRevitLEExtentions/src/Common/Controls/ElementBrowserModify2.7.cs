@@ -183,12 +183,13 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                 // return its values in this element order and at least as many of
                                 // them. If the list is too short, the numeric cases fail silently,
                                 // while the String and ElementId cases fall into the outer
-                                // handler. A target parameter that is missing on an element also
-                                // ends there.
+                                // handler. An element that lacks the target parameter is skipped.
                                 for (int j = 0; j < selectedElementsToApplyModActions.Count; j++)
                                 {
                                     Element elementToApply = selectedElementsToApplyModActions[j];
                                     Parameter parameterToApply = ElementInfoCS.GetParameter(elementToApply, selectedParameterNameForModiActions);
+                                    if (parameterToApply == null)
+                                        continue;
 
                                     switch (parameterToApply.StorageType)
                                     {
