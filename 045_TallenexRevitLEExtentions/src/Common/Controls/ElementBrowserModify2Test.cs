@@ -252,7 +252,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                     // The target parameter is looked up again by name for each
                                     // host element, because each element has its own Parameter
                                     // instance.
-                                    selectedParameter = ElementInfoCS.GetParameter(hostElement, selectedParameter.Definition.Name);
+                                    var targetParameter = ElementInfoCS.GetParameter(hostElement, selectedParameter.Definition.Name);
+                                    if (targetParameter == null)
+                                        continue;
+                                    selectedParameter = targetParameter;
                                     // For a text target, the source value is taken from the grid
                                     // cell as the user sees it, with DBNull turned into an empty
                                     // string. For other targets, the raw value is read from the
