@@ -374,6 +374,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
             System.Collections.Generic.IEnumerable<System.Windows.Forms.DataGridViewRow> selectedRows = this.bidBrowser.dataGridView.SelectedCells.Cast<System.Windows.Forms.DataGridViewCell>().Select(c => c.OwningRow).Distinct().ToList(); // in the case of multiple selections in a single row
             System.Collections.Generic.List<Autodesk.Revit.DB.Mechanical.Zone> zones = new System.Collections.Generic.List<Autodesk.Revit.DB.Mechanical.Zone>();
             Autodesk.Revit.DB.Mechanical.SpaceSet spaces = new Autodesk.Revit.DB.Mechanical.SpaceSet();
+            // Each space taken out of a zone, with the zone it was in before.
+            System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Autodesk.Revit.DB.Mechanical.Space, Autodesk.Revit.DB.Mechanical.Zone>> removedSpaces = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<Autodesk.Revit.DB.Mechanical.Space, Autodesk.Revit.DB.Mechanical.Zone>>();
             foreach( System.Windows.Forms.DataGridViewRow row in selectedRows ) { // sometimes we have the element id column, and sometimes not (i.e. when we include the spaces into the rooms)                   
                 Autodesk.Revit.DB.Mechanical.Space space = null;
                 if( this.bidBrowser.dataGridView.Columns.Contains("AGAElementHid") && !( row.Cells["AGAElementHid"].Value is System.DBNull ) ) {
@@ -396,18 +398,29 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
                         if( !zones.Contains(space.Zone , ElementComparer<Autodesk.Revit.DB.Mechanical.Zone>.Instance) ) {
                             zones.Add(space.Zone);
                         }
+                        Autodesk.Revit.DB.Mechanical.Zone oldZone = space.Zone;
                         space.Zone.RemoveSpaces(singleSpace);                                                
+                        removedSpaces.Add(new System.Collections.Generic.KeyValuePair<Autodesk.Revit.DB.Mechanical.Space, Autodesk.Revit.DB.Mechanical.Zone>(space, oldZone));
                     }
                     catch {
                     }
                 } 
             }
             try {
-                // If adding fails, the method returns before any emptied zone is deleted or the
-                // grid is touched. The spaces already removed from their old zones stay removed.
+                // If adding fails, the spaces go back to their old zones and the method returns
+                // before any emptied zone is deleted or the grid is touched.
                 zone.AddSpaces(spaces);
             } catch( Autodesk.Revit.Exceptions.InvalidOperationException ex) {
                 Utilities.DebugUtilities.WriteLine(ex);
+                foreach( var removed in removedSpaces ) {
+                    try {
+                        Autodesk.Revit.DB.Mechanical.SpaceSet restoreSet = new Autodesk.Revit.DB.Mechanical.SpaceSet();
+                        restoreSet.Insert(removed.Key);
+                        removed.Value.AddSpaces(restoreSet);
+                    }
+                    catch {
+                    }
+                }
                 return false;
             }
             // Remove Zones without space.            
