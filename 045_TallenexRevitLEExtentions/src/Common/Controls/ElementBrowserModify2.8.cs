@@ -428,9 +428,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
                                                             select zz ) {
                 // Only zones this move left with no spaces are deleted, and never the default
                 // zone. The cached entry is found by id among the non-default zones before the
-                // element itself is deleted.
+                // element itself is deleted; a zone not in the cache gives null, which Remove ignores.
                 if( z != null && z.Spaces.Size == 0 && z.IsDefaultZone == false ) {
-                    Autodesk.Revit.DB.Mechanical.Zone zoneToRemove = Zones.Where(zoneN => zoneN.IsDefaultZone == false && zoneN.Id.IntegerValue == z.Id.IntegerValue).Single();
+                    Autodesk.Revit.DB.Mechanical.Zone zoneToRemove = Zones.Where(zoneN => zoneN.IsDefaultZone == false && zoneN.Id.IntegerValue == z.Id.IntegerValue).FirstOrDefault();
                     Zones.Remove(zoneToRemove);
                     ElementInfoCS.DeleteElement(this.commandData.Application.ActiveUIDocument.Document , z);
                 }
