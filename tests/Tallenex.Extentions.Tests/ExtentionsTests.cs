@@ -276,5 +276,32 @@ namespace Tallenex.Extentions.Tests
             List<XYZ> points = MyGeometry.GetIntersections(Line.CreateBound(new XYZ(1, 1, -1), new XYZ(1, 1, 3)), bottom);
             Assert.True(points.Single().IsAlmostEqualTo(new XYZ(1, 1, 0)));
         }
+
+        [Fact]
+        public void LinesDrawnInSequenceChainToTheFarEndOfEachLine()
+        {
+            XYZ a = XYZ.Zero, b = new XYZ(1, 0, 0), c = new XYZ(1, 1, 0);
+            MyGeometry.ProceedLinesData data = new MyGeometry.ProceedLinesData(new Autodesk.Revit.ApplicationServices.Application(), new List<Line> { Line.CreateBound(a, b), Line.CreateBound(b, c) });
+
+            List<Curve> chain = data.GetLinesContinuos().Single();
+
+            Assert.Equal(2, chain.Count);
+            Assert.True(chain[1].GetEndPoint(0).IsAlmostEqualTo(b) && chain[1].GetEndPoint(1).IsAlmostEqualTo(c));
+        }
+
+        [Fact]
+        public void CurveLoopsWithReverseKeepEachTriangleWhole()
+        {
+            // The first triangle's edges are split: its first edge comes first, the other two at
+            // the end, so the scan goes backward to close it, then takes the second triangle.
+            XYZ a = XYZ.Zero, b = new XYZ(1, 0, 0), c = new XYZ(0, 1, 0);
+            XYZ d = new XYZ(5, 0, 0), e = new XYZ(6, 0, 0), f = new XYZ(5, 1, 0);
+            List<Line> lines = new List<Line> { Line.CreateBound(a, b), Line.CreateBound(d, e), Line.CreateBound(e, f), Line.CreateBound(f, d), Line.CreateBound(c, a), Line.CreateBound(b, c) };
+            Document doc = new Document(new Autodesk.Revit.ApplicationServices.Application(), Path.Combine(Root, "Model.rvt"));
+
+            List<CurveLoop> loops = MyGeometry.GetCurveLoopListWithReverse(doc, lines, ref lines);
+
+            Assert.Equal(new[] { 3, 3 }, loops.Select(l => l.NumberOfCurves()).ToArray());
+        }
     }
 }
