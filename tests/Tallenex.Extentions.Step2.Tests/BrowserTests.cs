@@ -530,5 +530,18 @@ namespace Tallenex.Extentions.Step2.Tests
             Assert.Null(Doc.GetElement(old.Id));
             Assert.Equal(new[] { "East", "East" }, listed);
         }
+
+        [Fact]
+        public void SortMarkTakesTheLevelNumberBeforeASpacedHyphen()
+        {
+            Level level = new Level(Doc, "Level 3 - Ground", 0);
+            FamilyInstance door = new FamilyInstance(Doc, "Door", BuiltInCategory.OST_Doors) { LevelId = level.Id, Location = new LocationPoint(XYZ.Zero) };
+            Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config.SMConfig config = new Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config.SMConfig();
+
+            object number = new Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers.SMParameterReader(new List<Element> { door })
+                .GetParameterValueAsDBValue(door, config.PredefinedParameters.ParameterLevelNumber, config, new List<Document>());
+
+            Assert.Equal(3, number);
+        }
     }
 }
