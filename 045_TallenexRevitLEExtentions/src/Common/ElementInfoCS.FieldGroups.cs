@@ -6,7 +6,7 @@ using Autodesk.Revit.DB.Mechanical;
 
 namespace Tallenex.Revit.LE.Extentions.Common
 {
-    // The members only 021's copy of ElementInfoCS has (its ElementInfoCS.cs and ElementInfoCS.2.cs).
+    // The members only 021's copy of ElementInfoCS has (its ElementInfoCS.cs and ElementInfoCS.HelpersAndFieldInitialization.cs).
     public partial class ElementInfoCS : IEquatable<ElementInfoCS>, ICloneable
     {
         #region Element properties.
