@@ -1,2 +1,2 @@
 // The handler tests call the handlers the commands reach (internal, behind the licence gate).
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tallenex.SmartBrowser.Step2.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tallenex.SmartBrowser.Handlers.Tests")]

@@ -7,7 +7,7 @@ using Tallenex.Revit.LE.Extentions.BID.WallJoins.Enums;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Xunit;
 
-namespace Tallenex.Extentions.Step2.Tests
+namespace Tallenex.Extentions.BrowsersAndModelling.Tests
 {
     /// <summary>
     /// Two walls one foot thick meeting end to end at a corner: A along X to (10,0), B from there

@@ -7,7 +7,7 @@ using Tallenex.Revit.LE.Extentions.GravityPoint;
 using Xunit;
 using Rows = Tallenex.Revit.LE.Extentions.LevelSectionRowAddition.LevelSectionRowAddition;
 
-namespace Tallenex.Extentions.Step2.Tests
+namespace Tallenex.Extentions.BrowsersAndModelling.Tests
 {
     /// <summary>
     /// Beams, gravity points, face-based families and level rows on the host stand-in.

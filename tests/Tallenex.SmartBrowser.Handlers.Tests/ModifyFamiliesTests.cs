@@ -15,7 +15,7 @@ using Tallenex.Revit.SmartBrowser.ModifyManager;
 using Tallenex.Revit.SmartBrowser.XMLDataClases;
 using Xunit;
 
-namespace Tallenex.SmartBrowser.Step2.Tests
+namespace Tallenex.SmartBrowser.Handlers.Tests
 {
     /// <summary>Modify families: a library picked, a value changed in the grid, the job saved and reopened from history.</summary>
     public class ModifyFamiliesTests : Host, IDisposable

@@ -10,7 +10,7 @@ using Tallenex.Revit.LE.Extentions.Utilities;
 using Xunit;
 using AvType = Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.WorkShop.AssemblyViewType;
 
-namespace Tallenex.Extentions.Step2.Tests
+namespace Tallenex.Extentions.BrowsersAndModelling.Tests
 {
     /// <summary>
     /// Two framing members, 4 feet long along X, one above the other.

@@ -8,7 +8,7 @@ using Autodesk.Revit.UI.Selection;
 using Tallenex.Revit.LE.Extentions.MEP.Common;
 using Xunit;
 
-namespace Tallenex.Extentions.Step4.Tests
+namespace Tallenex.Extentions.CalculationsAndMep.Tests
 {
     /// <summary>The hanger tool: the hangers of a duct are turned round it toward a picked wall.</summary>
     public class HangersTests : IDisposable

@@ -11,7 +11,7 @@ using Tallenex.Revit.SmartBrowser.Forms;
 using Tallenex.Revit.SmartBrowser.SharedParameterCreationManager;
 using Xunit;
 
-namespace Tallenex.SmartBrowser.Step2.Tests
+namespace Tallenex.SmartBrowser.Handlers.Tests
 {
     /// <summary>Shared parameters created in a family from the rows of the shared-parameter files.</summary>
     public class SharedParameterTests : Host

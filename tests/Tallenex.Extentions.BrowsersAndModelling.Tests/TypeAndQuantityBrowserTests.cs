@@ -9,7 +9,7 @@ using Tallenex.Revit.LE.Extentions.BID.ReplaceType;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Xunit;
 
-namespace Tallenex.Extentions.Step2.Tests
+namespace Tallenex.Extentions.BrowsersAndModelling.Tests
 {
     /// <summary>
     /// Replacing the type of the selected instances, the project's family browser and the

@@ -26,19 +26,19 @@ using Tallenex.Revit.LE.Extentions.MSProject;
 using Xunit;
 using Walker = Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker;
 
-namespace Tallenex.Extentions.Step4.Tests
+namespace Tallenex.Extentions.CalculationsAndMep.Tests
 {
     /// <summary>
     /// The calculations, MEP walk and data exchange of the extensions library on the host
     /// stand-in; each test has its own temp folder.
     /// </summary>
-    public class Step4Tests : IDisposable
+    public class CalculationsAndMepTests : IDisposable
     {
         private readonly string Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ext4-" + Guid.NewGuid().ToString("N"))).FullName;
         private readonly Document Doc;
         private readonly ExternalCommandData CommandData;
 
-        public Step4Tests()
+        public CalculationsAndMepTests()
         {
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "appdata"));
             Doc = new Document(new Autodesk.Revit.ApplicationServices.Application(), Path.Combine(Root, "Model.rvt"));

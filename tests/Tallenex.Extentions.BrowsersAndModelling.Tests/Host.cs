@@ -11,7 +11,7 @@ using Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers;
 using Tallenex.Revit.LE.Extentions.InsertElements.ByCategory;
 using Xunit;
 
-namespace Tallenex.Extentions.Step2.Tests
+namespace Tallenex.Extentions.BrowsersAndModelling.Tests
 {
     /// <summary>
     /// A document on the host stand-in, open in front, with its own temp folder standing for the

@@ -14,7 +14,7 @@ using Tallenex.Revit.LE.Extentions.Common.Openings.Controllers;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Xunit;
 
-namespace Tallenex.Extentions.Step4.Tests
+namespace Tallenex.Extentions.CalculationsAndMep.Tests
 {
     /// <summary>
     /// The modeless openings screen of ModlessInsertUpdate on a linked model's window, built as the

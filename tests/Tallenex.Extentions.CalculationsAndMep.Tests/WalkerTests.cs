@@ -11,7 +11,7 @@ using Tallenex.MELVOTOR.Revit.UnitUtilities;
 using Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker;
 using Xunit;
 
-namespace Tallenex.Extentions.Step4.Tests
+namespace Tallenex.Extentions.CalculationsAndMep.Tests
 {
     /// <summary>The MEP walker: a picked pipe's system shown as a tree with its pressure drops.</summary>
     public class WalkerTests : IDisposable

@@ -14,7 +14,7 @@ using Tallenex.Revit.LE.Extentions.DrawDataTable;
 using Tallenex.Revit.LE.Extentions.Forms;
 using Xunit;
 
-namespace Tallenex.Extentions.Step2.Tests
+namespace Tallenex.Extentions.BrowsersAndModelling.Tests
 {
     /// <summary>
     /// The element browser on the elements selected in the model, and its grid commands.

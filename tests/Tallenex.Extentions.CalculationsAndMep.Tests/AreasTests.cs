@@ -13,7 +13,7 @@ using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
 using Xunit;
 
-namespace Tallenex.Extentions.Step4.Tests
+namespace Tallenex.Extentions.CalculationsAndMep.Tests
 {
     /// <summary>
     /// The areas calculator: its rule-parameter set is chosen in its settings form, then the

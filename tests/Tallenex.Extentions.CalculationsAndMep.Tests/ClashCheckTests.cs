@@ -17,7 +17,7 @@ using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Enums;
 using Xunit;
 using C = Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.InterferenceCheckConstants;
 
-namespace Tallenex.Extentions.Step4.Tests
+namespace Tallenex.Extentions.CalculationsAndMep.Tests
 {
     /// <summary>The table clash check of a sprinkler system in its space, by the rules' shapes.</summary>
     public class ClashCheckTests : IDisposable

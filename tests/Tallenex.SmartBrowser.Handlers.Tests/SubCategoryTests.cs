@@ -8,7 +8,7 @@ using Tallenex.Revit.SmartBrowser.Forms;
 using Tallenex.Revit.SmartBrowser.SubCategoryManager;
 using Xunit;
 
-namespace Tallenex.SmartBrowser.Step2.Tests
+namespace Tallenex.SmartBrowser.Handlers.Tests
 {
     /// <summary>Subcategories of the family's category made from the table file of the configured folder.</summary>
     public class SubCategoryTests : Host

@@ -4,7 +4,7 @@ using Tallenex.Revit.SmartBrowser.ExternalCommands;
 using Tallenex.Revit.SmartBrowser.ParameterUtils;
 using Xunit;
 
-namespace Tallenex.SmartBrowser.Step2.Tests
+namespace Tallenex.SmartBrowser.Handlers.Tests
 {
     /// <summary>Families of a folder re-saved with their version and date parameters, backups deleted on request.</summary>
     public class UpdateFamilyTests : Host

@@ -8,7 +8,7 @@ using Tallenex.Revit.SmartBrowser.ExternalCommands;
 using Tallenex.Revit.SmartBrowser.Forms;
 using Xunit;
 
-namespace Tallenex.SmartBrowser.Step2.Tests
+namespace Tallenex.SmartBrowser.Handlers.Tests
 {
     /// <summary>The project's families reloaded from the current library where the library's differ.</summary>
     public class ReloadTests : Host

@@ -11,7 +11,7 @@ using Tallenex.Revit.LE.Extentions.Forms;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Xunit;
 
-namespace Tallenex.Extentions.Step4.Tests
+namespace Tallenex.Extentions.CalculationsAndMep.Tests
 {
     /// <summary>
     /// The openings' type naming asked through OpeningsTypeNamingController, on the host stand-in

@@ -9,7 +9,7 @@ using Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid;
 using Xunit;
 using WF = System.Windows.Forms;
 
-namespace Tallenex.Extentions.Step2.Tests
+namespace Tallenex.Extentions.BrowsersAndModelling.Tests
 {
     /// <summary>
     /// A space 12 by 8 feet and 9 high with a wall along its north side; groups are placed in it
