@@ -160,7 +160,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                                 List<Element> elementsInHub = new List<Element>();
                                 elementIdsInHub.ForEach(delegate (ElementId x)
                                 {
-                                    elementsInHub.Add(CollectorUtils.GetElement(((Element)truss).Document, x));
+                                    elementsInHub.Add(CollectorUtils.GetElement(truss.Document, x));
                                 });
                                 // Members whose volume equals zero within tolerance are dropped
                                 // after the membership check, so an AgaHub can end up with an
@@ -200,7 +200,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                     {
                         // The lookup goes from each node to its hub by id; nodes whose hub id does
                         // not resolve to a Hub are ignored.
-                        if (CollectorUtils.GetElement(((Element)truss).Document, item.GetHubId()) is Hub hub)
+                        if (CollectorUtils.GetElement(truss.Document, item.GetHubId()) is Hub hub)
                         {
                             List<ElementId> elementIdsInHub = GetElementIdsInHub(hub);
                             if (elementIdsInHub != null)
@@ -215,7 +215,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                                         List<Element> elementsInHub = new List<Element>();
                                         elementIdsInHub.ForEach(delegate (ElementId x)
                                         {
-                                            elementsInHub.Add(CollectorUtils.GetElement(((Element)truss).Document, x));
+                                            elementsInHub.Add(CollectorUtils.GetElement(truss.Document, x));
                                         });
                                         AgaHub agaHub = new AgaHub(hub, elementsInHub);
                                         agaHub.NodeReferencePoint = item;

@@ -1679,7 +1679,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
             bool isHaveWithStruct = false;
             if (host != null)
             {
-                var compStr = (host.WallType as HostObjAttributes).GetCompoundStructure();
+                var compStr = host.WallType.GetCompoundStructure();
                 if (compStr != null)
                 {
                     var layers = compStr.GetLayers();
@@ -1857,7 +1857,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                             {
                                 continue;
                             }
-                            var compStr = (host.WallType as HostObjAttributes).GetCompoundStructure();
+                            var compStr = host.WallType.GetCompoundStructure();
                             if (compStr == null)
                             {
                                 continue;
@@ -2092,7 +2092,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
             double wallWidth = 0;//толщина стены
             if (host != null)
             {
-                var compStr = (host.WallType as HostObjAttributes).GetCompoundStructure();
+                var compStr = host.WallType.GetCompoundStructure();
                 if (compStr != null)
                 {
                     var layers = compStr.GetLayers();
@@ -2167,7 +2167,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
             // slots are returned empty.
             if (host != null)
             {
-                var compStr = (host.WallType as HostObjAttributes).GetCompoundStructure();
+                var compStr = host.WallType.GetCompoundStructure();
                 if (compStr != null)
                 {
                     var layers = compStr.GetLayers();
@@ -2339,7 +2339,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
         public static List<Line> GetBeamEdgesSingleElement(Autodesk.Revit.Creation.Application appCreate, FamilyInstance oMainBeam)
         {
             List<Line> lsLine = new List<Line>();
-            GeometryElement oGeometryElement = GeometryObjectUtils.GetGeometryElement(oMainBeam, appCreate, (Options)null, true, false, ViewDetailLevel.Fine, (Autodesk.Revit.DB.View)null);
+            GeometryElement oGeometryElement = GeometryObjectUtils.GetGeometryElement(oMainBeam, appCreate, null, true, false, ViewDetailLevel.Fine, null);
             if (oGeometryElement != null)
             {
                 foreach (GeometryObject oGeometryObject in oGeometryElement)
@@ -2416,7 +2416,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
         {
             if (oMainLine != null && oBeam != null && appCreate != null)
             {
-                GeometryElement oGeometryElement = GeometryObjectUtils.GetGeometryElement(oBeam, appCreate, (Options)null, true, false, ViewDetailLevel.Fine, (Autodesk.Revit.DB.View)null);
+                GeometryElement oGeometryElement = GeometryObjectUtils.GetGeometryElement(oBeam, appCreate, null, true, false, ViewDetailLevel.Fine, null);
                 if (oGeometryElement != null)
                 {
                     foreach (GeometryObject oGeometryObject in oGeometryElement)

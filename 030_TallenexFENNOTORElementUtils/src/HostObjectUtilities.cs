@@ -61,7 +61,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                     foreach (CylindricalFace face in solidFaces.Where(x => x is CylindricalFace)) {
                         foreach (Arc intersectingArc in FaceUtils.GetEdgesAsCurves(face).Where(edgeCurve => edgeCurve is Arc)) {
                             if (arcClone.Intersect(intersectingArc) == SetComparisonResult.Equal) {
-                                cylindricalFace = face as CylindricalFace;
+                                cylindricalFace = face;
                                 break;
                             }
                         }

@@ -34,7 +34,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                 {
                     foreach (ElementId id in superComponent.Members)
                     {
-                        Element el = CollectorUtils.GetElement(((Element)superComponent).Document, id);
+                        Element el = CollectorUtils.GetElement(superComponent.Document, id);
                         if (el != null)
                         {
                             FamilyInstance fi = el as FamilyInstance;
@@ -97,7 +97,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
 
             foreach (ElementId id in truss.Members)
             {
-                FamilyInstance wholepieceElement = CollectorUtils.GetElement(((Element)truss).Document, id) as FamilyInstance;
+                FamilyInstance wholepieceElement = CollectorUtils.GetElement(truss.Document, id) as FamilyInstance;
                 if (wholepieceElement != null && BeamUtils.isBeam(wholepieceElement))
                 {
                     allMembers.Add(wholepieceElement);
@@ -112,7 +112,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                         if (wholepieceElement.StructuralUsage == Autodesk.Revit.DB.Structure.StructuralInstanceUsage.TrussChord)
                         {
                             nonZeroVolumeChords.Add(wholepieceElement);
-                            nonZeroVolumeChordsIds.Add(((Element)wholepieceElement).Id.IntOrLong());
+                            nonZeroVolumeChordsIds.Add(wholepieceElement.Id.IntOrLong());
                         }
                         else if (wholepieceElement.StructuralUsage == Autodesk.Revit.DB.Structure.StructuralInstanceUsage.TrussWeb)
                         {
