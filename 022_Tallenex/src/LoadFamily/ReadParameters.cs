@@ -296,7 +296,7 @@ namespace LoadFamily
 							foreach (FamilyType item in rvtTypes)
 							{
 								bool isValid = true;
-								FamilyType T = item as FamilyType;
+								FamilyType T = item;
 								// A blank type name is skipped only when the family has other
 								// types. A family whose single type is blank keeps it under the
 								// family name.
@@ -403,7 +403,7 @@ namespace LoadFamily
 						        foreach (FamilyType item in rvtTypes)
 						        {
 						            bool isValid = true;
-						            FamilyType T = item as FamilyType;
+						            FamilyType T = item;
 						            if (rvtTypes.Size > 1 && string.IsNullOrEmpty(T.Name.Trim())) // Added to avoid an exception
 						            {
 						                isValid = false;

@@ -57,7 +57,7 @@ namespace Tallenex.Revit.SmartBrowser.LoggerUtilities
                     {
                         if(parseInstall.Parameters.Any(x => x != null && x.Key != null && x.Key == "CompanyXmlPath"))
                         {
-                            var companyXML = ((System.Collections.Generic.List<Tallenex.Products.Parameter>)parseInstall.Parameters).Find(x => x != null && x.Key == "CompanyXmlPath").Value;
+                            var companyXML = parseInstall.Parameters.Find(x => x != null && x.Key == "CompanyXmlPath").Value;
                             companyXML = System.IO.Path.GetDirectoryName(companyXML);
                             path = System.IO.Path.Combine(companyXML, "Log_LoadedFamilies.txt");
                         }

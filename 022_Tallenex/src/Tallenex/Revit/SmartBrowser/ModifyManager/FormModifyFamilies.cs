@@ -177,7 +177,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                foreach (var item2 in item.Value)
                {
                   // 4 default parameters
-                  if ((BuiltInParameter)item2.BuiltInParam != BuiltInParameter.INVALID &&
+                  if (item2.BuiltInParam != BuiltInParameter.INVALID &&
                       ((int)item2.BuiltInParam == _defaultParameterId1 ||
                        (int)item2.BuiltInParam == _defaultParameterId2 ||
                        (int)item2.BuiltInParam == _defaultParameterId3 ||

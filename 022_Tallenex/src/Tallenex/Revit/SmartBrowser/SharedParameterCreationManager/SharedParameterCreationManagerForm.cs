@@ -533,7 +533,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
                     var parameters = commandData.Application.ActiveUIDocument.Document.FamilyManager.Parameters;
                     foreach (FamilyParameter item in parameters)
                     {
-                        FamilyParameter tempParameter = item as FamilyParameter;
+                        FamilyParameter tempParameter = item;
                         if (!existingParameters.Contains(tempParameter.Definition.Name))
                             existingParameters.Add(tempParameter.Definition.Name);
                     }
@@ -840,7 +840,7 @@ namespace Tallenex.Revit.SmartBrowser.SharedParameterCreationManager
         {
             try
             {
-                Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXml((Object)selectedParameters, _XmlSelectedParametersFile);
+                Tallenex.Revit.LE.Extentions.Utilities.ApplicationData.SerializeXml(selectedParameters, _XmlSelectedParametersFile);
             }
             catch (Exception ex)
             {

@@ -1078,7 +1078,7 @@ namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
                                     }
                                     else if (continueSubcat)
                                     {
-                                        c2 = (Category)subcategories[subCatName];
+                                        c2 = subcategories[subCatName];
                                     }
                                     if (continueSubcat)
                                     {
@@ -1091,7 +1091,7 @@ namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
                                                 {
                                                     try
                                                     {
-                                                        c2.Material = (Autodesk.Revit.DB.Material)listMaterials[material.Trim().ToLower()];
+                                                        c2.Material = listMaterials[material.Trim().ToLower()];
                                                     }
                                                     catch (Exception ex)
                                                     {

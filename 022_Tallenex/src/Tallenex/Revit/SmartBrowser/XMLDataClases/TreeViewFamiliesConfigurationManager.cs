@@ -41,7 +41,7 @@ namespace Tallenex.Revit.SmartBrowser.XMLDataClases
         /// </summary>
         public static TreeConfigurationSettings GetTreeViewFamiliesConfiguration()
         {
-            TreeConfigurationSettings obj = (TreeConfigurationSettings)new TreeConfigurationSettings();
+            TreeConfigurationSettings obj = new TreeConfigurationSettings();
             try
             {
                 obj = (TreeConfigurationSettings)(ApplicationData.DeserializeXml(obj.GetType(), Resources.Configutation_File, Resources.ApplicationData_Product, Resources.ApplicationData_SubProduct));
