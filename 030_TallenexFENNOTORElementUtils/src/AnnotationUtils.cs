@@ -72,8 +72,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
 
                 for (int i = 0; i < tries; i++)
                 {
-                    double changeVal = curWidth;
-                    tn.Width = changeVal;
+                    tn.Width = curWidth;
 
                     if (tn.Height > fluffHeight)
                     {

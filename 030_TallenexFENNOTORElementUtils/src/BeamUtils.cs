@@ -882,8 +882,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
                 {
                     newLen = b;
                 }
-                XYZ newPoint = centerPoint + vectorY * newLen / 2;
-                return newPoint;
+                return centerPoint + vectorY * newLen / 2;
             }
             catch (Exception ex)
             {
@@ -2861,8 +2860,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
 
         private static double GetVy(Element joinsTo)
         {
-            double vy = ParameterUtilsAc.GetParameterValueInstaceOrTypeDoubleNotNulable(joinsTo, "vy");
-            return vy;
+            return ParameterUtilsAc.GetParameterValueInstaceOrTypeDoubleNotNulable(joinsTo, "vy");
         }
 
         public static double GetCutLength(Element beam)

@@ -208,8 +208,7 @@ namespace Tallenex.FENNOTOR.ElementUtils
         /// </summary>
         public static Truss NewTruss(Document document, ElementId trussTypeId, ElementId trussSkechPlaneId, Curve trussCurve)
         {
-            Truss trussTable = Truss.Create(document, trussTypeId, trussSkechPlaneId, trussCurve);
-            return trussTable;
+            return Truss.Create(document, trussTypeId, trussSkechPlaneId, trussCurve);
         }
         /// <summary>
         /// Finds non-structural, non-type instances whose bounding box meets the element's box and

@@ -14,8 +14,7 @@ namespace Tallenex.FENNOTOR.ElementUtils {
 			try {
 				if (wall != null) {
 					var isFlipped = wall.Flipped;
-					XYZ initOrientation = wall.Orientation;
-					return initOrientation;
+					return wall.Orientation;
 				};
 			}
 			catch {
@@ -389,8 +388,7 @@ namespace Tallenex.FENNOTOR.ElementUtils {
 
 					// The middle point of the offset curve fixes which of the two arcs through the
 					// intersections is built.
-					var resArc = CurveUtils.NewArc(intersectionPoint0, intersectionPoint1, curve.GetMiddlePointOfCurve());
-					return resArc;
+					return CurveUtils.NewArc(intersectionPoint0, intersectionPoint1, curve.GetMiddlePointOfCurve());
 				}
 			}
 			return null;
