@@ -43,8 +43,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
 
         internal DataTable GetFamiliesDataTable()
         {
-            DataTable resultDataTable = null;
-            return resultDataTable;
+            return null;
         }
 
         internal void FillFamiliesDataFromDataTable(DataTable dataTable)
@@ -52,8 +51,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
 
         private List<oType> RetrieveTypesFromHtmlTable(string familyDescription)
         {
-            var oTypesList = new List<oType>();
-            return oTypesList;
+            return new List<oType>();
         }
 
         /// <summary>

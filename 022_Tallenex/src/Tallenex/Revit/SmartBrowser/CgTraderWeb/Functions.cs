@@ -344,8 +344,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
                 byte[] destinationBytes = Encoding.Convert(unicode, ascii, bytes);
                 char[] chars = new char[ascii.GetCharCount(destinationBytes, 0, destinationBytes.Length)];
                 ascii.GetChars(destinationBytes, 0, destinationBytes.Length, chars, 0);
-                string converted = new string(chars);
-                result = converted;
+                result = new string(chars);
             }
             catch
             {
@@ -590,8 +589,7 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
             using (WebClient client = new WebClient())
             {
                 client.Encoding = new UTF8Encoding();
-                string response = client.UploadString(url, dataString);
-                result = response;
+                result = client.UploadString(url, dataString);
             }
             return result;
         }
