@@ -2431,7 +2431,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
             Curve curve = line;
             // The plane's normal is Z and it passes through pt1. Both points share a Z value, so
             // the line lies in the plane.
-            Plane ppp = appCreator.NewPlane(XYZ.BasisZ, pt1);
+            Plane plane = appCreator.NewPlane(XYZ.BasisZ, pt1);
 
             SketchPlane sketchPlane = null;
 
@@ -2441,7 +2441,7 @@ namespace Tallenex.Revit.SmartBrowser.CommonFunctions
             // are still exported.
             try
             {
-                sketchPlane = factory.NewSketchPlane(ppp);
+                sketchPlane = factory.NewSketchPlane(plane);
                 sketchPlaneCreated = true;
             }
             catch (Exception ex)

@@ -467,27 +467,27 @@ namespace Tallenex.Revit.SmartBrowser.ParameterUtils
                         return false;
                     }
                 }
-                catch (Autodesk.Revit.Exceptions.ObjectAccessException exx)
+                catch (Autodesk.Revit.Exceptions.ObjectAccessException ex)
                 {
-                    string mistake = "Family does not have any type. " + exx.Message;
+                    string mistake = "Family does not have any type. " + ex.Message;
                     WriteToLogFile(mistake, familyDocument.PathName);
                     return false;
                 }
-                catch (AccessViolationException axcx)
+                catch (AccessViolationException ex)
                 {
-                    string mistake = "Family does not have any type. " + axcx.Message;
+                    string mistake = "Family does not have any type. " + ex.Message;
                     WriteToLogFile(mistake, familyDocument.PathName);
                     return false;
                 }
-                catch (System.SystemException axxx)
+                catch (System.SystemException ex)
                 {
-                    string mistake = "Family does not have any type. " + axxx.Message;
+                    string mistake = "Family does not have any type. " + ex.Message;
                     WriteToLogFile(mistake, familyDocument.PathName);
                     return false;
                 }
-                catch (Exception axxxx)
+                catch (Exception ex)
                 {
-                    string mistake = "Family does not have any type. " + axxxx.Message;
+                    string mistake = "Family does not have any type. " + ex.Message;
                     WriteToLogFile(mistake, familyDocument.PathName);
                     return false;
                 }

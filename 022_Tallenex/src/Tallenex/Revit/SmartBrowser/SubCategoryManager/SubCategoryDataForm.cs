@@ -1247,14 +1247,14 @@ namespace Tallenex.Revit.SmartBrowser.SubCategoryManager
                                                 // semicolons, like the "0;0;0" that new rows get.
                                                 // Any other number of parts leaves the line colour
                                                 // unchanged and shows no message.
-                                                string[] veculColor = color.Split(new char[] { ';' });
-                                                if (veculColor.Length == 3)
+                                                string[] colorParts = color.Split(new char[] { ';' });
+                                                if (colorParts.Length == 3)
                                                 {
                                                     try
                                                     {
-                                                        var blue = Convert.ToInt16(veculColor[0]);
-                                                        var green = Convert.ToInt16(veculColor[1]);
-                                                        var red = Convert.ToInt16(veculColor[2]);
+                                                        var blue = Convert.ToInt16(colorParts[0]);
+                                                        var green = Convert.ToInt16(colorParts[1]);
+                                                        var red = Convert.ToInt16(colorParts[2]);
 
                                                         // The first part is passed as the first argument of
                                                         // the Revit Color constructor, which the API takes
