@@ -139,12 +139,12 @@ namespace Tallenex.FENNOTOR.ElementUtils
 
                     if (o is Face)
                     {
-                        Face fdf = o as Face;
-                        if (fdf != null)
+                        Face face = o as Face;
+                        if (face != null)
                         {
-                            if (fdf.Area > 0)
+                            if (face.Area > 0)
                             {
-                                temfaces.Add(fdf);
+                                temfaces.Add(face);
                             }
                         }
                     }
@@ -349,13 +349,13 @@ namespace Tallenex.FENNOTOR.ElementUtils
                     if (sArrows != null && sArrows.Count() > 0)
                     {
                         var profileCurves = host.GetProfiles().ToList();
-                        foreach (ModelCurve medl in sArrows)
+                        foreach (ModelCurve arrow in sArrows)
                         {
-                            var sP = CurveUtils.GetEndPoint(medl.GeometryCurve, 0);
-                            var eP = CurveUtils.GetEndPoint(medl.GeometryCurve, 1);
+                            var sP = CurveUtils.GetEndPoint(arrow.GeometryCurve, 0);
+                            var eP = CurveUtils.GetEndPoint(arrow.GeometryCurve, 1);
                             if (profileCurves.Any(x => x.GeometryCurve.IsPointOnCurve(sP) || x.GeometryCurve.IsPointOnCurve(eP)))
                             {
-                                slopeArrows.Add(medl);
+                                slopeArrows.Add(arrow);
                             }
                         }
                     }

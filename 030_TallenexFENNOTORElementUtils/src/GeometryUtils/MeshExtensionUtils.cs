@@ -65,8 +65,8 @@ namespace Tallenex.FENNOTOR.ElementUtils.GeometryUtils
 									// mesh. Only one level of instances is unpacked.
 									if (gObj is Mesh)
 									{
-										Mesh curve = (Mesh)gObj;
-										output.Add(new Tuple<Transform, Mesh>(gii.Transform, curve));
+										Mesh mesh = (Mesh)gObj;
+										output.Add(new Tuple<Transform, Mesh>(gii.Transform, mesh));
 									}
 								}
 							}
