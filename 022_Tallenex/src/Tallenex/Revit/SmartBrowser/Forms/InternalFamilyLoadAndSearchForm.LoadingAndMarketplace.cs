@@ -615,7 +615,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                 {
                     // A show command of 0 hides the DWF viewer window, so it is out of the way for
                     // placement.
-                    ShowWindow(hWnd, 0);
+                    ShowWindow(hWnd, SW_HIDE);
                 }
                 InitializeItemDrag();
             }
@@ -698,7 +698,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                 {
                     if (DwfxExternalFormManager.CheckForDwfViewerProcesVisible())
                     {
-                        ShowWindow(hWnd, 0);
+                        ShowWindow(hWnd, SW_HIDE);
                     }
 
                     // Recreated on each call. OpenFamilyWithWait indexes into this list, so

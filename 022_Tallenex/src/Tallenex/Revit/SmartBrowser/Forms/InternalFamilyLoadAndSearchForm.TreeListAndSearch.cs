@@ -523,7 +523,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                         isStarted = true;
                         // A command value of 1 asks Windows to show and restore the window stored
                         // in hWnd.
-                        ShowWindow(hWnd, 1);
+                        ShowWindow(hWnd, SW_SHOWNORMAL);
                     }
 
                     if (!DwfxExternalFormManager.CheckForDwfViewerProcesVisible())
