@@ -122,18 +122,18 @@ namespace ElmeVik.Geometry
         /// </summary>
         public static List<Edge> GetEgdesFromEdgeArray(EdgeArray ea)
         {
-            List<Edge> vlvle = new List<Edge>();
+            List<Edge> edges = new List<Edge>();
             try
             {
                 foreach (Edge f in ea)
                 {
-                    vlvle.Add(f);
+                    edges.Add(f);
                 }
             }
             catch (Exception)
             {
             }
-            return vlvle;
+            return edges;
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace ElmeVik.Geometry
         public static bool CheckIfLoopIsClosed(
             List<Edge> edges)
         {
-            bool retis = true;
+            bool isClosed = true;
 
             Dictionary<int, Edge> allEdgesMap
                 = new Dictionary<int, Edge>();
@@ -252,10 +252,10 @@ namespace ElmeVik.Geometry
 
             if (notConnectedEdges != null && notConnectedEdges.Count > 0)
             {
-                retis = false;
+                isClosed = false;
             }
 
-            return retis;
+            return isClosed;
         }
 
 
@@ -321,7 +321,7 @@ namespace ElmeVik.Geometry
         /// </summary>
         public static List<Edge> FindEdgesOnPlane(List<Edge> edges, Plane p)
         {
-            List<Edge> ves = new List<Edge>();
+            List<Edge> edgesOnPlane = new List<Edge>();
             if (!edges.IsNullOrEmptyIList()
                 && p != null)
             {
@@ -334,11 +334,11 @@ namespace ElmeVik.Geometry
                         .AsCurve(), 1))
                         .IsAlmostEqualTo(CurveUtils.GetEndPoint(e.AsCurve(), 1)))
                     {
-                        ves.Add(e);
+                        edgesOnPlane.Add(e);
                     }
                 }
             }
-            return ves;
+            return edgesOnPlane;
         }
 
         /// <summary>
@@ -405,33 +405,33 @@ namespace ElmeVik.Geometry
         /// </summary>
         internal static List<Curve> ConvertToCurveList(EdgeArray ea)
         {
-            List<Curve> vlvle = new List<Curve>();
+            List<Curve> edgesAsCurves = new List<Curve>();
             try
             {
                 foreach (Edge f in ea)
                 {
-                    vlvle.Add(f.AsCurve());
+                    edgesAsCurves.Add(f.AsCurve());
                 }
             }
             catch (Exception)
             {
             }
-            return vlvle;
+            return edgesAsCurves;
         }
         internal static List<Curve> ConvertToCurveList(IEnumerable<Edge> ea)
         {
-            List<Curve> vlvle = new List<Curve>();
+            List<Curve> edgesAsCurves = new List<Curve>();
             try
             {
                 foreach (Edge f in ea)
                 {
-                    vlvle.Add(f.AsCurve());
+                    edgesAsCurves.Add(f.AsCurve());
                 }
             }
             catch (Exception)
             {
             }
-            return vlvle;
+            return edgesAsCurves;
         }
 
         /// <summary>
@@ -593,7 +593,7 @@ namespace ElmeVik.Geometry
             XYZ crossWith,
             Line tstLine)
         {
-            List<Edge> retl = new List<Edge>();
+            List<Edge> mostDistantEdges = new List<Edge>();
 
             try
             {
@@ -630,7 +630,7 @@ namespace ElmeVik.Geometry
                             {
                                 eodNext = ed;
                                 pointOnNext = pointProjectedOnTstLine;
-                                retl.Add(eodNext);
+                                mostDistantEdges.Add(eodNext);
                             }
                             else
                             {
@@ -648,7 +648,7 @@ namespace ElmeVik.Geometry
                                     {
                                         eodNext = ed;
                                         pointOnNext = pointProjectedOnTstLine;
-                                        retl.Add(eodNext);
+                                        mostDistantEdges.Add(eodNext);
                                     }
                                 }
                             }
@@ -659,7 +659,7 @@ namespace ElmeVik.Geometry
             catch
             {
             }
-            return retl;
+            return mostDistantEdges;
         }
 
         /// <summary>
@@ -1100,12 +1100,12 @@ namespace ElmeVik.Geometry
         {
             try
             {
-                XYZ vlvle = XYZ.Zero;
+                XYZ startPointSum = XYZ.Zero;
                 foreach (Edge f in ea)
                 {
-                    vlvle += f.Evaluate(0);
+                    startPointSum += f.Evaluate(0);
                 }
-                return vlvle / ea.Size;
+                return startPointSum / ea.Size;
             }
             catch { }
             return null;
