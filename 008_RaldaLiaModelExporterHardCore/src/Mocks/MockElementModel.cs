@@ -13,8 +13,8 @@ namespace RaldaLia.ModelExporter.HardCore.Mocks
             _guid = guid;
             // One parameter instance fills all ten slots. Setting Value through any slot changes
             // what every slot returns.
-            var ppp = new MockParameterModel();
-            _coll = new IParameterModel[] { ppp,ppp,ppp,ppp,ppp,ppp,ppp,ppp,ppp,ppp };
+            var parameter = new MockParameterModel();
+            _coll = new IParameterModel[] { parameter,parameter,parameter,parameter,parameter,parameter,parameter,parameter,parameter,parameter };
         }
         /// <summary>
         /// Any parameter key resolves to slot 0.
