@@ -15,8 +15,7 @@ namespace RaldaLia.ModelExporter.HardCore.Mocks
         public IElementModel[] GetItems(IEnumerable<string> elementGuids)
         {
             // One model per id, so duplicate ids give separate models with equal Guid.
-            var a = elementGuids.Select(x => new MockElementModel(x)).ToArray();
-            return a;
+            return elementGuids.Select(x => new MockElementModel(x)).ToArray();
         }
 
         public Task<List<IElementModel>> GetElementModelsAsync(string[] elementGuids)
