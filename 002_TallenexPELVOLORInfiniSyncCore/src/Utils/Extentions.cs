@@ -65,7 +65,7 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core.Utils
         {
             // Setting Owner on the interop helper attaches the WPF window to a native parent
             // window given by handle.
-            var window1 = new WindowInteropHelper(window) { Owner = handle };
+            new WindowInteropHelper(window) { Owner = handle };
         }
 
         public static ImageSource ToImageSource(this Icon icon)

@@ -81,8 +81,7 @@ namespace Tallenex.PELVOLOR.InfiniSync.Core.Utils
             {
                 throw new DataException("File is empty");
             }
-            var map = _serializer.Deserialize<T>(json);
-            return map;
+            return _serializer.Deserialize<T>(json);
         }
 
         public void Save(T map)
