@@ -330,8 +330,7 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
         public static string GetToolNameFolderName()
         {
             string prod = Resources.ApplicationData_ProductFENNOTOR;
-            string nameTool = ConfigAppDomain.GetValue("ApplicationData_ProductFENNOTOR", prod);
-            return nameTool;
+            return ConfigAppDomain.GetValue("ApplicationData_ProductFENNOTOR", prod);
         }
 
         /// <summary>
@@ -513,8 +512,7 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
             if (File.Exists(sFile2Read))
             {
                 // As we have no schema, we always have a validation error. We need a schema support to avoid it
-                object settings = Serializer.DeserializeXml(oSerializationClass, sFile2Read, false);
-                return settings;
+                return Serializer.DeserializeXml(oSerializationClass, sFile2Read, false);
             }
             else
                 return null;
@@ -528,8 +526,7 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
             if (File.Exists(sFile2Read))
             {
                 // As we have no schema, we always have a validation error. We need a schema support to avoid it
-                object settings = Serializer.DeserializeXml(oSerializationClass, sFile2Read, false);
-                return settings;
+                return Serializer.DeserializeXml(oSerializationClass, sFile2Read, false);
             }
             else
                 return null;
@@ -706,8 +703,7 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
                 if (File.Exists(sFile2Read))
                 {
                     // As we have no schema, we always have a validation error. We need a schema support to avoid it
-                    object settings = Serializer.DeserializeXml(oSerializationClass, sFile2Read, false);
-                    return settings;
+                    return Serializer.DeserializeXml(oSerializationClass, sFile2Read, false);
                 }
                 else
                     return null;
@@ -723,8 +719,7 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
             if (File.Exists(fullPath))
             {
                 // As we have no schema, we always have a validation error. We need a schema support to avoid it
-                object settings = Serializer.DeserializeXml(oSerializationClass, fullPath, false, useCanDeserializeToCheck);
-                return settings;
+                return Serializer.DeserializeXml(oSerializationClass, fullPath, false, useCanDeserializeToCheck);
             }
             else
                 return null;
@@ -733,8 +728,7 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
         // Obtiene el path completo de un fichero
         public static string GetFilePath(string sFileName)
         {
-            string fullFilePath = GetFileName(sFileName, false);
-            return fullFilePath;
+            return GetFileName(sFileName, false);
         }
 
         /// <summary>
@@ -763,8 +757,7 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
         /// <param name="fullPath"></param>
         public static void SerializeXmlWithPath(Object oSerializationObject, string fullPath)
         {
-            string sFile2Save = fullPath;
-            Serializer.SerializeXml(oSerializationObject, sFile2Save);
+            Serializer.SerializeXml(oSerializationObject, fullPath);
         }
 
         /// <summary>
