@@ -144,8 +144,7 @@ namespace Tallenex.MELVOTOR.ElementUtils {
             if (p_levelName != null) {
                 try {
                     string[] levelNameSplit = p_levelName.AsString().Split(':');
-                    string temp = levelNameSplit[levelNameSplit.Length - 1].Trim();
-                    levelName = temp;
+                    levelName = levelNameSplit[levelNameSplit.Length - 1].Trim();
                     return;
                 } catch {
                 }
