@@ -428,7 +428,7 @@ namespace Tallenex.Products.Installer
                 // before the index is incremented. For example, with 50 files, the eleventh
                 // reports 2000 + 5000 * 10 / 50 = 3000. An empty list never enters the loop, so
                 // there is no division by zero.
-                InstallProgress(Localization.GetString("Progress_Copying", new object[] { fileInfo.FileName }), (int)(startPercent + (endPercent - startPercent) * processIndex / totalCount));
+                InstallProgress(Localization.GetString("Progress_Copying", new object[] { fileInfo.FileName }), startPercent + (endPercent - startPercent) * processIndex / totalCount);
                 processIndex++;
                 if (CheckCancelation()) return InstallResult.Canceled;
                 try
@@ -517,7 +517,7 @@ namespace Tallenex.Products.Installer
             {
                 // This uses the same 2000 to 7000 interpolation as copying. Paths that no longer
                 // exist are skipped without error.
-                InstallProgress(Localization.GetString("Progress_Deleting", new object[] { filePath }), (int)(startPercent + (endPercent - startPercent) * processIndex / totalCount));
+                InstallProgress(Localization.GetString("Progress_Deleting", new object[] { filePath }), startPercent + (endPercent - startPercent) * processIndex / totalCount);
                 processIndex++;
                 if (CheckCancelation()) return InstallResult.Canceled;
                 try
