@@ -173,7 +173,7 @@ namespace Tallenex.PELVOLOR.Pelvodor.UI.UserControls.BIMClassificationDialog
 					Classes = _api.GetClasses(_selectedTable)?.ToList();
 					// The view holds the flattened tree, so a search also matches nested children;
 					// for example a root with two children gives three rows.
-					FilteredClasses = new ListCollectionView((IList)FlattenClasses(Classes ?? Enumerable.Empty<ClassDto>()).ToList());
+					FilteredClasses = new ListCollectionView(FlattenClasses(Classes ?? Enumerable.Empty<ClassDto>()).ToList());
 					FilteredClasses.Filter = o =>
 					{
 						ClassDto classDto = o as ClassDto;
