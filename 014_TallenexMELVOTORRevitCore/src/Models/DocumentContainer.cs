@@ -76,20 +76,20 @@ public class DocumentContainer
     /// The single-argument constructor leaves copy-pasted link instances out, giving one instance
     /// per link name.
     /// </summary>
-    public DocumentContainer(UIApplication cmD)
+    public DocumentContainer(UIApplication uiApp)
     {
-        InitMainData(cmD);
+        InitMainData(uiApp);
         InitAllDocuments(false);
     }
-    public DocumentContainer(UIApplication cmD, bool includeCopyPastedLinInstances)
+    public DocumentContainer(UIApplication uiApp, bool includeCopyPastedLinInstances)
     {
-        InitMainData(cmD);
+        InitMainData(uiApp);
         InitAllDocuments(includeCopyPastedLinInstances);
     }
 
-    private void InitMainData(UIApplication cmD)
+    private void InitMainData(UIApplication uiApp)
     {
-        _uiApp = cmD;
+        _uiApp = uiApp;
     }
 
     private void InitAllDocuments(bool includeCopyPastedLinInstances)
