@@ -88,7 +88,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
       // Regenerates before reading so the entity attached to the project information can be read
       // back.
       Utilities.Utilities.RegenerateDocument(this._document);
-      string xml = (string) null;
+      string xml = null;
       
       Entity entity = projectInformation.GetEntity(this._schema);
       // If the field cannot be read, an entity with an empty string is written and read again, so
@@ -133,7 +133,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
       string retrievedData)
     {
       this.InitToolTipsDataSet();
-      string xml = Serializer.SerializeXml((object)this._dataSet);
+      string xml = Serializer.SerializeXml(this._dataSet);
       Entity entity = new Entity(this._schema);
       Field field = this._schema.GetField(MySchema.ParameterDataManagerSchemaData.SchemaName);
       entity.Set<string>(field, xml);
@@ -175,7 +175,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
     {
       try
       {
-        this.UpdateParameterToolTip(column.Name, column.ToolTipText, ((object) category).ToString());
+        this.UpdateParameterToolTip(column.Name, column.ToolTipText, category.ToString());
       }
       catch (Exception ex)
       {
@@ -193,19 +193,19 @@ namespace Tallenex.Revit.LE.Extentions.Common
         if (dataView == null || dataView.Count == 0)
         {
           DataRow row = this._toolTipsData.NewRow();
-          row["Name"] = (object) name;
-          row["ToolTip"] = (object) columnToolTipText;
-          row["Category"] = (object) category;
+          row["Name"] = name;
+          row["ToolTip"] = columnToolTipText;
+          row["Category"] = category;
           this._toolTipsData.Rows.Add(row);
         }
         else if (dataView.Count == 1)
         {
           string str1 = dataView[0]["ToolTip"].ToString();
           if (str1 != columnToolTipText)
-            dataView[0]["ToolTip"] = (object) columnToolTipText;
+            dataView[0]["ToolTip"] = columnToolTipText;
           string str2 = dataView[0]["Category"].ToString();
           if (str2 != category)
-            dataView[0]["Category"] = (object) category;
+            dataView[0]["Category"] = category;
         }
         else
         {
@@ -240,7 +240,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
       try
       {
         ProjectInfo projectInformation = this._document.ProjectInformation;
-        string xml = Serializer.SerializeXml((object)this._dataSet);
+        string xml = Serializer.SerializeXml(this._dataSet);
         Entity entity = new Entity(this._schema);
         Field field = this._schema.GetField(MySchema.ParameterDataManagerSchemaData.SchemaName);
         entity.Set<string>(field, xml);
@@ -261,7 +261,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
           return;
         foreach (DataGridViewColumn dataGridViewColumn in dataGridView.Columns)
         {
-          DataView dataView = this.GetDataView(dataGridViewColumn.Name, ((object) this.Category).ToString());
+          DataView dataView = this.GetDataView(dataGridViewColumn.Name, this.Category.ToString());
           // A column gets its tool tip only when exactly one row matches; zero or duplicate rows
           // leave it as it is.
           if (dataView != null && dataView.Count == 1)
