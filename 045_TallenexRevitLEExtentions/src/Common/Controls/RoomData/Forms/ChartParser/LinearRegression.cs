@@ -119,8 +119,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.Forms.ChartParse
             this.RYSQ = 1.0 - (DYPOW / SDX);
             // The F value is fixed at 9999999 when the fit is near perfect, so that 1 - RYSQ is
             // never used as a divisor there. With a single coefficient, C - 1 is zero.
-            this.FReg = (double)9999999.0;
-            if (RYSQ < (double)0.9999999)
+            this.FReg = 9999999.0;
+            if (RYSQ < 0.9999999)
                 this.FReg = RYSQ / (1.0 - RYSQ) * NF / (C - 1);
             this.SDV = Math.Sqrt(DYDYN);
             // Scaling by the residual variance turns V into the coefficient covariance matrix. Its
@@ -148,7 +148,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.Forms.ChartParse
             double[] D = new double[n];
             double B, R;
             for (i = 0; i < n; i++)
-               D[i] = (double)1.0;
+               D[i] = 1.0;
             ix = 0;
             for (i = 0; i < n; i++)
             {
@@ -156,37 +156,37 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.RoomData.Forms.ChartParse
                 for (j = 0; j < n; j++)
                 {
                     R = Math.Abs(V[j, j]);
-                    if (R > B && D[j] != (double)0.0)
+                    if (R > B && D[j] != 0.0)
                     {
                         B = R;
                         ix = j;
                     }
                 }
-                if ((double)(B) == 0.0)
+                if (B == 0.0)
                     return false;
-                D[ix] = (double)0.0;
-                BB[ix] = (double)1.0 / V[ix, ix];
-                A1[ix] = (double)1.0;
-                V[ix, ix] = (double)0.0;
+                D[ix] = 0.0;
+                BB[ix] = 1.0 / V[ix, ix];
+                A1[ix] = 1.0;
+                V[ix, ix] = 0.0;
                 if (ix != 0)
                     for (j = 0; j < ix; j++)
                     {
                         A1[j] = V[j, ix];
-                        if (D[j] == (double)0.0)
+                        if (D[j] == 0.0)
                             BB[j] = V[j, ix] * BB[ix];
                         else
                             BB[j] = -V[j, ix] * BB[ix];
-                        V[j, ix] = (double)0.0;
+                        V[j, ix] = 0.0;
                     }
                 if (ix + 1 < n)
                     for (j = ix + 1; j < n; j++)
                     {
-                        if (D[j] != (double)0.0)
+                        if (D[j] != 0.0)
                             A1[j] = V[ix, j];
                         else
                             A1[j] = -V[ix, j];
                         BB[j] = -V[ix, j] * BB[ix];
-                        V[ix, j] = (double)0.0;
+                        V[ix, j] = 0.0;
                     }
                 
                 for (j = 0; j < n; j++)
