@@ -246,7 +246,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 FieldInfo field = typeof(ElementInfoCS).GetField(parameterName);
                 if (field != null && field.FieldType == typeof(string))
                 {
-                    row[column] = (object)field.GetValue(element) ?? DBNull.Value;
+                    row[column] = field.GetValue(element) ?? DBNull.Value;
                     continue;
                 }
                 Parameter parameter;
@@ -286,7 +286,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         private static void WriteFields(ElementInfoCS element, DataRow row)
         {
             foreach (FieldInfo field in ElementFields)
-                SetIfColumn(row, field.Name, (object)field.GetValue(element) ?? DBNull.Value);
+                SetIfColumn(row, field.Name, field.GetValue(element) ?? DBNull.Value);
         }
 
         private static void SetIfColumn(DataRow row, string column, object value)

@@ -523,7 +523,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             {
                 // A null SelectedValue throws here and yields null. The placeholder yields an
                 // empty string, so the dialog gets no default text.
-                return (string)this._comboBoxSavedConfiguration.SelectedValue.ToString();
+                return this._comboBoxSavedConfiguration.SelectedValue.ToString();
             }
             catch (Exception ex)
             {

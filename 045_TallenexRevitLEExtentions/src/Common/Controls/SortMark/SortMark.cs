@@ -115,7 +115,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark
       {
         // The configuration chosen in the dialog replaces the one built above, so SetData has to
         // be applied to it again before numbering.
-        elementsConfig = (activeForm.SelectedConfiguration.Item as SMConfig);
+        elementsConfig = activeForm.SelectedConfiguration.Item;
         activeForm.Close();
         elementsConfig.SetData(commandData);
 

@@ -36,7 +36,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Controllers
             object result = GetParameterValue(element, param, config, linkedDocuments);
             if (result != null)
             {
-                return (object)result;
+                return result;
             }
             return DBNull.Value;
         }
