@@ -828,8 +828,8 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 						{
 							Line closeWallLine = ((walls[i].Location as LocationCurve).Curve as Line);
 							// Project the point onto the Line in 3D and return the output on the line
-							IntersectionResult result = closeWallLine.Project(startPoint as XYZ);
-							double distance = MyGeometry.GetXYZWithZ(result.XYZPoint, startPoint.Z).DistanceTo(startPoint as XYZ);
+							IntersectionResult result = closeWallLine.Project(startPoint);
+							double distance = MyGeometry.GetXYZWithZ(result.XYZPoint, startPoint.Z).DistanceTo(startPoint);
 							if (findOne == false)
 							{
 								if (distance < min)
@@ -1264,8 +1264,8 @@ namespace Tallenex.Revit.LE.Extentions.Forms
                         {
                             Line closeWallLine = ((walls[i].Location as LocationCurve).Curve as Line);
                             // Project the point onto the Line in 3D and return the output on the line
-                            IntersectionResult result = closeWallLine.Project(startPoint as XYZ);
-                            double distance = MyGeometry.GetXYZWithZ(result.XYZPoint, startPoint.Z).DistanceTo(startPoint as XYZ);
+                            IntersectionResult result = closeWallLine.Project(startPoint);
+                            double distance = MyGeometry.GetXYZWithZ(result.XYZPoint, startPoint.Z).DistanceTo(startPoint);
                             if (!findOne)
                             {
                                 if (distance < min)

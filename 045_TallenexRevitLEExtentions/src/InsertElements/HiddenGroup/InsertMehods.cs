@@ -997,7 +997,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.HiddenGroup
             {
                 if (family != null)
                 {
-                    Document f_doc = family.Document.EditFamily((Family)family);
+                    Document f_doc = family.Document.EditFamily(family);
                     try
                     {
 
