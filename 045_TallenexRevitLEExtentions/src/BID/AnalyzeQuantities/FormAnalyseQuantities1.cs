@@ -231,7 +231,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.AnalyzeQuantities
             }
             else
             {
-                elementBrowser.controler = (ElementInfoControler)controller;
+                elementBrowser.controler = controller;
             }
 
             // If loading fails, the method hides the progress window and returns Cancel without

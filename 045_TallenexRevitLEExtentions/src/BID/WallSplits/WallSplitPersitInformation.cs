@@ -147,7 +147,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallSplits
             double gapDistance = -1;
             // Only a Start end paired with an End end measures along the reversed direction of
             // wall0's location line.
-            if ((int)wall0EndType == (int)WallEndType.Start && wall1EndType == WallEndType.End)
+            if (wall0EndType == WallEndType.Start && wall1EndType == WallEndType.End)
             {
                 gapDistance = MyGeometry.GetDistanceByVector(e1, e2, MyGeometry.GetVectorOfElementLocationLine(wall0).Negate(), -1);
             }

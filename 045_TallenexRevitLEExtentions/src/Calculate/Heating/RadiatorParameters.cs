@@ -82,7 +82,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 
             if (initInstance)
             {
-                var type = ElementInfoCS.GetObjectTypeAsElement(element, null) as Element;
+                var type = ElementInfoCS.GetObjectTypeAsElement(element, null);
                 foreach (Parameter param in type.Parameters)
                 {
                     try
