@@ -285,7 +285,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 								// is found, so this branch runs for any instance that has
 								// sub-components or a parent; the top parent is then expanded to
 								// its lowest-level parts.
-								if (GetSubComponents(familyInstance as FamilyInstance) != null || familyInstance.SuperComponent != null)
+								if (GetSubComponents(familyInstance) != null || familyInstance.SuperComponent != null)
 								{
 									var fi = GetSuperComponentFromElement(member as FamilyInstance);
 									if (fi != null)

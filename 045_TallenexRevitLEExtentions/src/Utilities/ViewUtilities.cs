@@ -326,7 +326,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                                   } into v
                                   where v.vftype.ViewFamily == viewFamily
                                   select v.vftype;
-                viewFamilyType = viewFamType.FirstOrDefault() as ViewFamilyType;
+                viewFamilyType = viewFamType.FirstOrDefault();
 
 
             }

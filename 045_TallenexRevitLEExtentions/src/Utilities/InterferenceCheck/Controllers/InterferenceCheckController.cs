@@ -568,7 +568,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck.Controllers
                 switch (insertFamilyType)
                 {
                     case InsertFamilyType.Point:
-                        XYZ point = MyGeometry.GetLocationPointPoint(element) as XYZ;
+                        XYZ point = MyGeometry.GetLocationPointPoint(element);
                         if (point != null) { return true; }
                         break;
                     case InsertFamilyType.Line:
