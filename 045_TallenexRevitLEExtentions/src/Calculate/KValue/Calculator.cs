@@ -31,13 +31,13 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.KValue
             double width = oStructure.GetWidth();
             // Compound structure widths come in API units; everything below works in metres.
             width = MyUnit.CovertFromAPI(DisplayUnitType.DUT_METERS, width);
-            double width0_1 = 0.1;
+            double width0_1 = Constants.element_max_width_to_search;
             
 
             // Build-ups thicker than 0.2 m are searched to 0.1 m per side; thinner ones to half
             // their width, so the two sides never overlap. Example: 0.16 m wide gives a 0.08 m
             // depth.
-            if (width > 0.2)
+            if (width > Constants.element_width_for_both_side_counting)
             {
                 // Inside is searched before outside so the working text lists ki then ke, each
                 // followed by its total.
