@@ -73,9 +73,9 @@ namespace Tallenex.Revit.LE.Extentions.Export
 					}
 					cost = currentJob.GetPrice(amount);
 					duration = currentJob.GetHours(amount);
-					job = currentJob.GetResourcePrice(amount, 1);
-					machinery = currentJob.GetResourcePrice(amount, 70);
-					materials = currentJob.GetResourcePrice(amount, 20);
+					job = currentJob.GetResourcePrice(amount, Resource.HUMAN);
+					machinery = currentJob.GetResourcePrice(amount, Resource.MACHINERY);
+					materials = currentJob.GetResourcePrice(amount, Resource.MATERIALS);
 				}
 				// Elements without a matching job keep all five values at 0, and those zeros are
 				// still written back. Cost and prices round to 2 decimals, duration to 1.
