@@ -246,12 +246,12 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                         // then reused for all later hangers in the list.
                         if (pp == null)
                         {
-                            Line l22 = MyGeometry.NewLineUnbound(
+                            Line probeLine = MyGeometry.NewLineUnbound(
                                 _commandData.Application.Application.Create,
                                 lp, faceVector);
 
                             List<Face> faces = null;
-                            var pps = l22.GetIntersections(wall, ref faces);
+                            var pps = probeLine.GetIntersections(wall, ref faces);
                             // The nearest of the wall intersections is used. If the line misses
                             // the wall, point is null and the resulting exception is caught below,
                             // which rolls back this hanger only.
@@ -387,10 +387,10 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                 // subtransaction, before the wall is intersected.
                 DocumentManager.RegenerateDocument(_document);
                 //поиск расстояния до плоскостей смежных с воздуховодом
-                var l221 = MyGeometry.NewLineUnbound(_commandData.Application.Application.Create,
+                var probeLine = MyGeometry.NewLineUnbound(_commandData.Application.Application.Create,
                                                 ponll, vector);
                 List<Face> faces2 = null;
-                var pp = l221.GetIntersections(wall, ref faces2);
+                var pp = probeLine.GetIntersections(wall, ref faces2);
                 var point2 = pp
                     .Select(item => new { item, dist = ponll.DistanceTo(item) })
                     .OrderBy(a => a.dist)
@@ -554,14 +554,14 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                 if (lp.DistanceTo(midPoint) > 0.01)
                 {
                     //Ищем нормаль лоинии, наиболее коллинеарную нормали объекта
-                    var may = neww
+                    var alignedCandidates = neww
                         .Select(item => new { item, angleq = faceVector.AngleTo(item.normal) })
                         .Where(a => a.angleq < 0.001)
                         .Select(a => new { a.angleq, a.item })
                         .ToList();
-                    if (may.Count != 0)
+                    if (alignedCandidates.Count != 0)
                     {
-                        midPoint = may[0].item.mp;
+                        midPoint = alignedCandidates[0].item.mp;
                     }
 
                     ElementTransformUtilities.MoveElement(
@@ -641,11 +641,11 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                     // A 3000-foot segment in the rotated direction is long enough to cross the
                     // duct wall; exactly one hit on exactly one face is needed to place the
                     // replacement.
-                    Line l22 = MyGeometry.NewLineBound(_commandData.Application.Application.Create,
+                    Line probeLine = MyGeometry.NewLineBound(_commandData.Application.Application.Create,
                                           pointOnLocationLine,
                                           pointOnLocationLine + direct * 3000);
                     List<Face> faces2 = null;
-                    var pp = l22.GetIntersections(mepCurve, ref faces2);
+                    var pp = probeLine.GetIntersections(mepCurve, ref faces2);
 
                     if (pp.Count == 1 && faces2.Count == 1)
                     {
@@ -806,12 +806,12 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                     // The first side face hit by the ray along the hanger's facing decides
                     // orientation. If that face's edge equals the duct height, width and height
                     // are swapped on the hanger, so its own axes follow its facing.
-                    var tus = segments
+                    var hitSegment = segments
                             .Select(item => new { item, lin2 = l1.GetIntersections(item.face) })
                             .Where(a => a.lin2 != null ? a.lin2.Count > 0 : false)
                             .Select(item => item.item).First();
 
-                    if (Math.Abs(tus.leng - dimH) < 0.001)
+                    if (Math.Abs(hitSegment.leng - dimH) < 0.001)
                     {
                         Tallenex.Revit.LE.Extentions.Common.ElementInfoCS.SetParameterValue(
                             fi, h_length, dimW);
@@ -1024,15 +1024,15 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                 if (pointOnHost == null) return null;
 
                 bool isFound = false;
-                var bi5 = familyInstance.GetParameter_InstanceOrType(
+                var connectionRotatedParameter = familyInstance.GetParameter_InstanceOrType(
                     ConnectionRotated_ParameterName, ref isFound);
 
                 // The connection rotation only applies when the parameter is a double of angle
                 // type; otherwise the hanger's own point is used.
-                if (bi5 != null
-                    && bi5.StorageType == StorageType.Double && bi5.Definition.ParameterType == ParameterType.Angle)
+                if (connectionRotatedParameter != null
+                    && connectionRotatedParameter.StorageType == StorageType.Double && connectionRotatedParameter.Definition.ParameterType == ParameterType.Angle)
                 {
-                    double val1 = bi5.AsDouble();
+                    double val1 = connectionRotatedParameter.AsDouble();
                     var vect1 = (curveMEP.GetVectorOfCurve()) * -1;
                     {
                         ptHanger = lp.GetPointRotated(pointOnHost,
@@ -1088,13 +1088,13 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                 RotatedFamilyAndConnection rFC
                    = new RotatedFamilyAndConnection(familyInstance);
 
-                Line l22 = MyGeometry.NewLineUnbound(
+                Line probeLine = MyGeometry.NewLineUnbound(
                                 _commandData.Application.Application.Create,
                                 lp,
                                 familyInstance.FacingOrientation);
 
                 List<Face> faces = null;
-                var pps = l22.GetIntersections(wall, ref faces);
+                var pps = probeLine.GetIntersections(wall, ref faces);
                 // The wall hit nearest the reference point along the facing line is the target; no
                 // hit returns false, so the caller rolls back.
                 var point5 = pps
@@ -1108,10 +1108,10 @@ namespace Tallenex.Revit.LE.Extentions.MEP.Common
                 XYZ vect2 = lp.GetVector(point2);
 
                 bool isFound = false;
-                var bi5 = familyInstance.GetParameter_InstanceOrType(
+                var connectionRotatedParameter = familyInstance.GetParameter_InstanceOrType(
                     ConnectionRotated_ParameterName, ref isFound);
-                if (bi5 != null
-                    && bi5.StorageType == StorageType.Double && bi5.Definition.ParameterType == ParameterType.Angle)
+                if (connectionRotatedParameter != null
+                    && connectionRotatedParameter.StorageType == StorageType.Double && connectionRotatedParameter.Definition.ParameterType == ParameterType.Angle)
                 {
                     // The connector is turned toward the wall only for families that expose an
                     // angle-typed connection rotation; the distance is written either way.
