@@ -1206,10 +1206,10 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         public void InvokeInterferenceCheck1(InterferenceCheckController InterferenceController)
         {
             // Falls back to a new InterferenceRun when the current run manager is not one.
-            var irr = InterferenceRunManager as InterferenceRun;
-            if (irr == null)
+            var interferenceRun = InterferenceRunManager as InterferenceRun;
+            if (interferenceRun == null)
             {
-                irr = new InterferenceRun();
+                interferenceRun = new InterferenceRun();
             }
             if (_selectedFamilyInstances != null && _selectedFamilyInstances.Count > 0)
             {
@@ -1226,7 +1226,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                         Progress.SetStatus(pCount + "/" + _selectedFamilyInstances.Count + " " + element.Name + " ID : " + element.Id.IntegerValue);
 
                         List<Element> intersectingElements = null;
-                        irr.RunInterferenceCheckForSelectedSprinkler1(element, ref intersectingElements, InterferenceController, elementSpaceDictionary, spaceElementsDictionary);
+                        interferenceRun.RunInterferenceCheckForSelectedSprinkler1(element, ref intersectingElements, InterferenceController, elementSpaceDictionary, spaceElementsDictionary);
                         if (intersectingElements != null && intersectingElements.Count > 0)
                             _elementIntersectionDictionary.Add(element, intersectingElements);
                     }

@@ -170,8 +170,8 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                 var curveLoops = new List<CurveLoop>();
                 // Each inner segment list forms one loop. CurveLoop.Create throws on
                 // non-contiguous curves, and the catch then returns null for the whole room.
-                var aa = room.GetBoundarySegments(options);
-                foreach (var sgs in aa)
+                var boundarySegments = room.GetBoundarySegments(options);
+                foreach (var sgs in boundarySegments)
                 {
                     var segments = new List<Curve>();
                     foreach (var item in sgs)
@@ -223,8 +223,8 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                 // Same as GetBoundaryCurveLoops but returns raw curves, so open or gapped loops
                 // are returned without a contiguity check.
                 var curveLoops = new List<List<Curve>>();
-                var aa = room.GetBoundarySegments(options);
-                foreach (var sgs in aa)
+                var boundarySegments = room.GetBoundarySegments(options);
+                foreach (var sgs in boundarySegments)
                 {
                     var segments = new List<Curve>();
                     foreach (var item in sgs)

@@ -86,10 +86,10 @@ namespace Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheckInterferenceRu
                                     // Two half arcs about the insertion point form one closed
                                     // circle, because a single full-circle arc can't be appended
                                     // as a closed loop.
-                                    Arc a1 = MyGeometry.NewArc(appCreate.Create, point, distanceXY, 0, Math.PI, XYZ.BasisX, XYZ.BasisY);
-                                    Arc a2 = MyGeometry.NewArc(appCreate.Create, point, distanceXY, Math.PI, 2*Math.PI, XYZ.BasisX, XYZ.BasisY);
-                                    profile.Append(a1);
-                                    profile.Append(a2);
+                                    Arc firstHalf = MyGeometry.NewArc(appCreate.Create, point, distanceXY, 0, Math.PI, XYZ.BasisX, XYZ.BasisY);
+                                    Arc secondHalf = MyGeometry.NewArc(appCreate.Create, point, distanceXY, Math.PI, 2*Math.PI, XYZ.BasisX, XYZ.BasisY);
+                                    profile.Append(firstHalf);
+                                    profile.Append(secondHalf);
 
                                     var profiles = new List<CurveLoop> {profile};
 
