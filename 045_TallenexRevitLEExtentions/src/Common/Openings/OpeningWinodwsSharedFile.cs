@@ -60,11 +60,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                             //fix min max
                             BoundingBoxUtilities.FixBBoxMinMax(ref minCorner, ref maxCorner);
                             //get facing orientation
-                            var tt = (linkedWindow as FamilyInstance).FacingOrientation;
+                            var facingOrientation = (linkedWindow as FamilyInstance).FacingOrientation;
                             // The outline is widened against the facing direction, so that walls
                             // behind the window's own box are also caught.
                             Outline linkedWindowBBoxOutlineTransformed = new Outline(minCorner, maxCorner);
-                            BoundingBoxUtilities.ExpandBBoxTwoTimes(ref linkedWindowBBoxOutlineTransformed, tt.Negate(), linkedDocumentInformation.instance);
+                            BoundingBoxUtilities.ExpandBBoxTwoTimes(ref linkedWindowBBoxOutlineTransformed, facingOrientation.Negate(), linkedDocumentInformation.instance);
 
                             // One filter is used for both wall and window collection, so both
                             // describe the same search region.
@@ -246,10 +246,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                         XYZ minCorner = linkedWindowBBox.Min;
                         XYZ maxCorner = linkedWindowBBox.Max;
                         //get facing orientation
-                        var tt = (linkedWindow as FamilyInstance).FacingOrientation;
+                        var facingOrientation = (linkedWindow as FamilyInstance).FacingOrientation;
                         Outline linkedWindowBBoxOutlineTransformed = new Outline(minCorner, maxCorner);
                         // A null instance means the expansion runs without a link transform.
-                        BoundingBoxUtilities.ExpandBBoxTwoTimes(ref linkedWindowBBoxOutlineTransformed, tt.Negate(), null);
+                        BoundingBoxUtilities.ExpandBBoxTwoTimes(ref linkedWindowBBoxOutlineTransformed, facingOrientation.Negate(), null);
 
                         BoundingBoxIntersectsFilter bboxFilter = new BoundingBoxIntersectsFilter(linkedWindowBBoxOutlineTransformed);
 
@@ -267,7 +267,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                         //direction of window
                         XYZ midPoint = MyGeometry.GetBoundingBoxMidPoint(linkedWindowBBox);
                         // This line is not used in this method.
-                        Line lineWindow = MyGeometry.NewLineUnbound(currentDocument.Application.Create, midPoint, tt);
+                        Line lineWindow = MyGeometry.NewLineUnbound(currentDocument.Application.Create, midPoint, facingOrientation);
 
                         double widthFromFa = 1;
                         double heigthFromFa = 1;
@@ -425,13 +425,13 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                                 //fix min max
                                 BoundingBoxUtilities.FixBBoxMinMax(ref minCorner, ref maxCorner);
                                 //get facing orientation
-                                var tt = (linkedWindow as FamilyInstance).FacingOrientation;
+                                var facingOrientation = (linkedWindow as FamilyInstance).FacingOrientation;
                                 Outline linkedWindowBBoxOutlineTransformed = new Outline(minCorner, maxCorner);
                                 // Doors keep their plain transformed box. Only windows have their
                                 // search region widened along the facing direction.
                                 if (linkedWindow.Category.Id.IntegerValue != (int)BuiltInCategory.OST_Doors)
                                 {
-                                    BoundingBoxUtilities.ExpandBBoxTwoTimes(ref linkedWindowBBoxOutlineTransformed, tt.Negate(), linkedDocumentInformation.instance);
+                                    BoundingBoxUtilities.ExpandBBoxTwoTimes(ref linkedWindowBBoxOutlineTransformed, facingOrientation.Negate(), linkedDocumentInformation.instance);
                                 }
 
                                 BoundingBoxIntersectsFilter bboxFilter = new BoundingBoxIntersectsFilter(linkedWindowBBoxOutlineTransformed);
@@ -533,11 +533,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                             XYZ minCorner = linkedWindowBBox.Min;
                             XYZ maxCorner = linkedWindowBBox.Max;
                             //get facing orientation
-                            var tt = (linkedWindow as FamilyInstance).FacingOrientation;
+                            var facingOrientation = (linkedWindow as FamilyInstance).FacingOrientation;
                             Outline linkedWindowBBoxOutlineTransformed = new Outline(minCorner, maxCorner);
                             // For local windows, doors are expanded too. The door exception
                             // applies only in the linked branch.
-                            BoundingBoxUtilities.ExpandBBoxTwoTimes(ref linkedWindowBBoxOutlineTransformed, tt.Negate(), null);
+                            BoundingBoxUtilities.ExpandBBoxTwoTimes(ref linkedWindowBBoxOutlineTransformed, facingOrientation.Negate(), null);
 
                             BoundingBoxIntersectsFilter bboxFilter = new BoundingBoxIntersectsFilter(linkedWindowBBoxOutlineTransformed);
 
@@ -552,7 +552,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
 
                             //direction of window
                             XYZ midPoint = MyGeometry.GetBoundingBoxMidPoint(linkedWindowBBox);
-                            Line lineWindow = MyGeometry.NewLineUnbound(currentDocument.Application.Create, midPoint, tt);
+                            Line lineWindow = MyGeometry.NewLineUnbound(currentDocument.Application.Create, midPoint, facingOrientation);
 
                             double widthFromFa = 1;
                             double heigthFromFa = 1;
