@@ -672,16 +672,16 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.InsertElements
 
                 
 
-                var kkk =  list.Select(item => new { item, 
+                var hitsByHeight =  list.Select(item => new { item, 
                                                      z = item.Point.Z }).OrderBy(a => a.z).
                                                            Select(a => new { a.z, 
                                                                              a.item }).ToList();
 
                 // An empty intersection list makes First throw, which the catch turns into
                 // returning the original point.
-                PointAndElement minBlock = kkk.First().item;
+                PointAndElement minBlock = hitsByHeight.First().item;
                 if (top) 
-                    minBlock = kkk.Last().item;
+                    minBlock = hitsByHeight.Last().item;
                 
 
 
