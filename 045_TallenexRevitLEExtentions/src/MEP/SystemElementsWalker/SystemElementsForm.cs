@@ -1349,8 +1349,8 @@ namespace Tallenex.Revit.LE.Extentions.MEP.SystemElementsWalker
             var tmpTable = GetTmpTable((DataTable)dataGridView.DataSource, false);
             foreach (DataGridViewRow row in dataGridView.Rows)
             {
-                var ddd = (DataRowView)row.DataBoundItem;
-                var r = ddd.Row;
+                var rowView = (DataRowView)row.DataBoundItem;
+                var r = rowView.Row;
                 if (showRow != null && showRow(r))
                 {
                     var tmpRow = tmpTable.NewRow();
