@@ -1073,9 +1073,9 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
             try
             {
                 EdgeArray ee = MyGeometry.GetLongestEdgeLoop(pf.EdgeLoops);
-                foreach (var VARIABLE in ee)
+                foreach (var edgeItem in ee)
                 {
-                    Edge edge = VARIABLE as Edge;
+                    Edge edge = edgeItem as Edge;
                     foreach (var e in ee)
                     {
                         Edge e2 = e as Edge;
