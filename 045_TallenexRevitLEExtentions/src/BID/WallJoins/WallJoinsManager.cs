@@ -70,7 +70,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
                 // without attempting a restore.
                 try
                 {
-                    WallEndInformation test = wes.wallEnds[WallEndType.Start];
+                    WallEndInformation startInformation = wes.wallEnds[WallEndType.Start];
                     wes.ResoreToOriginalState(WallEndType.Start, commandData, w);
                 }
                 catch (Exception ex)
@@ -81,7 +81,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
                 // restored at that end alone.
                 try
                 {
-                    WallEndInformation test2 = wes.wallEnds[WallEndType.End];
+                    WallEndInformation endInformation = wes.wallEnds[WallEndType.End];
                     wes.ResoreToOriginalState(WallEndType.End, commandData, w);
                 }
                 catch (Exception ex)
@@ -1308,7 +1308,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
         {
             WallJoinsConfiguration settings = WallJoinsConfiguration.GetConfiguration();
 
-            Transaction test = new Transaction(_commandData.Application.ActiveUIDocument.Document, "aa");
+            Transaction transaction = new Transaction(_commandData.Application.ActiveUIDocument.Document, "aa");
             foreach (Wall w in selectedWalls)
             {
                 WallEnds wes = Controls.Modify2MenuCommands.WallJoinsPersistance.GetWallJoinInformation(w);
@@ -1316,7 +1316,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
                 {
                     continue;
                 }
-                test.Start();
+                transaction.Start();
                 try
                 {
                     // The gap is recomputed at both ends, and the updated record is saved back so
@@ -1326,7 +1326,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
                 }
                 finally
                 {
-                    test.Commit();
+                    transaction.Commit();
                 }
             }
         }
@@ -1334,7 +1334,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
         {
             WallJoinsConfiguration settings = WallJoinsConfiguration.GetConfiguration();
 
-            Transaction test = new Transaction(_commandData.Application.ActiveUIDocument.Document, "aa");
+            Transaction transaction = new Transaction(_commandData.Application.ActiveUIDocument.Document, "aa");
             foreach (Wall w in selectedWalls)
             {
                 WallEnds wes = Controls.Modify2MenuCommands.WallJoinsPersistance.GetWallJoinInformation(w);
@@ -1342,7 +1342,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
                 {
                     continue;
                 }
-                test.Start();
+                transaction.Start();
                 try
                 {
                     // A per-type gap is used when configured; otherwise the global setting
@@ -1353,7 +1353,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
                 }
                 finally
                 {
-                    test.Commit();
+                    transaction.Commit();
                 }
             }
         }
