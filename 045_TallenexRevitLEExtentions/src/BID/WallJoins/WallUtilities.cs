@@ -233,8 +233,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
             {
                 Line line = (curve as Line);
                 Autodesk.Revit.ApplicationServices.Application app = doc.Application;
-                Line unboundLine = MyGeometry.MakeLineUnbound(ref app, line);
-                return unboundLine;
+                return MyGeometry.MakeLineUnbound(ref app, line);
             }
             return curve;
         }
@@ -250,8 +249,7 @@ namespace Tallenex.Revit.LE.Extentions.BID.WallJoins
                 XYZ newPoint1 = MyGeometry.GetEndPoint(line,0) + (line.Direction.Negate() * lengthenFromStart);
                 XYZ newPoint2 = MyGeometry.GetEndPoint(line,1) + (line.Direction * lengthenFromEnd);
 
-                Line newLine = MyGeometry.NewLineBound(doc.Application.Create, newPoint1, newPoint2);
-                return newLine;
+                return MyGeometry.NewLineBound(doc.Application.Create, newPoint1, newPoint2);
             }
             return curve;
         }
