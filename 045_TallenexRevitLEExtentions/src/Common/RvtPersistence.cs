@@ -199,8 +199,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         private DataView GetDataView(string key, PersistenceTypes persistenceTypes)
         {
             string tableName = persistenceTypes.ToString();
-            DataView dataView = DataSetUtilities.GetDataView(_dataSet.Tables[tableName], "Key", key);
-            return dataView;
+            return DataSetUtilities.GetDataView(_dataSet.Tables[tableName], "Key", key);
         }
 
         /// <summary>

@@ -564,8 +564,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Normatives
         public double GetMonthValue(int month)
         {
             string monthparameterName = _PV_A_ParameterName + String.Format("{0:00}", month);
-            double value = (double)_dt_PV_A.Rows[0][monthparameterName];
-            return value;
+            return (double)_dt_PV_A.Rows[0][monthparameterName];
         }
     }
 }

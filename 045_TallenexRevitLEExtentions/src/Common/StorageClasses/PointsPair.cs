@@ -87,8 +87,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.StorageClasses
 
         public XYZ GetVector()
         {
-            var ret = MyGeometry.GetVector(this.Point0, this.Point1);
-            return ret;
+            return MyGeometry.GetVector(this.Point0, this.Point1);
         }
     }
 }

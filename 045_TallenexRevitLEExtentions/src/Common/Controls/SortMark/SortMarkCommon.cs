@@ -41,8 +41,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark
         public static List<Element> GetElementsByCategory(Document doc, Category category)
         {
             FilteredElementCollector collector = new FilteredElementCollector(doc);
-            List<Element> elements = collector.OfCategoryId(category.Id).WhereElementIsNotElementType().ToElements() as List <Element>;
-            return elements;
+            return collector.OfCategoryId(category.Id).WhereElementIsNotElementType().ToElements() as List <Element>;
         }
 
         /// <summary>
@@ -51,8 +50,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark
         public static List<Element> GetElementsByCategory(Document doc, BuiltInCategory category)
         {
             FilteredElementCollector collector = new FilteredElementCollector(doc);
-            List<Element> elements = collector.OfCategory(category).WhereElementIsNotElementType().ToElements() as List<Element>;
-            return elements;
+            return collector.OfCategory(category).WhereElementIsNotElementType().ToElements() as List<Element>;
         }
 
 

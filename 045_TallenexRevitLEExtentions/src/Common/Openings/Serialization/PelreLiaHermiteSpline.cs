@@ -58,8 +58,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings.Serialization
         public HermiteSpline GetHermiteSpline(ExternalCommandData commandData)
         {
             IList<XYZ> cps = GetXYZArray();
-            HermiteSpline spline = commandData.Application.Application.Create.NewHermiteSpline(cps, IsPeriodic);
-            return spline;
+            return commandData.Application.Application.Create.NewHermiteSpline(cps, IsPeriodic);
         }
     }
 }
