@@ -513,8 +513,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements
         public static ElementFilter GetCategorysFilter(ICollection<int> categoryIds)
         {
             List<ElementFilter> categoryFilters = Tallenex.Revit.LE.Extentions.Utilities.ElementFilterUtilities.GetCategoryFilter(categoryIds);
-            LogicalOrFilter categoryLogicalOrFilter = new LogicalOrFilter(categoryFilters);
-            return categoryLogicalOrFilter;
+            return new LogicalOrFilter(categoryFilters);
         }
 
         /// <summary>

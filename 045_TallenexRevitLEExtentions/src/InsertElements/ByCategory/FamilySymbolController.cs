@@ -79,8 +79,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.ByCategory
         {
             // The same file name is returned whatever categories or elements are passed, so every
             // category shares one saved parameter selection.
-            String selectedParameters_FileName = _selectedParameters_FileName;
-            return selectedParameters_FileName;
+            return _selectedParameters_FileName;
         }
 
         RulesConfiguration.RulesConfiguration _rulesConfiguration = null;

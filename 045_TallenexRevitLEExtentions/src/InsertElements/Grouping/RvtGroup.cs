@@ -172,8 +172,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.Grouping
                 Entity e = el.GetEntity(schema);
                 if (e.IsValid())
                 {
-                    string name = e.Get<string>(schema.GetField("GroupName"));
-                    return name;
+                    return e.Get<string>(schema.GetField("GroupName"));
                 }
             }
 
@@ -808,8 +807,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.Grouping
             // The grouping schema is identified by this fixed GUID.
             // GetGroupElementsFromExtensibleStorageUsingSpace looks it up with the same value, so
             // the two must change together.
-            Schema schema = MySchema.GetSchema(new Guid("AC2D1A6E-012E-487D-A751-B81D63F92ADC"));
-            return schema;
+            return MySchema.GetSchema(new Guid("AC2D1A6E-012E-487D-A751-B81D63F92ADC"));
         }
 
         #region XY values

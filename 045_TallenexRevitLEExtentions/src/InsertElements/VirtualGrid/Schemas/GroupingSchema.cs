@@ -44,8 +44,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Schemas
             fieldBuilder.SetUnitType( UnitType.UT_Length );
             
             builder.SetSchemaName( SchemaName );
-            Schema schema = builder.Finish();
-            return schema;
+            return builder.Finish();
         }
 
         /// <summary>
@@ -177,8 +176,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Schemas
         {
             // This guid must match the default in SetSchemaEntity so both refer to the same
             // schema.
-            var schema = Common.MySchema.GetSchema( new Guid( "AC2D1A6E-012E-487D-A751-B81D63F92ADC" ) );
-            return schema;
+            return Common.MySchema.GetSchema( new Guid( "AC2D1A6E-012E-487D-A751-B81D63F92ADC" ) );
         }
     }
 }

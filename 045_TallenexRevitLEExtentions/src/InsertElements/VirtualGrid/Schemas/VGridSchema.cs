@@ -191,8 +191,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid.Schemas
 
         public static Autodesk.Revit.DB.ExtensibleStorage.Schema GetSchema()
         {
-            Autodesk.Revit.DB.ExtensibleStorage.Schema sch = MySchema.GetSchema(new Guid("580F22B8-8B8D-4C39-B7D4-88547D14CA57"));
-            return sch;
+            return MySchema.GetSchema(new Guid("580F22B8-8B8D-4C39-B7D4-88547D14CA57"));
         }
     }
 
