@@ -13,8 +13,7 @@ namespace Tallenex.Revit.LE.Extentions.KeyNotes
     {
         public static string GetKeyNotesPath(string path)
         {
-            string outputPath = Path.Combine(path, "Lt_RevitKeynotes_Metric.txt");
-            return outputPath;
+            return Path.Combine(path, "Lt_RevitKeynotes_Metric.txt");
         }
 
         /// <summary>
@@ -22,8 +21,7 @@ namespace Tallenex.Revit.LE.Extentions.KeyNotes
         /// </summary>
         public string GetKeyNotesConfigPath(string path)
         {
-            string outputPath = Path.Combine(path, "KeyNotesConfig.xml");
-            return outputPath;
+            return Path.Combine(path, "KeyNotesConfig.xml");
         }
 
         /// <summary>
