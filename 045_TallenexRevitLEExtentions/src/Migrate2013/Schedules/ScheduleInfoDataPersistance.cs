@@ -42,8 +42,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.Schedules
             FieldBuilder fieldBuilder = schemaBuilder.AddMapField(_fieldName, typeof(String), typeof(String));
             fieldBuilder.SetDocumentation(_documentation);
 
-            Schema schema = schemaBuilder.Finish();
-            return schema;
+            return schemaBuilder.Finish();
         }
         /// <summary>
         /// Returns null when the schema is not yet registered in this session, unlike

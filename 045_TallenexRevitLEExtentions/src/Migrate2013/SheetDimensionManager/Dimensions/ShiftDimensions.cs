@@ -104,8 +104,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Dimensi
         {
             // Unit vector along the dimension line, from raw parameter 0.5 toward parameter 0.
             // Only its line direction matters for the plane normal.
-            XYZ line = dimension.Curve.Evaluate(0.0, false).Subtract(dimension.Curve.Evaluate(0.5, false)).Normalize();
-            return line;
+            return dimension.Curve.Evaluate(0.0, false).Subtract(dimension.Curve.Evaluate(0.5, false)).Normalize();
         }
 
         /// <summary>

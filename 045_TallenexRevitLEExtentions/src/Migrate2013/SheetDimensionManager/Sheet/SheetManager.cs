@@ -713,8 +713,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Sheet
         private static UV GetDeltaX( UV center, UV newLocCenter )
         {
             // First minus second; callers rely on this order for the sign of each shift.
-            var delta = center - newLocCenter;
-            return delta;
+            return center - newLocCenter;
         }
 
         /// <summary>

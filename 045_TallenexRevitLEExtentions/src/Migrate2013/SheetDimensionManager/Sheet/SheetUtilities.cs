@@ -102,8 +102,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Sheet
         /// </summary>
         public static UV GetCenterPoint(BoundingBoxXYZ box)
         {
-            UV res = new UV((box.Max.X - box.Min.X) / 2 + box.Min.X, (box.Max.Y - box.Min.Y) / 2 + box.Min.Y);
-            return res;
+            return new UV((box.Max.X - box.Min.X) / 2 + box.Min.X, (box.Max.Y - box.Min.Y) / 2 + box.Min.Y);
         }
 
         /// <summary>

@@ -402,8 +402,7 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Forms.R
 
                 if (ValidationCallback != null)
                 {
-                    string x = ValidationCallback(this);
-                    return x;
+                    return ValidationCallback(this);
                 }
 
                 return null;
