@@ -192,8 +192,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         public static DataView GetDataView(DataTable dataTable, string fieldName, string fieldValue)
         {
 
-            DataView dv = new DataView(dataTable, "[" + fieldName + "]='" + DataSetUtilities.SqlEncode(fieldValue) + "'", "", DataViewRowState.CurrentRows);
-            return dv;
+            return new DataView(dataTable, "[" + fieldName + "]='" + DataSetUtilities.SqlEncode(fieldValue) + "'", "", DataViewRowState.CurrentRows);
         }
 
 
@@ -234,8 +233,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             }
 
             filter = filter.Substring(5);
-            DataView dv = new DataView(dataTable, filter, "", DataViewRowState.CurrentRows);
-            return dv;
+            return new DataView(dataTable, filter, "", DataViewRowState.CurrentRows);
         }
 
         /// <summary>

@@ -43,8 +43,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
 
         public static long GetCurrentProcessPrivateMemorySize64()
         {
-            var fDB = Process.GetCurrentProcess().PrivateMemorySize64;
-            return fDB;
+            return Process.GetCurrentProcess().PrivateMemorySize64;
         }
 
         /// <summary>

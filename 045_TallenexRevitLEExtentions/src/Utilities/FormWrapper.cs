@@ -42,8 +42,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         {
             Process p = Process.GetCurrentProcess();
             // Can be IntPtr.Zero when the process has no main window.
-            IntPtr hwnd = p.MainWindowHandle;
-            return hwnd;
+            return p.MainWindowHandle;
         }
 
         #endregion

@@ -61,8 +61,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
             }
             // If the value is missing, defaultValue is returned. A null defaultValue with a
             // missing value makes ToString throw.
-            var value = Registry.GetValue(@"HKEY_CURRENT_USER\Software\ExampleSoft\" + softwareName + @"\LastValues", name, defaultValue).ToString();
-            return value;
+            return Registry.GetValue(@"HKEY_CURRENT_USER\Software\ExampleSoft\" + softwareName + @"\LastValues", name, defaultValue).ToString();
         }
         public static void SaveLastValue(string softwareName, string name, string value)
         {

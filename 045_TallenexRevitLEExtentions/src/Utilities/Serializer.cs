@@ -85,8 +85,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
                 var reader = new StringReader(s);
 
 
-                object obj = serializedClass.Deserialize(reader);
-                return obj;
+                return serializedClass.Deserialize(reader);
             }
             else
             {

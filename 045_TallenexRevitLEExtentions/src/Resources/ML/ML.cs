@@ -34,8 +34,7 @@ namespace Tallenex.Revit.LE.Extentions.Resources.ML
         {
             // Replace special Controls that user can use in the ML file:
 
-            var result = defaultValue.Replace(@"\n", System.Environment.NewLine);
-            return result;
+            return defaultValue.Replace(@"\n", System.Environment.NewLine);
         }
     }
 }
