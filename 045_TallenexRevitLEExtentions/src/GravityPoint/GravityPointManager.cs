@@ -1167,11 +1167,10 @@ namespace Tallenex.Revit.LE.Extentions.GravityPoint
 
                 int insertedElementsCount = 0;
 
-                foreach(var ted in intanceGravityPoints)
+                foreach(var gravityPointLocation in intanceGravityPoints)
                 {
                     try
                     {
-                        var gravityPointLocation = ted;
                         var gravityPointInstance = _commandData.Application.ActiveUIDocument.Document.Create.NewFamilyInstance(gravityPointLocation, _gravityPointSymbol, StructuralType.NonStructural);
                         if (gravityPointInstance != null)
                         {
