@@ -213,7 +213,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                             {
                                 break;
                             }
-                            value = (int)numValue;
+                            value = numValue;
                             break;
                         }
 
@@ -225,7 +225,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                             {
                                 break;
                             }
-                            value = (double)numValue;
+                            value = numValue;
                             break;
                         }
                     case "decimal":
@@ -236,7 +236,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                             {
                                 break;
                             }
-                            value = (decimal)numValue;
+                            value = numValue;
                             break;
                         }
                     case "boolean":
