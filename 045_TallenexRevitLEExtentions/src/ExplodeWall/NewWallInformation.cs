@@ -632,9 +632,9 @@ namespace Tallenex.Revit.LE.Extentions.ExplodeWall
         {
             if (fi.WallType != null)
             {
-                foreach (Common.ParameterInformation ppp in parametersType)
+                foreach (Common.ParameterInformation typeParameter in parametersType)
                 {
-                    ppp.RestoreParameterType(fi.WallType);
+                    typeParameter.RestoreParameterType(fi.WallType);
                 }
             }
             if (parameters != null)
