@@ -75,9 +75,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2MenuCommands
                         var localZ = z;
 
                         // Single throws if the zone is not exactly once in zones.
-                        var zun = zones.Where(zn => zn.Id.IntegerValue == localZ.Id.IntegerValue).Single();
+                        var zoneInList = zones.Where(zn => zn.Id.IntegerValue == localZ.Id.IntegerValue).Single();
 
-                        zones.Remove(zun);
+                        zones.Remove(zoneInList);
 
 
                         ElementInfoCS.DeleteElement(commandData.Application.ActiveUIDocument.Document, z);
