@@ -100,7 +100,7 @@ namespace Tallenex.InfiniClassifier.Tests
         }
 
         [Fact]
-        public void WindowView_MergesTheTabTemplatesOf039_AtAnAddressThatNamesThem()
+        public void WindowView_MergesTheUserControlsTabTemplates_AtAnAddressThatNamesThem()
         {
             // The address is read at run time only: no compiler checks it, and the tabs stay empty if it names nothing.
             Match source = Regex.Match(Encoding.UTF8.GetString(Baml("Tallenex.PELVOLOR.Revit.InfiniClassifier.UI", "src/dialog/infiniclassifierview.baml")), @"/([\w.]+);component/([\w/]+)\.xaml");
