@@ -391,10 +391,10 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                     // The name comparison ignores case.
                     if (selectedFamily.fromWeb && typeCount == 1)
                     {
-                        List<ParameterData> parameterDatas = (List<ParameterData>)selectedFamily.Types[0].Parameters;
+                        List<ParameterData> parameterDatas = selectedFamily.Types[0].Parameters;
                         if (parameterDatas != null && parameterDatas.Count == 1)
                         {
-                            ParameterData prD = (ParameterData)parameterDatas[0];
+                            ParameterData prD = parameterDatas[0];
                             if (prD.ParameterName.ToLower().Equals(Localization.GetString("globalCaptionDescription").ToLower()))
                             {
                                 if (this.tableLayoutPanel4.Controls.Contains(this.dataGridViewParameters))
@@ -425,7 +425,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                         // keys and combo box items stay one-to-one.
                         if (!CurrentFamilyTypesParameters.ContainsKey(selectedFamily.Types[i].TypeName))
                         {
-                            List<ParameterData> parameterDatas = (List<ParameterData>)selectedFamily.Types[i].Parameters;
+                            List<ParameterData> parameterDatas = selectedFamily.Types[i].Parameters;
                             CurrentFamilyTypesParameters.Add(selectedFamily.Types[i].TypeName, parameterDatas);
 
                             this.comboBoxType.Items.Add(selectedFamily.Types[i].TypeName);
