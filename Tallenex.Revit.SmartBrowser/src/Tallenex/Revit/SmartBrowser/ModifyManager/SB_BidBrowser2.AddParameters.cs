@@ -97,7 +97,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                 // Create parameters for each type in each family from content
                 if(canCreate)
                 {
-                    string serializedInfo = (string)Tallenex.Revit.LE.Extentions.Utilities.Serializer.SerializeXml(newParameterData);
+                    string serializedInfo = Tallenex.Revit.LE.Extentions.Utilities.Serializer.SerializeXml(newParameterData);
                     // Changes go into a copy of the controller's XML information, and that copy is
                     // passed to ReininBrowserData.
                     XMLInformation xmlInfo = XMLInformation.DublicateXMLInformation(_xmlController.XmlInformation);
@@ -241,7 +241,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                     // The first recorded data for a name is the template for every
                                     // type. If that list is empty or serialization fails, the
                                     // exception is caught and that parameter is left out.
-                                    string serializedInfo = (string)Tallenex.Revit.LE.Extentions.Utilities.Serializer.SerializeXml(parameter.Value[0]);
+                                    string serializedInfo = Tallenex.Revit.LE.Extentions.Utilities.Serializer.SerializeXml(parameter.Value[0]);
                                     parametersToAdd[parameter.Key] = serializedInfo;
                                 }
                                 catch (Exception)

@@ -295,7 +295,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     while (menuItemAddNewType.Enabled && count < selectedRows.Count)
                     {
                         var famInfo = (FamilyTypeInfo)selectedRows[count].Cells[ModifyGlobalConstants.column_AGACurrentFamilyTypeInfo].Value;
-                        String famName = (String)((FamilyTypeInfo)dataGridView.SelectedCells[0].OwningRow.Cells[ModifyGlobalConstants.column_AGACurrentFamilyTypeInfo].Value).familyName;
+                        String famName = ((FamilyTypeInfo)dataGridView.SelectedCells[0].OwningRow.Cells[ModifyGlobalConstants.column_AGACurrentFamilyTypeInfo].Value).familyName;
                         menuItemAddNewType.Enabled = famName.Equals(famInfo.familyName) ? true : false;
                         count++;
                     }
