@@ -35,22 +35,22 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
             {
                 if (MessageBox.Show(Mui.Localization.GetString("messageAreYourSureYouWantToClearFormulas"), Mui.Localization.GetString("menuItemRemoveFormula"), MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK)
                 {
-                    IEnumerable<oFamily> source;
-                    bool flag;
+                    IEnumerable<oFamily> matchingFamilies;
+                    bool parameterCleared;
                     ParameterData data;
-                    string str;
-                    string str2;
-                    string str3;
+                    string typeLabel;
+                    string formulaLabel;
+                    string removedFormulaLabel;
                     Dictionary<string, List<string>> familyPathsAndTypeNamesFromSelectedCells = this.GetFamilyPathsAndTypeNamesFromSelectedCells();
                     List<DataGridViewColumn> columns = base.GetSelectedColumns();
-                    bool flag2 = false;
+                    bool anyFamilyChanged = false;
                     // The copy is edited so the controller's information changes only when
                     // ReininBrowserData receives the new one.
                     XMLInformation newXMLInformation = XMLInformation.DublicateXMLInformation(this._xmlController.XmlInformation);
-                    List<string> list2 = new List<string>();
+                    List<string> historyEntries = new List<string>();
                     // The timestamp is taken once, so every entry from this action shares the same
                     // time.
-                    string str4 = SmartBrowser.CgTraderWeb.Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false);
+                    string timestamp = SmartBrowser.CgTraderWeb.Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false);
                     using (Dictionary<string, List<string>>.Enumerator enumerator = familyPathsAndTypeNamesFromSelectedCells.GetEnumerator())
                     {
                         while (enumerator.MoveNext())
@@ -61,49 +61,49 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                             {
                                 continue;
                             }
-                            source = from f in this.UserFamilies.OFamily
+                            matchingFamilies = from f in this.UserFamilies.OFamily
                                      where f.oPath.Equals(familyPathTypes.Key)
                                      select f;
-                            if (((source != null) && (source.Count<oFamily>() > 0)) && (source != null))
+                            if (((matchingFamilies != null) && (matchingFamilies.Count<oFamily>() > 0)) && (matchingFamilies != null))
                             {
-                                foreach (oFamily family in source)
+                                foreach (oFamily family in matchingFamilies)
                                 {
-                                    flag = false;
+                                    parameterCleared = false;
                                     if (family.Types == null)
                                     {
                                         continue;
                                     }
                                     KeyValuePair<string, List<string>> pair2 = familyPathTypes;
-                                    foreach (string str5 in pair2.Value)
+                                    foreach (string typeName in pair2.Value)
                                     {
                                         foreach (oType type in family.Types)
                                         {
-                                            if (type.TypeName == str5)
+                                            if (type.TypeName == typeName)
                                             {
-                                                using (List<DataGridViewColumn>.Enumerator enumerator3 = columns.GetEnumerator())
+                                                using (List<DataGridViewColumn>.Enumerator columnEnumerator = columns.GetEnumerator())
                                                 {
-                                                    while (enumerator3.MoveNext())
+                                                    while (columnEnumerator.MoveNext())
                                                     {
-                                                        DataGridViewColumn column = enumerator3.Current;
+                                                        DataGridViewColumn column = columnEnumerator.Current;
                                                         // Errors on one column are swallowed so the
                                                         // remaining columns and types are still processed.
                                                         try
                                                         {
-                                                            IEnumerable<ParameterData> source2 = from p in type.Parameters
+                                                            IEnumerable<ParameterData> matchingParameters = from p in type.Parameters
                                                                                                  where p.ParameterName.Equals(column.Name)
                                                                                                  select p;
-                                                            if (((source2 != null) && (source2.Count<ParameterData>() > 0)) && (source2 != null))
+                                                            if (((matchingParameters != null) && (matchingParameters.Count<ParameterData>() > 0)) && (matchingParameters != null))
                                                             {
-                                                                data = source2.First<ParameterData>();
+                                                                data = matchingParameters.First<ParameterData>();
                                                                 data.IsDeterminedByFormula = false;
                                                                 // The label is built before the formula is cleared
                                                                 // on the next lines, so the history keeps the
                                                                 // removed formula. For family "Door", type "T1" and
                                                                 // formula "a*2" on "Width", the entry reads "Door:T1
                                                                 // -  -> Width -> a*2".
-                                                                str = family.oFamilyName + ":" + type.TypeName + " - ";
-                                                                str2 = data.ParameterName + " -> " + data.Formula;
-                                                                str3 = str + " -> " + str2;
+                                                                typeLabel = family.oFamilyName + ":" + type.TypeName + " - ";
+                                                                formulaLabel = data.ParameterName + " -> " + data.Formula;
+                                                                removedFormulaLabel = typeLabel + " -> " + formulaLabel;
                                                                 data.Formula = string.Empty;
                                                                 if (data.parameterState == null)
                                                                 {
@@ -128,8 +128,8 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                                                 {
                                                                     data.parameterState.parameterStatus = ActionStatus.DeleteFormula;
                                                                 }
-                                                                list2.Add(string.Format(Mui.Localization.GetString("messageParametersFormulaRemoved"), str4, str3));
-                                                                flag = true;
+                                                                historyEntries.Add(string.Format(Mui.Localization.GetString("messageParametersFormulaRemoved"), timestamp, removedFormulaLabel));
+                                                                parameterCleared = true;
                                                             }
                                                         }
                                                         catch
@@ -143,14 +143,14 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                     // Only the first family with this path is handled. A family
                                     // with no cleared parameter stops the search, and so does a
                                     // family that was updated.
-                                    if (!flag)
+                                    if (!parameterCleared)
                                     {
                                         break;
                                     }
                                     // The grid is refreshed only for a family in which at least
                                     // one parameter was cleared.
                                     Tallenex.Revit.LE.Extentions.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
-                                    flag2 = true;
+                                    anyFamilyChanged = true;
                                     break;
                                 }
                             }
@@ -158,7 +158,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     }
                     // Nothing is added to the history and the browser is not reloaded unless some
                     // family changed.
-                    if (flag2)
+                    if (anyFamilyChanged)
                     {
                         // When no step has been taken yet, the copied description is emptied, so
                         // the first step starts a fresh history. Later steps append, each entry
@@ -167,11 +167,11 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                         {
                             newXMLInformation.ModificationDescription = string.Empty;
                         }
-                        if ((list2 != null) && (list2.Count > 0))
+                        if ((historyEntries != null) && (historyEntries.Count > 0))
                         {
-                            for (int i = 0; i < list2.Count; i++)
+                            for (int i = 0; i < historyEntries.Count; i++)
                             {
-                                newXMLInformation.ModificationDescription = newXMLInformation.ModificationDescription + "\n\n" + list2[i];
+                                newXMLInformation.ModificationDescription = newXMLInformation.ModificationDescription + "\n\n" + historyEntries[i];
                             }
                         }
                         this.ReininBrowserData(null, newXMLInformation, false, true);
@@ -192,31 +192,31 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
         /// </summary>
         private bool RestoreValueFromOriginal(oFamily family, oType type, ref ParameterData paramData)
         {
-            bool flag = false;
+            bool restored = false;
             try
             {
                 this.LoadOriginalFamilies();
                 if ((this._originalFamilies != null) && (this._originalFamilies.OFamily != null))
                 {
-                    IEnumerable<oFamily> source = from oF in this._originalFamilies.OFamily
+                    IEnumerable<oFamily> matchingFamilies = from oF in this._originalFamilies.OFamily
                                                   where oF.oPath == family.oPath
                                                   select oF;
-                    if (((source != null) && (source.Count<oFamily>() > 0)) && (source != null))
+                    if (((matchingFamilies != null) && (matchingFamilies.Count<oFamily>() > 0)) && (matchingFamilies != null))
                     {
-                        List<oType> types = source.FirstOrDefault<oFamily>().Types;
-                        IEnumerable<oType> enumerable2 = from oT in types
+                        List<oType> types = matchingFamilies.FirstOrDefault<oFamily>().Types;
+                        IEnumerable<oType> matchingTypes = from oT in types
                                                          where oT.TypeName == type.TypeName
                                                          select oT;
-                        if (((enumerable2 != null) && (enumerable2.Count<oType>() > 0)) && (enumerable2 != null))
+                        if (((matchingTypes != null) && (matchingTypes.Count<oType>() > 0)) && (matchingTypes != null))
                         {
                             string parameterName = paramData.ParameterName;
-                            IEnumerable<ParameterData> enumerable3 = from oP in enumerable2.FirstOrDefault<oType>().Parameters
+                            IEnumerable<ParameterData> matchingParameters = from oP in matchingTypes.FirstOrDefault<oType>().Parameters
                                                                      where parameterName == oP.ParameterName
                                                                      select oP;
-                            if (((enumerable3 != null) && (enumerable3.Count<ParameterData>() > 0)) && (enumerable3 != null))
+                            if (((matchingParameters != null) && (matchingParameters.Count<ParameterData>() > 0)) && (matchingParameters != null))
                             {
-                                paramData.ParameterValue = enumerable3.FirstOrDefault<ParameterData>().ParameterValue;
-                                flag = true;
+                                paramData.ParameterValue = matchingParameters.FirstOrDefault<ParameterData>().ParameterValue;
+                                restored = true;
                             }
                         }
                     }
@@ -225,7 +225,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
             catch
             {
             }
-            return flag;
+            return restored;
         }
 
         /// <summary>
