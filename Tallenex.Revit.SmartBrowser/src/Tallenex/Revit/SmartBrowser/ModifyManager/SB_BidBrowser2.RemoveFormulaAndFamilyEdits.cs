@@ -246,12 +246,12 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
         /// </summary>
         private void menuItemChangeParameterTypeAndGroup_Click(object sender, EventArgs e)
         {
-            IEnumerable<ParameterData> source;
+            IEnumerable<ParameterData> columnParameters;
             ParameterData oldParametr;
-            string str;
-            List<string> list;
-            List<string> list2;
-            bool flag;
+            string historyEntry;
+            List<string> changedFamilyParameters;
+            List<string> familyPaths;
+            bool anyFamilyChanged;
             try
             {
                 List<DataGridViewColumn> columns = base.GetSelectedColumns();
@@ -261,19 +261,19 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     FamilyTypeInfo info = (FamilyTypeInfo)cell.OwningRow.Cells[ModifyGlobalConstants.column_AGACurrentFamilyTypeInfo].Value;
                     if ((info != null) && (info.typeParamsCurrent != null))
                     {
-                        using (List<DataGridViewColumn>.Enumerator enumerator2 = columns.GetEnumerator())
+                        using (List<DataGridViewColumn>.Enumerator columnEnumerator = columns.GetEnumerator())
                         {
-                            while (enumerator2.MoveNext())
+                            while (columnEnumerator.MoveNext())
                             {
-                                DataGridViewColumn column = enumerator2.Current;
-                                source = from p in info.typeParamsCurrent
+                                DataGridViewColumn column = columnEnumerator.Current;
+                                columnParameters = from p in info.typeParamsCurrent
                                          where p.ParameterName.Equals(column.Name)
                                          select p;
-                                if (((source != null) && (source.Count<ParameterData>() > 0)) && (source != null))
+                                if (((columnParameters != null) && (columnParameters.Count<ParameterData>() > 0)) && (columnParameters != null))
                                 {
                                     try
                                     {
-                                        oldParametr = source.First<ParameterData>();
+                                        oldParametr = columnParameters.First<ParameterData>();
                                         // This break leaves only the column loop. The loop over
                                         // cells goes on, so the match from the last qualifying
                                         // cell in SelectedCells order wins.
@@ -300,15 +300,15 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                         // parameter in group or in instance setting.
                         if ((parameter.ParameterForCreation.ParameterGroup != oldParametr.ParameterGroup) || (parameter.ParameterForCreation.ParameterIsInstance != oldParametr.ParameterIsInstance))
                         {
-                            string str2 = oldParametr.ParameterName;
-                            list = new List<string>();
-                            list2 = this.GetFamilyPathsFromSelectedCells();
-                            flag = false;
-                            using (List<string>.Enumerator enumerator3 = list2.GetEnumerator())
+                            string parameterName = oldParametr.ParameterName;
+                            changedFamilyParameters = new List<string>();
+                            familyPaths = this.GetFamilyPathsFromSelectedCells();
+                            anyFamilyChanged = false;
+                            using (List<string>.Enumerator familyPathEnumerator = familyPaths.GetEnumerator())
                             {
-                                while (enumerator3.MoveNext())
+                                while (familyPathEnumerator.MoveNext())
                                 {
-                                    string familyPath = enumerator3.Current;
+                                    string familyPath = familyPathEnumerator.Current;
                                     IEnumerable<oFamily> families = from f in this.UserFamilies.OFamily
                                                                     where f.oPath.Equals(familyPath)
                                                                     select f;
@@ -316,21 +316,21 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                     {
                                         foreach (oFamily family in families)
                                         {
-                                            bool flag2 = false;
+                                            bool typeChanged = false;
                                             if (family.Types != null)
                                             {
-                                                foreach (oType type2 in family.Types)
+                                                foreach (oType type in family.Types)
                                                 {
-                                                    if (type2.Parameters != null)
+                                                    if (type.Parameters != null)
                                                     {
                                                         // Parameters are matched by the name of the chosen
                                                         // parameter, across every type of the family.
-                                                        IEnumerable<ParameterData> enumerable2 = from p in type2.Parameters
-                                                                                                 where p.ParameterName.Equals(str2)
+                                                        IEnumerable<ParameterData> sameNamedParameters = from p in type.Parameters
+                                                                                                 where p.ParameterName.Equals(parameterName)
                                                                                                  select p;
-                                                        if (((enumerable2 != null) && (enumerable2.Count<ParameterData>() > 0)) && (enumerable2 != null))
+                                                        if (((sameNamedParameters != null) && (sameNamedParameters.Count<ParameterData>() > 0)) && (sameNamedParameters != null))
                                                         {
-                                                            ParameterData data = enumerable2.First<ParameterData>();
+                                                            ParameterData data = sameNamedParameters.First<ParameterData>();
                                                             // A type is changed only when its kind or built-in
                                                             // group differs. Types that already match are not
                                                             // marked modified.
@@ -344,7 +344,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                                                     data.parameterState = new ParamInfoForModifyState();
                                                                 }
                                                                 data.parameterState.modified = true;
-                                                                flag2 = true;
+                                                                typeChanged = true;
                                                             }
                                                         }
                                                     }
@@ -353,46 +353,46 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                             // Only the first family with this path is considered.
                                             // It is counted only if at least one of its types
                                             // changed.
-                                            if (flag2 == false)
+                                            if (typeChanged == false)
                                             {
                                                 break;
                                             }
                                             // Each family and parameter pair appears once in the
                                             // history text.
-                                            if (!list.Contains(family.oFamilyName + " -> " + str2))
+                                            if (!changedFamilyParameters.Contains(family.oFamilyName + " -> " + parameterName))
                                             {
-                                                list.Add(family.oFamilyName + " -> " + str2);
+                                                changedFamilyParameters.Add(family.oFamilyName + " -> " + parameterName);
                                             }
                                             Tallenex.Revit.LE.Extentions.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
-                                            flag = true;
+                                            anyFamilyChanged = true;
                                             break;
                                         }
                                     }
                                 }
                             }
-                            if (flag)
+                            if (anyFamilyChanged)
                             {
                                 XMLInformation newXMLInformation = XMLInformation.DublicateXMLInformation(this._xmlController.XmlInformation);
-                                string str3 = string.Empty;
+                                string changedFamilyParametersText = string.Empty;
                                 // Entries are joined by newlines with none after the last. ["A ->
                                 // W", "B -> W"] gives "A -> W\nB -> W".
-                                for (int i = 0; i < list.Count; i++)
+                                for (int i = 0; i < changedFamilyParameters.Count; i++)
                                 {
-                                    if (i != (list.Count - 1))
+                                    if (i != (changedFamilyParameters.Count - 1))
                                     {
-                                        str3 = str3 + list[i] + "\n";
+                                        changedFamilyParametersText = changedFamilyParametersText + changedFamilyParameters[i] + "\n";
                                     }
                                     else
                                     {
-                                        str3 = str3 + list[i];
+                                        changedFamilyParametersText = changedFamilyParametersText + changedFamilyParameters[i];
                                     }
                                 }
-                                str = string.Format(Mui.Localization.GetString("messageModifiedParameters"), SmartBrowser.CgTraderWeb.Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false), str3);
+                                historyEntry = string.Format(Mui.Localization.GetString("messageModifiedParameters"), SmartBrowser.CgTraderWeb.Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false), changedFamilyParametersText);
                                 if (this.steps == 0)
                                 {
                                     newXMLInformation.ModificationDescription = string.Empty;
                                 }
-                                newXMLInformation.ModificationDescription = newXMLInformation.ModificationDescription + "\n\n" + str;
+                                newXMLInformation.ModificationDescription = newXMLInformation.ModificationDescription + "\n\n" + historyEntry;
                                 // The original parameter is passed along with the new information
                                 // when the browser is reloaded.
                                 this.ReininBrowserData(new List<ParameterData> { oldParametr }, newXMLInformation, false, true);
