@@ -415,15 +415,15 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
         {
             try
             {
-                string str;
-                IEnumerable<oFamily> source;
+                string deletedFamilyNames;
+                IEnumerable<oFamily> matchingFamilies;
                 oFamily family;
                 List<string> familiesForRemove = this.GetFamilyPathsFromSelectedCells();
                 if ((familiesForRemove == null) || (familiesForRemove.Count <= 0))
                 {
                     return;
                 }
-                str = string.Empty;
+                deletedFamilyNames = string.Empty;
                 for (int i = 0; i < familiesForRemove.Count; i++)
                 {
                     // Each family has its own try block, so one failure does not stop the others.
@@ -431,12 +431,12 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     {
                         // The query captures the loop index i but is run right away by Count and
                         // First in the same pass, so it always sees the current path.
-                        source = from f in this.UserFamilies.OFamily
+                        matchingFamilies = from f in this.UserFamilies.OFamily
                                  where f.oPath == familiesForRemove[i]
                                  select f;
-                        if (((source != null) && (source.Count<oFamily>() > 0)) && (source != null))
+                        if (((matchingFamilies != null) && (matchingFamilies.Count<oFamily>() > 0)) && (matchingFamilies != null))
                         {
-                            family = source.First<oFamily>();
+                            family = matchingFamilies.First<oFamily>();
                             if (family.FamilyStatus == null)
                             {
                                 family.FamilyStatus = new FamilyAndTypeInfo();
@@ -447,11 +447,11 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                             // history entry.
                             if (i != (familiesForRemove.Count - 1))
                             {
-                                str = str + Path.GetFileNameWithoutExtension(familiesForRemove[i]) + "\n";
+                                deletedFamilyNames = deletedFamilyNames + Path.GetFileNameWithoutExtension(familiesForRemove[i]) + "\n";
                             }
                             else
                             {
-                                str = str + Path.GetFileNameWithoutExtension(familiesForRemove[i]);
+                                deletedFamilyNames = deletedFamilyNames + Path.GetFileNameWithoutExtension(familiesForRemove[i]);
                             }
                         }
                     }
@@ -460,15 +460,15 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     }
                 }
                 // The history is written only when at least one family name was collected.
-                if (!string.IsNullOrEmpty(str))
+                if (!string.IsNullOrEmpty(deletedFamilyNames))
                 {
                     XMLInformation newXMLInformation = XMLInformation.DublicateXMLInformation(this._xmlController.XmlInformation);
-                    string str2 = string.Format(Mui.Localization.GetString("messageDeletedFamily"), SmartBrowser.CgTraderWeb.Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false), str);
+                    string historyEntry = string.Format(Mui.Localization.GetString("messageDeletedFamily"), SmartBrowser.CgTraderWeb.Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false), deletedFamilyNames);
                     if (this.steps == 0)
                     {
                         newXMLInformation.ModificationDescription = string.Empty;
                     }
-                    newXMLInformation.ModificationDescription = newXMLInformation.ModificationDescription + "\n\n" + str2;
+                    newXMLInformation.ModificationDescription = newXMLInformation.ModificationDescription + "\n\n" + historyEntry;
                     this.ReininBrowserData(null, newXMLInformation, false, true);
                 }
             }
@@ -488,24 +488,24 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                 List<DataGridViewColumn> columns = base.GetSelectedColumns();
                 List<DataGridViewRow> selectedRows = this.GetSelectedRows();
                 string name = columns[0].Name;
-                List<DataGridViewColumn> list3 = new List<DataGridViewColumn>();
-                foreach (DataGridViewColumn column2 in this.dataGridView.Columns)
+                List<DataGridViewColumn> targetColumns = new List<DataGridViewColumn>();
+                foreach (DataGridViewColumn column in this.dataGridView.Columns)
                 {
                     // A string source may go to any visible non-group column. Any other source
                     // only goes to columns of the same value type. The source column itself is
                     // among the choices.
-                    if ((column2.Visible && !this.GroupFields.Contains(column2.Name)) && ((columns[0].ValueType == typeof(string)) || (column2.ValueType == columns[0].ValueType)))
+                    if ((column.Visible && !this.GroupFields.Contains(column.Name)) && ((columns[0].ValueType == typeof(string)) || (column.ValueType == columns[0].ValueType)))
                     {
-                        list3.Add(column2);
+                        targetColumns.Add(column);
                     }
                 }
-                if (list3.Count > 0)
+                if (targetColumns.Count > 0)
                 {
                     DataTable table = new DataTable();
                     table.Columns.Add(ModifyGlobalConstants.column_ParametrName, typeof(string));
-                    foreach (DataGridViewColumn column3 in list3)
+                    foreach (DataGridViewColumn column in targetColumns)
                     {
-                        table.Rows.Add(new object[] { column3.Name });
+                        table.Rows.Add(new object[] { column.Name });
                     }
                     table.DefaultView.Sort = ModifyGlobalConstants.column_ParametrName;
                     string caption = Mui.Localization.GetString("globalCaptionSelectWhereToCopy");
@@ -520,18 +520,18 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     DataGridViewSelectedRowCollection rows = form.dataGrid.SelectedRows;
                     foreach (DataGridViewRow row in selectedRows)
                     {
-                        foreach (DataGridViewRow row2 in rows)
+                        foreach (DataGridViewRow targetColumnRow in rows)
                         {
                             // Cells are skipped when the target is read-only or colored as having
                             // no parameter or a missing parameter. They are also skipped when the
                             // source value is DBNull.
-                            if (((!row.Cells[row2.Cells[ModifyGlobalConstants.column_ParametrName].Value.ToString()].ReadOnly && (row.Cells[row2.Cells[ModifyGlobalConstants.column_ParametrName].Value.ToString()].Style.BackColor != ModifyGlobalConstants.color_noParameter)) && ((row.Cells[row2.Cells[ModifyGlobalConstants.column_ParametrName].Value.ToString()].Style.BackColor != ModifyGlobalConstants.color_missingParameter) && !(row.Cells[name].Value is DBNull))) && !(row.Cells[name].Value is DBNull))
+                            if (((!row.Cells[targetColumnRow.Cells[ModifyGlobalConstants.column_ParametrName].Value.ToString()].ReadOnly && (row.Cells[targetColumnRow.Cells[ModifyGlobalConstants.column_ParametrName].Value.ToString()].Style.BackColor != ModifyGlobalConstants.color_noParameter)) && ((row.Cells[targetColumnRow.Cells[ModifyGlobalConstants.column_ParametrName].Value.ToString()].Style.BackColor != ModifyGlobalConstants.color_missingParameter) && !(row.Cells[name].Value is DBNull))) && !(row.Cells[name].Value is DBNull))
                             {
                                 // A failed assignment, such as a value the target column cannot
                                 // hold, leaves that cell unchanged.
                                 try
                                 {
-                                    row.Cells[row2.Cells[ModifyGlobalConstants.column_ParametrName].Value.ToString()].Value = row.Cells[name].Value;
+                                    row.Cells[targetColumnRow.Cells[ModifyGlobalConstants.column_ParametrName].Value.ToString()].Value = row.Cells[name].Value;
                                 }
                                 catch
                                 {
