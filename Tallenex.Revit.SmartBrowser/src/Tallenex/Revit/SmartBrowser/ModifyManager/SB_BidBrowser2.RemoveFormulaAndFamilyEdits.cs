@@ -565,27 +565,27 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     // The suggested name is the first free "typeName N", counting from 1 with
                     // case-sensitive comparison. With types "A", "A 1" and "A 2" it suggests "A
                     // 3".
-                    int num = 1;
-                    bool flag = true;
-                    while (flag)
+                    int suffix = 1;
+                    bool searching = true;
+                    while (searching)
                     {
-                        string str = info.typeName + " " + num.ToString();
-                        bool flag2 = true;
+                        string suggestedName = info.typeName + " " + suffix.ToString();
+                        bool nameIsFree = true;
                         foreach (oType type in family.Types)
                         {
-                            if (type.TypeName.Equals(str))
+                            if (type.TypeName.Equals(suggestedName))
                             {
-                                flag2 = false;
+                                nameIsFree = false;
                                 break;
                             }
                         }
-                        if (flag2)
+                        if (nameIsFree)
                         {
-                            flag = false;
+                            searching = false;
                         }
                         else
                         {
-                            num++;
+                            suffix++;
                         }
                     }
                     // This do-while ends on the break below in every case except an invalid name.
@@ -595,7 +595,7 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                     {
                         // The text box is reset to the suggestion each time the dialog reopens
                         // after an invalid name.
-                        value.TexBoxValue.Text = info.typeName + " " + num.ToString();
+                        value.TexBoxValue.Text = info.typeName + " " + suffix.ToString();
                         value.ShowDialog();
                         if (value.DialogResult == DialogResult.OK)
                         {
@@ -604,27 +604,27 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                             {
                                 continue;
                             }
-                            bool flag3 = true;
-                            foreach (oType type2 in family.Types)
+                            bool nameIsNew = true;
+                            foreach (oType type in family.Types)
                             {
-                                if (type2.TypeName.Equals(value.TexBoxValue.Text.Trim()))
+                                if (type.TypeName.Equals(value.TexBoxValue.Text.Trim()))
                                 {
-                                    MessageBox.Show(string.Format(Mui.Localization.GetString("messageTypeNameExists"), family.oFamilyName, type2.TypeName), CurrentComponent.Component.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-                                    flag3 = false;
+                                    MessageBox.Show(string.Format(Mui.Localization.GetString("messageTypeNameExists"), family.oFamilyName, type.TypeName), CurrentComponent.Component.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                                    nameIsNew = false;
                                     break;
                                 }
                             }
-                            if (flag3)
+                            if (nameIsNew)
                             {
                                 XMLInformation newXMLInformation = XMLInformation.DublicateXMLInformation(this._xmlController.XmlInformation);
-                                string str2 = family.oFamilyName + " -> " + value.TexBoxValue.Text.Trim();
-                                string str3 = string.Format(Mui.Localization.GetString("messageAddedTypes"), SmartBrowser.CgTraderWeb.Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false), str2);
+                                string addedTypeLabel = family.oFamilyName + " -> " + value.TexBoxValue.Text.Trim();
+                                string historyEntry = string.Format(Mui.Localization.GetString("messageAddedTypes"), SmartBrowser.CgTraderWeb.Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false), addedTypeLabel);
                                 if (this.steps == 0)
                                 {
                                     newXMLInformation.ModificationDescription = string.Empty;
                                 }
-                                newXMLInformation.ModificationDescription = newXMLInformation.ModificationDescription + "\n\n" + str3;
-                                oType item = new oType
+                                newXMLInformation.ModificationDescription = newXMLInformation.ModificationDescription + "\n\n" + historyEntry;
+                                oType newType = new oType
                                 {
                                     TypeName = value.TexBoxValue.Text.Trim(),
                                     TypeStatus = new FamilyAndTypeInfo
@@ -636,29 +636,29 @@ namespace Tallenex.Revit.SmartBrowser.ModifyManager
                                 // index fails and the error is swallowed.
                                 if ((family.Types[0].Parameters != null) && (family.Types[0].Parameters.Count > 0))
                                 {
-                                    foreach (ParameterData data2 in family.Types[0].Parameters)
+                                    foreach (ParameterData parameter in family.Types[0].Parameters)
                                     {
                                         // Each parameter goes through XML serialization and back.
                                         // The new type therefore gets separate objects, and
                                         // editing it does not change the first type.
-                                        string s = Serializer.SerializeXml(data2);
-                                        if (!string.IsNullOrEmpty(s))
+                                        string serializedParameter = Serializer.SerializeXml(parameter);
+                                        if (!string.IsNullOrEmpty(serializedParameter))
                                         {
-                                            ParameterData data3 = (ParameterData)Serializer.DeserializeXml(s, typeof(ParameterData));
-                                            if (data3 != null)
+                                            ParameterData parameterCopy = (ParameterData)Serializer.DeserializeXml(serializedParameter, typeof(ParameterData));
+                                            if (parameterCopy != null)
                                             {
-                                                if (item.Parameters == null)
+                                                if (newType.Parameters == null)
                                                 {
-                                                    item.Parameters = new List<ParameterData>();
+                                                    newType.Parameters = new List<ParameterData>();
                                                 }
-                                                item.Parameters.Add(data3);
+                                                newType.Parameters.Add(parameterCopy);
                                             }
                                         }
                                     }
                                 }
                                 // The type is added only after the history text and its parameters
                                 // are ready.
-                                family.Types.Add(item);
+                                family.Types.Add(newType);
                                 Tallenex.Revit.LE.Extentions.FamilyUI.WinForms.DataManager.UpdateDataTableEntries(ref this._dataTable, family, this._document, this.UserFamilies, ref this._currentDataGridRows);
                                 this.ReininBrowserData(null, newXMLInformation, false, true);
                             }
