@@ -491,8 +491,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
         {
             // stateInfo must be a string path. It is started through the shell association for its
             // extension.
-            string familyPath = (string)stateInfo;
-            Process.Start(familyPath);
+            Process.Start((string)stateInfo);
         }
 
          /// <summary>

@@ -425,8 +425,7 @@ namespace Tallenex.Revit.SmartBrowser.Forms
                         // keys and combo box items stay one-to-one.
                         if (!CurrentFamilyTypesParameters.ContainsKey(selectedFamily.Types[i].TypeName))
                         {
-                            List<ParameterData> parameterDatas = selectedFamily.Types[i].Parameters;
-                            CurrentFamilyTypesParameters.Add(selectedFamily.Types[i].TypeName, parameterDatas);
+                            CurrentFamilyTypesParameters.Add(selectedFamily.Types[i].TypeName, selectedFamily.Types[i].Parameters);
 
                             this.comboBoxType.Items.Add(selectedFamily.Types[i].TypeName);
                         }
