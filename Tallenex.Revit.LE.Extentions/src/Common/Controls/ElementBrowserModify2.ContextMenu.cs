@@ -502,7 +502,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     FormGetValue formGetValue = new FormGetValue(Localization.GetString("messageEnterNewZoneName"), typeof(string));
                     if (formGetValue.ShowDialog() == DialogResult.OK)
                     {
-                        var name = formGetValue.ReturnValue as string;
+                        var name = formGetValue.ReturnValue;
                         // An empty name creates no zone.
                         if (!string.IsNullOrEmpty(name))
                         {

@@ -313,7 +313,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls {
                 // Duplicated rows are removed only when a tree view controller is present.
                 AddUniqueIDandRemoveDublicatedRows(ref _dataTable);
             }
-            this.bidBrowser.Init(this.commandData , this._dataTable , this.selectedParameters , (BidBrowserControler)this.controler , this._allElements , this._allDocuments);
+            this.bidBrowser.Init(this.commandData , this._dataTable , this.selectedParameters , this.controler , this._allElements , this._allDocuments);
             this.bidBrowser.AfterConfigure += this.bidBrowser.FillMoreElementInfoIfNeeded; // change height of row when we have to dispaly mutliple values. 
             // The element manager is created on the first refresh only and reused after that.
             if( this._bem == null ) {

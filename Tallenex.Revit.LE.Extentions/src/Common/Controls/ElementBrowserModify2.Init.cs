@@ -192,7 +192,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 commandData,
                 _dataTable,
                 selectedParameters,
-                (Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserControler)controler);
+                controler);
 
             return true;
         }
@@ -253,7 +253,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 commandData,
                 _dataTable,
                 selectedParameters,
-                (Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserControler)controler);
+                controler);
 
             return true;
         }
@@ -338,7 +338,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 commandData,
                 _dataTable,
                 selectedParameters,
-                (Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserControler)controler);
+                controler);
 
             return true;
         }
@@ -608,7 +608,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             bidBrowser.Init(
                 commandData, _dataTable, selectedParameters,
-                (BidBrowserControler)controler,
+                controler,
                 elements, allDocuments);
 
             bidBrowser.AfterConfigure += new EventHandler(bidBrowser.FillMoreElementInfoIfNeeded);
@@ -807,7 +807,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             bidBrowser.Init(
                 commandData, _dataTable, selectedParameters,
-                (Tallenex.Revit.LE.Extentions.Common.Controls.BidBrowserControler)controler,
+                controler,
                 elements, elementsDictionary, allDocuments, elementSpaceDictionary, InterferenceRunManager);
 
 

@@ -135,7 +135,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             }
 
             // controler must be a BidBrowserControler or the cast throws.
-            this.bidBrowser.Init(this.commandData, this._dataTable, this.selectedParameters, (BidBrowserControler)this.controler);
+            this.bidBrowser.Init(this.commandData, this._dataTable, this.selectedParameters, this.controler);
             return true;
         }
 
@@ -445,13 +445,13 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     if (this.bidBrowser.treeViewController != null && this.bidBrowser.ElementsDictionary != null &&
                         this.bidBrowser.ElementsDictionary.Count > 0)
                     {
-                        this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, (BidBrowserControler)this.controler);
+                        this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, this.controler);
                         // The earlier row filter is not reapplied in this path.
                         shouldRefresh = false;
                     }
                     else
                     {
-                        this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, (BidBrowserControler)this.controler);
+                        this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, this.controler);
                         // RegenerateTree is reached only when treeViewController is null while
                         // elements were present.
                         if (hasElements)
@@ -506,12 +506,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     if (this.bidBrowser.treeViewController != null &&
                         this.bidBrowser.ElementsDictionary != null && this.bidBrowser.ElementsDictionary.Count > 0)
                     {
-                        this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, (BidBrowserControler)this.controler);
+                        this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, this.controler);
                         shouldRefresh = false;
                     }
                     else
                     {
-                        this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, (BidBrowserControler)this.controler);
+                        this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, this.controler);
                         if (hasElements)
                         {
                             this.RegenerateTree(hasElements);
@@ -559,7 +559,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
             this.AddSpecialColumns();
             // The current _dataTable is reused, and only the column set changes.
-            this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, (BidBrowserControler)this.controler);
+            this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, this.controler);
 
             if (selectedElementsFromCurrentGridView != null && selectedElementsFromCurrentGridView.Count > 0)
             {
@@ -669,7 +669,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     // tree.
                     this.bidBrowser._treeRows.Clear();
                     this.bidBrowser.TreeView.Nodes.Clear();
-                    this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, (BidBrowserControler)this.controler);
+                    this.bidBrowser.Init(commandData, this._dataTable, this.selectedParameters, this.controler);
                     this.bidBrowser.dataGridView.ResumeLayout();
                     this.bidBrowser.treeView.ResumeLayout();
 

@@ -155,7 +155,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     // Keep the currently shown rows in order to regenerate the grid view select rows.
                     var selectedElementsFromCurrentGridView = GetCurrentGridViewRows();
 
-                    this.bidBrowser.Init(this.commandData, dta, this.selectedParameters, (BidBrowserControler)this.controler, _allElements, _allDocuments);
+                    this.bidBrowser.Init(this.commandData, dta, this.selectedParameters, this.controler, _allElements, _allDocuments);
                     this.bidBrowser.RowCountChanged += SetRowsCountCallBack;
                     this.bidBrowser.AfterConfigure += this.bidBrowser.FillMoreElementInfoIfNeeded;
 
@@ -625,7 +625,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             if (_dataTable == null)
                 return false;
 
-            bidBrowser.Init(commandData, _dataTable, selectedParameters, (BidBrowserControler)this.controler, elements, allDocuments);
+            bidBrowser.Init(commandData, _dataTable, selectedParameters, this.controler, elements, allDocuments);
 
             bidBrowser.AfterConfigure += bidBrowser.FillMoreElementInfoIfNeeded;
             if (_bem == null)
