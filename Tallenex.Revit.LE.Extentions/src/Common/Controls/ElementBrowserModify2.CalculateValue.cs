@@ -412,16 +412,14 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         public List<DataGridViewRow> GetAllRows()
         {
             // Includes the new-row placeholder when the grid allows users to add rows.
-            List<DataGridViewRow> result = bidBrowser.dataGridView.Rows.Cast<DataGridViewRow>().Select(x => x).Distinct().ToList();
-            return result;
+            return bidBrowser.dataGridView.Rows.Cast<DataGridViewRow>().Select(x => x).Distinct().ToList();
         }
 
         public List<DataGridViewRow> GetSelectedRows()
         {
             // One entry per row that has any selected cell, in SelectedCells order rather than row
             // index order.
-            List<DataGridViewRow> result = bidBrowser.dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(x => x.OwningRow).Distinct().ToList();
-            return result;
+            return bidBrowser.dataGridView.SelectedCells.Cast<DataGridViewCell>().Select(x => x.OwningRow).Distinct().ToList();
         }
 
         #endregion

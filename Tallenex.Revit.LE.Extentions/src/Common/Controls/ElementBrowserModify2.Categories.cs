@@ -392,8 +392,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
         public List<DataGridViewColumn> GetVisibleColumns()
         {
-            var allList = FormsUtilities.GetVisibleColumns(bidBrowser.dataGridView);
-            return allList;
+            return FormsUtilities.GetVisibleColumns(bidBrowser.dataGridView);
         }
 
         public List<string> GetVisibleColumnsNames()

@@ -608,8 +608,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
         private bool SetMenuItemCalculateValue()
         {
-            bool enableMenuItemCalculateValue = true;
-            return enableMenuItemCalculateValue;
+            return true;
         }
     }
 }
