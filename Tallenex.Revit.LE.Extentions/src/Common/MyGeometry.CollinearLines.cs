@@ -76,8 +76,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
             // point.
             var p0ZeroZ = new XYZ(p0.X, p0.Y, 0);
             var p1ZeroZ = new XYZ(p1.X, p1.Y, 0);
-            Line lineResult = NewLineBound(application.Create, p0ZeroZ, p1ZeroZ);
-            return lineResult;
+            return NewLineBound(application.Create, p0ZeroZ, p1ZeroZ);
         }
 
         /// <summary>

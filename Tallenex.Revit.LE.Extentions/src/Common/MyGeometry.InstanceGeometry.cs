@@ -38,8 +38,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                             // It returns null when the element has none.
                             if (instgeo != null && instgeo.Transform != null)
                             {
-                                XYZ origin = instgeo.Transform.Origin;
-                                return origin;
+                                return instgeo.Transform.Origin;
                             }
                         }
                     }
@@ -226,8 +225,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
             x_ = (x * basisX.X) + (y * basisY.X) + (z * basisZ.X) + origin.X;
             y_ = (x * basisX.Y) + (y * basisY.Y) + (z * basisZ.Y) + origin.Y;
             z_ = (x * basisX.Z) + (y * basisY.Z) + (z * basisZ.Z) + origin.Z;
-            var p = new XYZ(x_, y_, z_);
-            return p;
+            return new XYZ(x_, y_, z_);
         }
 
         /// <summary>
@@ -552,8 +550,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         {
             // Triangulate uses its default level of detail for the mesh.
             var m = face.Triangulate();
-            var list = DrawMesh(oDocument, m);
-            return list;
+            return DrawMesh(oDocument, m);
         }
         
         

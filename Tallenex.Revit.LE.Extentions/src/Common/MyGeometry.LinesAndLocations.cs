@@ -116,8 +116,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
            
             // Only the classification is returned. The individual intersection results are
             // discarded.
-            Autodesk.Revit.DB.SetComparisonResult intersectionComparisonResult = oLine1.Intersect(oLine2, out results);
-            return intersectionComparisonResult;
+            return oLine1.Intersect(oLine2, out results);
         }
 
         public static XYZ GetBoundingBoxMidPoint(BoundingBoxXYZ oBoundingBoxXYZ)

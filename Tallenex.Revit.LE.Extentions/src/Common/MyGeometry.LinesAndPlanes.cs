@@ -438,8 +438,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         {
             XYZ pStart = GetEndPoint(sourceLine, 0), pEnd = GetEndPoint(sourceLine, 1);
             LengthenLine(objCreationApplication, ref pStart, ref pEnd, lengthenStart, lengthenEnd);
-            Autodesk.Revit.DB.Line l2 = NewLineBound(objCreationApplication, pStart, pEnd);
-            return l2;
+            return NewLineBound(objCreationApplication, pStart, pEnd);
         }
 
         public static void LengthenLine(Autodesk.Revit.Creation.Application objCreationApplication, ref XYZ pStart, ref XYZ pEnd, double lengthenStart, double lengthenEnd)
@@ -465,8 +464,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 return System.Math.PI / 2;
             }
             toVector = toVector.Normalize();
-            double slopAngle = fromVector.AngleTo(toVector);
-            return slopAngle;
+            return fromVector.AngleTo(toVector);
         }
 
 
@@ -638,8 +636,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                     return null;
                 }
             }
-            XYZ intersection = x1 + p1p2 * L1;
-            return intersection;
+            return x1 + p1p2 * L1;
         }
 
 
@@ -703,8 +700,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
             // Transforms are applied in the order trans1, then trans2, then trans3.
             XYZ newP1 = trans3.OfPoint(trans2.OfPoint(trans1.OfPoint(GetEndPoint(line, 0))));
             XYZ newP2 = trans3.OfPoint(trans2.OfPoint(trans1.OfPoint(GetEndPoint(line, 1))));
-            Autodesk.Revit.DB.Line newLine = NewLineBound(oApplication.Create, newP1, newP2);
-            return newLine;
+            return NewLineBound(oApplication.Create, newP1, newP2);
         }
 
 

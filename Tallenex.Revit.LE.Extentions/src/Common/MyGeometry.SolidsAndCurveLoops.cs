@@ -615,8 +615,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
             List<Line> linesTeselated = GetLinesTessellated(application, curveList);
 
             ProceedLinesData procedureProp = new ProceedLinesData(application, linesTeselated);
-            List<List<Curve>> liCurveConected = procedureProp.GetLinesContinuos();
-            return liCurveConected;
+            return procedureProp.GetLinesContinuos();
         }
 
         public static List<Line> GetLinesTessellated(Autodesk.Revit.ApplicationServices.Application application, List<Curve> curveList)

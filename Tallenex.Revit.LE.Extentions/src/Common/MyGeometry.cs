@@ -415,8 +415,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         {
             var pp1 = GetEndPoint(sourceline, 0) + dv;
             var pp2 = GetEndPoint(sourceline, 1) + dv;
-            var target = NewLineBound(objCreationApplication, pp1, pp2);
-            return target;
+            return NewLineBound(objCreationApplication, pp1, pp2);
         }
 
         public static Line MoveLine(
