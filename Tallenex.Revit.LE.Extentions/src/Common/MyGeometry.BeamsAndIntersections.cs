@@ -70,8 +70,8 @@ namespace Tallenex.Revit.LE.Extentions.Common
 		{
 			try
 			{
-				double num = MyGeometry.GetVectorOfCurve(line).DotProduct(MyGeometry.GetVectorOfCurve(wallLc));
-				if (DoubleUtilities.IsDoublesEqual(num, 0.0))
+				double dotProduct = MyGeometry.GetVectorOfCurve(line).DotProduct(MyGeometry.GetVectorOfCurve(wallLc));
+				if (DoubleUtilities.IsDoublesEqual(dotProduct, 0.0))
 				{
 					return true;
 				}
@@ -86,8 +86,8 @@ namespace Tallenex.Revit.LE.Extentions.Common
 		{
 			try
 			{
-				double num = vec1.DotProduct(vec2);
-				if (DoubleUtilities.IsDoublesEqual(num, 0.0))
+				double dotProduct = vec1.DotProduct(vec2);
+				if (DoubleUtilities.IsDoublesEqual(dotProduct, 0.0))
 				{
 					return true;
 				}
@@ -179,13 +179,13 @@ namespace Tallenex.Revit.LE.Extentions.Common
 			{
 				if (plane != null && p0 != null && p1 != null)
 				{
-					XYZ p2 = MyGeometry.PointProjectionOnPlane(plane, p0);
-					XYZ p3 = MyGeometry.PointProjectionOnPlane(plane, p1);
-					double num = p0.DistanceTo(p2);
-					double num2 = p1.DistanceTo(p3);
+					XYZ projected0 = MyGeometry.PointProjectionOnPlane(plane, p0);
+					XYZ projected1 = MyGeometry.PointProjectionOnPlane(plane, p1);
+					double distance0 = p0.DistanceTo(projected0);
+					double distance1 = p1.DistanceTo(projected1);
 					// Equal distances within the tolerance count as closer. A null argument gives
 					// false.
-					if (num < num2 || DoubleUtilities.IsDoublesEqual(num, num2))
+					if (distance0 < distance1 || DoubleUtilities.IsDoublesEqual(distance0, distance1))
 					{
 						return true;
 					}
@@ -280,9 +280,9 @@ namespace Tallenex.Revit.LE.Extentions.Common
 		{
 			try
 			{
-				double num = vector1.AngleTo(vector2);
+				double angle = vector1.AngleTo(vector2);
 				// An angle near 0 or near pi both count, so opposite directions are collinear.
-				if (Math.Abs(num) < tolerance || Math.Abs(3.141592653589793 - num) < tolerance)
+				if (Math.Abs(angle) < tolerance || Math.Abs(3.141592653589793 - angle) < tolerance)
 				{
 					return true;
 				}
@@ -579,12 +579,12 @@ namespace Tallenex.Revit.LE.Extentions.Common
 		{
 			try
 			{
-				XYZ vSource = null;
-				XYZ vSource2 = null;
-				MyGeometry.GetVectorsOfElementCrossSection(element, out vSource, out vSource2);
+				XYZ vectorX = null;
+				XYZ vectorY = null;
+				MyGeometry.GetVectorsOfElementCrossSection(element, out vectorX, out vectorY);
 				// Vertical elements get no cross-section vectors, so their points are returned
 				// unmoved.
-				if (vSource == null || vSource2 == null)
+				if (vectorX == null || vectorY == null)
 				{
 					return point;
 				}
@@ -596,36 +596,36 @@ namespace Tallenex.Revit.LE.Extentions.Common
 				{
 					return point;
 				}
-				double num = 0.0;
-				double num2 = 0.0;
+				double widthFraction = 0.0;
+				double heightFraction = 0.0;
 				// The stored rotation is negated before use, so the sine terms below turn the
 				// offset in the opposite sense to the raw parameter value. Changing this sign
 				// mirrors every rotated beam.
-				double num3 = ElementInfoCS.GetParameterValueAsDoubleNotNullable(element, BeamCrossSectionRotationParameter) * -1.0;
-				double parameterValueAsDoubleNotNullable = ElementInfoCS.GetParameterValueAsDoubleNotNullable(element, BeamZOffsetParameter);
-				int parameterValueAsInteger = ElementInfoCS.GetParameterValueAsInteger(element, BeamZJustificationParameter, 0);
-				int parameterValueAsInteger2 = ElementInfoCS.GetParameterValueAsInteger(element, BeamYJustificationParameter, 0);
+				double rotation = ElementInfoCS.GetParameterValueAsDoubleNotNullable(element, BeamCrossSectionRotationParameter) * -1.0;
+				double zOffset = ElementInfoCS.GetParameterValueAsDoubleNotNullable(element, BeamZOffsetParameter);
+				int zJustification = ElementInfoCS.GetParameterValueAsInteger(element, BeamZJustificationParameter, 0);
+				int yJustification = ElementInfoCS.GetParameterValueAsInteger(element, BeamYJustificationParameter, 0);
 				// Z code 3 is the only branch that reads the Z offset parameter. Its vertical term
 				// is (-H + offset) rather than a fraction of H. Example: H = 1.0, offset 0.25,
 				// rotation 0 gives -0.75 along vectorY.
-				if (parameterValueAsInteger == 3)
+				if (zJustification == 3)
 				{
-					if (parameterValueAsInteger2 == 0)
+					if (yJustification == 0)
 					{
-						num = 0.0;
+						widthFraction = 0.0;
 					}
-					else if (parameterValueAsInteger2 == 2)
+					else if (yJustification == 2)
 					{
-						num = 0.5;
+						widthFraction = 0.5;
 					}
 					else
 					{
-						num = -0.5;
+						widthFraction = -0.5;
 					}
-					double num4 = beamB * num * Math.Cos(num3) + (-beamH + parameterValueAsDoubleNotNullable) * Math.Sin(num3);
-					double num5 = (-beamH + parameterValueAsDoubleNotNullable) * Math.Cos(num3) - beamB * num * Math.Sin(num3);
-					XYZ xyz = point + vSource * num4;
-					XYZ p = xyz + vSource2 * num5;
+					double offsetX = beamB * widthFraction * Math.Cos(rotation) + (-beamH + zOffset) * Math.Sin(rotation);
+					double offsetY = (-beamH + zOffset) * Math.Cos(rotation) - beamB * widthFraction * Math.Sin(rotation);
+					XYZ shiftedPoint = point + vectorX * offsetX;
+					XYZ p = shiftedPoint + vectorY * offsetY;
 					return p;
 				}
 				else
@@ -633,58 +633,58 @@ namespace Tallenex.Revit.LE.Extentions.Common
 					// In the other branches the vertical fraction of H is -0.5 for code 1, -1.0
 					// for code 0 and 0 for any other value. Any Y code other than 0 or 2 gives a
 					// horizontal fraction of -0.5.
-					if (parameterValueAsInteger == 1)
+					if (zJustification == 1)
 					{
-						num2 = -0.5;
-						if (parameterValueAsInteger2 == 0)
+						heightFraction = -0.5;
+						if (yJustification == 0)
 						{
-							num = 0.0;
+							widthFraction = 0.0;
 						}
-						else if (parameterValueAsInteger2 == 2)
+						else if (yJustification == 2)
 						{
-							num = 0.5;
+							widthFraction = 0.5;
 						}
 						else
 						{
-							num = -0.5;
+							widthFraction = -0.5;
 						}
 					}
-					else if (parameterValueAsInteger == 0)
+					else if (zJustification == 0)
 					{
-						num2 = -1.0;
-						if (parameterValueAsInteger2 == 0)
+						heightFraction = -1.0;
+						if (yJustification == 0)
 						{
-							num = 0.0;
+							widthFraction = 0.0;
 						}
-						else if (parameterValueAsInteger2 == 2)
+						else if (yJustification == 2)
 						{
-							num = 0.5;
+							widthFraction = 0.5;
 						}
 						else
 						{
-							num = -0.5;
+							widthFraction = -0.5;
 						}
 					}
 					else
 					{
-						num2 = 0.0;
-						if (parameterValueAsInteger2 == 0)
+						heightFraction = 0.0;
+						if (yJustification == 0)
 						{
-							num = 0.0;
+							widthFraction = 0.0;
 						}
-						else if (parameterValueAsInteger2 == 2)
+						else if (yJustification == 2)
 						{
-							num = 0.5;
+							widthFraction = 0.5;
 						}
 						else
 						{
-							num = -0.5;
+							widthFraction = -0.5;
 						}
 					}
-					double num6 = beamB * num * Math.Cos(num3) + beamH * num2 * Math.Sin(num3);
-					double num7 = beamH * num2 * Math.Cos(num3) - beamB * num * Math.Sin(num3);
-					XYZ xyz2 = point + vSource * num6;
-					XYZ p = xyz2 + vSource2 * num7;
+					double offsetX = beamB * widthFraction * Math.Cos(rotation) + beamH * heightFraction * Math.Sin(rotation);
+					double offsetY = beamH * heightFraction * Math.Cos(rotation) - beamB * widthFraction * Math.Sin(rotation);
+					XYZ shiftedPoint = point + vectorX * offsetX;
+					XYZ p = shiftedPoint + vectorY * offsetY;
 					return p;
 				}
 			}
@@ -705,11 +705,11 @@ namespace Tallenex.Revit.LE.Extentions.Common
 			Dictionary<Element, XYZ> result;
 			try
 			{
-				Dictionary<Element, XYZ> dictionary = new Dictionary<Element, XYZ>();
+				Dictionary<Element, XYZ> centroids = new Dictionary<Element, XYZ>();
 				foreach (Element element in elements)
 				{
 					List<Solid> solids = MyGeometry.GetSolids(element);
-					List<Solid> list = new List<Solid>();
+					List<Solid> validSolids = new List<Solid>();
 					foreach (Solid solid in solids ?? new List<Solid>())
 					{
 						try
@@ -720,7 +720,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
 							{
 								if (solid.Edges.Size > 0)
 								{
-									list.Add(solid);
+									validSolids.Add(solid);
 								}
 							}
 						}
@@ -730,17 +730,17 @@ namespace Tallenex.Revit.LE.Extentions.Common
 					}
 					// Exactly one valid solid is required. Any other count, including zero valid
 					// solids from a non-null list, falls through to the count message below.
-					if (list != null && list.Count == 1)
+					if (validSolids != null && validSolids.Count == 1)
 					{
 						try
 						{
-							XYZ xyz = list[0].ComputeCentroid();
-							if (xyz != null)
+							XYZ centroid = validSolids[0].ComputeCentroid();
+							if (centroid != null)
 							{
 								// A duplicate element keeps its first centroid.
-								if (!dictionary.ContainsKey(element))
+								if (!centroids.ContainsKey(element))
 								{
-									dictionary.Add(element, xyz);
+									centroids.Add(element, centroid);
 								}
 							}
 							else
@@ -786,7 +786,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
 						";\n"
 					});
 				}
-				result = dictionary;
+				result = centroids;
 			}
 			catch (Exception ex2)
 			{

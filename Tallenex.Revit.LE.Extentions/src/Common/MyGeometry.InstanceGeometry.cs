@@ -240,21 +240,21 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 // the ref argument, which may be reassigned below.
                 var Line = NewLineUnbound(Wall.Document.Application.Create,
                     new XYZ(oInsertionPoint.X, oInsertionPoint.Y, oInsertionPoint.Z), vector);
-                List<Face> list = new List<Face>();
-                List<XYZ> list2 = GetIntersections(Line, Wall, ref list);
+                List<Face> faces = new List<Face>();
+                List<XYZ> intersections = GetIntersections(Line, Wall, ref faces);
                 // This is double.MaxValue, so the first candidate distance always becomes the
                 // current minimum.
-                double num = 1.7976931348623157E+308;
-                for (int i = 0; i <= list2.Count - 1; i++)
+                double minDistance = 1.7976931348623157E+308;
+                for (int i = 0; i <= intersections.Count - 1; i++)
                 {
-                    double num2 = roomPoint.DistanceTo(list2[i]);
-                    if (num2 < num)
+                    double distance = roomPoint.DistanceTo(intersections[i]);
+                    if (distance < minDistance)
                     {
-                        num = num2;
+                        minDistance = distance;
                         // The ref argument is overwritten with the closest candidate, and the
                         // returned face is the one at the same index.
-                        oInsertionPoint = list2[i];
-                        result = list[i];
+                        oInsertionPoint = intersections[i];
+                        result = faces[i];
                     }
                 }
                 
