@@ -282,7 +282,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
 			{
 				double angle = vector1.AngleTo(vector2);
 				// An angle near 0 or near pi both count, so opposite directions are collinear.
-				if (Math.Abs(angle) < tolerance || Math.Abs(3.141592653589793 - angle) < tolerance)
+				if (Math.Abs(angle) < tolerance || Math.Abs(Math.PI - angle) < tolerance)
 				{
 					return true;
 				}

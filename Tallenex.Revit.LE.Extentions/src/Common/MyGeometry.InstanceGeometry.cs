@@ -242,9 +242,9 @@ namespace Tallenex.Revit.LE.Extentions.Common
                     new XYZ(oInsertionPoint.X, oInsertionPoint.Y, oInsertionPoint.Z), vector);
                 List<Face> faces = new List<Face>();
                 List<XYZ> intersections = GetIntersections(Line, Wall, ref faces);
-                // This is double.MaxValue, so the first candidate distance always becomes the
+                // Starting at double.MaxValue, the first candidate distance always becomes the
                 // current minimum.
-                double minDistance = 1.7976931348623157E+308;
+                double minDistance = double.MaxValue;
                 for (int i = 0; i <= intersections.Count - 1; i++)
                 {
                     double distance = roomPoint.DistanceTo(intersections[i]);
