@@ -50,7 +50,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 // throws here. The clone keeps the chain from sharing the caller's curve.
                 Line tmpLine = (Data[0].Line as Curve).Clone() as Line;
                 XYZ endPoint = GetEndPoint(tmpLine, 1);
-                continuo.Add(tmpLine as Curve);
+                continuo.Add(tmpLine);
                 Data[0].Proceeded = true;
 
                 // Each pass appends at most one line, and the loop also ends when nothing touches
@@ -119,7 +119,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                         continuos.Add(continuo);
                         continuo = new List<Curve>();
                         tmpLine = (first.item.Line as Curve).Clone() as Line;
-                        continuo.Add(tmpLine as Curve);
+                        continuo.Add(tmpLine);
                         endPoint = GetEndPoint(tmpLine, 1);
                         first.item.Proceeded = true;
                     }
@@ -130,7 +130,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                         // source line was drawn the other way. The start is the chain's end point,
                         // not the line's own end point, so small gaps under 0.0001 are closed.
                         tmpLine = NewLineBound(_application.Create, endPoint, first.nextPoint);
-                        continuo.Add(tmpLine as Curve);
+                        continuo.Add(tmpLine);
                         endPoint = GetEndPoint(tmpLine, 1);
                         first.item.Proceeded = true;
                     }

@@ -32,9 +32,9 @@ namespace Tallenex.Revit.LE.Extentions.Common
         /// <returns></returns>
         public static Autodesk.Revit.DB.XYZ LineLineIntersection(Autodesk.Revit.DB.XYZ x1, Autodesk.Revit.DB.XYZ x2, Autodesk.Revit.DB.XYZ x3, Autodesk.Revit.DB.XYZ x4)
         {
-            Autodesk.Revit.DB.XYZ v12 = (Autodesk.Revit.DB.XYZ)(x2 - x1);
-            Autodesk.Revit.DB.XYZ v34 = (Autodesk.Revit.DB.XYZ)(x4 - x3);
-            Autodesk.Revit.DB.XYZ v31 = (Autodesk.Revit.DB.XYZ)(x3 - x1);
+            Autodesk.Revit.DB.XYZ v12 = x2 - x1;
+            Autodesk.Revit.DB.XYZ v34 = x4 - x3;
+            Autodesk.Revit.DB.XYZ v31 = x3 - x1;
             // This is the scalar triple product of the offset between the lines with both
             // directions, and it is nonzero only when the lines are skew. For example, x1=(0,0,0),
             // x2=(1,0,0), x3=(0,1,1) and x4=(0,2,1) give v12=(1,0,0), v34=(0,1,0) and v31=(0,1,1),
@@ -126,7 +126,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 if (oBoundingBoxXYZ == null) return null;
                 // Min and Max are in the box's own coordinate system, and its Transform is not
                 // applied. For example, Min (0,0,0) and Max (4,2,2) give (2,1,1).
-                return (XYZ)((oBoundingBoxXYZ.Min + oBoundingBoxXYZ.Max) / 2.0);
+                return (oBoundingBoxXYZ.Min + oBoundingBoxXYZ.Max) / 2.0;
             }
             catch (Exception ex)
             {
@@ -278,21 +278,21 @@ namespace Tallenex.Revit.LE.Extentions.Common
                     Autodesk.Revit.DB.XYZ endRecalculated;
                     if (end0.Z < end1.Z)
                     {
-                        elementVector = (Autodesk.Revit.DB.XYZ)(end1 - end0).Normalize();
+                        elementVector = (end1 - end0).Normalize();
                         plainBaseVector = new Autodesk.Revit.DB.XYZ(end0.X,end0.Y,0);
                         endRecalculated = new Autodesk.Revit.DB.XYZ(end1.X, end1.Y, 0);
 
                     }
                     else
                     {
-                        elementVector = (Autodesk.Revit.DB.XYZ)(end0 - end1).Normalize();
+                        elementVector = (end0 - end1).Normalize();
                         plainBaseVector = new Autodesk.Revit.DB.XYZ(end1.X, end1.Y, 0);
                         endRecalculated = new Autodesk.Revit.DB.XYZ(end0.X, end0.Y, 0);
                     }
                     // A plan projection that collapses to a point means the line is vertical. This
                     // returns before a zero vector would be normalised.
                     if (Math.Abs(endRecalculated.DistanceTo(plainBaseVector)) < 0.001) return Math.PI/2;
-                    Autodesk.Revit.DB.XYZ directionOrientation = (Autodesk.Revit.DB.XYZ)(endRecalculated - plainBaseVector).Normalize();
+                    Autodesk.Revit.DB.XYZ directionOrientation = (endRecalculated - plainBaseVector).Normalize();
 
                     // The orientation is taken from the lower end to the upper end, so the angle
                     // is never obtuse and stays in 0..pi/2. For example, (0,0,0) to (3,0,4) gives
@@ -388,7 +388,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                     Autodesk.Revit.DB.XYZ p2 = GetEndPoint(curve, 1);
 
                     //Compute the plane we will project to.
-                    Autodesk.Revit.DB.XYZ dirCurve = (Autodesk.Revit.DB.XYZ)(p2 - p1).Normalize();
+                    Autodesk.Revit.DB.XYZ dirCurve = (p2 - p1).Normalize();
 
                     return dirCurve;
                 }
@@ -518,7 +518,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         {
             Autodesk.Revit.DB.XYZ v1RightDirection = planeNormal.Normalize();
             Autodesk.Revit.DB.XYZ v2LookDirection = lookDirection.Normalize();
-            Autodesk.Revit.DB.XYZ v4TestPointDirection = (Autodesk.Revit.DB.XYZ)(testPoint - fromPoint).Normalize();
+            Autodesk.Revit.DB.XYZ v4TestPointDirection = (testPoint - fromPoint).Normalize();
 
             Autodesk.Revit.DB.Line mLineFromPoint = NewLineUnbound(app.Create, fromPoint, v2LookDirection);
 
@@ -712,7 +712,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         public static Autodesk.Revit.DB.XYZ RotateVectorAroundZ(Autodesk.Revit.DB.XYZ vector, double angle)
         {
             Autodesk.Revit.DB.XYZ v1 = new Autodesk.Revit.DB.XYZ(vector.X, vector.Y, 0);
-            v1 = (Autodesk.Revit.DB.XYZ)v1.Normalize();
+            v1 = v1.Normalize();
             // The input is flattened to XY and normalised before rotating. For example, (1,0,0)
             // rotated by pi/2 gives X,Y of (0,1).
             Autodesk.Revit.DB.XYZ v2 = new Autodesk.Revit.DB.XYZ((v1.X * Math.Cos(angle) - v1.Y * Math.Sin(angle)),( v1.Y * Math.Cos(angle) + v1.X * Math.Sin(angle)), v1.Y);
@@ -726,7 +726,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
             double xyLength = Math.Sqrt(vector.X * vector.X + vector.Y * vector.Y);
             Autodesk.Revit.DB.XYZ v3 = new Autodesk.Revit.DB.XYZ(v2.X * xyLength, v2.Y * xyLength, vector.Z);
 
-            return (Autodesk.Revit.DB.XYZ)v3.Normalize();
+            return v3.Normalize();
         }
         /// <summary>
         /// retorna a linha vertcial, null se der merda, False se nao for vertical

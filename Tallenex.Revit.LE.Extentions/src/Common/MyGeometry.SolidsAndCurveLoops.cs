@@ -334,7 +334,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                     // backward pass.
                     iReverseCounter = iReverseCounter + 1;
 
-                    Line line = (Line)linesTesselated[iLine];
+                    Line line = linesTesselated[iLine];
                     var tessellatedEdgePoints = line.Tessellate().ToList();
 
                     for (int i = 0; i < tessellatedEdgePoints.Count - 1; i++)

@@ -454,7 +454,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
         {
             try
             {
-                var projectPoint = GetPointProjected((Curve)line, point);
+                var projectPoint = GetPointProjected(line, point);
 
                 if (!line.IsBound)
                 {
@@ -464,7 +464,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
                 var unboundedLine = line.Clone() as Line;
                 unboundedLine.MakeUnbound();
 
-                var projectPointUnbounded = GetPointProjected((Curve)unboundedLine, point);
+                var projectPointUnbounded = GetPointProjected(unboundedLine, point);
                 var dist1 = point.DistanceTo(projectPoint);
                 var dist2 = point.DistanceTo(projectPointUnbounded);
                 if (Math.Abs(dist1 - dist2) < 0.001)
