@@ -370,7 +370,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 
                 categoryBrowserForm.Initialize(_elementBrowser.commandData, selectedCategroryId, selectedElementsIDs, form, categoryBrowserController);
                 int elementOnlyCategoryID = 4;
-                categoryBrowserForm.IncludeOnlyCategoryFamilyHavingBuiltinParameter(selectedCategroryId, (BuiltInParameter)BuiltInParameter.HOST_ID_PARAM, StorageType.Integer, elementOnlyCategoryID);
+                categoryBrowserForm.IncludeOnlyCategoryFamilyHavingBuiltinParameter(selectedCategroryId, BuiltInParameter.HOST_ID_PARAM, StorageType.Integer, elementOnlyCategoryID);
             }
             else
             {
@@ -383,7 +383,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
                 categoryBrowserForm.buttonTypeNameConfigurationVisible(true);
 
                 int elementOnlyCategoryID = 4;
-                categoryBrowserForm.ExcludeCategoryFamilyHavingBuiltinParameter(selectedCategroryId, (BuiltInParameter)BuiltInParameter.HOST_ID_PARAM, StorageType.Integer, elementOnlyCategoryID);
+                categoryBrowserForm.ExcludeCategoryFamilyHavingBuiltinParameter(selectedCategroryId, BuiltInParameter.HOST_ID_PARAM, StorageType.Integer, elementOnlyCategoryID);
             }
             categoryBrowserForm.SetFormCaption(Localization.GetString("menuItemReplaceWindow"));
             categoryBrowserForm.ShowDialog();
@@ -531,7 +531,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
             categoryBrowserForm.Initialize(_commandData, selectedCategroryId, selectedElementsIDs, form, categoryBrowserController);
 
             int elementOnlyCategoryID = 4;
-            categoryBrowserForm.ExcludeCategoryFamilyHavingBuiltinParameter(selectedCategroryId, (BuiltInParameter)BuiltInParameter.HOST_ID_PARAM, StorageType.Integer, elementOnlyCategoryID);
+            categoryBrowserForm.ExcludeCategoryFamilyHavingBuiltinParameter(selectedCategroryId, BuiltInParameter.HOST_ID_PARAM, StorageType.Integer, elementOnlyCategoryID);
             categoryBrowserForm.ShowKeepOldDimensionsCheckBox(true);
             categoryBrowserForm.buttonTypeNameConfigurationVisible(true);
             categoryBrowserForm.SetFormCaption(Localization.GetString("menuItemReplaceCurtainWallWithWindow"));

@@ -147,12 +147,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 					// used instead.
 					if (elems2.Count == 0)
 					{
-						elems2 = this._elementBrowser.GetSelectedElementsCategory((int)category.Id.IntegerValue);
+						elems2 = this._elementBrowser.GetSelectedElementsCategory(category.Id.IntegerValue);
 					}
 
 					// A single element widens the scope to every element of the category. One row
 					// is taken as a pick of the category, not of that element.
-					if (elems2.Count == 1) elems2 = _elementBrowser.GetAllElementsAsElementsForCategory((int)category.Id.IntegerValue);
+					if (elems2.Count == 1) elems2 = _elementBrowser.GetAllElementsAsElementsForCategory(category.Id.IntegerValue);
 
 					if (CopyHostElementMarkCommand.CopyHostElementMark(paramName, elems2))
 					{
@@ -215,7 +215,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 
 						// As with the mark copy, a single element widens the run to the whole
 						// category. An empty list is passed on as it is.
-						if (elems2.Count == 1) elems2 = _elementBrowser.GetAllElementsAsElementsForCategory((int)category.Id.IntegerValue);
+						if (elems2.Count == 1) elems2 = _elementBrowser.GetAllElementsAsElementsForCategory(category.Id.IntegerValue);
 
 						bool checkIfExists = false;
 
@@ -287,7 +287,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify2.Controllers
 
 					// One element means the whole category. The columns are refreshed even if no
 					// element was written.
-					if (elems2.Count == 1) elems2 = _elementBrowser.GetAllElementsAsElementsForCategory((int)cat.Id.IntegerValue);
+					if (elems2.Count == 1) elems2 = _elementBrowser.GetAllElementsAsElementsForCategory(cat.Id.IntegerValue);
 
 					//4) Calculate orientation
 
