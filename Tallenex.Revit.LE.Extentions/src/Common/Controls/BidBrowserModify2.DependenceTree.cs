@@ -433,7 +433,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
                         _treeRows[treeNodeItem].Add(dataRow);
 
-                        if ((object)kvp.Value != null && kvp.Value.Count > 0)
+                        if (kvp.Value != null && kvp.Value.Count > 0)
                         {
                             // Red marks a key that has at least one clashing element.
                             treeNodeItem.ForeColor = System.Drawing.Color.Red;
@@ -567,7 +567,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                             foreach (KeyValuePair<Element, List<Element>> elementKeyValuePair in catKeyValuePair.Value)
                             {
                                 if ((object)elementKeyValuePair.Key != null && elementKeyValuePair.Key.Id != ElementId.InvalidElementId
-                                    && (object)elementKeyValuePair.Value != null && elementKeyValuePair.Value.Count > 0)
+                                    && elementKeyValuePair.Value != null && elementKeyValuePair.Value.Count > 0)
                                 {
                                     // This is set before the row lookup, so an entry with no table
                                     // row still marks its category and space as non-empty.
@@ -594,7 +594,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
                                         _treeRows[treeNodeItem].Add(dataRow);
 
-                                        if ((object)keyValuePair.Value != null && keyValuePair.Value.Count > 0)
+                                        if (keyValuePair.Value != null && keyValuePair.Value.Count > 0)
                                         {
                                             treeNodeItem.ForeColor = System.Drawing.Color.Red;
 

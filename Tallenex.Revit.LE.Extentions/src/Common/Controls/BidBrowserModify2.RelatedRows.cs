@@ -592,7 +592,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             {
                 SprinklerSystemIntersectTreeViewController defaultController = new SprinklerSystemIntersectTreeViewController();
                 defaultController.bidBrowser = this;
-                this.treeViewController = (ITreeViewController)defaultController;
+                this.treeViewController = defaultController;
             }
             else
             {
@@ -602,7 +602,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                     {
                         var temp = treeViewController as SprinklerSystemIntersectTreeViewController;
                         temp.bidBrowser = this;
-                        this.treeViewController = (ITreeViewController)temp;
+                        this.treeViewController = temp;
                     }
                     else
                     {
@@ -611,14 +611,14 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                         // default controller.
                         var temp = treeViewController as SprinklerSystemIntersectTreeView_Reverse_Controller;
                         temp.bidBrowser = this;
-                        this.treeViewController = (ITreeViewController)temp;
+                        this.treeViewController = temp;
                     }
                 }
                 catch
                 {
                     SprinklerSystemIntersectTreeViewController temp = new SprinklerSystemIntersectTreeViewController();
                     temp.bidBrowser = this;
-                    this.treeViewController = (ITreeViewController)temp;
+                    this.treeViewController = temp;
                 }
 
             }
