@@ -355,7 +355,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
 
         public void InitializeEnergyFields()
         {
-            Element oElement = (Element)_Element;
+            Element oElement = _Element;
             Functionality = GetExternalValue(oElement);
         }
 
