@@ -114,15 +114,15 @@ namespace Tallenex.Revit.LE.Extentions.Common
 			List<string> result;
 			try
 			{
-				List<string> list2 = new List<string>();
+				List<string> categories = new List<string>();
 				foreach (ElementInfoCS elementInfoCS in list)
 				{
-					if (!list2.Contains(elementInfoCS.Category))
+					if (!categories.Contains(elementInfoCS.Category))
 					{
-						list2.Add(elementInfoCS.Category);
+						categories.Add(elementInfoCS.Category);
 					}
 				}
-				result = list2;
+				result = categories;
 			}
 			catch (Exception ex)
 			{
@@ -202,23 +202,23 @@ namespace Tallenex.Revit.LE.Extentions.Common
 				}
 				else
 				{
-					List<Space> list = (from se in spatialElementsAtPoint
+					List<Space> spaces = (from se in spatialElementsAtPoint
 					let sp = se as Space
 					where sp != null
 					select sp).ToList<Space>();
 					// A space is only taken when exactly one is present; two spaces and no room
 					// yields no space here.
-					if (list.Count == 1)
+					if (spaces.Count == 1)
 					{
-						space = list.FirstOrDefault<Space>();
+						space = spaces.FirstOrDefault<Space>();
 					}
-					List<Room> list2 = (from se in spatialElementsAtPoint
+					List<Room> rooms = (from se in spatialElementsAtPoint
 					let rm = se as Room
 					where rm != null
 					select rm).ToList<Room>();
-					if (list2.Count == 1)
+					if (rooms.Count == 1)
 					{
-						room = list2.FirstOrDefault<Room>();
+						room = rooms.FirstOrDefault<Room>();
 					}
 					// Order of preference: room when roomFirst is set and a room exists, then
 					// space, then room, which may still be null.
@@ -509,10 +509,10 @@ namespace Tallenex.Revit.LE.Extentions.Common
 		public static DataTable GetElementsData(List<Element> elements, bool useElementNameInstead = false)
 		{
 			DataTable elementsDataStructure = ElementInfoCS.GetElementsDataStructure();
-			int num = -1;
+			int index = -1;
 			foreach (Element element in elements)
 			{
-				num++;
+				index++;
 				// With the name option set, all three name columns hold element.Name, and the
 				// family and type lookup is skipped.
 				if (useElementNameInstead)
@@ -520,7 +520,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
 					string name = element.Name;
 					elementsDataStructure.Rows.Add(new object[]
 					{
-						num.ToString(),
+						index.ToString(),
 						element,
 						name,
 						name,
@@ -536,7 +536,7 @@ namespace Tallenex.Revit.LE.Extentions.Common
 					ElementInfoCS.GetFamilyAndTypeInfo(element, ref familyName, ref typeName, ref familyTypeName, ref space);
 					elementsDataStructure.Rows.Add(new object[]
 					{
-						num.ToString(),
+						index.ToString(),
 						element,
 						familyName,
 						typeName,
@@ -709,27 +709,27 @@ namespace Tallenex.Revit.LE.Extentions.Common
 		/// </summary>
 		public static List<Category> GetSelectedCategories(SelElementSet selElementSet)
 		{
-			List<Category> list = new List<Category>();
+			List<Category> categories = new List<Category>();
 			foreach (object obj in selElementSet)
 			{
 				Element element = (Element)obj;
-				bool flag = false;
-				foreach (Category category in list)
+				bool alreadyListed = false;
+				foreach (Category category in categories)
 				{
 					// The loop does not break on a match, so every collected category is checked
 					// for every element.
 					if (category.Id.IntegerValue == element.Category.Id.IntegerValue)
 					{
-						flag = true;
+						alreadyListed = true;
 					}
 				}
-				if (!flag)
+				if (!alreadyListed)
 				{
 					_ = element.Category.Name;
-					list.Add(element.Category);
+					categories.Add(element.Category);
 				}
 			}
-			return list;
+			return categories;
 		}
 
 		/// <summary>
