@@ -266,9 +266,9 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 
                             // The threshold is converted from display watts to internal API units
                             // before comparison, because the room load is held in API units.
-                            var tenWt = MyUnit.CovertToAPI(101d, DisplayUnitType.DUT_WATTS);
+                            var minimumPower = MyUnit.CovertToAPI(101d, DisplayUnitType.DUT_WATTS);
 
-                            if (matrixPower < tenWt) 
+                            if (matrixPower < minimumPower) 
                             {  
                                 continue;
                             }

@@ -247,11 +247,11 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
                             }
                         }
                         // Найти первое пространство, которое принадлежит комнате
-                        var space11 = allSpaces
+                        var roomSpace = allSpaces
                                 .Select(n => new { n, n.Room })
                                 .Where(nn => (nn.Room != null && nn.Room.UniqueId == roomUid))
                                 .Select(nnn => nnn.n).FirstOrDefault();
-                        space = space11;
+                        space = roomSpace;
                     }
                 }
 
@@ -476,11 +476,11 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 
         public void UpdateParameters1()
         {
-            FilteredElementCollector departmentCollector2 = new FilteredElementCollector(_document);
-            departmentCollector2.OfCategory(BuiltInCategory.OST_MechanicalEquipment)
+            FilteredElementCollector equipmentCollector = new FilteredElementCollector(_document);
+            equipmentCollector.OfCategory(BuiltInCategory.OST_MechanicalEquipment)
                                 .WhereElementIsNotElementType();
 
-            foreach (var element in departmentCollector2)
+            foreach (var element in equipmentCollector)
             {
 
                if(RadiatorParameters.IsRadiator1(element))
@@ -637,8 +637,8 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
                 roomSpaceTemperature = GetRoomSpaceZoneTemperature(se, null);
                 if (roomSpaceTemperature != null)
                 {
-                    var tettia = roomSpaceTemperature.Value;
-                    return tettia;
+                    var temperature = roomSpaceTemperature.Value;
+                    return temperature;
                 }
             }
             catch (Exception e)
