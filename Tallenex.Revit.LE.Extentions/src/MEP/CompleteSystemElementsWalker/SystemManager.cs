@@ -72,9 +72,9 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                             // d.GetDirection() is called on it. The element is kept only if its
                             // classification string contains the direction text, so an empty
                             // classification always fails the check.
-                            var v = p.AsString();
+                            var classification = p.AsString();
                             
-                            if (String.IsNullOrEmpty(v) || (!String.IsNullOrEmpty(v) && v.IndexOf(d.GetDirection())<0)) 
+                            if (String.IsNullOrEmpty(classification) || (!String.IsNullOrEmpty(classification) && classification.IndexOf(d.GetDirection())<0)) 
                             {
                                 return false;
                             }
@@ -325,12 +325,12 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                             // BuildTreeWithInvisible walks the taps of this half and returns the
                             // last node of the chain. If a tap splits the flow, it also returns a
                             // branching node through branchInvisiblePoint.
-                            var n = BuildTreeWithInvisible(
+                            var lastNode = BuildTreeWithInvisible(
                                 stopOnFirstRange,
                                 ref rangeFound,
                                 orderedMap, cm, ref invisiblePoint, visited, elements, results1.Keys.ToList(), ref branchInvisiblePoint,checkSystemClasification,d);
 
-                            invisiblePoint.AddChild(n);
+                            invisiblePoint.AddChild(lastNode);
                             Autodesk.Revit.DB.Connector connectorToFollowInstance = null;
                             foreach (Autodesk.Revit.DB.Connector conn in cm.Connectors)
                             {
@@ -387,7 +387,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                                     if (branchInvisiblePoint == null)
                                                     {
                                                         var pipeTap = new SystemTreeElement(e.Element);
-                                                        n.AddChild(pipeTap);
+                                                        lastNode.AddChild(pipeTap);
                                                         pipeTap.AddChild(invisiblePointT1 ?? ste);
                                                     }
                                                     else
@@ -491,12 +491,12 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                             invisiblePointT.AddChild(invisiblePoint);
 
                             SystemTreeElement branchInvisiblePoint = null;
-                            var n = BuildTreeWithInvisible(
+                            var lastNode = BuildTreeWithInvisible(
                                 stopOnFirstRange,
                                 ref rangeFound,
                                 orderedMapToSecondEnd, cm, ref invisiblePoint, visited, elements, results2.Keys.ToList(), ref branchInvisiblePoint, checkSystemClasification, d);
 
-                            invisiblePoint.AddChild(n);
+                            invisiblePoint.AddChild(lastNode);
                             Autodesk.Revit.DB.Connector connectorToFollowInstance = null;
                             foreach (Autodesk.Revit.DB.Connector conn in cm.Connectors)
                             {
@@ -547,7 +547,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                                     if (branchInvisiblePoint == null)
                                                     {
                                                         var pipeTap = new SystemTreeElement(e.Element);
-                                                        n.AddChild(pipeTap);
+                                                        lastNode.AddChild(pipeTap);
                                                         pipeTap.AddChild(invisiblePointT1 ?? ste);
                                                     }
                                                     else
@@ -648,13 +648,13 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                         if (orderedMap != null && orderedMap.Count > 0)
                         {
                             SystemTreeElement branchInvisiblePoint = null;
-                            var n = BuildTreeWithInvisible(
+                            var lastNode = BuildTreeWithInvisible(
                                 stopOnFirstRange,
                                 ref rangeFound,
                                 orderedMap, cm, ref e, visited, elements, results1.Keys.ToList(), ref branchInvisiblePoint, checkSystemClasification,d);
-                            if (n != null)
+                            if (lastNode != null)
                             {
-                                e.AddChild(n);
+                                e.AddChild(lastNode);
                                 //we go for second connector if it exist
                                 Autodesk.Revit.DB.Connector connectorToFollow = null;
                                 foreach (Autodesk.Revit.DB.Connector conn in cm.Connectors)
@@ -719,7 +719,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                                             if (branchInvisiblePoint == null)
                                                             {
                                                                 SystemTreeElement pipeTap = new SystemTreeElement(e.Element);
-                                                                n.AddChild(pipeTap);
+                                                                lastNode.AddChild(pipeTap);
                                                                 pipeTap.AddChild(invisiblePointT1 ?? ste);
                                                             }
                                                             else
@@ -740,7 +740,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                                             if (!atLeastOneConnectionToOtherConnector)// pipe can be split
                                             {
                                                 SystemTreeElement pipeTap = new SystemTreeElement(e.Element);
-                                                n.AddChild(pipeTap);
+                                                lastNode.AddChild(pipeTap);
                                             }
                                         }
                                         catch
