@@ -622,8 +622,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 }
 
             }
-            var temp3 = new ShowDataTableOpenings();
-            _displayDTController = temp3;
+            _displayDTController = new ShowDataTableOpenings();
             UpdateTree();
         }
 
