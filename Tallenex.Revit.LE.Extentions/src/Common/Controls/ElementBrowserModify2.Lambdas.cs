@@ -6,9 +6,8 @@ using Autodesk.Revit.DB;
 
 namespace Tallenex.Revit.LE.Extentions.Common.Controls
 {
-    // The small functions the other pieces pass to filters and queries under their compiled
-    // names, with the delegates that cache them, and the members the pieces name without
-    // declaring.
+    // The small functions the other pieces pass to filters and queries, with the delegates
+    // that cache them, and the members the pieces name without declaring.
     public partial class ElementBrowserModify2
     {
         /// <summary>
@@ -27,29 +26,29 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             return ElementInfoCS.GetParameter(element, columnElement.Element.Name);
         }
 
-        private Func<DataGridViewCell, bool> aet;
-        private Func<DataGridViewCell, DataGridViewRow> aeu;
-        private Func<DataGridViewColumn, KeyValuePair<string, object>> aev;
+        private Func<DataGridViewCell, bool> isCellVisibleFilter;
+        private Func<DataGridViewCell, DataGridViewRow> owningRowSelector;
+        private Func<DataGridViewColumn, KeyValuePair<string, object>> columnNameAndHeaderSelector;
 
         /// <summary>
         /// A row shows when its element is among the selected elements.
         /// </summary>
-        private bool ahg(object row)
+        private bool IsRowOfSelectedElement(object row)
         {
             return selectedElements.Contains(((DataRow)row)[GlobalConstantsBid.BidBrowserField_AGAElementHid] as ElementInfoCS);
         }
 
-        private bool ahh(DataGridViewCell cell)
+        private bool IsCellVisible(DataGridViewCell cell)
         {
             return cell.Visible;
         }
 
-        private DataGridViewRow ahi(DataGridViewCell cell)
+        private DataGridViewRow GetOwningRow(DataGridViewCell cell)
         {
             return cell.OwningRow;
         }
 
-        private KeyValuePair<string, object> ahj(DataGridViewColumn column)
+        private KeyValuePair<string, object> GetColumnNameAndHeader(DataGridViewColumn column)
         {
             return new KeyValuePair<string, object>(column.Name, column.HeaderText);
         }

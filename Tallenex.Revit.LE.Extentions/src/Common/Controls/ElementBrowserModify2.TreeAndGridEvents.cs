@@ -200,7 +200,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
 
         public virtual void bidBrowser_TreeAfterSelect(object sender, EventArgs args)
         {
-            this.bidBrowser.FilterRows(new BidBrowserModify2.ShowRow<object>(this.ahg));
+            this.bidBrowser.FilterRows(new BidBrowserModify2.ShowRow<object>(this.IsRowOfSelectedElement));
             // The handler unsubscribes itself, so the filter runs once per subscription and
             // selectedElements is emptied afterwards.
             this.bidBrowser.TreeAfterSelect -= new EventHandler(this.bidBrowser_TreeAfterSelect);
@@ -422,24 +422,24 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         private void miCalculateValue_Click_old(object sender, EventArgs e)
         {
             IEnumerable<DataGridViewCell> gridSelectedCells = this.bidBrowser.DataGridView.SelectedCells.Cast<DataGridViewCell>();
-            if (aet == null)
+            if (isCellVisibleFilter == null)
             {
-                aet = new Func<DataGridViewCell, bool>(ahh);
+                isCellVisibleFilter = new Func<DataGridViewCell, bool>(IsCellVisible);
             }
-            IEnumerable<DataGridViewCell> filteredCells = gridSelectedCells.Where<DataGridViewCell>(aet);
-            if (aeu == null)
+            IEnumerable<DataGridViewCell> filteredCells = gridSelectedCells.Where<DataGridViewCell>(isCellVisibleFilter);
+            if (owningRowSelector == null)
             {
-                aeu = new Func<DataGridViewCell, DataGridViewRow>(ahi);
+                owningRowSelector = new Func<DataGridViewCell, DataGridViewRow>(GetOwningRow);
             }
-            IEnumerable<DataGridViewRow> selectedRows = filteredCells.Select<DataGridViewCell, DataGridViewRow>(aeu).Distinct<DataGridViewRow>();
-            // num becomes the first column, in Columns order, that has a selected cell in any
-            // selected row. Only that column's selected cells receive results.
-            int num = -1;
-            if (aev == null)
+            IEnumerable<DataGridViewRow> selectedRows = filteredCells.Select<DataGridViewCell, DataGridViewRow>(owningRowSelector).Distinct<DataGridViewRow>();
+            // targetColumnIndex becomes the first column, in Columns order, that has a selected
+            // cell in any selected row. Only that column's selected cells receive results.
+            int targetColumnIndex = -1;
+            if (columnNameAndHeaderSelector == null)
             {
-                aev = new Func<DataGridViewColumn, KeyValuePair<string, object>>(ahj);
+                columnNameAndHeaderSelector = new Func<DataGridViewColumn, KeyValuePair<string, object>>(GetColumnNameAndHeader);
             }
-            IEnumerable<KeyValuePair<string, object>> columnsInfo = this.bidBrowser.DataGridView.Columns.Cast<DataGridViewColumn>().Select<DataGridViewColumn, KeyValuePair<string, object>>(aev);
+            IEnumerable<KeyValuePair<string, object>> columnsInfo = this.bidBrowser.DataGridView.Columns.Cast<DataGridViewColumn>().Select<DataGridViewColumn, KeyValuePair<string, object>>(columnNameAndHeaderSelector);
             List<List<object>> allColumnsParameters = new List<List<object>>();
             List<DataGridViewCell> targetCells = new List<DataGridViewCell>();
             
@@ -448,11 +448,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 List<object> columnParameters = new List<object>();
                 foreach (DataGridViewRow row in selectedRows)
                 {
-                    if ((num == -1) && row.Cells[column.Index].Selected)
+                    if ((targetColumnIndex == -1) && row.Cells[column.Index].Selected)
                     {
-                        num = column.Index;
+                        targetColumnIndex = column.Index;
                     }
-                    if ((num == column.Index) && row.Cells[column.Index].Selected)
+                    if ((targetColumnIndex == column.Index) && row.Cells[column.Index].Selected)
                     {
                         targetCells.Add(row.Cells[column.Index]);
                     }
