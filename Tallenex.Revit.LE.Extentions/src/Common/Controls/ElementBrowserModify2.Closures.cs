@@ -78,16 +78,16 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             public Element element;
             public Parameter selectedParameterOriginal;
 
-            internal af<string, Parameter> CreatePair(DataGridViewColumn col)
+            internal ColumnParameterPair<string, Parameter> CreatePair(DataGridViewColumn col)
             {
-                return new af<string, Parameter>(col.Name, ElementInfoCS.GetParameter(element, col.Name));
+                return new ColumnParameterPair<string, Parameter>(col.Name, ElementInfoCS.GetParameter(element, col.Name));
             }
 
             /// <summary>
             /// A pair whose parameter is null never matches, so columns the element has no
             /// parameter for drop out here.
             /// </summary>
-            internal bool IsCompatible(af<string, Parameter> p)
+            internal bool IsCompatible(ColumnParameterPair<string, Parameter> p)
             {
 #pragma warning disable 612,618
                 return p.Param != null &&
@@ -107,12 +107,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
             public Element element;
             public Parameter selectedParameterOriginal;
 
-            internal af<string, Parameter> CreatePair(DataGridViewColumn col)
+            internal ColumnParameterPair<string, Parameter> CreatePair(DataGridViewColumn col)
             {
-                return new af<string, Parameter>(col.Name, ElementInfoCS.GetParameter(element, col.Name));
+                return new ColumnParameterPair<string, Parameter>(col.Name, ElementInfoCS.GetParameter(element, col.Name));
             }
 
-            internal bool IsCompatible(af<string, Parameter> p)
+            internal bool IsCompatible(ColumnParameterPair<string, Parameter> p)
             {
 #pragma warning disable 612,618
                 // Same rule as ParameterMatcherA: the Yes/No check always applies to whichever

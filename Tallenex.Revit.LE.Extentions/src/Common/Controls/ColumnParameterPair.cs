@@ -3,12 +3,12 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
     /// <summary>
     /// A grid column's name paired with the element's parameter of that name.
     /// </summary>
-    internal class af<TName, TParam>
+    internal class ColumnParameterPair<TName, TParam>
     {
         public TName Name;
         public TParam Param;
 
-        public af(TName name, TParam param)
+        public ColumnParameterPair(TName name, TParam param)
         {
             Name = name;
             Param = param;
