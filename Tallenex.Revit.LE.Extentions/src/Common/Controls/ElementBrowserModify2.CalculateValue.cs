@@ -65,15 +65,15 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 // topmost selected row. Null means no cell is selected, and nothing happens.
                 DataGridViewRow onlyOneSelectedRow = GetSelectedRows().FirstOrDefault();
 
-                // When a single element comes back, the targets widen to every element in the
-                // grid, while the rows stay limited to selected ones.
+                // When a single element comes back, the targets become the elements of the
+                // selected rows, so that each calculated value goes to the element of its row.
                 if (selectedElementsToApplyModActions.Count == 1)
                 {
-                    selectedElementsToApplyModActions = GetAllElementsAsElements();
                     // Rows are taken here in grid order rather than in the SelectedCells order
                     // that GetSelectedRows returns.
                     var allR = GetAllRows();
                     rows = allR.Where(x => x.Selected || x.Cells["AGAElementHid"].Selected).ToList();
+                    selectedElementsToApplyModActions = rows.Select(x => (GetBoundRow(x)["AGAElementHid"] as ElementInfoCS).Element).ToList();
                 }
 
                 if (onlyOneSelectedRow != null)
