@@ -169,11 +169,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                 DataTable dt = elementBrowser.GetDataTable();
                 foreach (DataRow dr in dt.Rows)
                 {
-                    // Rows whose hidden cell is not an Element, or whose lookup throws, are
+                    // Rows whose hidden cell is not an ElementInfoCS, or whose lookup throws, are
                     // skipped so that another row can supply the name.
                     try
                     {
-                        Element element = dr["AGAElementHid"] as Element;
+                        Element element = (dr["AGAElementHid"] as ElementInfoCS).Element;
                         var prm = ElementInfoCS.GetParameter(element, BuiltInParameter.VIEW_NAME);
                         if (prm != null)
                         {
