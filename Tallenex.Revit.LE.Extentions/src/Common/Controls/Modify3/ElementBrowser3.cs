@@ -399,7 +399,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.Modify3
             _dataTable = converter.BuildTableOpenings(elements, hiddenColumns, new HashSet<string>(), ref allParameters, ref commonParameters, allDocuments, false, true, ref groupingParameters);
 
             
-            _dataTable.Columns.Add("OpeningInfo", typeof(Tallenex.Revit.LE.Extentions.Common.Openings.OpeningInfo));
+            _dataTable?.Columns.Add("OpeningInfo", typeof(Tallenex.Revit.LE.Extentions.Common.Openings.OpeningInfo));
 
             if (_dataTable == null)
                 return false;
