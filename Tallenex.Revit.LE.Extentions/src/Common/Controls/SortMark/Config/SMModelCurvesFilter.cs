@@ -9,10 +9,17 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls.SortMark.Config
     public class SMModelCurvesFilter : SelectionFilter.ElementCategoryFilter
     {
         /// <summary>
-        /// _smConfig is never assigned here, so the occupied-line check below is skipped while it
-        /// stays null and every allowed model line passes.
+        /// The sort configuration whose lines are already taken; while it is null the occupied-line
+        /// check below is skipped and every allowed model line passes.
         /// </summary>
         private SMConfig _smConfig;
+
+        public SMModelCurvesFilter(SMConfig smConfig, BuiltInCategory[] categories, bool instancesOnly)
+            : base(categories, instancesOnly)
+        {
+            _smConfig = smConfig;
+        }
+
         /// <summary>
         /// Метод реализует условие пропуска элемента.
         /// </summary>
