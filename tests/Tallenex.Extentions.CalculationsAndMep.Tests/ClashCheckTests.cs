@@ -9,6 +9,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Tallenex.Revit.LE.Extentions.Utilities.InterferenceCheck;
@@ -86,6 +87,26 @@ namespace Tallenex.Extentions.CalculationsAndMep.Tests
 
             Assert.Equal(new[] { sprinkler.Id }, shown.Keys.Select(k => k.Id));
             Assert.Equal(new[] { near.Id }, shown[sprinkler].Select(e => e.Id));
+        }
+
+        [Fact]
+        public void APipeCrossingTwoSpacesIsChosenOnceUnderTheFirstSpace()
+        {
+            Space left = new Space(Doc, "Left"), right = new Space(Doc, "Right");
+            left.SetBoundingBox(new BoundingBoxXYZ { Min = XYZ.Zero, Max = new XYZ(10, 10, 10) });
+            right.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(10, 0, 0), Max = new XYZ(20, 10, 10) });
+            Piece("Pendent", BuiltInCategory.OST_Sprinklers, "Wet", new XYZ(4.9, 4.9, 8.8), new XYZ(0.2, 0.2, 0.2));
+            Piece("Pendent", BuiltInCategory.OST_Sprinklers, "Wet", new XYZ(14.9, 4.9, 8.8), new XYZ(0.2, 0.2, 0.2));
+            Element branch = Piece("Branch", BuiltInCategory.OST_PipeAccessory, "Wet", new XYZ(2, 6, 8.9), new XYZ(16, 0.2, 0.2));
+            var spaces = new Dictionary<int, SpatialElement> { { left.Id.IntegerValue, left }, { right.Id.IntegerValue, right } };
+            List<Element> chosen = new List<Element>();
+            Dictionary<int, int> spaceOf = null;
+
+            new SprinklerSystemInterferenceElementFillManager().FillSpatialElementCategoriesList(
+                spaces.Keys.ToDictionary(k => k, k => new Dictionary<int, List<Element>>()), spaces, ref chosen, ref spaceOf, Doc);
+
+            Assert.Single(chosen, e => e.Id == branch.Id);
+            Assert.Equal(left.Id.IntegerValue, spaceOf[branch.Id.IntegerValue]);
         }
     }
 }

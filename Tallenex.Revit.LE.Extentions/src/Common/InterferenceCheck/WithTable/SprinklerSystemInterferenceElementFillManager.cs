@@ -84,11 +84,11 @@ namespace Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable
                 }
                 if (included)
                 {
-                  selectedElements.Add(item);
                   // Each element id may map to only one room; if an element lies in two rooms, Add
-                  // throws on the second, the catch skips it, and the element is then already in
-                  // selectedElements under the first room.
+                  // throws on the second, the catch skips it, and the element stays in
+                  // selectedElements once, under the first room.
                   elementSpaceDictionary.Add(item.Id.IntegerValue, spatialCategoryElement.Key);
+                  selectedElements.Add(item);
                 }
               }
               catch
