@@ -133,7 +133,7 @@ namespace Tallenex.RevitCore.Tests
         }
 
         [Fact]
-        public void Selector_SelectsElementsByGuid_OnceEach()
+        public void Selector_SelectsElementsByGuid_OnceEach_AndClearsTheSelection()
         {
             Sample s = new Sample();
             RevitElementSelector selector = new RevitElementSelector(s.UiApp.ActiveUIDocument, s.Exe);
@@ -142,6 +142,9 @@ namespace Tallenex.RevitCore.Tests
 
             Assert.Equal(new[] { s.Wall2.UniqueId, s.Door.UniqueId }, selector.GetSelected());
             Assert.Empty(selector.PickElements().Result);
+            selector.SelectOneMore(s.Wall1.UniqueId);
+            selector.ClearSelection();
+            Assert.Empty(selector.GetSelected());
         }
     }
 }

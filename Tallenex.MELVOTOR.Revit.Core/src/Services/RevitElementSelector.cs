@@ -32,9 +32,9 @@ namespace Tallenex.MELVOTOR.Revit.Core.Services
 		{
 			executor.Run(() =>
 			{
-				// The tracked list is pushed to Revit before it is cleared.
-				activeDoc.Selection.SetElementIds(selectedElements);
+				// The tracked list is cleared, then pushed to Revit, so nothing stays selected.
 				selectedElements.Clear();
+				activeDoc.Selection.SetElementIds(selectedElements);
 			});
 		}
 
