@@ -109,6 +109,20 @@ namespace Tallenex.ElementUtils.Tests
         }
 
         [Fact]
+        public void SplitElement_KeepsTheWholeElementWhenNoCopyIsMade()
+        {
+            Wall wall = Wall();
+            using (Transaction t = new Transaction(m.Doc, "Split"))
+            {
+                t.Start();
+                Assert.Null(LocationExtensionUtils.SplitElement(wall, new XYZ(4, 0, 0)));
+                t.Commit();
+            }
+            Near(XYZ.Zero, ((LocationCurve)wall.Location).Curve.GetEndPoint(0));
+            Near(new XYZ(10, 0, 0), ((LocationCurve)wall.Location).Curve.GetEndPoint(1));
+        }
+
+        [Fact]
         public void LengthenCurve_MovesBothEndsOutwards()
         {
             Curve longer = WallUtilities.LengthenCurve(L(0, 0, 0, 10, 0, 0), m.Doc);

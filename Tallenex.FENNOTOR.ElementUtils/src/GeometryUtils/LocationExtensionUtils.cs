@@ -184,6 +184,11 @@ namespace Tallenex.FENNOTOR.ElementUtils.GeometryUtils
                             var newLine2 = LineUtils.NewLineBound(midPt, endPt);
                             locationCurve.Curve = newLine2;
                         }
+                        else
+                        {
+                            // No copy was made, so the original gets its full length back.
+                            locationCurve1.Curve = curve;
+                        }
 
                         DocumentRefreshUtils.RegenerateDocument(doc);
                     }
