@@ -67,18 +67,17 @@ public partial class LoginMainView
     }
 
     /// <summary>
-    /// Both handlers are detached before Close so ViewClosing does not run again for a close the
-    /// view model started.
+    /// Both handlers are detached before the dialog result is set (which closes a modal window)
+    /// and before Close, so ViewClosing does not run for a close the view model started.
     /// </summary>
     void CloseView(bool b)
     {
-        DialogResult = b;
-
         if (DataContext is ViewModelBaseWithUIValidation viewModelBase)
         {
             viewModelBase.Close -= CloseView;
         }
         Closing -= ViewClosing;
+        DialogResult = b;
         Close();
     }
 
