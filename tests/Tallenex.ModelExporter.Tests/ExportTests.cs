@@ -38,5 +38,18 @@ namespace Tallenex.ModelExporter.Tests
             Assert.Equal("2.5", book.GetSheet("A walls").GetRow(3).GetCell(1).StringCellValue);
             File.Delete(file);
         }
+
+        [Fact]
+        public void Execute_WhenTheFileIsNotChosen_ExportsNothing()
+        {
+            Model m = new Model();
+            var tags = new GenericObservableCollectionModel<InfoTagModel>(new[] { new InfoTagModel { Title = "Walls", Columns = new[] { m.Column("Mark") } } });
+            Microsoft.Win32.FileDialog.Choose = d => null;
+            File.Delete("export-1");
+
+            new ExportXlsCommand(m, tags).Execute(null);
+
+            Assert.False(File.Exists("export-1"));
+        }
     }
 }

@@ -48,7 +48,7 @@ namespace RaldaLia.ModelExporter.HardCore.PluginCommands
             dialog.AddExtension = true;
             dialog.DefaultExt = ".xls";
             dialog.FileName = $"export-1";
-            dialog.ShowDialog();
+            if (dialog.ShowDialog() != true) return;
             // The same token source goes to the progress view model, and the cell loop checks it
             // before every cell write.
             var cs = new CancellationTokenSource();
