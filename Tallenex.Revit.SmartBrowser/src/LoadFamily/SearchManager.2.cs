@@ -71,11 +71,9 @@ namespace LoadFamily
 
                             if (foundTypes.Count > 0)
                             {
-                                // This is the same object as in the input list. Clearing and
-                                // replacing its Types leaves only the matching types in the input
-                                // too, and empties the old Types list for anyone else holding it.
-                                oFamily foundFamily = Families[n];
-                                foundFamily.Types.Clear();
+                                // A copy keeps only the matching types; the input's family keeps
+                                // all of them.
+                                oFamily foundFamily = Families[n].Copy();
                                 foundFamily.Types = foundTypes;
 
                                 FoundFamilies.Add(foundFamily);
@@ -122,9 +120,8 @@ namespace LoadFamily
                             }
                             if (foundTypes.Count > 0)
                             {
-                                // Same in-place narrowing of Types as for the family type search.
-                                oFamily foundFamily = Families[n];
-                                foundFamily.Types.Clear();
+                                // Same narrowing of a copy's Types as for the family type search.
+                                oFamily foundFamily = Families[n].Copy();
                                 foundFamily.Types = foundTypes;
 
                                 FoundFamilies.Add(foundFamily);
