@@ -3,6 +3,11 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
 using LoadFamily;
 using LoadFamily.XMLDataClases;
 using Tallenex.Revit.SmartBrowser.CgTraderWeb;
@@ -82,6 +87,47 @@ namespace Tallenex.SmartBrowser.Tests
                 return families;
             });
             Assert.Equal(new object[] { 15.0, 8.0 }, web.OFamily.Select(f => f.oPrice));
+        }
+
+        [Fact]
+        public void TheUploadLoginSendsTheCredentialsInTheFormBodyNotInTheAddress()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            string site = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            FieldInfo address = typeof(Functions).GetField("httpAddress", BindingFlags.Static | BindingFlags.NonPublic);
+            object webSite = address.GetValue(null);
+            string url = null, body = null;
+            using (HttpListener listener = new HttpListener())
+            {
+                listener.Prefixes.Add(site);
+                listener.Start();
+                Task serve = Task.Run(() =>
+                {
+                    HttpListenerContext context = listener.GetContext();
+                    url = context.Request.RawUrl;
+                    using (StreamReader reader = new StreamReader(context.Request.InputStream))
+                        body = reader.ReadToEnd();
+                    byte[] answer = Encoding.UTF8.GetBytes("{\"session_token\": \"t1\"}");
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    context.Response.Close();
+                });
+                address.SetValue(null, site);
+                try
+                {
+                    int countWrongUser = 0;
+                    using (new Windows())
+                        Assert.Equal("t1", Functions.GetTokenForUpload("ann", "secret", ref countWrongUser));
+                    serve.Wait();
+                }
+                finally
+                {
+                    address.SetValue(null, webSite);
+                }
+            }
+            Assert.Equal("/", url);
+            Assert.Equal("cl=cg_revit_import&json={\"user\":\"ann\",\"pass\":\"secret\"}", WebUtility.UrlDecode(body));
         }
 
         [Fact]

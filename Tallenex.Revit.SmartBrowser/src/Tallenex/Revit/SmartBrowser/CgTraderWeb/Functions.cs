@@ -223,13 +223,18 @@ namespace Tallenex.Revit.SmartBrowser.CgTraderWeb
         {
             try
             {
-                string address = httpAddress + "?cl=cg_revit_import";
+                string address = httpAddress;
                 UserCredentials credentials = new UserCredentials(username, password);
                 string credentialsJson = JsonConvert.SerializeObject(credentials);
-                address = address + "&json=" + HttpUtility.UrlEncode(credentialsJson);
+                byte[] bytes = Encoding.UTF8.GetBytes("cl=cg_revit_import&json=" + HttpUtility.UrlEncode(credentialsJson));
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(address);
-                request.Method = "GET";
-                request.ContentType = "text/html";
+                request.Method = "POST";
+                request.ContentType = "application/x-www-form-urlencoded";
+                request.ContentLength = bytes.Length;
+                using (Stream requestStream = request.GetRequestStream())
+                {
+                    requestStream.Write(bytes, 0, bytes.Length);
+                }
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 Stream responseStream = response.GetResponseStream();
                 Encoding encoding = Encoding.GetEncoding("utf-8");
