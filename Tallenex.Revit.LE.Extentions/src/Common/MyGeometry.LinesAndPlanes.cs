@@ -339,6 +339,11 @@ namespace Tallenex.Revit.LE.Extentions.Common
                                 Line newline2 = NewLineBound(doc.Application.Create, newPoint, point1);
                                 pLocationCurve2.Curve = newline2;
                             }
+                            else
+                            {
+                                // No copy was made, so the original gets its full length back.
+                                pLocationCurve.Curve = oLine;
+                            }
                             DocumentManager.RegenerateDocument(doc);
                         }
                     }
