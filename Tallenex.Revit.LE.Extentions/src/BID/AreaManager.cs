@@ -9,8 +9,8 @@ using System.Windows.Forms;
 namespace Tallenex.Revit.LE.Extentions.BID
 {
     /// <summary>
-    /// Converts selected model or detail lines into area boundary lines and deletes the source
-    /// lines.
+    /// Converts selected model or detail lines into area boundary lines and deletes each source
+    /// line that was converted.
     /// </summary>
     public class AreaManager
     {
@@ -119,11 +119,8 @@ namespace Tallenex.Revit.LE.Extentions.BID
                         if (nmc != null)
                         {
                             newMcS.Add(nmc);
+                            ElementInfoCS.DeleteElement(_document, eics.Element);
                         }
-
-                        // The source line is deleted even when DrawAreaBoundaryCurve returned
-                        // null, so that line is lost without a replacement.
-                        ElementInfoCS.DeleteElement(_document, eics.Element);
                     }
                 }
             }
@@ -137,9 +134,8 @@ namespace Tallenex.Revit.LE.Extentions.BID
                     if (nmc != null)
                     {
                         newMcS.Add(nmc);
+                        ElementInfoCS.DeleteElement(_document, eics.Element);
                     }
-
-                    ElementInfoCS.DeleteElement(_document, eics.Element);
                 }
             }
 

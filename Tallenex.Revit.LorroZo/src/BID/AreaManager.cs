@@ -104,10 +104,8 @@ namespace Tallenex.Revit.LorroZo.BID
                         if (mc != null)
                         {
                             newAreaBoundaryCurves.Add(mc);
+                            ElementInfoCS.DeleteElement(_document, elCS.Element);
                         }
-                        // The source line is deleted even when no boundary line was returned, so a
-                        // failed draw still removes it.
-                        ElementInfoCS.DeleteElement(_document, elCS.Element);
                     }
                 }
             }
@@ -120,8 +118,8 @@ namespace Tallenex.Revit.LorroZo.BID
                     ModelCurve mc = MyGeometry.DrawAreaBoundaryCurve(_document, crv, vp);
                     if (mc !=null) {
                         newAreaBoundaryCurves.Add(mc);
+                        ElementInfoCS.DeleteElement(_document, elCS.Element);
                     }
-                    ElementInfoCS.DeleteElement(_document, elCS.Element);
                 }
             }
 
