@@ -86,6 +86,20 @@ namespace Tallenex.Extentions.CalculationsAndMep.Tests
         }
 
         [Fact]
+        public void TheWindowARadiatorWasInsertedAtIsStoredOnTheRadiator()
+        {
+            FamilyInstance window = new FamilyInstance(Doc, "Window", BuiltInCategory.OST_Windows);
+            FamilyInstance radiator = new FamilyInstance(Doc, "Panel Radiator", BuiltInCategory.OST_MechanicalEquipment);
+            RadiatorParameters radiators = new RadiatorParameters(Doc);
+
+            radiators.SerializeInsertedRadiatorData(radiator, window, new List<LinkedDocumentInformation>());
+
+            string stored = MySchema.GetEntityValueString(radiators.GetSchema(false), radiator, RadiatorParameters.InsertedRadiatorData1_FieldName);
+            Assert.NotNull(stored);
+            Assert.Equal(window.UniqueId, ((RadiatorParameters.InsertedRadiatorData)Revit.LE.Extentions.Utilities.Serializer.DeserializeXml(stored, typeof(RadiatorParameters.InsertedRadiatorData))).WindowUID);
+        }
+
+        [Fact]
         public void WallTypeHeatStorageIsSummedFromTheLayersUpToTheFirstInsulation()
         {
             ElementId Material(string name, double csph, double density)

@@ -517,7 +517,7 @@ namespace Tallenex.Revit.LE.Extentions.Calculate.Heating
 
 
 
-                Serializer.SerializeXml(instance);
+                MySchema.SetSchemaEntity(schema, radiator, InsertedRadiatorData1_FieldName, Serializer.SerializeXml(instance));
 
                 DocumentManager.RegenerateDocument(_document);
             }

@@ -464,7 +464,9 @@ namespace Tallenex.Revit.LorroZo.Calculate.Heating
 					LinkedInstanceUID = uidLinkedInstance
 				};
 
-				Utilities.Serializer.SerializeXml(insertedRadiatorData);
+				Entity entity = new Entity(schema);
+				entity.Set<string>(InsertedRadiatorData1_FieldName, Utilities.Serializer.SerializeXml(insertedRadiatorData));
+				radiator.SetEntity(entity);
 
 				Common.DocumentManager.RegenerateDocument(_document);
 			}
