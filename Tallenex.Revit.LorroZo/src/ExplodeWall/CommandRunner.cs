@@ -167,8 +167,7 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
                 #endregion
             }
 
-            // Only corner (non-T) joins are trimmed here. T joins are resolved after the new walls
-            // exist.
+            // Only corner (non-T) joins are trimmed here. T joins are resolved just after them.
             foreach (WallsToConnect wallsToConnect in listWallsToConnect)
             {
                 if (wallsToConnect.WallConenctionType != WallConnectionType.TType)
@@ -273,6 +272,138 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
                         }
                     }
                 }
+            }
+
+            // T joins are trimmed before the originals are deleted and the layer walls created. All
+            // of them share one sub transaction, which is committed even if a join throws.
+            SubTransaction joinTransaction = new SubTransaction(this.commandData.Application.ActiveUIDocument.Document);
+            joinTransaction.Start();
+            try
+            {
+                foreach (WallsToConnect wallsToConnect in listWallsToConnect)
+                {
+                    if (wallsToConnect.WallConenctionType == WallConnectionType.TType)
+                    {
+                        var walls0List = newWallsDictionary[wallsToConnect.Wall0Id];
+                        var walls1List = newWallsDictionary[wallsToConnect.Wall1Id];
+
+                        try
+                        {
+                            // When both sides are single-layer walls there is nothing new to join.
+                            // The try guards against an empty layer list.
+                            if (walls0List[0].OriginalWall.OneLayerWall && walls1List[0].OriginalWall.OneLayerWall)
+                            {
+                                continue;
+                            }
+                        }
+                        catch
+                        { }
+
+                        this.ClearWasConnected(walls0List);
+                        this.ClearWasConnected(walls1List);
+
+                        walls0List = walls0List.ToList();
+                        walls1List = walls1List.ToList();
+
+                        NewWallInformation wallInformationTO = null;
+                        double min = double.MaxValue;
+                        XYZ intersectPoint = null;
+                        // connectorId names the wall whose end touches the other wall's side.
+                        // Every layer of that wall is trimmed or extended to the nearest layer of
+                        // the wall it meets.
+                        if (wallsToConnect.connectorId == wallsToConnect.Wall0Id)
+                        {
+                            foreach (NewWallInformation newWallInformation in walls1List)
+                            {
+                                XYZ temporalIntersectPoint = null;
+                                XYZ p1 = MyGeometry.GetEndPoint(walls0List[0].Curve, 0);
+                                // The candidate point takes the Z of the target layer curve, so
+                                // Curve.Distance measures in plan.
+                                p1 = new XYZ(p1.X, p1.Y, MyGeometry.GetEndPoint(newWallInformation.Curve, 0).Z);
+
+                                XYZ p2 = MyGeometry.GetEndPoint(walls0List[0].Curve, 1);
+                                p2 = new XYZ(p2.X, p2.Y, MyGeometry.GetEndPoint(newWallInformation.Curve, 0).Z);
+
+                                // Of the connector's two end points, the one farther from the
+                                // target is taken.
+                                if (newWallInformation.Curve.Distance(p1) > newWallInformation.Curve.Distance(p2))
+                                {
+                                    temporalIntersectPoint = p1;
+                                }
+                                else
+                                {
+                                    temporalIntersectPoint = p2;
+                                }
+
+                                if (newWallInformation.Curve.Distance(temporalIntersectPoint) < min)
+                                {
+                                    min = newWallInformation.Curve.Distance(temporalIntersectPoint);
+                                    wallInformationTO = newWallInformation;
+
+                                    // For an arc connector, the end point is swapped to the other
+                                    // one before it is projected.
+                                    if (walls0List[0].IsArc)
+                                    {
+                                        if (temporalIntersectPoint.IsAlmostEqualTo(p1))
+                                        {
+                                            temporalIntersectPoint = p2;
+                                        }
+                                        else if (temporalIntersectPoint.IsAlmostEqualTo(p2))
+                                        {
+                                            temporalIntersectPoint = p1;
+                                        }
+                                    }
+
+                                    // The intersection is the candidate point projected onto the
+                                    // nearest target layer.
+                                    intersectPoint = MyGeometry.GetPointProjected(wallInformationTO.Curve, temporalIntersectPoint);
+                                }
+                            }
+
+                            for (int i = 0; i < walls0List.Count; i++)
+                            {
+                                ConnectWallTType(walls0List[i], wallInformationTO, intersectPoint);
+                            }
+                        }
+                        else if (wallsToConnect.connectorId == wallsToConnect.Wall1Id)
+                        {
+                            foreach (NewWallInformation newWallInformation in walls0List)
+                            {
+                                XYZ temporalIntersectPoint = null;
+                                XYZ p1 = MyGeometry.GetEndPoint(walls1List[0].Curve, 0);
+                                p1 = new XYZ(p1.X, p1.Y, MyGeometry.GetEndPoint(newWallInformation.Curve, 0).Z);
+
+                                XYZ p2 = MyGeometry.GetEndPoint(walls1List[0].Curve, 1);
+                                p2 = new XYZ(p2.X, p2.Y, MyGeometry.GetEndPoint(newWallInformation.Curve, 0).Z);
+
+                                if (newWallInformation.Curve.Distance(p1) > newWallInformation.Curve.Distance(p2))
+                                {
+                                    temporalIntersectPoint = p1;
+                                }
+                                else
+                                {
+                                    temporalIntersectPoint = p2;
+                                }
+
+                                if (newWallInformation.Curve.Distance(temporalIntersectPoint) < min)
+                                {
+                                    min = newWallInformation.Curve.Distance(temporalIntersectPoint);
+                                    wallInformationTO = newWallInformation;
+                                    intersectPoint = MyGeometry.GetPointProjected(wallInformationTO.Curve, temporalIntersectPoint);
+                                }
+                            }
+
+                            for (int i = 0; i < walls1List.Count; i++)
+                            {
+                                ConnectWallTType(walls1List[i], wallInformationTO, intersectPoint);
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                joinTransaction.Commit();
             }
 
             FormProgressThread.ProgressStatus("Deleting walls");
@@ -453,138 +584,6 @@ namespace Tallenex.Revit.LorroZo.ExplodeWall
 
                 FormProgressThread.ProgressNext();
                 FormProgressThread.ProgressComment("Creating wall " + ++count2 + " out of " + newWallsDictionary.Values.Count);
-            }
-
-            // T joins run after every layer wall has been created. All of them share one sub
-            // transaction, which is committed even if a join throws.
-            SubTransaction joinTransaction = new SubTransaction(this.commandData.Application.ActiveUIDocument.Document);
-            joinTransaction.Start();
-            try
-            {
-                foreach (WallsToConnect wallsToConnect in listWallsToConnect)
-                {
-                    if (wallsToConnect.WallConenctionType == WallConnectionType.TType)
-                    {
-                        var walls0List = newWallsDictionary[wallsToConnect.Wall0Id];
-                        var walls1List = newWallsDictionary[wallsToConnect.Wall1Id];
-
-                        try
-                        {
-                            // When both sides are single-layer walls there is nothing new to join.
-                            // The try guards against an empty layer list.
-                            if (walls0List[0].OriginalWall.OneLayerWall && walls1List[0].OriginalWall.OneLayerWall)
-                            {
-                                continue;
-                            }
-                        }
-                        catch
-                        { }
-
-                        this.ClearWasConnected(walls0List);
-                        this.ClearWasConnected(walls1List);
-
-                        walls0List = walls0List.ToList();
-                        walls1List = walls1List.ToList();
-
-                        NewWallInformation wallInformationTO = null;
-                        double min = double.MaxValue;
-                        XYZ intersectPoint = null;
-                        // connectorId names the wall whose end touches the other wall's side.
-                        // Every layer of that wall is trimmed or extended to the nearest layer of
-                        // the wall it meets.
-                        if (wallsToConnect.connectorId == wallsToConnect.Wall0Id)
-                        {
-                            foreach (NewWallInformation newWallInformation in walls1List)
-                            {
-                                XYZ temporalIntersectPoint = null;
-                                XYZ p1 = MyGeometry.GetEndPoint(walls0List[0].Curve, 0);
-                                // The candidate point takes the Z of the target layer curve, so
-                                // Curve.Distance measures in plan.
-                                p1 = new XYZ(p1.X, p1.Y, MyGeometry.GetEndPoint(newWallInformation.Curve, 0).Z);
-
-                                XYZ p2 = MyGeometry.GetEndPoint(walls0List[0].Curve, 1);
-                                p2 = new XYZ(p2.X, p2.Y, MyGeometry.GetEndPoint(newWallInformation.Curve, 0).Z);
-
-                                // Of the connector's two end points, the one farther from the
-                                // target is taken.
-                                if (newWallInformation.Curve.Distance(p1) > newWallInformation.Curve.Distance(p2))
-                                {
-                                    temporalIntersectPoint = p1;
-                                }
-                                else
-                                {
-                                    temporalIntersectPoint = p2;
-                                }
-
-                                if (newWallInformation.Curve.Distance(temporalIntersectPoint) < min)
-                                {
-                                    min = newWallInformation.Curve.Distance(temporalIntersectPoint);
-                                    wallInformationTO = newWallInformation;
-
-                                    // For an arc connector, the end point is swapped to the other
-                                    // one before it is projected.
-                                    if (walls0List[0].IsArc)
-                                    {
-                                        if (temporalIntersectPoint.IsAlmostEqualTo(p1))
-                                        {
-                                            temporalIntersectPoint = p2;
-                                        }
-                                        else if (temporalIntersectPoint.IsAlmostEqualTo(p2))
-                                        {
-                                            temporalIntersectPoint = p1;
-                                        }
-                                    }
-
-                                    // The intersection is the candidate point projected onto the
-                                    // nearest target layer.
-                                    intersectPoint = MyGeometry.GetPointProjected(wallInformationTO.Curve, temporalIntersectPoint);
-                                }
-                            }
-
-                            for (int i = 0; i < walls0List.Count; i++)
-                            {
-                                ConnectWallTType(walls0List[i], wallInformationTO, intersectPoint);
-                            }
-                        }
-                        else if (wallsToConnect.connectorId == wallsToConnect.Wall1Id)
-                        {
-                            foreach (NewWallInformation newWallInformation in walls0List)
-                            {
-                                XYZ temporalIntersectPoint = null;
-                                XYZ p1 = MyGeometry.GetEndPoint(walls1List[0].Curve, 0);
-                                p1 = new XYZ(p1.X, p1.Y, MyGeometry.GetEndPoint(newWallInformation.Curve, 0).Z);
-
-                                XYZ p2 = MyGeometry.GetEndPoint(walls1List[0].Curve, 1);
-                                p2 = new XYZ(p2.X, p2.Y, MyGeometry.GetEndPoint(newWallInformation.Curve, 0).Z);
-
-                                if (newWallInformation.Curve.Distance(p1) > newWallInformation.Curve.Distance(p2))
-                                {
-                                    temporalIntersectPoint = p1;
-                                }
-                                else
-                                {
-                                    temporalIntersectPoint = p2;
-                                }
-
-                                if (newWallInformation.Curve.Distance(temporalIntersectPoint) < min)
-                                {
-                                    min = newWallInformation.Curve.Distance(temporalIntersectPoint);
-                                    wallInformationTO = newWallInformation;
-                                    intersectPoint = MyGeometry.GetPointProjected(wallInformationTO.Curve, temporalIntersectPoint);
-                                }
-                            }
-
-                            for (int i = 0; i < walls1List.Count; i++)
-                            {
-                                ConnectWallTType(walls1List[i], wallInformationTO, intersectPoint);
-                            }
-                        }
-                    }
-                }
-            }
-            finally
-            {
-                joinTransaction.Commit();
             }
 
             FormProgressThread.Finish();
