@@ -85,6 +85,21 @@ namespace Tallenex.Extentions.BrowsersAndModelling.Tests
         }
 
         [Fact]
+        public void FamilyInstancesArePlacedOnAVirtualGridAlsoWhenTheyAreNotGrouped()
+        {
+            FamilySymbol grid = NewSymbol("Placement grid", "Diffuser grid", BuiltInCategory.OST_SpecialityEquipment);
+            new Parameter(grid, "T4R_Placement_Object_Category", "Diffuser");
+            FamilySymbol diffuser = NewSymbol("Diffuser", "600x600", BuiltInCategory.OST_DuctTerminal);
+            List<FamilyInstance> points = InsertHiddenGroup(grid);
+
+            UiDoc.Selection.SetElementIds(new[] { points[0].Id });
+            using (Answer("600x600"))
+                new VGFamilyInstanceInsertionManager(CommandData).InsertToVirtualGrid(Doc, false, "Diffusers");
+
+            Assert.Equal(new[] { (3.0, 2.0), (3.0, 6.0), (9.0, 2.0), (9.0, 6.0) }, Points(Of(diffuser)));
+        }
+
+        [Fact]
         public void AHiddenGroupIsInsertedFollowsItsSpaceWhenManagedAndIsSelectedWhole()
         {
             FamilySymbol light = NewSymbol("Light", "Panel", BuiltInCategory.OST_GenericModel);

@@ -41,31 +41,32 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
             var lightingFixturesSymbol = SelectionUtils.PromptUserToSelectFamilySymbol(_commandData, BuiltInCategory.OST_DuctTerminal, formCaption);
             if (lightingFixturesSymbol == null) return;
 
-            if (groupInsertedElements)
+            // Elevation is recalculated before GetCoords and CreteTmpFloor, which both read the
+            // grid info.
+            try
             {
-                // Elevation is recalculated only when grouping is requested, and always before
-                // GetCoords and CreteTmpFloor, which both read the grid info.
-                try
-                {
-                    // Failure here is ignored, so the elevation kept in GridInfo is used as it
-                    // stands.
-                    vGridMangaer.RecalculateDiffuserElevation(vGrid.GetLocationPointPoint());
-                }
-                catch (Exception)
-                {
-                }
+                // Failure here is ignored, so the elevation kept in GridInfo is used as it
+                // stands.
+                vGridMangaer.RecalculateDiffuserElevation(vGrid.GetLocationPointPoint());
+            }
+            catch (Exception)
+            {
+            }
 
-                var coords = vGridMangaer.GetCoords();
-                // The temporary floor is created at the diffuser elevation so face-based terminals
-                // have a host at the ceiling height; when it is null, FaceBasedReplaceWithFloor
-                // stays unset and placement goes ahead without it.
-                Floor floorTmp = InsertMehods.CreteTmpFloor(floor, vGridMangaer.GridInfo.Diffuser_Elevation);
-                insertMnager.TmpFloor = floorTmp;
-                if (floorTmp != null) vGridMangaer.GridInfo.FaceBasedReplaceWithFloor = true;
-                try
+            var coords = vGridMangaer.GetCoords();
+            // The temporary floor is created at the diffuser elevation so face-based terminals
+            // have a host at the ceiling height; when it is null, FaceBasedReplaceWithFloor
+            // stays unset and placement goes ahead without it.
+            Floor floorTmp = InsertMehods.CreteTmpFloor(floor, vGridMangaer.GridInfo.Diffuser_Elevation);
+            insertMnager.TmpFloor = floorTmp;
+            if (floorTmp != null) vGridMangaer.GridInfo.FaceBasedReplaceWithFloor = true;
+            try
+            {
+                vGridMangaer.InsertManager = insertMnager;
+                var insertedElements = SpecialGrid.PlaceOnCoords(insertMnager, doc, coords, lightingFixturesSymbol, floor, null);
+                // Without grouping the placed terminals are left as they are, bound to no group.
+                if (groupInsertedElements)
                 {
-                    vGridMangaer.InsertManager = insertMnager;
-                    var insertedElements = SpecialGrid.PlaceOnCoords(insertMnager, doc, coords, lightingFixturesSymbol, floor, null);
                     var vgGroupBinder = new GroupToGroupBinding(GroupToGroupBindingType.ObjectToPalceHolder, vGridMangaer.VGridID);
                     string newGroupID = Guid.NewGuid().ToString();
                     // "--INVALID--" is the same marker HiddenGroupElementSelectionFilter checks
@@ -84,15 +85,14 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
                     projInfoPersustence.Serialize(false);
                     // Binding runs last, after both id sets have been saved to the project.
                     vGridMangaer.BindToGroup(newGroupID);
-                    
                 }
-                catch (Exception ex) { TaskDialog.Show(formCaption, ex.Message); }
-                // Runs whether or not the placement block threw, so the temporary host floor is
-                // removed on both success and failure; without it the floor would stay in the
-                // model.
-                if(floorTmp !=null)
-                    floorTmp.DeleteElement();
             }
+            catch (Exception ex) { TaskDialog.Show(formCaption, ex.Message); }
+            // Runs whether or not the placement block threw, so the temporary host floor is
+            // removed on both success and failure; without it the floor would stay in the
+            // model.
+            if(floorTmp !=null)
+                floorTmp.DeleteElement();
         }
         public void InsertToVirtualGridSprinkler(Document doc, bool groupInsertedElements, string caption)
         {

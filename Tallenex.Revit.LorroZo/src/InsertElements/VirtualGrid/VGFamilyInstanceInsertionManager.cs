@@ -50,13 +50,6 @@ namespace Tallenex.Revit.LorroZo.InsertElements.VirtualGrid
                 
                 if (familySymbol != null)
                 {
-                    // When grouping is off, the method returns before anything is placed, even
-                    // though a grid and a type have been chosen.
-                    if (!groupInsertedElements)
-                    {
-                        return;
-                    }
-
                     try
                     {
                         // The grid instance's location point is the reference height for diffuser
@@ -87,23 +80,27 @@ namespace Tallenex.Revit.LorroZo.InsertElements.VirtualGrid
                         // Diffusers are placed with no level. The sprinkler path instead resolves
                         // a level from the grid's height.
                         List<InsertedElement> inserted = SpecialGrid.PlaceOnCoords(diffuserInsertManager, doc, locations, familySymbol, se, null);
-                        GroupToGroupBinding gtgb = new GroupToGroupBinding(GroupToGroupBindingType.ObjectToPalceHolder, vgm.VGridID );
-                        // Each run gets a fresh group id, so repeated placements on the same grid
-                        // never share a group.
-                        string groupId = Guid.NewGuid().ToString();
-                        RvtGroup.MakeGroupXY(inserted, se, "--INVALID--", gtgb, groupId, vgm);
-                        GroupProjectInfoPersistence persistence = GroupProjectInfoPersistence.Init(doc, true);
-                        // The grid's own element ids are stored under the grid id before the
-                        // placed items are stored under the new group id.
-                        persistence.SetGroupIds(vgm.VGridID, InsertedElement.ToElementIds(vgm.VgElements));
-                        persistence.Serialize(false);
-                        // Persistence is initialised again before the second write so that it
-                        // starts from the state just serialised, which holds the grid's ids.
-                        persistence = GroupProjectInfoPersistence.Init(doc, true);
-                        persistence.SetGroupIds(groupId, InsertedElement.ToElementIds(inserted));
-                        persistence.Serialize(false);
-                        // Binding happens last, after both id sets are persisted.
-                        vgm.BindToGroup(groupId);
+                        // When grouping is off, the placed diffusers are left bound to no group.
+                        if (groupInsertedElements)
+                        {
+                            GroupToGroupBinding gtgb = new GroupToGroupBinding(GroupToGroupBindingType.ObjectToPalceHolder, vgm.VGridID );
+                            // Each run gets a fresh group id, so repeated placements on the same
+                            // grid never share a group.
+                            string groupId = Guid.NewGuid().ToString();
+                            RvtGroup.MakeGroupXY(inserted, se, "--INVALID--", gtgb, groupId, vgm);
+                            GroupProjectInfoPersistence persistence = GroupProjectInfoPersistence.Init(doc, true);
+                            // The grid's own element ids are stored under the grid id before the
+                            // placed items are stored under the new group id.
+                            persistence.SetGroupIds(vgm.VGridID, InsertedElement.ToElementIds(vgm.VgElements));
+                            persistence.Serialize(false);
+                            // Persistence is initialised again before the second write so that it
+                            // starts from the state just serialised, which holds the grid's ids.
+                            persistence = GroupProjectInfoPersistence.Init(doc, true);
+                            persistence.SetGroupIds(groupId, InsertedElement.ToElementIds(inserted));
+                            persistence.Serialize(false);
+                            // Binding happens last, after both id sets are persisted.
+                            vgm.BindToGroup(groupId);
+                        }
                     }
                     catch (Exception ex)
                     {   
