@@ -44,9 +44,9 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Sheet
         }
 
         /// <summary>
-        /// Pairs a view with its viewport on the sheet. A match needs the same VIEWPORT_ELEVATION
-        /// string, and the viewport's sheet-number parameter must equal the view name. Returns null
-        /// if nothing matches.
+        /// Pairs a view with its viewport on the sheet. A match needs the same VIEWPORT_SHEET_NUMBER
+        /// string, and the viewport's view-name parameter must equal the view name. Returns null if
+        /// nothing matches.
         /// </summary>
         public static Element GetViewport(View view, ViewSheet sheet)
         {
@@ -54,7 +54,7 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Sheet
             FilteredElementCollector a = new FilteredElementCollector(sheet.Document, sheet.Id);
             a.OwnedByView(sheet.Id);
             IList<Element> viewports = a.ToElements();
-            Parameter viewElevationParameter = view.get_Parameter(BuiltInParameter.VIEWPORT_ELEVATION);
+            Parameter viewSheetNumberParameter = view.get_Parameter(BuiltInParameter.VIEWPORT_SHEET_NUMBER);
             foreach (Element viewport1 in viewports)
             {
                 // Only viewport elements are compared, so other elements on the sheet, such as a
@@ -62,10 +62,10 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.Sheet
                 if (viewport1.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Viewports)
                 {
                     Parameter sheetNumberParameter = viewport1.get_Parameter(BuiltInParameter.VIEWPORT_SHEET_NUMBER);
-                    Parameter viewportElevationParameter = viewport1.get_Parameter(BuiltInParameter.VIEWPORT_ELEVATION);
+                    Parameter viewNameParameter = viewport1.get_Parameter(BuiltInParameter.VIEWPORT_VIEW_NAME);
 
-                    if (viewElevationParameter.AsString() == viewportElevationParameter.AsString() &&
-                        sheetNumberParameter.AsString() == view.Name)
+                    if (viewSheetNumberParameter.AsString() == sheetNumberParameter.AsString() &&
+                        viewNameParameter.AsString() == view.Name)
                     {
                         viewport = viewport1;
                         break;
