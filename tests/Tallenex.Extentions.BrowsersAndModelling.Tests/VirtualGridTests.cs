@@ -12,8 +12,8 @@ using WF = System.Windows.Forms;
 namespace Tallenex.Extentions.BrowsersAndModelling.Tests
 {
     /// <summary>
-    /// A space 12 by 8 feet and 9 high with a wall along its north side; groups are placed in it
-    /// 2 by 2 by default.
+    /// A space 12 by 8 feet and 9 high with a wall along its north side, in a project shown in
+    /// imperial units; groups are placed in it 2 by 2 by default.
     /// </summary>
     public class VirtualGridTests : Host
     {
@@ -22,6 +22,7 @@ namespace Tallenex.Extentions.BrowsersAndModelling.Tests
 
         public VirtualGridTests()
         {
+            Doc.DisplayUnitSystem = DisplayUnit.IMPERIAL;
             Level level = new Level(Doc, "Level 0", 0);
             _space = new Space(Doc, "Office") { LevelId = level.Id, Number = "1" };
             _space.SetBoundingBox(Box(0, 0, 0, 12, 8, 9));
@@ -115,6 +116,16 @@ namespace Tallenex.Extentions.BrowsersAndModelling.Tests
             UiDoc.Selection.SetElementIds(new[] { lights[2].Id });
             HidenGroupSelection.SelectElementsWithSameHiddenGroup(UiDoc);
             Assert.Equal(lights.Select(l => l.Id).OrderBy(id => id.IntegerValue), UiDoc.Selection.GetElementIds().OrderBy(id => id.IntegerValue));
+        }
+
+        [Fact]
+        public void AGroupInAMetricProjectHasItsStepsRoundedTo50Millimetres()
+        {
+            Doc.DisplayUnitSystem = DisplayUnit.METRIC;
+            List<(double x, double y)> lights = Points(InsertHiddenGroup(NewSymbol("Light", "Panel", BuiltInCategory.OST_GenericModel))).ToList();
+            // Steps of 6 by 4 feet become 1.85 by 1.2 m.
+            Assert.Equal(1.85, (lights[2].x - lights[0].x) * 0.3048, 6);
+            Assert.Equal(1.2, (lights[1].y - lights[0].y) * 0.3048, 6);
         }
     }
 }

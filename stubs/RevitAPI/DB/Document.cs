@@ -65,7 +65,7 @@ namespace Autodesk.Revit.DB
 
         public Element GetElement(Reference reference) => GetElement(reference.ElementId);
 
-        public DisplayUnit DisplayUnitSystem => DisplayUnit.METRIC;
+        public DisplayUnit DisplayUnitSystem { get; set; } = DisplayUnit.METRIC;
 
         private BindingMap parameterBindings;
         public BindingMap ParameterBindings => parameterBindings ?? (parameterBindings = new BindingMap(this));

@@ -140,7 +140,7 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
       if (doc == null) return;
       switch (doc.DisplayUnitSystem)
       {
-        case Autodesk.Revit.DB.DisplayUnit.IMPERIAL:
+        case Autodesk.Revit.DB.DisplayUnit.METRIC:
           if (!wallBased)
           {
             Throw = 0;
@@ -157,12 +157,11 @@ namespace Tallenex.Revit.LE.Extentions.InsertElements.VirtualGrid
             Distance_Y = 3.2808398950099997;
             Distances_Round_To = 0.1640419947505;
             Min_Distance_From_Wall = 0;
-            // Wall-based outlets get an elevation of 0, unlike the 9-foot default used for ceiling
-            // grids.
+            // Wall-based outlets get an elevation of 0, unlike the 2.5 m used for ceiling grids.
             Diffuser_Elevation = 0;
           }
           break;
-        case Autodesk.Revit.DB.DisplayUnit.METRIC:
+        case Autodesk.Revit.DB.DisplayUnit.IMPERIAL:
           if (!wallBased)
           {
             Throw = 0;
