@@ -92,6 +92,9 @@ namespace Tallenex.Extentions.Tests
             BoundingBoxXYZ box = new BoundingBoxXYZ { Min = XYZ.Zero, Max = new XYZ(2, 2, 2) };
             BoundingBoxUtilities.Expand(box, XYZ.BasisX.Negate(), 1);
             Assert.True(box.Min.IsAlmostEqualTo(new XYZ(-1, 0, 0)) && box.Max.IsAlmostEqualTo(new XYZ(2, 2, 2)));
+            XYZ min = XYZ.Zero, max = new XYZ(2, 2, 2);
+            BoundingBoxUtilities.Expand(ref min, ref max, XYZ.BasisX, 1);
+            Assert.True(min.IsAlmostEqualTo(XYZ.Zero) && max.IsAlmostEqualTo(new XYZ(1, 2, 2)));
 
             Document doc = new Document(new Autodesk.Revit.ApplicationServices.Application(), Path.Combine(Root, "Model.rvt"));
             FamilyInstance instance = new FamilyInstance(doc, "Chair", BuiltInCategory.OST_Furniture) { Location = new LocationPoint(new XYZ(1, 0, 0)) };

@@ -102,7 +102,7 @@ namespace Tallenex.Revit.LE.Extentions.Utilities
         }
 
         //Изменение габаритного прямоугольника
-        public static void Expand(XYZ Min, XYZ Max, XYZ expandVector, double lengthenDistance)
+        public static void Expand(ref XYZ Min, ref XYZ Max, XYZ expandVector, double lengthenDistance)
         {
             var center = (Min + Max) / 2.0;
             var checkPoint = center + expandVector * 10;
