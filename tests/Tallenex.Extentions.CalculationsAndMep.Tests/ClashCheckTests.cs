@@ -9,6 +9,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.UI;
 using Tallenex.Revit.LE.Extentions.Common.Controls;
+using Tallenex.Revit.LE.Extentions.Common.Forms;
 using Tallenex.Revit.LE.Extentions.Common.InterferenceCheck.WithTable;
 using Tallenex.Revit.LE.Extentions.Common.Serializations.RuleParameters;
 using Tallenex.Revit.LE.Extentions.Utilities;
@@ -107,6 +108,25 @@ namespace Tallenex.Extentions.CalculationsAndMep.Tests
 
             Assert.Single(chosen, e => e.Id == branch.Id);
             Assert.Equal(left.Id.IntegerValue, spaceOf[branch.Id.IntegerValue]);
+        }
+
+        [Fact]
+        public void TheRuleEditorReadsBackTheRowsAfterAnEmptyLength()
+        {
+            RuleParameterSet shape = new RuleParameterSet { RuleParameters = new List<RuleParameter>() };
+            shape.AddRuleParameter(Doc, C.Width_ParameterName, "Width", UnitType.UT_Length, 1.0);
+            shape.AddRuleParameter(Doc, C.Height_ParameterName, "Height", UnitType.UT_Length, 1.0);
+            using (Form form = new Form())
+            {
+                RuleParameterSetControl editor = new RuleParameterSetControl();
+                form.Controls.Add(editor);
+                form.CreateControl();
+                editor.Init(shape);
+                editor.SetData();
+                editor.dataGrid.Rows[0].Cells["Value"].Value = "";
+                editor.dataGrid.Rows[1].Cells["Value"].Value = "609.6";
+                Assert.Equal(2.0, editor.GetRuleParameterSet(Doc).RuleParameters[1].ValueDouble, 6);
+            }
         }
     }
 }

@@ -356,12 +356,10 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
                     if (ruleParameterInGrid != null && ruleParameterInGrid.Name == ruleParameter.Name)
                     {
                         ruleParameter.ValueString = dataGridViewRow.Cells["Value"].Value.ToString();
-                        if (ruleParameter.UnitType != null)
+                        // A value that does not parse leaves ValueDouble as it was.
+                        if (ruleParameter.UnitType != null && double.TryParse(ruleParameter.ValueString, out double value_mm))
                         {
                             UnitType unitType = (UnitType)ruleParameter.UnitType;
-                            // A value that does not parse throws here. The outer catch then ends
-                            // the loop, so later rows are not written back.
-                            double value_mm = System.Convert.ToDouble(ruleParameter.ValueString);
                             double value_api = value_mm;
                             try
                             {
