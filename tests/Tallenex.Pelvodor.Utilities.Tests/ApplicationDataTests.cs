@@ -92,5 +92,16 @@ namespace Tallenex.Pelvodor.Utilities.Tests
             File.WriteAllText(file, "x");
             Assert.Equal("x", File.ReadAllText(Path.Combine(folder, "a.xml")));
         }
+
+        [Fact]
+        public void RenamedFileMovesAndAFailedRenameReachesTheCaller()
+        {
+            File.WriteAllText(GetFilePath("a.xml"), "x");
+
+            RenameFile("a.xml", "b.xml");
+            Assert.False(File.Exists(GetFilePath("a.xml")));
+            Assert.Equal("x", File.ReadAllText(GetFilePath("b.xml")));
+            Assert.Throws<FileNotFoundException>(() => RenameFile("a.xml", "c.xml"));
+        }
     }
 }

@@ -765,8 +765,8 @@ namespace RaldaLia.Pelvodor.Utilities.AppDomainUtils
         /// <param name="pathNew">New Path</param>
         public static void RenameFile(string pathOld, string pathNew)
         {
-            // Copy then delete. The target is cleared first by GetFileName(true). Any failure is
-            // swallowed, so a failed delete can leave both files behind.
+            // Copy then delete. The target is cleared first by GetFileName(true). A failure reaches
+            // the caller.
             try
             {
                 string fullPathOld = GetFileName(pathOld, false);
@@ -777,6 +777,7 @@ namespace RaldaLia.Pelvodor.Utilities.AppDomainUtils
             }
             catch (Exception)
             {
+                throw;
             }
 
         }

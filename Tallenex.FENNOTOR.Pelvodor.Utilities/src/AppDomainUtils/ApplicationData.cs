@@ -732,8 +732,8 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
         }
 
         /// <summary>
-        /// Implemented as copy then delete, with the target name cleared first. All errors are
-        /// swallowed, so a failed delete can leave both files in place.
+        /// Implemented as copy then delete, with the target name cleared first. A failure reaches
+        /// the caller.
         /// </summary>
         public static void RenameFile(string pathOld, string pathNew)
         {
@@ -746,7 +746,7 @@ namespace Tallenex.FENNOTOR.Pelvodor.Utilities.AppDomainUtils
             }
             catch (Exception)
             {
-
+                throw;
             }
         }
 
