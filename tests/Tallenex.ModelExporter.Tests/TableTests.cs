@@ -31,6 +31,7 @@ namespace Tallenex.ModelExporter.Tests
             Assert.Equal(new object[] { "W1", "W2", "W3" }, m.Values("Mark"));
             Assert.Equal(new object[] { "1.5", "2", "2.5" }, m.Values("Width"));
             Assert.Equal(new object[] { 3.0, 4.0, 5.0 }, m.Values("Double width"));
+            Assert.Equal(6.0, new FormulaParamHeader("Triple width", "Width*3", m.ParamHeaders)[m.Guids[1]].Value);
         }
 
         [Fact]

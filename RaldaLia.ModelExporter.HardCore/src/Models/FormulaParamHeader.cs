@@ -20,7 +20,7 @@ namespace RaldaLia.ModelExporter.HardCore.Models
 
         public FormulaParamHeader(string ParamName, string Formula, IEnumerable<IParamHeader> vars)
         {
-            this._ex = new Expression(Formula);
+            this._ex = new Expression(Formula, new ExpressionContext { Parameters = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase) });
             // Syntax errors are rejected here. The exception's parameter name is the formula text.
             if (this._ex.HasErrors())
             {
@@ -62,10 +62,10 @@ namespace RaldaLia.ModelExporter.HardCore.Models
         public static Dictionary<string, object> BuildParameters(IEnumerable<IParamHeader> paramHeaders, string elementGuid, string formla)
         {
 
-            // This is a plain substring test against the formula as given. A header "Wid" is also
-            // picked up by "width*2". Two names that collapse to the same key make ToDictionary
+            // This is a plain substring test against the formula in lower case. A header "Wid" is
+            // also picked up by "width*2". Two names that collapse to the same key make ToDictionary
             // throw.
-            return paramHeaders.Where(x => formla.Contains(x.NoSpace_Name.ToLowerInvariant()))
+            return paramHeaders.Where(x => formla.ToLowerInvariant().Contains(x.NoSpace_Name.ToLowerInvariant()))
                 .Select(x => new { NoSpace_Name = x.NoSpace_Name, Param = x[elementGuid] })
                 .ToDictionary(x => x.NoSpace_Name.ToLowerInvariant(),
                 y =>
