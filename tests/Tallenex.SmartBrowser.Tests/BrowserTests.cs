@@ -140,5 +140,18 @@ namespace Tallenex.SmartBrowser.Tests
             Assert.Equal(new[] { "Single Door: 1000 x 2100", "Single Door: 900 x 2100" },
                 new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().Select(s => s.Family.Name + ": " + s.Name).OrderBy(n => n));
         }
+
+        /// <summary>A web family's icon is kept under its web id; back in the large icons it shows that icon again.</summary>
+        [Fact]
+        public void BackInTheLargeIconsAWebFamilyShowsItsIconAgain()
+        {
+            ListView list = new ListView { View = System.Windows.Forms.View.List };
+            list.Items.Add(new ListViewItem("Desk", "Desk"));
+            list.Items.Add(new ListViewItem("Web Chair", "4711"));
+            Revit.SmartBrowser.ImageManager.ChangeListViewType(ref list);
+            list.View = System.Windows.Forms.View.LargeIcon;
+            Revit.SmartBrowser.ImageManager.ChangeListViewType(ref list);
+            Assert.Equal(new[] { "Desk", "4711" }, list.Items.Cast<ListViewItem>().Select(i => i.ImageKey));
+        }
     }
 }

@@ -20,10 +20,14 @@ namespace Tallenex.Revit.SmartBrowser
             {
                 try
                 {
+                    // The list and details views show image 0, which drops the item's own key (the family
+                    // name, or the web id of a web family), so it is kept in Tag for the large icons.
+                    if (lw.Tag == null)
+                        lw.Tag = lw.ImageKey;
                     switch (listViewFiles.View)
                     {
                         case System.Windows.Forms.View.LargeIcon:
-                            lw.ImageKey = lw.Text;
+                            lw.ImageKey = (string)lw.Tag;
                             break;
                         case System.Windows.Forms.View.List:
                             lw.ImageIndex = 0;
