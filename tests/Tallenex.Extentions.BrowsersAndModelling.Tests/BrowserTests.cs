@@ -412,6 +412,18 @@ namespace Tallenex.Extentions.BrowsersAndModelling.Tests
         }
 
         [Fact]
+        public void TheDataReaderSavesAUnitColumnInTheUnitOfItsHeader()
+        {
+            string file = Path.Combine(Root, "widths.txt");
+            File.WriteAllLines(file, new[] { "Type##other,Width##Length##Meters", "A,0.5" });
+
+            DataReaderData data = new DataReaderData(file);
+            data.SaveToFile(data.ToDataTable(Doc), file);
+
+            Assert.Equal("A,0.5", File.ReadAllLines(file).Last());
+        }
+
+        [Fact]
         public void CreateAssemblyOnOneRowAssemblesOnlyThatRowsWindowWithItsWall()
         {
             Wall a = SelectedWall(0, "W1", ""), b = SelectedWall(5, "W2", "");

@@ -563,7 +563,8 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         /// <summary>
         /// Overwrites the file with the original tooltip and header lines, followed by the table
         /// rows. The Guid column is left out. Booleans are written as 1 or 0, and other values are
-        /// written with their invariant-culture string form.
+        /// written with their invariant-culture string form, values with units converted back from
+        /// the display units ToDataTable gave them to the units of their header.
         /// </summary>
         public void SaveToFile(DataTable dataTable, string fileName)
         {
@@ -616,7 +617,31 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
                                 }
                                 else
                                 {
-                                    line += Convert.ToString(dataRow[column], System.Globalization.CultureInfo.InvariantCulture);
+                                    object value = dataRow[column];
+
+                                    ColumnInfo c = columns.Find(ci => ci.ColumnName == column.ColumnName);
+
+                                    if (value is double && c != null && _dataReaderParameterInfo.ContainsKey(c.ColumnName) && _dataReaderParameterInfo[c.ColumnName].displayUnitType != null)
+                                    {
+                                        object unitTypeObject = UnitTypeEnumerator.GetDisplayUnitType(c.Units);
+
+                                        object dispalyUnitType = UnitTypeEnumerator.GetUnitTypeFromFormatOptionsName(c.UnitTypeName);
+
+                                        if (unitTypeObject != null && dispalyUnitType != null)
+                                        {
+                                            try
+                                            {
+                                                value = Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.CovertFromAPI((DisplayUnitType)unitTypeObject, Tallenex.MELVOTOR.Revit.UnitUtilities.MyUnit.CovertToAPI((double)value, _document, (UnitType)dispalyUnitType));
+                                            }
+                                            catch
+                                            {
+                                                // ToDataTable left the value in the header's unit
+                                                // when the document could not convert it.
+                                            }
+                                        }
+                                    }
+
+                                    line += Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
                                 }
                             }
 
@@ -710,6 +735,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Controls
         public DataTable ToDataTable(Document doc)
         {
             DataTable dataTable = new DataTable();
+
+            // SaveToFile converts the display-unit values back with the same document.
+            _document = doc;
 
             _controlerFields = new List<string>();
 
