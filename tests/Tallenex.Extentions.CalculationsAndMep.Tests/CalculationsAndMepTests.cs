@@ -386,6 +386,43 @@ namespace Tallenex.Extentions.CalculationsAndMep.Tests
         }
 
         [Fact]
+        public void AWindowWithAnOpeningInOneWallStillNeedsOneInASecondWallItCrosses()
+        {
+            Document linked = new Document(Doc.Application, Path.Combine(Root, "Architecture.rvt"));
+            FamilyInstance window = new FamilyInstance(linked, "Window", BuiltInCategory.OST_Windows) { Location = new LocationPoint(new XYZ(5, 0, 3)) };
+            window.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(4, -0.2, 2), Max = new XYZ(6, 0.2, 4) });
+            new Parameter(window, "Width", 2.0, null, BuiltInParameter.FAMILY_WIDTH_PARAM, Guid.Empty, false);
+            new Parameter(window, "Height", 1.5, null, BuiltInParameter.FAMILY_HEIGHT_PARAM, Guid.Empty, false);
+            RevitLinkInstance link = new RevitLinkInstance(Doc, linked);
+            link.SetTransform(Transform.CreateTranslation(new XYZ(100, 50, 0)));
+
+            Level level = new Level(Doc, "Level 1", 0);
+            WallType wallType = new WallType(Doc, "Generic 300");
+            wallType.SetCompoundStructure(new CompoundStructure(new[] { new CompoundStructureLayer { Width = 1, Function = MaterialFunctionAssignment.Structure } }));
+            Wall Wall()
+            {
+                Wall wall = new Wall(Doc, "Wall") { LevelId = level.Id, Location = new LocationCurve(Line.CreateBound(new XYZ(100, 50, 0), new XYZ(120, 50, 0))) };
+                wall.ChangeTypeId(wallType.Id);
+                wall.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(100, 49.5, 0), Max = new XYZ(120, 50.5, 10) });
+                return wall;
+            }
+            Wall first = Wall();
+            FamilySymbol openingType = new FamilySymbol(new Family(Doc, "Wall Opening", BuiltInCategory.OST_Windows), "Opening");
+            new Parameter(openingType, "Width", 1.0, null, BuiltInParameter.FAMILY_WIDTH_PARAM, Guid.Empty, false);
+            new Parameter(openingType, "Height", 1.0, null, BuiltInParameter.FAMILY_HEIGHT_PARAM, Guid.Empty, false);
+            List<LinkedDocumentInformation> documents = DocumentManager.GetAllDocumentsInformation(Doc);
+            string lastSymbol = null;
+            OpeningInfo info = new OpeningInfo();
+            FamilyInstance opening = OpeningWinodwsSharedFile.InsertOpening(Doc, documents, openingType, new NewTypeNaming("Opening", "-", "1"), ref lastSymbol, OpeningsProjectInfoPersistence.Init(Doc, true), window, ref info);
+            opening.SetBoundingBox(new BoundingBoxXYZ { Min = new XYZ(104, 49.5, 2.25), Max = new XYZ(106, 50.5, 3.75) });
+            Wall second = Wall();
+
+            List<OpeningInfo> needed = OpeningWinodwsSharedFile.FindNewNeededOpeningsInCurrentDoc(OpeningsProjectInfoPersistence.Init(Doc, true).GetAllOpeningInfo(documents), Doc, documents, new List<Element> { window });
+
+            Assert.Equal(new[] { second.UniqueId }, needed.Select(o => o.openingCutsUID));
+        }
+
+        [Fact]
         public void TappedPipeReachedAtTheSplitPointOfAnotherTappedPipeKeepsItsHalvesInTheTree()
         {
             Autodesk.Revit.DB.Plumbing.PipeType pipeType = new Autodesk.Revit.DB.Plumbing.PipeType(Doc, "Steel");

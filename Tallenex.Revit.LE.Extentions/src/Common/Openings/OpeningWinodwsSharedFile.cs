@@ -470,7 +470,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                                                     //find if exists old
                                                     if (existingOpenings.Any(x => x.formOpeningFromUID == linkedWindow.UniqueId))
                                                     {
-                                                        List<OpeningInfo> openingsWithSameUID = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId);
+                                                        List<OpeningInfo> openingsWithSameUID = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId && x.linkedInstancesUID == linkedDocumentInformation.instance.UniqueId && x.openingCutsUID == wall.UniqueId);
                                                         foreach (OpeningInfo openingInfo in openingsWithSameUID)
                                                         {
                                                             Element alreadyExistOpening = ElementInfoCS.GetElement(currentDocument, openingInfo.openingUID);
@@ -586,7 +586,7 @@ namespace Tallenex.Revit.LE.Extentions.Common.Openings
                                                 //find if exists old
                                                 if (existingOpenings.Any(x => x.formOpeningFromUID == linkedWindow.UniqueId))
                                                 {
-                                                    List<OpeningInfo> openingsWithSameUID = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId);
+                                                    List<OpeningInfo> openingsWithSameUID = existingOpenings.FindAll(x => x.formOpeningFromUID == linkedWindow.UniqueId && x.openingCutsUID == wall.UniqueId);
                                                     foreach (OpeningInfo openingInfo in openingsWithSameUID)
                                                     {
                                                         Element alreadyExistOpening = ElementInfoCS.GetElement(currentDocument, openingInfo.openingUID);
