@@ -128,5 +128,22 @@ namespace Tallenex.Extentions.CalculationsAndMep.Tests
                 Assert.Equal(2.0, editor.GetRuleParameterSet(Doc).RuleParameters[1].ValueDouble, 6);
             }
         }
+
+        [Fact]
+        public void TheRuleEditorHidesAHiddenFirstRow()
+        {
+            RuleParameterSet shape = new RuleParameterSet { RuleParameters = new List<RuleParameter>() };
+            shape.AddRuleParameter(Doc, C.Width_ParameterName, "Width", UnitType.UT_Length, 1.0).Hidden = true;
+            shape.AddRuleParameter(Doc, C.Height_ParameterName, "Height", UnitType.UT_Length, 1.0);
+            using (Form form = new Form())
+            {
+                RuleParameterSetControl editor = new RuleParameterSetControl();
+                form.Controls.Add(editor);
+                form.CreateControl();
+                editor.Init(shape);
+                editor.SetData();
+                Assert.Equal(new[] { false, true }, editor.dataGrid.Rows.Cast<DataGridViewRow>().Select(r => r.Visible));
+            }
+        }
     }
 }

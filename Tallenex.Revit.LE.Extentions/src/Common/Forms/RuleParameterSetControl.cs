@@ -141,8 +141,9 @@ namespace Tallenex.Revit.LE.Extentions.Common.Forms
             {
                 try
                 {
-                    // A failure to move the current cell is ignored.
-                    dataGrid.CurrentCell = dataGrid.Rows[0].Cells["Value"];
+                    // The current row of the bound grid cannot be hidden, so the current cell
+                    // goes to the first row shown. A failure to move it is ignored.
+                    dataGrid.CurrentCell = dataGrid.Rows[_parameterSet.RuleParameters.FindIndex(p => !p.Hidden)].Cells["Value"];
                 }
                 catch
                 {
