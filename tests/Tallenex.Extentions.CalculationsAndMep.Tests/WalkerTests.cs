@@ -36,8 +36,42 @@ namespace Tallenex.Extentions.CalculationsAndMep.Tests
         private static IEnumerable<Control> AllControls(Control control)
             => control.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
 
+        /// <summary>A piping system with the fluid density and gravity the host gives it.</summary>
+        private sealed class Hydronic : Autodesk.Revit.DB.Plumbing.PipingSystem
+        {
+            public Hydronic(Document document, double density) : base(document, "Hydronic Supply 1")
+            {
+                new Parameter(this, "Fluid Density", MyUnit.CovertToAPI(density, DisplayUnitType.DUT_KILOGRAMS_PER_CUBIC_METER), null, BuiltInParameter.RBS_PIPE_FLUID_DENSITY_PARAM, Guid.Empty, true);
+                new Parameter(this, "Gravity", 32.174, null, BuiltInParameter.RBS_SYSTEM_GRAVITY_ACCELERATION, Guid.Empty, true);
+            }
+            public override ElementSet Elements => null;
+            public override ConnectorManager ConnectorManager => null;
+            public override void Add(ConnectorSet connectors) { }
+            public override void Remove(ICollection<ElementId> elementIds) { }
+        }
+
         [Fact]
         public void PipeSystemNamedAsTheHostNamesItIsShownAsATreeWithItsPressureDrops()
+        {
+            // The pipes' drops as the host gives them; the elbow's from its radius and diameter
+            // (radius / diameter 2: coefficient 0.2), 0.2 v² / 2g metres of water column, 9807 Pa each.
+            double elbowDrop = Math.Round(0.2 * 2 * 2 / (2 * 9.8) * 9807, 3);
+            Assert.Equal(new[] { "PD=120;  LPD=" + Math.Round(elbowDrop + 45, 3), "PD=" + elbowDrop + ";  LPD=45", "PD=45;  LPD=0" }, ShownTree(null));
+        }
+
+        [Fact]
+        public void AFittingInAPipingSystemLosesTheKineticPressureOfTheSystemsFluid()
+        {
+            // Coefficient 0.2 times 998 kg/m³ · (2 m/s)² / 2.
+            double elbowDrop = Math.Round(0.2 * 998 * 2 * 2 / 2, 3);
+            Assert.Equal(new[] { "PD=120;  LPD=" + Math.Round(elbowDrop + 45, 3), "PD=" + elbowDrop + ";  LPD=45", "PD=45;  LPD=0" }, ShownTree(new Hydronic(Doc, 998)));
+        }
+
+        /// <summary>
+        /// Walks a pipe, an elbow in the system given (or none) and a pipe from the first pipe
+        /// picked and returns the drops the tree shows, from the top.
+        /// </summary>
+        private string[] ShownTree(MEPSystem system)
         {
             Autodesk.Revit.DB.Plumbing.PipeType pipeType = new Autodesk.Revit.DB.Plumbing.PipeType(Doc, "Steel");
             Element Pipe(XYZ start, XYZ end, double pascals)
@@ -57,6 +91,7 @@ namespace Tallenex.Extentions.CalculationsAndMep.Tests
             new Connector(first, XYZ.Zero, FlowDirectionType.In, Domain.DomainPiping);
             Connector firstOut = new Connector(first, new XYZ(10, 0, 0), FlowDirectionType.Out, Domain.DomainPiping);
             Connector elbowIn = new Connector(elbow, new XYZ(10, 0, 0), FlowDirectionType.In, Domain.DomainPiping), elbowOut = new Connector(elbow, new XYZ(10, 1, 0), FlowDirectionType.Out, Domain.DomainPiping);
+            elbowIn.MEPSystem = elbowOut.MEPSystem = system;
             firstOut.ConnectTo(elbowIn);
             elbowOut.ConnectTo(new Connector(second, new XYZ(10, 1, 0), FlowDirectionType.In, Domain.DomainPiping));
             new Connector(second, new XYZ(10, 10, 0), FlowDirectionType.Out, Domain.DomainPiping);
@@ -81,10 +116,8 @@ namespace Tallenex.Extentions.CalculationsAndMep.Tests
             }
 
             Assert.Equal(DialogResult.OK, result);
-            // The pipes' drops as the host gives them; the elbow's from its radius and diameter
-            // (radius / diameter 2: coefficient 0.2), 0.2 v² / 2g metres of water column, 9807 Pa each.
-            double elbowDrop = Math.Round(0.2 * 2 * 2 / (2 * 9.8) * 9807, 3);
-            Assert.Equal(new[] { first.Category.Name + ": PD=120;  LPD=" + Math.Round(elbowDrop + 45, 3), elbow.Category.Name + ": PD=" + elbowDrop + ";  LPD=45", second.Category.Name + ": PD=45;  LPD=0" }, shown.Select(t => t.Substring(0, t.IndexOf("; NPF"))));
+            Assert.Equal(new[] { first.Category.Name, elbow.Category.Name, second.Category.Name }, shown.Select(t => t.Substring(0, t.IndexOf(": PD="))));
+            return shown.Select(t => t.Substring(t.IndexOf("PD="), t.IndexOf("; NPF") - t.IndexOf("PD="))).ToArray();
         }
     }
 }

@@ -309,12 +309,12 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                         }
                     }
 
-                    // Calculate the kinetic pressure শ = ϑ²/2g
+                    // Read the fluid density pfl of the piping system for the kinetic pressure pfl·ϑ²/2
                     // ϑ - Fluid velocity
                     Parameter gParameter = null;
                     if ( pipesys != null )
                     {
-                        gParameter = pipesys.get_Parameter( BuiltInParameter.RBS_SYSTEM_GRAVITY_ACCELERATION );
+                        gParameter = pipesys.get_Parameter( BuiltInParameter.RBS_PIPE_FLUID_DENSITY_PARAM );
                     }
                     double gValue = 0;
                     if ( gParameter != null && gParameter.StorageType == StorageType.Double )
@@ -333,7 +333,7 @@ namespace Tallenex.Revit.LE.Extentions.MEP.CompleteSystemElementsWalker
                     }
 
                     // Calculate "Ptot" the total pressure loss along ∆Ptot, due to friction.
-                    // Where Depression = k * ( ϑ² / 2g ) * pfl
+                    // Where Depression = k * ( ϑ² / 2 ) * pfl
                     // shi - local head loss     || koefficient   || water consumption  || density of fluid
                     // shi - pressure drop
                     Double shi = 0;
