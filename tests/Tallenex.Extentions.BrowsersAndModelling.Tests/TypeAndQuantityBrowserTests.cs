@@ -91,6 +91,35 @@ namespace Tallenex.Extentions.BrowsersAndModelling.Tests
         }
 
         [Fact]
+        public void ACurtainWallReplacedByAWindowOfTheExternalLayerIsHostedInTheFarthestParallelWall()
+        {
+            Level level = new Level(Doc, "Level 0", 0);
+            WallType curtainType = NewWallType("Curtain"), layerType = NewWallType("Layer", (0.5, MaterialFunctionAssignment.Structure));
+            curtainType.Kind = WallKind.Curtain;
+            new Parameter(layerType, "Width", 0.5, null, BuiltInParameter.WALL_ATTR_WIDTH_PARAM, Guid.Empty, true);
+            Wall curtain = NewWall(curtainType, level, XYZ.Zero, new XYZ(10, 0, 0));
+            curtain.SetBoundingBox(Box(0, -4, 0, 10, 4, 8));
+            new Parameter(curtain, "Length", 10.0, null, BuiltInParameter.CURVE_ELEM_LENGTH, Guid.Empty, true);
+            new Parameter(curtain, "Unconnected Height", 8.0, null, BuiltInParameter.WALL_USER_HEIGHT_PARAM, Guid.Empty, false);
+            new Parameter(curtain, "Base Offset", 0.0, null, BuiltInParameter.WALL_BASE_OFFSET, Guid.Empty, false);
+            NewWall(layerType, level, new XYZ(0, 1, 0), new XYZ(10, 1, 0));
+            Wall far = NewWall(layerType, level, new XYZ(0, 3, 0), new XYZ(10, 3, 0));
+            FamilySymbol window = NewSymbol("Window", "W", BuiltInCategory.OST_Windows);
+            new Parameter(window.Family, "Host", (int)FamilyHostingBehavior.Wall, null, BuiltInParameter.FAMILY_HOSTING_BEHAVIOR, Guid.Empty, false);
+            new Parameter(window, "external_layer", 0);
+            CategoryBrowserController controller = new CategoryBrowserController();
+
+            using (Form form = new Form())
+            {
+                controller.Initialize(CommandData, null, new System.Collections.Generic.List<int> { curtain.Id.IntegerValue }, form);
+                controller.replaceCurtainWallWithWindowsNewDimension(window.Id, true);
+            }
+
+            FamilyInstance placed = new FilteredElementCollector(Doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single();
+            Assert.Equal(far.Id, placed.Host.Id);
+        }
+
+        [Fact]
         public void AnAssemblyTypeIsNamedAfterAWindowWhoseSizesShowNoDecimals()
         {
             FamilySymbol window = NewSymbol("Window", "W", BuiltInCategory.OST_Windows), frame = NewSymbol("Frame", "2x1", BuiltInCategory.OST_Windows);

@@ -798,8 +798,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
 					}
 				}
 
-				// The parameter names differ in case between the two curtain wall methods
-				// ("external_layer" here, "External_Layer" in the new-dimension method). If the
+				// The type's "external_layer" parameter, read as in the new-dimension method. If the
 				// value is 0, the farthest parallel wall is chosen. Otherwise, or if the parameter
 				// is missing, the nearest one is chosen.
 				Parameter par = replaceFamilySymbol.get_Parameter("external_layer");
@@ -1207,7 +1206,7 @@ namespace Tallenex.Revit.LE.Extentions.Forms
                 XYZ oldOrientation = curtainWall.Orientation;
                 bool wallFound = false;
 
-                Parameter par = replaceFamilySymbol.get_Parameter("External_Layer");
+                Parameter par = replaceFamilySymbol.get_Parameter("external_layer");
                 bool findOne = false;
                 if (par != null && par.AsInteger() == 0)
                 {

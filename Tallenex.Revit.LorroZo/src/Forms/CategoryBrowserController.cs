@@ -1273,8 +1273,9 @@ namespace Tallenex.Revit.LorroZo.Forms
                 bool hostIsSet = false;
 
 
-                // The parameter name is looked up exactly as written here.
-                Parameter wallExternalLayerParam = windowElem.get_Parameter("External_Layer");
+                // The same parameter as in the old-dimension path: a value of 0 chooses the
+                // farthest parallel wall instead of the nearest one.
+                Parameter wallExternalLayerParam = windowElem.get_Parameter("external_layer");
                 bool walllExternalLayerBool = false;
                 if (wallExternalLayerParam != null)
                 {
