@@ -86,6 +86,7 @@ namespace Tallenex.Extentions.Tests
             Assert.True(MyGeometry.IsCollinearVectors(XYZ.BasisX, new XYZ(-2, 0, 0)));
             Assert.False(MyGeometry.IsCollinearVectors(XYZ.BasisX, new XYZ(1, 0.1, 0)));
             Assert.True(MyGeometry.GetPointLineMiddle(Line.CreateBound(XYZ.Zero, new XYZ(4, 2, 0))).IsAlmostEqualTo(new XYZ(2, 1, 0)));
+            Assert.True(MyGeometry.GetLowestPoint(new List<XYZ> { new XYZ(4, 4, 0), new XYZ(0, 0, 5) }).IsAlmostEqualTo(new XYZ(4, 4, 0)));
             Assert.Equal(4.0, PolyloopUtilities.GetPerimeter(new Polyloop(new[] { XYZ.Zero, XYZ.BasisX, new XYZ(1, 1, 0), XYZ.BasisY })), 9);
             Assert.True(XYZUtilities.GetPointWithZ(new XYZ(1, 2, 3)).IsAlmostEqualTo(new XYZ(1, 2, 0)));
 

@@ -752,10 +752,8 @@ namespace Tallenex.Revit.LE.Extentions.Common
         {
             try
             {
-                // The rating is the plain sum X+Y+Z, not the Z value alone, so a point with a low
-                // Z can lose to one with lower X and Y. For example, (0,0,5) rates 5 and is picked
-                // over (4,4,0), which rates 8.
-                var list2 = (from p in points select new {xyz = p, rating = p.X + p.Y + p.Z}).OrderBy(a => a.rating).Select(b => b.xyz);
+                // The rating is the Z value alone, so X and Y play no part.
+                var list2 = (from p in points select new {xyz = p, rating = p.Z}).OrderBy(a => a.rating).Select(b => b.xyz);
                 // An empty list gives null through FirstOrDefault. Points with equal ratings keep
                 // their input order because OrderBy is a stable sort.
                 var p2 = list2.FirstOrDefault();
