@@ -6,6 +6,7 @@ using Autodesk.Revit.DB;
 using Tallenex.Revit.LE.Extentions.Migrate2013.Schedules;
 using Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.Assembly;
 using Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.WorkShop;
+using Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.WorkShop.VM;
 using Tallenex.Revit.LE.Extentions.Utilities;
 using Xunit;
 using AvType = Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.WorkShop.AssemblyViewType;
@@ -71,6 +72,18 @@ namespace Tallenex.Extentions.BrowsersAndModelling.Tests
                 Viewport model = new FilteredElementCollector(Doc).OfClass(typeof(Viewport)).Cast<Viewport>().Single(p => p.SheetId == template.Id && AssemblyViewConfigItem.GetViewType((View)Doc.GetElement(p.ViewId)) == AssemblyViewConfigItem.GetViewType(view));
                 Assert.True(TopLeft(placed).IsAlmostEqualTo(TopLeft(model)));
             }
+        }
+
+        [Fact]
+        public void ChoosingNoTagTemplateAfterATagTypeKeepsNoTemplateWhenTheListIsMatchedAgain()
+        {
+            FamilySymbol tag = NewSymbol("Tag", "Round", BuiltInCategory.OST_MultiCategoryTags);
+            TagTemplateConfigItem config = TagTemplateConfigItem.GetConfig(Doc);
+            config.TagTemplateId = tag.Id;
+            config.TagTemplateId = ElementId.InvalidElementId;
+
+            config.SetAllTemplates(new List<ElementIdAndName> { new ElementIdAndName(ElementId.InvalidElementId, "-- No Template --"), new ElementIdAndName(tag) });
+            Assert.Equal(ElementId.InvalidElementId, config.TagTemplateId);
         }
 
         private static XYZ TopLeft(Viewport viewport)

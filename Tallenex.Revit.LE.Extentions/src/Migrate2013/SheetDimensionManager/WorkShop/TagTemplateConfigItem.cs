@@ -104,11 +104,17 @@ namespace Tallenex.Revit.LE.Extentions.Migrate2013.SheetDimensionManager.WorkSho
 
 			set
 			{
-				// Null is ignored and leaves the stored ID unchanged. Name and UID change only
-				// when the ID resolves to a FamilySymbol in the stored document.
+				// Null is ignored and leaves the stored ID unchanged. Name and UID are cleared for
+				// the no-template entry, else change only when the ID resolves to a FamilySymbol
+				// in the stored document.
 				if (value != null)
 				{
 					this.TagTemplateID = value.IntegerValue;
+					if (value.Equals(ElementId.InvalidElementId))
+					{
+						this.TagTemplateUID = "";
+						this.TagTemplateName = "";
+					}
 					this.UpdateTypeInfo(_doc);
 				}
 			}

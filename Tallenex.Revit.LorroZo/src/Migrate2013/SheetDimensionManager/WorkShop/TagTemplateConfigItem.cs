@@ -62,10 +62,16 @@ namespace Tallenex.Revit.LorroZo.Migrate2013.SheetDimensionManager.WorkShop
             }
             set
             {
-                // Null is ignored, so assigning null keeps the previous id.
+                // Null is ignored, so assigning null keeps the previous id. The no-template entry
+                // clears the unique id and name.
                 if (value != null)
                 {
                     this.TagTemplateID = value.IntegerValue;
+                    if (value.Equals(ElementId.InvalidElementId))
+                    {
+                        this.TagTemplateUID = "";
+                        this.TagTemplateName = "";
+                    }
                     // During XML load _doc is still unset, so this lookup only has effect after
                     // Init has supplied a document.
                     this.UpdateTypeInfo(_doc);
